@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Button_RandomItemPet : MonoBehaviour {
+    SellPage Sell_Page;
+    void OnDestroy() {
+        Sell_Page = null;
+    }
+	void Awake () {	   
+        Sell_Page = GameObject.Find("UI_PartnerSell").GetComponent<SellPage>();
+	}
+	
+	void OnClick () {
+        Sell_Page.Click_RandomItemButton();
+	}
+}

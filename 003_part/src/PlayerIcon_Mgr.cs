@@ -1,0 +1,8 @@
+using UnityEngine;
+/// <summary>
+/// Holds no behaviour.
+/// </summary>
+public class PlayerIcon_Mgr : MonoBehaviour
+{
+   
+}
