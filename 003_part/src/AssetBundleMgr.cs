@@ -5,6 +5,7 @@ using System.Collections.Generic;
 /// </summary>
 public class AssetBundleMgr : Singleton<AssetBundleMgr>
 {
+    private Dictionary<string, AssetBundleData> assetBundleMap, waitCleanAssetBundleMap;
     private AssetBundleMgr()
     {
         assetBundleMap = new Dictionary<string, AssetBundleData>();

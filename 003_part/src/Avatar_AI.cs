@@ -77,7 +77,7 @@ public class Avatar_AI : MonoBehaviour , Behave.Runtime.IAgent
         WalkSpeed = System.Convert.ToInt32(Config.instance().Get("WalkSpeed")) / 100.0f;
         self = this.gameObject.transform;
 
-        mTree = BLAvatar_Behave.InstantiateTree(BLAvatar_Behave.TreeType.TreeType_AVATAR, this); 
+        mTree = BLAvatar_Behave.InstantiateTree(BLAvatar_Behave.TreeType.Player_Player_Behave, this); 
         // The tree is ticked at its own Frequency (for example, 10 gives a 0.1 s wait) for as long
         // as the game plays and a tree exists.
         while (Application.isPlaying && mTree != null)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Utilities;
 
 public class AwakeLog : MonoBehaviour {
 	public string Log = string.Empty;

@@ -900,7 +900,7 @@ public class BattleStageMgr : MonoBehaviour {
         // refresh only the open-time text.
         if (normalStageList.Count == 0)
         {
-            List<int> rowKeys = StageTable.GetRowKeys();
+            List<int> rowKeys = new List<int>(StageTable.GetRowKeys());
             foreach (int StageNumber in rowKeys)
             {
                 PersonStageData tempData = new PersonStageData();
@@ -1086,7 +1086,7 @@ public class BattleStageMgr : MonoBehaviour {
         // rows whose Stage_List is 0.
         if (normalAllSonStageList.Count == 0)
         {
-            List<int> rowKeys = StageTableSon.GetRowKeys();
+            List<int> rowKeys = new List<int>(StageTableSon.GetRowKeys());
             foreach (int SonNumber in rowKeys)
             {
                 SonStageData tempData = new SonStageData();
@@ -1441,7 +1441,7 @@ public class BattleStageMgr : MonoBehaviour {
         // objects.
         if (activityStageList.Count == 0)
         {
-            List<int> rowKeys = ActivityTable.GetRowKeys();
+            List<int> rowKeys = new List<int>(ActivityTable.GetRowKeys());
             foreach (int StageNumber in rowKeys)
             {
                 PersonStageData tempData = new PersonStageData();
@@ -1656,7 +1656,7 @@ public class BattleStageMgr : MonoBehaviour {
 
         if (activityAllSonStageList.Count == 0)
         {
-            List<int> rowKeys = ActivityTableSon.GetRowKeys();
+            List<int> rowKeys = new List<int>(ActivityTableSon.GetRowKeys());
             foreach (int SonNumber in rowKeys)
             {
                 SonStageData tempData = new SonStageData();

@@ -44,7 +44,7 @@ public class ConfigBase
         string line = string.Empty;
         while ((line = sr.ReadLine()) != null)
         {
-            line = StringUtility.instance().Strip(line, null);//strip 去掉前后的去掉的字符，默认是删掉前后的空白字符
+            line = StringUtility.instance().Strip(line);//strip 去掉前后的去掉的字符，默认是删掉前后的空白字符
 			
             // 长度不超过3的行跳过
             if (line.Length <= 3)
@@ -61,8 +61,8 @@ public class ConfigBase
             }
 
             string[] strAssignment = StringUtility.instance().Partition(line, "=");
-            string Key = StringUtility.instance().Strip(strAssignment[0], null);//strip 去掉前后的去掉的字符，默认是删掉前后的空白字符
-            string Value = StringUtility.instance().Strip(strAssignment[1], null);
+            string Key = StringUtility.instance().Strip(strAssignment[0]);//strip 去掉前后的去掉的字符，默认是删掉前后的空白字符
+            string Value = StringUtility.instance().Strip(strAssignment[1]);
             Value = StringUtility.instance().Replace(Value, "\\n", "\n");
             Value = StringUtility.instance().Replace(Value, "\\t", "\t");
             // A later line with the same key overwrites the earlier one; reloading does not remove

@@ -263,7 +263,7 @@ public class DownloadMgr : MonoBehaviour
 	}
 
 	//下載資料(優先權、強型下傳)
-	public void DownloadRes(List<string> path, DownloadCompleted callback, object userState, 
+	public void DownloadRes(List<string> path, DownloadCompleted callback, object userState = null, 
 	                        bool highPriority = false, bool isDownload = true, bool isReTry = true)
 	{
 		DebugLogger.instance().WriteLog("DownLoadMgr", LogPriority.INFO,

@@ -1365,20 +1365,22 @@ public class EntityManager : MonoBehaviour
         }
     }
 
-    public static void setAllEntityIsAction(bool IsAction, bool Player, bool NPC)
+    public static void setAllEntityIsAction(bool IsAction, bool Player = true, bool NPC = true, bool keepMove = false, bool Isdisplayemotion = false)
     {
-        Instance._setAllEntityIsAction(IsAction, Player, NPC);
+        Instance._setAllEntityIsAction(IsAction, Player, NPC, keepMove, Isdisplayemotion);
     }
 
-    void _setAllEntityIsAction(bool IsAction, bool Player, bool NPC)
+    void _setAllEntityIsAction(bool IsAction, bool Player, bool NPC, bool keepMove, bool Isdisplayemotion)
     {
+        // keepMove leaves the players' animators running while the rest pauses; Isdisplayemotion lets them cheer.
+        if (Player && Isdisplayemotion) _playAction("GoodTempo");
         if (IsAction == false)
         {
             if (Player)
             {
                 foreach (KeyValuePair<int, GameObject> POAvatar in avatarEntityContainer)
                 {
-                    POAvatar.Value.GetComponent<ActionMatcher>().stopAction();
+                    if (!keepMove) POAvatar.Value.GetComponent<ActionMatcher>().stopAction();
                 }
             }
             if (NPC)

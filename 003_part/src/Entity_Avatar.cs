@@ -17,6 +17,7 @@ public enum PlayerTempoState{
 	Busy,
 	Normal,
 	OnMoving,
+	BasicAttack = Normal, Fever = Rampage,
 }
 
 

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 class AutoStrengthMgr : Singleton<AutoStrengthMgr>
 {
+    public enum TStage { DEFAULT = 0 }
     public int AutoType = 0;
     public int Stage = 0;
     public bool IsAuto = true;

@@ -1,4 +1,3 @@
-using EasyJSON;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

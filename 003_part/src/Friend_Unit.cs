@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
 
 /// <summary>
 /// Card for one friend's partner pet. Each setter re-finds its widget if Awake has not run yet, so

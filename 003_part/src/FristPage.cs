@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Network;
-using Common;
 
 /// <summary>
 /// Title screen. "Tap to start" appears only after both login and the role check have completed,

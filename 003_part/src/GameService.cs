@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Collections.Generic;
-using Common.HTTP;
 
 public class GameService {
 	/// <summary>
@@ -12,7 +11,7 @@ public class GameService {
 	/// userState, and the action ID used to report progress to ActionModify. One instance travels
 	/// through the first send and any resends.
 	/// </summary>
-	private class reqState
+	protected class reqState
 	{
 		public string methodName;
 		public HttpWebRequest request;
@@ -1900,7 +1899,7 @@ public class GameService {
 	/// is routed to the state's callback. The same reqState is reused when the call is resent, so
 	/// the caller's callback and userState survive a retry.
 	/// </summary>
-	private void asmxPost(string methodName, string content , reqState state) {
+	protected void asmxPost(string methodName, string content , reqState state) {
 		try
 		{
 			// The method name must be set before StartSendProtocol, which looks up the action ID
@@ -2115,7 +2114,7 @@ public class GameService {
 	/// parameter names exactly. An empty dictionary serializes to an empty JSON object, which is
 	/// what the parameterless methods send.
 	/// </summary>
-	private string getContent(Dictionary<string, string> args)
+	protected string getContent(Dictionary<string, string> args)
 	{
 		return Json.Serialize(args);
 	}

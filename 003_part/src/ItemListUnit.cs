@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using BadWordMaker;
 /// <summary>
 /// Shows one pet, item or equipment entry. The ID range chooses the table the entry reads from.
 /// </summary>

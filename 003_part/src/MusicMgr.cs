@@ -14,7 +14,7 @@ public class MusicMgr : MonoBehaviour
     /// Loads synchronously from Resources and calls back at once; only the text before the first
     /// '.' of the name is used.
     /// </summary>
-    public void DownLoadMusic(string MusicName, MusicCallBack CallBack, object userState, bool highPriority = false)
+    public void DownLoadMusic(string MusicName, MusicCallBack CallBack, object userState = null, bool highPriority = false)
     {
         string MusicCotentPath = sMusicPath + MusicName.Split('.')[0];
         object temp = Resources.Load(MusicCotentPath, typeof(object));

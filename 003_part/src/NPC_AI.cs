@@ -248,7 +248,7 @@ public class NPC_AI : MonoBehaviour, IAgent
 
         // The tree must exist before the loop below; the loop runs only while it is non-null and
         // the app is playing.
-        mTree = BLNPC_Behave.InstantiateTree(BLNPC_Behave.TreeType.NPC_AI, this);
+        mTree = BLNPC_Behave.InstantiateTree(BLNPC_Behave.TreeType.NPC_NPC_Behave, this);
         EntiyNPCScrip.readTableData();
 
         if (EntiyNPCScrip.Type == EntityNPC.NPCType.Trap || EntiyNPCScrip.Type == EntityNPC.NPCType.Battery

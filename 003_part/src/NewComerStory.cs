@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.SocialPlatforms.GameCenter;
-using BadWordMaker;
 
 /// <summary>
 /// A story screen that starts the first new-player scene once the player clicks.

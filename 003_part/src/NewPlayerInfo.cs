@@ -1,6 +1,4 @@
 using UnityEngine;
-using ExitGames.Client.Photon;
-using BadWordMaker;
 
 /// <summary>
 /// Holds choices from new-player setup across scene loads. Each Awake replaces the static instance

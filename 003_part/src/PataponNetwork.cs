@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 using System.Text;
 using System.Net;
 using System.IO;

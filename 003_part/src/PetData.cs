@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Calrotix;
 
 using System.Collections.Generic;
 /// <summary>

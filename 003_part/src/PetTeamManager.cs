@@ -1890,14 +1890,4 @@ class PetTeamManager : MonoBehaviour
 	#endregion 
 	#endregion
 
-    /// <summary>
-    /// A pet borrowed from a friend, carrying its owner's ID, name and icon link.
-    /// </summary>
-    public class FriendPetData : PetData
-	{
-		public string URL;
-		public string Name;
-		public int		PlayerID;
-	}
-
 }

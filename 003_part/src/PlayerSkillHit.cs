@@ -1,5 +1,4 @@
 using UnityEngine;
-using TableEntry;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Has no behaviour; empty Start and Update.
+/// The script of the scene Preload: each download batch that SceneMgrEX records as finished is
+/// handed back to it, so the downloaded level loads once all batches are in.
 /// </summary>
 public class Preload : MonoBehaviour
 {
@@ -12,6 +13,8 @@ public class Preload : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
+		if(Singleton<SceneMgrEX>.instance().LoadSceneName != string.Empty)
+			Singleton<SceneMgrEX>.instance()._AssetDownloadFinish();
 	}
 
 }

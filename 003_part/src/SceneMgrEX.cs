@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using sdGameSystem;
 
 public class SceneMgrEX : Singleton<SceneMgrEX>
 {
@@ -129,7 +128,7 @@ public class SceneMgrEX : Singleton<SceneMgrEX>
 	/// Every level load first passes through "ADSceen". LoadLevelContinue resumes the load from
 	/// there using curSceneName and curSceneData, so those must be set first.
 	/// </summary>
-	public void LoadLevel(string levelName, LoadLevelCompleted callback, object userState)
+	public void LoadLevel(string levelName, LoadLevelCompleted callback = null, object userState = null)
 	{
 		// Allows up to four downloads at once while loading. GetScenBundle drops this to one after
 		// a level other than Preload is ready.
@@ -382,6 +381,7 @@ public class SceneMgrEX : Singleton<SceneMgrEX>
 			TextAsset td = odd.Load(mapItem.Key + ".txt") as TextAsset;
 
             StaticTableMgr.setAssetBundleMapData(mapItem.Key, td);
+            StaticTableExMgr.setAssetBundleMapData(mapItem.Key, td);
 		}
         // The tables are marked done only after all of them are stored. On a later
         // LoadLevelContinue this skips the table download.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Phantom;
 
 /// <summary>
 /// Looks up a newly obtained pet by its item UID and starts loading its model; m_PetModel stays

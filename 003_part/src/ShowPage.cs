@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Draverex;
-using P31RestKit;
 
 /// <summary>
 /// Shows the pet after fusion or evolution; OnEnable loads the model, and the callbacks play sound,

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Draverex;
 
 /// <summary>
 /// Endless vertical list of equipment that reuses a fixed set of child cells, shows the cell

@@ -3,7 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
-using P31RestKit;
 
 /// <summary>
 /// Singleton holding social-network friend suggestions; the ID list, name map and next start index

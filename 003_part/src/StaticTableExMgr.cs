@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Utilities;
 
 public class StaticTableExMgr {
 

@@ -3,37 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// One tutorial step: where the tip text and pointer sit, which UI objects to highlight, and an
-/// optional delay. A null UINameList marks a step with no highlight.
-/// </summary>
-public class UIData
-{
-    public UIData(float DelayTime, float TextX, float TextY, float TextZ,float RotationX, float RotationY, float RotationZ, float PointerX, float PointerY, float PointerZ, string TipText, List<string> UINameList)
-    {
-        this.DelayTime = DelayTime;
-        this.TipPosition.x = TextX;
-        this.TipPosition.y = TextY;
-        this.TipPosition.z = TextZ;
-        this.PointerRotation.x = RotationX;
-        this.PointerRotation.y = RotationY;
-        this.PointerRotation.z = RotationZ;
-        this.PointerPosition.x = PointerX;
-        this.PointerPosition.y = PointerY;
-        this.PointerPosition.z = PointerZ;
-        this.TipText = TipText;
-        this.UINameList = UINameList; 
-    }
-
-    public float DelayTime;
-	public Vector3 TipPosition;
-	public Vector3 PointerRotation;
-	public Vector3 PointerPosition;
-	public string TipText;
-	public List<string> UINameList;
-
-}
-
-/// <summary>
 /// Runs the tutorial by copying the target UI object above a dark overlay and pointing at it. Step
 /// indexes UIDataList, and the player's saved NewPlayerState is the highest step reached.
 /// </summary>

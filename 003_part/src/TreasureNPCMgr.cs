@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Utilities;
 
 //寶箱地圖控制
 public class TreasureNPCMgr : MonoBehaviour{

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Utilities;
 
 /**
  * 用來處理，UI與UI間的排他性。

@@ -30,7 +30,7 @@ public class WebServices
 		mGameService = new GameService();
 		
 		Debug.Log("Mobile mode");
-		mLoginService.Url = "http://10.51.1.3/WebService/LoginService.asmx";
+		mLoginService.Url = Environment.GetEnvironmentVariable("GAME_LOGIN_URL") ?? "http://10.51.1.3/WebService/LoginService.asmx";
 	}
 	
 	public string sessionKey
@@ -81,6 +81,7 @@ public class WebServices
 		{
 			mLoginService.Url = "http://te.game.example/LoginService/LoginService.asmx";
 		}
+		mLoginService.Url = Environment.GetEnvironmentVariable("GAME_LOGIN_URL") ?? mLoginService.Url;
 	}
 
 	static public void CreateInstance()

@@ -1,0 +1,10 @@
+/// <summary>
+/// The period of an achievement.
+/// </summary>
+public enum AchieveType
+{
+	Unknown,
+	Total,
+	Daily,
+	TwoWeek,
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The kind of an animator parameter.
+/// </summary>
+public enum ActionStateType
+{
+	Bool,
+	Float,
+	Integer,
+	Vector,
+}

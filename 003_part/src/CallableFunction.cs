@@ -1,0 +1,1 @@
+public delegate object CallableFunction(object[] args);

@@ -1,0 +1,1 @@
+public delegate void LoadLevelCompleted(bool result, object userState);

@@ -1,0 +1,1 @@
+public delegate void MusicCallBack(object MusicObj, object userData);

@@ -1,0 +1,3 @@
+using System.Collections.Generic;
+
+public delegate void OnResourceLoadFinishCallback(Dictionary<string, object> resources);

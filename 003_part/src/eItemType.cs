@@ -1,0 +1,9 @@
+/// <summary>
+/// What an id stands for: ItemMgr.GetItemTypeByItemID sorts by id range.
+/// </summary>
+public enum eItemType
+{
+	Item,
+	Equit,
+	Pet,
+}

@@ -1,0 +1,52 @@
+// The start: runs the server stand-in, points the game at it, places the first scene and runs frames up to the title screen.
+using System;
+using System.IO;
+using GameServer;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string root = FindRoot();
+		string data = Path.Combine(root, "data");
+		using (GameServerHost server = GameServerHost.Start(data))
+		{
+			Environment.SetEnvironmentVariable("GAME_LOGIN_URL", server.LoginUrl);
+			EngineHost.Init(data, Path.Combine(Path.GetTempPath(), "game-persistent-" + Environment.ProcessId));
+			MuseStandIn.MusePlatform.Install();
+			Application.RegisterLogCallback((text, stack, type) => Console.WriteLine("[" + type + "] " + text));
+			EngineHost.OnSceneLoad = Scenes.Place;
+			Application.LoadLevel("PlatformLogin");
+
+			bool ready = EngineHost.RunUntil(TitleScreenReady, 120f);
+
+			Console.WriteLine("---- start finished");
+			Console.WriteLine("scene:          " + Application.loadedLevelName);
+			Console.WriteLine("logged in:      " + LoginController.Instance.CheckLoginResult());
+			Console.WriteLine("game service:   " + WebServices.Instance.mGameService.Url);
+			Console.WriteLine("tables loaded:  " + StaticTableMgr.getIsDataDone());
+			Console.WriteLine("role checked:   " + NetworkConst.Instance.bHasCheckedCreateRole + " (role exists: " + NetworkConst.Instance.bIsCreatedRole + ")");
+			Console.WriteLine("destination:    " + (NetworkConst.Instance.bIsCreatedRole ? "sc001" : "CreateRole"));
+			Console.WriteLine("title ready:    " + ready);
+			return ready ? 0 : 1;
+		}
+	}
+
+	// The title screen is ready when "tap to start" shows on StartPage: login done, tables loaded, role checked.
+	public static bool TitleScreenReady()
+	{
+		GameObject tap = GameObject.Find("TapToStart");
+		return Application.loadedLevelName == "StartPage" && tap != null && tap.activeSelf && StaticTableMgr.getIsDataDone();
+	}
+
+	static string FindRoot()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (dir != null && !File.Exists(Path.Combine(dir, "Game.csproj")))
+		{
+			dir = Path.GetDirectoryName(dir);
+		}
+		return dir ?? Directory.GetCurrentDirectory();
+	}
+}

@@ -1,0 +1,506 @@
+// Stands in for the game's server: friend, arena (PK), mail and battle methods of the game service.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+
+namespace GameServer
+{
+	public partial class GameServiceHandlers
+	{
+		#region friends
+
+		// ePKRank 1..9 from a PK score.
+		private static int PKRank(int score)
+		{
+			return Math.Clamp(9 - (score - 500) / 200, 1, 9);
+		}
+
+		private static Dictionary<string, object> PetInfo(OtherPlayer o)
+		{
+			return D("PetID", o.PetID, "Level", o.PetLV, "Skill1", o.Skill[0], "Skill2", o.Skill[1], "Skill3", o.Skill[2], "Skill4", o.Skill[3],
+				"Equip1", 0, "Equip2", 0, "Equip1ItemID", 0, "Equip2ItemID", 0);
+		}
+
+		private static Dictionary<string, object> FriendJson(OtherPlayer o)
+		{
+			return D("ID", o.ID, "Name", o.Name, "PlayerLV", o.Level, "LastTime", Now(), "URL", string.Empty,
+				"PKScore", o.PKScore, "PKRank", PKRank(o.PKScore), "PetInfo", PetInfo(o));
+		}
+
+		private string FriendList(Func<OtherPlayer, bool> which)
+		{
+			return Js(p.Others.Where(which).Select(FriendJson).ToList());
+		}
+
+		public object Friend_GetFriendInfo_New(Req r)
+		{
+			return Ok("Data", p.Others.Where(o => p.Friends.Contains(o.ID)).Select(o => D("ID", o.ID, "Name", o.Name)).ToList());
+		}
+
+		public object Friend_GetFriendInfo(Req r)
+		{
+			return Ok("Data", FriendList(o => p.Friends.Contains(o.ID)));
+		}
+
+		public object Friend_GetRandomPlayer(Req r)
+		{
+			return Ok("Data", FriendList(o => !p.Friends.Contains(o.ID)));
+		}
+
+		public object Friend_GetAllAddFriendReq(Req r)
+		{
+			return Ok("Data", FriendList(o => p.FriendReqs.Contains(o.ID)));
+		}
+
+		public object Friend_GetDetailInfo(Req r)
+		{
+			OtherPlayer o = p.FindOther(Req.ToI(r.J("JsonStr")?["MyFriendID"]));
+			if (o == null || !p.Friends.Contains(o.ID))
+			{
+				return Fail(-1, "No such friend");
+			}
+			return Ok("FriendData", D("PlayerLV", o.Level, "LastTime", Now(), "PKScore", o.PKScore, "PKRank", PKRank(o.PKScore),
+				"URL", string.Empty, "GTInfo", null, "PetInfo", PetInfo(o)));
+		}
+
+		// -2 already asked, -3 they asked first, -4 already friends, -6 friend list full.
+		public object Friend_SendAddFriendReq(Req r)
+		{
+			OtherPlayer o = p.FindOther(r.I("TargerID_"));
+			if (o == null)
+			{
+				return Fail(-1, "No such player");
+			}
+			if (p.Friends.Contains(o.ID))
+			{
+				return Fail(-4, "Already friends");
+			}
+			if (p.SentReqs.Contains(o.ID))
+			{
+				return Fail(-2, "Already asked");
+			}
+			if (p.FriendReqs.Contains(o.ID))
+			{
+				return Fail(-3, "They asked first");
+			}
+			if (p.Friends.Count >= Cfg("StartFriendSize", 20) + p.FriendSize)
+			{
+				return Fail(-6, "Friend list is full");
+			}
+			p.SentReqs.Add(o.ID);
+			return Ok();
+		}
+
+		public object Friend_SendAddFriendResult(Req r)
+		{
+			OtherPlayer o = p.FindOther(r.I("TargerID_"));
+			if (o == null || !p.FriendReqs.Remove(o.ID))
+			{
+				return Fail(-1, "No such request");
+			}
+			if (r.I("IsAgree") == 1)
+			{
+				p.Friends.Add(o.ID);
+			}
+			return Ok("PKScore", o.PKScore, "PKRank", PKRank(o.PKScore));
+		}
+
+		public object Friend_DeleteFriend(Req r)
+		{
+			return p.Friends.Remove(r.I("TargetID_")) ? Ok() : Fail(-1, "No such friend");
+		}
+
+		// -101 oneself, -2 already done (once per target while the server runs); each gives 10 friend value.
+		private object FriendValueDeal(Req r, HashSet<int> done)
+		{
+			int id = r.I("iTargetID_");
+			if (id == p.AccountID)
+			{
+				return Fail(-101, "Not to oneself");
+			}
+			if (p.FindOther(id) == null)
+			{
+				return Fail(-1, "No such player");
+			}
+			if (!done.Add(id))
+			{
+				return D("Result", -2, "Msg", "Already done", "From", p.AccountID, "TO", id);
+			}
+			p.FriendValue = Math.Min(Cfg("MaxFriendValue", 100000), p.FriendValue + 10);
+			return Ok("From", p.AccountID, "TO", id);
+		}
+
+		public object Friend_NeedEnergy(Req r)
+		{
+			return FriendValueDeal(r, p.EnergyAsked);
+		}
+
+		public object Friend_GiveEnergy(Req r)
+		{
+			return FriendValueDeal(r, p.EnergyGiven);
+		}
+
+		public object Friend_SynClientFriendValue(Req r)
+		{
+			return Ok("strResultContent_", Js(D("TotalFriendValue", p.FriendValue)));
+		}
+
+		// [{ID,Name,Score,URL,Rank,GTInfo}] for the stage: the player, if they have played it.
+		private object SpaceList(Req r)
+		{
+			List<object> list = new List<object>();
+			int score;
+			if (p.StageScore.TryGetValue(r.I("SpaceID"), out score))
+			{
+				list.Add(D("ID", p.AccountID, "Name", p.Name, "Score", score, "URL", string.Empty, "Rank", 1, "GTInfo", string.Empty));
+			}
+			return Js(list);
+		}
+
+		public object Friend_GetSpaceSelf(Req r)
+		{
+			return SpaceList(r);
+		}
+
+		public object Friend_GetSpaceTop4(Req r)
+		{
+			return SpaceList(r);
+		}
+
+		public object Friend_GetMaxOutPose(Req r)
+		{
+			return Ok("Info", "{}");
+		}
+
+		public object Friend_GetParentStage(Req r)
+		{
+			return Ok("ParentStageInfo", new Dictionary<string, object>());
+		}
+
+		// -1 oneself, -99 already named a recommender.
+		public object Friend_AddRecommander(Req r)
+		{
+			int id = r.I("iToAccountID");
+			if (id == p.AccountID)
+			{
+				return Fail(-1, "Not oneself");
+			}
+			if (p.Recommander != 0)
+			{
+				return Fail(-99, "Already named");
+			}
+			p.Recommander = id;
+			return Ok();
+		}
+
+		public object FB_QueryInstallPush(Req r)
+		{
+			return Ok("DBResult", Js(D("nOut", 0)));
+		}
+
+		public object FB_UpdateInstallPush(Req r)
+		{
+			return Ok();
+		}
+
+		#endregion
+
+		#region arena
+
+		public object PK_GetChallengeList(Req r)
+		{
+			List<object> list = p.Others.Select(o => (object)D("AccountID", o.ID, "PlayerName", o.Name, "PlayerLevel", o.Level,
+				"PKRank", PKRank(o.PKScore), "PlayerIcon", string.Empty, "PKScore", o.PKScore)).ToList();
+			return Ok("Percentage", 50, "ChallengeInfo", list);
+		}
+
+		// {"<pet UID>":{PetLV,IsLeader}} for the player's used team or another player's one pet.
+		public object PK_GetFightingTeamInfo(Req r)
+		{
+			int id = Req.ToI(r.J("JsonInfo")?["ChallengeAccountID"]);
+			Dictionary<string, object> team = Ok();
+			OtherPlayer o = p.FindOther(id);
+			if (o != null)
+			{
+				team[(((ulong)o.ID << 31) + (ulong)o.PetID).ToString()] = D("PetLV", o.PetLV, "IsLeader", true);
+				return team;
+			}
+			if (id != p.AccountID)
+			{
+				return Fail(-1, "No such player");
+			}
+			TeamRec t = p.Teams[p.UsedTeam];
+			for (int i = 0; i < 3; i++)
+			{
+				PetRec pet;
+				if (p.Pets.TryGetValue(t.Pets[i], out pet))
+				{
+					team[(((ulong)pet.DBID << 31) + (ulong)pet.PetID).ToString()] = D("PetLV", pet.LV, "IsLeader", t.Leader == i + 1);
+				}
+			}
+			return team;
+		}
+
+		public object PK_GetSelfPKData(Req r)
+		{
+			RefreshPKPoint();
+			Dictionary<string, object> d = Ok("PKScore", p.PKScore, "LastRoundRank", 99, "PKPoint", p.PKPoint,
+				"LastRecoverTime", p.PKRecoverTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), "PKInfo", new List<object>());
+			foreach (string prefix in new[] { string.Empty, "D_", "TW_" })
+			{
+				d[prefix + "WinnerCount"] = p.PKWin;
+				d[prefix + "LoseCount"] = p.PKLose;
+				d[prefix + "RevengeCount"] = 0;
+				d[prefix + "RevengeSuccessCount"] = 0;
+				d[prefix + "ContinueWin"] = p.PKContinueWin;
+				d[prefix + "ContinueLose"] = p.PKContinueLose;
+			}
+			return d;
+		}
+
+		// Costs one PK point.
+		public object PK_Start(Req r)
+		{
+			RefreshPKPoint();
+			if (p.FindOther(Req.ToI(r.J("JsonInfo")?["ChallengeAccountID"])) == null)
+			{
+				return Fail(-1, "No such player");
+			}
+			if (p.PKPoint <= 0)
+			{
+				return Fail(-1, "No PK point left");
+			}
+			p.PKPoint--;
+			return Ok();
+		}
+
+		public object PK_End(Req r)
+		{
+			if (Req.ToI(r.J("JsonInfo")?["IsWin"]) == 1)
+			{
+				p.PKWin++;
+				p.PKContinueWin++;
+				p.PKContinueLose = 0;
+				p.PKScore += 20;
+			}
+			else
+			{
+				p.PKLose++;
+				p.PKContinueLose++;
+				p.PKContinueWin = 0;
+				p.PKScore = Math.Max(0, p.PKScore - 10);
+			}
+			return Ok();
+		}
+
+		// A bare list [{PlayerName,PlayerLevel,PlayerURL,PetID,PetLV,Score,Level}], best score first.
+		public object BillBoard_GetTWTop50(Req r)
+		{
+			List<Dictionary<string, object>> list = p.Others.Select(o => D("PlayerName", o.Name, "PlayerLevel", o.Level, "PlayerURL", string.Empty,
+				"PetID", o.PetID, "PetLV", o.PetLV, "Score", o.PKScore, "Level", PKRank(o.PKScore))).ToList();
+			PetRec lead = p.Pets.Values.FirstOrDefault();
+			if (p.Created && lead != null)
+			{
+				list.Add(D("PlayerName", p.Name, "PlayerLevel", p.Level, "PlayerURL", string.Empty, "PetID", lead.PetID, "PetLV", lead.LV,
+					"Score", p.PKScore, "Level", PKRank(p.PKScore)));
+			}
+			return Js(list.OrderByDescending(x => (int)x["Score"]).ToList());
+		}
+
+		#endregion
+
+		#region mail
+
+		public object Gift_GetAllGift(Req r)
+		{
+			return Ok("DBResult", Js(p.Mails.Select(m => D("MailID", m.MailID, "MailTitle", m.Title, "MailType", m.Type, "Value", m.Value)).ToList()));
+		}
+
+		// -99 when the mail is gone. GameMoney (3) the client adds itself; the rest comes back as actions.
+		public object Gift_ReceiveGift(Req r)
+		{
+			MailRec m = p.Mails.Find(x => x.MailID == r.I("MailID_"));
+			if (m == null)
+			{
+				return Fail(-99, "Gift already taken");
+			}
+			p.Mails.Remove(m);
+			Actions a = new Actions();
+			string[] v = m.Value.Split(';');
+			int n;
+			int.TryParse(v[0], out n);
+			switch (m.Type)
+			{
+				case 1:
+					Reward(a, 199994, n);
+					break;
+				case 2:
+					Reward(a, n, 1);
+					break;
+				case 3:
+					p.Money += n;
+					break;
+				case 4:
+					Reward(a, 199993, n);
+					break;
+				case 5:
+					Reward(a, 199998, n);
+					break;
+				case 6:
+					Reward(a, n, v.Length > 1 ? int.Parse(v[1]) : 1);
+					break;
+			}
+			return a.Into(Ok());
+		}
+
+		#endregion
+
+		#region battle
+
+		public object getNormalBonus(Req r)
+		{
+			return string.Empty;
+		}
+
+		public object getActiveBonus(Req r)
+		{
+			return string.Empty;
+		}
+
+		public object readFinishBattleScene(Req r)
+		{
+			return Js(p.ClearedNormal);
+		}
+
+		public object readFinishActivityScene(Req r)
+		{
+			return Js(p.ClearedActivity);
+		}
+
+		public object checkIsInBattle(Req r)
+		{
+			return string.Empty;
+		}
+
+		// Takes the stage's energy and Stage_Need_Money and rolls its drops; answers an error word or the drop list.
+		public object StartBattle(Req r)
+		{
+			int type = r.I("BattleType");
+			int scene = r.I("SceneKey");
+			string table = type == 0 ? "Normal_Stage_Son" : "Activity_Stage_Son";
+			string prefix = type == 0 ? "Normal_Stage_" : "Activity_Stage_";
+			if (data.Table(table).Count > 0 && !data.Table(table).ContainsKey(scene))
+			{
+				return "No Scene";
+			}
+			int teamIdx = r.I("TeamIdx") - 1;
+			if (teamIdx < 0 || teamIdx >= p.Teams.Length || p.Teams[teamIdx].Pets.All(id => !p.Pets.ContainsKey(id)))
+			{
+				return "Get Team Error";
+			}
+			RefreshEnergy();
+			int energy = data.FieldInt(table, scene, prefix + "Energy", 0);
+			if (p.Energy < energy)
+			{
+				return "No Energy";
+			}
+			int needMoney = data.FieldInt(table, scene, "Stage_Need_Money", 0);
+			if (p.Money < needMoney)
+			{
+				return "Not Enough GameMoney";
+			}
+			p.Energy -= energy;
+			p.Money -= needMoney;
+			PendingBattle b = new PendingBattle();
+			b.Type = type;
+			b.SceneID = scene;
+			b.Exp = data.FieldInt(table, scene, prefix + "Exp", 10);
+			b.Money = data.FieldInt(table, scene, "Stage_Money", 0) + 50;
+			b.DropIDs.Add(Pick(SceneDrops(data.Field(table, scene, prefix + "Sence"))));
+			p.Battle = b;
+			List<object> npcs = new List<object>();
+			npcs.Add(D("NPCIdx", 1, "Key", b.DropIDs[0] < 100000 ? 3 : b.DropIDs[0] < 200000 ? 2 : 1, "Value", b.DropIDs[0]));
+			npcs.Add(D("NPCIdx", 2, "Key", 4, "Value", 50));
+			return Js(npcs);
+		}
+
+		// The scene's SceneDropItem list ({"<scene>":[ids]}), else any material.
+		private List<int> SceneDrops(string sceneName)
+		{
+			try
+			{
+				string raw = data.Raw("SceneDropItem");
+				if (raw != null)
+				{
+					Dictionary<string, List<int>> map = JsonSerializer.Deserialize<Dictionary<string, List<int>>>(raw);
+					List<int> ids;
+					if (map.TryGetValue(sceneName, out ids) && ids.Count > 0)
+					{
+						return ids;
+					}
+				}
+			}
+			catch (JsonException)
+			{
+			}
+			return ItemIDs();
+		}
+
+		// Pays out the drops, money and exp rolled by StartBattle; "" when no battle is running.
+		public object EndBattle(Req r)
+		{
+			PendingBattle b = p.Battle;
+			if (b == null)
+			{
+				return string.Empty;
+			}
+			p.Battle = null;
+			Dictionary<string, object> reply = D("SceneClear", string.Empty, "BattleSceneIdx", b.SceneID, "BattleType", b.Type, "Rank", 1);
+			List<string> drops = new List<string>();
+			List<string> uids = new List<string>();
+			foreach (int id in b.DropIDs)
+			{
+				string super = string.Empty;
+				if (id < 100000)
+				{
+					PetRec pet = AddPet(id);
+					uids.Add((((ulong)pet.DBID << 31) + (ulong)id).ToString());
+					super = string.Join(";", pet.Skill);
+					drops.Add("3:" + id);
+				}
+				else
+				{
+					ItemRec item = AddItem(id);
+					uids.Add(item.UID.ToString());
+					drops.Add((item.IsEquip ? "1:" : "2:") + id);
+				}
+				reply["Super" + (drops.Count - 1)] = super;
+			}
+			reply["Drop_info"] = string.Join("|", drops);
+			reply["ItemUID_info"] = string.Join("|", uids);
+			p.Money += b.Money;
+			p.Exp += b.Exp;
+			int need;
+			while ((need = data.FieldInt("Player_Exp", p.Level, "Play_exp", 100 * p.Level)) > 0 && p.Exp >= need)
+			{
+				p.Exp -= need;
+				p.Level++;
+			}
+			(b.Type == 0 ? p.ClearedNormal : p.ClearedActivity).Add(b.SceneID);
+			int best;
+			p.StageScore.TryGetValue(b.SceneID, out best);
+			p.StageScore[b.SceneID] = Math.Max(best, r.I("Score"));
+			return Js(reply);
+		}
+
+		public object LeaveBattle(Req r)
+		{
+			p.Battle = null;
+			return Ok();
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for NGUI 2's TweenAlpha: tweens the alpha of the widget on the object (or its first child widget).
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+
+	UIWidget mWidget;
+
+	UIWidget widget
+	{
+		get
+		{
+			if (mWidget == null)
+			{
+				mWidget = GetComponent<UIWidget>();
+				if (mWidget == null)
+				{
+					mWidget = GetComponentInChildren<UIWidget>();
+				}
+			}
+			return mWidget;
+		}
+	}
+
+	public float alpha
+	{
+		get { return widget != null ? widget.alpha : 1f; }
+		set
+		{
+			if (widget != null)
+			{
+				widget.alpha = value;
+			}
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		alpha = from * (1f - factor) + to * factor;
+	}
+
+	// Fades the object's widget from its current alpha to `alpha` over duration seconds.
+	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
+		comp.from = comp.alpha;
+		comp.to = alpha;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
