@@ -15,7 +15,6 @@ public static class Program
 			Environment.SetEnvironmentVariable("GAME_LOGIN_URL", server.LoginUrl);
 			EngineHost.Init(data, Path.Combine(Path.GetTempPath(), "game-persistent-" + Environment.ProcessId));
 			MuseStandIn.MusePlatform.Install();
-			Application.RegisterLogCallback((text, stack, type) => Console.WriteLine("[" + type + "] " + text));
 			EngineHost.OnSceneLoad = Scenes.Place;
 			Application.LoadLevel("PlatformLogin");
 
@@ -37,7 +36,8 @@ public static class Program
 	public static bool TitleScreenReady()
 	{
 		GameObject tap = GameObject.Find("TapToStart");
-		return Application.loadedLevelName == "StartPage" && tap != null && tap.activeSelf && StaticTableMgr.getIsDataDone();
+		return Application.loadedLevelName == "StartPage" && tap != null && tap.activeSelf && StaticTableMgr.getIsDataDone()
+			&& LoginController.Instance.CheckLoginResult() && NetworkConst.Instance.bHasCheckedCreateRole;
 	}
 
 	static string FindRoot()

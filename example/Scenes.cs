@@ -43,7 +43,9 @@ public static class Scenes
 	static void Preload()
 	{
 		new GameObject("Preload").AddComponent<Preload>();
-		LoadDataUI ui = new GameObject("LoadDataUI").AddComponent<LoadDataUI>();
+		GameObject holder = new GameObject("LoadDataUI");
+		holder.SetActive(false);
+		LoadDataUI ui = holder.AddComponent<LoadDataUI>();
 		ui.LoadingTxt = Label(ui.gameObject, "LoadingTxt");
 		ui.ProgressWord = Label(ui.gameObject, "ProgressWord");
 		ui.ProgressDesc = Label(ui.gameObject, "ProgressDesc");
@@ -52,15 +54,20 @@ public static class Scenes
 		ui.ProgressUI = Child(ui.gameObject, "ProgressUI").AddComponent<UIFilledSprite>();
 		ui.ImgTexture = Child(ui.gameObject, "ImgTexture").AddComponent<UITexture>();
 		ui.Grid = Child(ui.gameObject, "Grid").AddComponent<UIGrid>();
+		holder.SetActive(true);
 	}
 
 	static void StartPage()
 	{
-		FristPage page = new GameObject("FristPage").AddComponent<FristPage>();
-		page.TapToStart = Child(page.gameObject, "TapToStart");
+		GameObject holder = new GameObject("FristPage");
+		holder.SetActive(false);
+		FristPage page = holder.AddComponent<FristPage>();
+		page.TapToStart = Child(holder, "TapToStart");
 		page.TapToStart.AddComponent<UILabel>();
+		holder.SetActive(true);
 	}
 
+	// Scene objects get their fields before Awake, as a scene file gives them: build inactive, then switch on.
 	public static GameObject Child(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);

@@ -29,6 +29,11 @@ namespace GameServer
 		public string DownloadUrl;
 		public string DataFolder;
 
+		public PlayerState Player
+		{
+			get { return handlers.Player; }
+		}
+
 		private HttpListener listener;
 		private readonly GameServiceHandlers handlers;
 		private readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);

@@ -44,6 +44,12 @@ namespace GameServer
 	{
 		private readonly GameData data;
 		private PlayerState p = new PlayerState();
+
+		// The account as the server holds it, for the hosts (tests) to read back.
+		public PlayerState Player
+		{
+			get { return p; }
+		}
 		private readonly Random rnd = new Random();
 		private readonly List<string> sessions = new List<string>();
 		public string Otp = "OTP-1";
