@@ -52,6 +52,8 @@ public class BackpackMgr : Singleton<BackpackMgr>
 
         // Registered once in the private constructor, so it happens once per singleton instance.
         WebServices.Instance.mGameService.Shop_EquipDestroyCompletedEX += this.Shop_EquipDestroyComplete;
+        // A sale is answered the same way: the backpack is refreshed.
+        WebServices.Instance.mGameService.Shop_SellMultiItemCompletedEX += this.Shop_EquipDestroyComplete;
     }
     #endregion
 

@@ -63,6 +63,10 @@ public class BuyMgr : Singleton<BuyMgr>
         {
             BuyPageProcess("", new object[] { "BuyStone" });
         }
+        else if (ReceiveMsg == "BuyGameMoney")
+        {
+            Singleton<PataponNetwork>.instance().Net_Shop_ChangeGemToMoney((int)BuyData[2]);
+        }
         else if (ReceiveMsg == "GemResetPetElement")
         {
             // Only this tag reads BuyData; index 2 must hold the pet ID and index 3 the pet level,

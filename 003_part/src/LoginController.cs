@@ -30,6 +30,8 @@ public class LoginController
 		WebServices.Instance.LoginCompleted += LoginCompleted;
 		WebServices.Instance.GetOTPCompleted += GetOTPCompleted;
 		RegisterEvent();
+		// Sends the requests LoginCompleted raises (Net_GetAccountID); it registers for them when made.
+		Singleton<PataponNetwork>.instance();
 	}
 
 	public void RegisterEvent()

@@ -39,6 +39,7 @@ public class NetworkCompleteFunction : MonoBehaviour
 		{
 		}
 		Singleton<LoginProtocolMgr>.instance().CheckReportProtocol();
+		Singleton<PKTeamInfo>.instance().ChkWaitingQueue();
 	}
 
 	/// <summary>

@@ -78,6 +78,12 @@ public class PlayerInfo : Singleton<PlayerInfo>
 			SetRecoverTimePoint(Convert.ToInt32(energyInfo[1]));
 			Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Set_Energy, PlayerEnerge);
 		}
+		else if (strType == "BuyGemRes")
+		{
+			// The server's gems less the local count (the gem sync).
+			PlayerGem += Convert.ToInt32(args[1]);
+			Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Set_Coin_Money, PlayerGem);
+		}
 	}
 
 	/// <summary>

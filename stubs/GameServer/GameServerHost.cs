@@ -20,7 +20,6 @@ namespace GameServer
 
 		// ErrorCode values this server puts in its error body (status 500).
 		public const int ErrorBadSession = 2001;
-		public const int ErrorLoginRefused = 2002;
 		public const int ErrorBadRequest = 2003;
 
 		public string BaseUrl;
@@ -152,9 +151,10 @@ namespace GameServer
 
 		private string Login(Req req)
 		{
+			// A refused code is answered, as the game's WebServices.Login expects, by a reply without ';'.
 			if (req.S("LCCode") != LoginCode)
 			{
-				throw new ServerError(ErrorLoginRefused, "Login refused");
+				return "Login refused";
 			}
 			string sessionKey;
 			string otp;

@@ -462,9 +462,12 @@ namespace GameServer
 			return Ok();
 		}
 
+		// The pending action words, ';'-separated, each sent once.
 		public object GM_SynDirtyData(Req r)
 		{
-			return string.Empty;
+			string words = string.Join(";", p.DirtyActions);
+			p.DirtyActions.Clear();
+			return words;
 		}
 
 		public object GM_ReportPlayerDevice(Req r)
@@ -472,9 +475,32 @@ namespace GameServer
 			return Ok();
 		}
 
+		// Kept for the hosts to read back.
+		public object GM_ReportCriticalLog(Req r)
+		{
+			p.CriticalLogs.Add(r.S("strCriticalLog_"));
+			return Ok();
+		}
+
+		// One GM message of type 2 (eBulletinType.Arena); GMMessage is JSON text {"<type>":["<text>"]}.
+		public const string GMMessageText = "Arena season opens today";
+
+		public object GM_GetGMMessage(Req r)
+		{
+			return Ok("GMMessage", Js(D("2", new List<string> { GMMessageText })));
+		}
+
+		public object GM_GetAllGMMessage(Req r)
+		{
+			return GM_GetGMMessage(r);
+		}
+
+		// One broadcast, ID 1, for a client that holds none yet (MaxSerial is its highest ID).
+		public const string BroadcastText = "Welcome to the game";
+
 		public object BoardCast_GetMsgID(Req r)
 		{
-			return Ok("IDList", "[]");
+			return Ok("IDList", r.I("MaxSerial") < 1 ? "[1]" : "[]");
 		}
 
 		public object BoardCast_GetGMMsgID(Req r)
@@ -484,7 +510,7 @@ namespace GameServer
 
 		public object BoardCast_GetMsgListByIDList(Req r)
 		{
-			return Ok("Info", "{}");
+			return Ok("Info", Req.UList(r.J("jsonID")).Contains(1UL) ? Js(D("1", BroadcastText)) : "{}");
 		}
 
 		public object BoardCast_GetGMMsgListByIDList(Req r)

@@ -146,6 +146,7 @@ namespace GameServer
 			TakeItems(mats);
 			int max = data.FieldInt("Pet", pet.PetID, "Max_Lv", 99);
 			string column = data.Field("Pet", pet.PetID, "Lvup_Exp");
+			p.Money -= data.FieldInt("Lvup_Gold", pet.LV, column, 0) * mats.Count;
 			int toLV = max;
 			int used = 0;
 			for (int lv = pet.LV; lv < max; lv++)
@@ -164,7 +165,8 @@ namespace GameServer
 			return Ok();
 		}
 
-		// Turns the pet into its Evolution_ID, using up the listed materials.
+		// Turns the pet into its Evolution_ID, using up the listed materials and the client's price
+		// (Lvup_Gold at Max_Lv-1, times 3), sent back as Money.
 		public object Pet_Evolution(Req r)
 		{
 			PetRec pet;
@@ -173,17 +175,23 @@ namespace GameServer
 				return Fail(-1, "No such pet");
 			}
 			int next = data.FieldInt("Pet", pet.PetID, "Evolution_ID", 0);
-			if (next <= 0 || !TakeItems(Req.UList(r.J("strNeedItemUIDList"))))
+			int cost = 3 * data.FieldInt("Lvup_Gold", data.FieldInt("Pet", pet.PetID, "Max_Lv", 1) - 1, data.Field("Pet", pet.PetID, "Lvup_Exp"), 0);
+			List<ulong> mats = Req.UList(r.J("strNeedItemUIDList"));
+			List<string> have = mats.Select(u => p.FindItem(u) == null ? string.Empty : p.FindItem(u).ItemID.ToString()).ToList();
+			bool enough = data.Field("Pet", pet.PetID, "Evolution_Need").Split(';').Select(x => x.Split('|'))
+				.All(x => x.Length == 2 && have.Count(id => id == x[0]) >= int.Parse(x[1]));
+			if (next <= 0 || pet.LV < data.FieldInt("Pet", pet.PetID, "Max_Lv", 1) || !enough || p.Money < cost || !TakeItems(mats))
 			{
 				return Fail(-1, "This pet cannot evolve");
 			}
+			p.Money -= cost;
 			pet.PetID = next;
 			int book = data.FieldInt("Pet", next, "Book_ID", -1);
 			if (book >= 0)
 			{
 				p.Book.Add(book);
 			}
-			return Ok();
+			return Ok("Money", -cost);
 		}
 
 		private List<int> TakePets(Req r, string key)

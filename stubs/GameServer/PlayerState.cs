@@ -128,6 +128,9 @@ namespace GameServer
 		public int PKContinueLose;
 		public int NextDBID = 1;
 		public int NextMailID = 1;
+		// Action words for the client's next GM_SynDirtyData (DirtyDataMgr.DoDrityAction), set when the account changes outside its requests.
+		public List<string> DirtyActions = new List<string>();
+		public List<string> CriticalLogs = new List<string>();
 
 		public PlayerState()
 		{

@@ -391,7 +391,8 @@ namespace GameServer
 			int scene = r.I("SceneKey");
 			string table = type == 0 ? "Normal_Stage_Son" : "Activity_Stage_Son";
 			string prefix = type == 0 ? "Normal_Stage_" : "Activity_Stage_";
-			if (data.Table(table).Count > 0 && !data.Table(table).ContainsKey(scene))
+			// The arena battle (client's pkScene, BattleType 1, SceneID 1087) has no stage row.
+			if (data.Table(table).Count > 0 && !data.Table(table).ContainsKey(scene) && !(type == 1 && scene == 1087))
 			{
 				return "No Scene";
 			}

@@ -19,6 +19,9 @@ namespace MuseStandIn
 		/// </summary>
 		public static bool PurchasePaid = false;
 
+		/// <summary>How many times the game opened the purchase page (for the hosts to read back).</summary>
+		public static int PurchaseWindowOpened;
+
 		/// <summary>The platform's session key: empty until doLogin, then MuseSignIn.LoginCode.</summary>
 		public static string SessionKey = string.Empty;
 
@@ -31,6 +34,15 @@ namespace MuseStandIn
 			EngineHost.RegisterJavaClass("com.dalverex.muse.unity.UnityHelper", UnityHelper);
 			EngineHost.RegisterJavaClass("com.dalverex.muse.Muse", Muse);
 			EngineHost.RegisterJavaClass("com.dalverex.muse.Muse$IUpdateSessionKeyCallback", UpdateSessionKeyCallback);
+		}
+
+		[System.Runtime.InteropServices.DllImport("muse")]
+		private static extern void requestSessionKey();
+
+		/// <summary>The platform asks the game for the next session key (through the native updator); the answer comes back to onComplete.</summary>
+		public static void RequestSessionKey()
+		{
+			requestSessionKey();
 		}
 
 		/// <summary>The game's answer to a session-key request: onComplete(callback object, new key).</summary>
@@ -84,6 +96,7 @@ namespace MuseStandIn
 					return true;
 				case "openPurchaseWindow":
 					// Opens nothing. Paid only when a test said so.
+					PurchaseWindowOpened++;
 					if (PurchasePaid && awardListenerId >= 0)
 					{
 						Send("onGetAward", "{\"id\":" + awardListenerId + "}");

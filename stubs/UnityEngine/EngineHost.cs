@@ -173,7 +173,7 @@ namespace UnityEngine
 					return true;
 				}
 				Step();
-				if (Volatile.Read(ref pendingWork) > 0 || Interlocked.Read(ref activeHttp) > 0 || ThreadPool.PendingWorkItemCount > 0 || !posted.IsEmpty)
+				if (Busy)
 				{
 					tail = (int)(1f / TimeStep);
 				}
@@ -184,6 +184,12 @@ namespace UnityEngine
 				}
 			}
 			return done();
+		}
+
+		// True while real work is pending (see RunUntil).
+		public static bool Busy
+		{
+			get { return Volatile.Read(ref pendingWork) > 0 || Interlocked.Read(ref activeHttp) > 0 || ThreadPool.PendingWorkItemCount > 0 || !posted.IsEmpty; }
 		}
 
 		static void WatchHttp()

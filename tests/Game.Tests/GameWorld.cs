@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -14,6 +15,13 @@ public static class GameWorld
 
 	// Extra scene scripts a test places, by scene name, after the start's own (example/Scenes.cs).
 	public static readonly Dictionary<string, Action> ScenePlacers = new Dictionary<string, Action>();
+
+	// The scenes in the order the game switched to them.
+	public static readonly List<string> ScenesLoaded = new List<string>();
+
+	// What EnsureRole chooses on the CreateRole scene, as a player would.
+	public const int FirstPetID = 502;
+	public const int RoleSex = 2;
 
 	public static GameServerHost Server
 	{
@@ -51,7 +59,9 @@ public static class GameWorld
 		MuseStandIn.MusePlatform.Install();
 		EngineHost.OnSceneLoad = name =>
 		{
+			ScenesLoaded.Add(name);
 			Scenes.Place(name);
+			PlaceCore(name);
 			Action extra;
 			if (ScenePlacers.TryGetValue(name, out extra))
 			{
@@ -65,7 +75,19 @@ public static class GameWorld
 	public static bool Run(Func<bool> done, float seconds = 60f)
 	{
 		Start();
-		return EngineHost.RunUntil(done, seconds);
+		float end = Time.time + seconds;
+		while (EngineHost.RunUntil(done, end - Time.time))
+		{
+			// The game handles server replies on worker threads (GameService): let one in flight finish
+			// and its queued events run, then check again.
+			System.Threading.Thread.Sleep(5);
+			EngineHost.Step();
+			if ((done() && !EngineHost.Busy) || Time.time >= end)
+			{
+				return done();
+			}
+		}
+		return false;
 	}
 
 	// Runs frames for a stretch of game time.
@@ -75,10 +97,155 @@ public static class GameWorld
 		Run(() => Time.time >= end, seconds + 1f);
 	}
 
-	// From the first scene to the ready title screen (login, content, tables, role check).
+	// From the first scene to the ready title screen (login, content, tables, role check); from a later scene, back
+	// to it through SceneMgrEX.
 	public static void ToTitle()
 	{
 		Start();
+		if (ScenesLoaded.Contains("StartPage") && Application.loadedLevelName != "StartPage")
+		{
+			Singleton<SceneMgrEX>.instance().LoadLevel("StartPage");
+			Assert.True(Run(() => Application.loadedLevelName == "StartPage", 30f), "StartPage not loaded");
+		}
 		Assert.True(Run(Program.TitleScreenReady, 120f), "title screen not reached");
+	}
+
+	// The host's part of the scenes after the title (the scripts the code expects there, no layout).
+	static void PlaceCore(string name)
+	{
+		if (name == "CreateRole")
+		{
+			PlaceCreateRole();
+		}
+		else if (name == "sc001")
+		{
+			new GameObject("Camera2D");
+			new GameObject("Main_Control").AddComponent<Main_Control>();
+		}
+	}
+
+	static void PlaceCreateRole()
+	{
+		new GameObject("NewPlayerInfo").AddComponent<NewPlayerInfo>();
+		GameObject label = new GameObject("Label_EditingName");
+		label.AddComponent<UILabel>();
+		label.AddComponent<FilterText>();
+		new GameObject("Button_EnterName").AddComponent<Button_EnterName>();
+		GameObject random = new GameObject("CreateRoleRandomName");
+		random.SetActive(false);
+		random.AddComponent<CreateRoleRandomName>().TextInput = label;
+		random.SetActive(true);
+		for (int sex = 1; sex <= 2; sex++)
+		{
+			GameObject select = new GameObject("Button_PlayerSelect" + sex);
+			select.SetActive(false);
+			foreach (string part in new[] { "Sprite_Player", "BackGround", "BackGround02" })
+			{
+				Scenes.Child(select, part).AddComponent<UISprite>();
+			}
+			select.AddComponent<Button_PlayerSelect>().sex = sex;
+			select.SetActive(true);
+		}
+		GameObject pets = new GameObject("UI_CreateRole");
+		Scenes.Child(pets, "UI_MessagePartnerMain");
+		foreach (int id in new[] { 501, 502, 503 })
+		{
+			GameObject unit = Scenes.Child(pets, "BasicPetUnit" + id);
+			unit.SetActive(false);
+			Scenes.Label(unit, "Label_Name");
+			Scenes.Child(unit, "Sprite_Job").AddComponent<UISprite>();
+			GameObject model = Scenes.Child(unit, "PetObj");
+			model.AddComponent<Animator>();
+			model.AddComponent<Rigidbody>();
+			model.AddComponent<ActionMatcher>();
+			unit.AddComponent<BasicPetUnit>().PetID = id;
+			unit.SetActive(true);
+		}
+		new GameObject("Button_CreateDone").AddComponent<Button_CreateDone>();
+	}
+
+	// J4 path: a role on the server. Without one, from the title: tap, then on CreateRole choose sex, a random name and
+	// the first pet, and tap "done"; returns once the server holds the role and the game has gone on to NewPlayer_Story.
+	public static void EnsureRole()
+	{
+		Start();
+		if (!ScenesLoaded.Contains("StartPage"))
+		{
+			ToTitle();
+		}
+		if (Server.Player.Created)
+		{
+			return;
+		}
+		ToTitle();
+		// The title goes by the last role check it has seen; after the role was deleted it loads anew once the check is answered.
+		Assert.True(Run(() => !NetworkConst.Instance.bIsCreatedRole, 30f), "role check not answered");
+		if ((string)Field(GameObject.Find("FristPage").GetComponent<FristPage>(), "ScName") != "CreateRole")
+		{
+			int loads = ScenesLoaded.Count;
+			Singleton<SceneMgrEX>.instance().LoadLevel("StartPage");
+			Assert.True(Run(() => ScenesLoaded.Count > loads && Application.loadedLevelName == "StartPage", 30f), "StartPage not loaded");
+			ToTitle();
+		}
+		GameObject.Find("FristPage").SendMessage("OnClick");
+		Assert.True(Run(() => Application.loadedLevelName == "CreateRole" && GameObject.Find("Button_CreateDone") != null, 60f), "CreateRole not loaded");
+		GameObject.Find("Button_PlayerSelect" + RoleSex).SendMessage("OnClick");
+		GameObject.Find("BasicPetUnit" + FirstPetID).SendMessage("OnClick");
+		GameObject.Find("CreateRoleRandomName").SendMessage("OnClick");
+		Wait(0.2f);
+		GameObject.Find("Button_EnterName").SendMessage("OnClick");
+		Assert.True(Run(() => NewPlayerInfo.instance.FirstPetID == FirstPetID && NewPlayerInfo.instance.PlayerSex == RoleSex
+			&& NewPlayerInfo.instance.PlayerName != string.Empty, 5f), "role choices not taken");
+		GameObject.Find("Button_CreateDone").SendMessage("OnClick");
+		Assert.True(Run(() => Server.Player.Created && Application.loadedLevelName == "NewPlayer_Story", 60f), "role not created");
+	}
+
+	static Main_Control hub;
+
+	// J5 path: the hub sc001 as the game loads it, with the profile (attributes, backpacks, pets, teams) loaded by
+	// Main_Control's queued requests. Returns at once when already there.
+	public static void EnterHub()
+	{
+		EnsureRole();
+		if (hub != null && Application.loadedLevelName == "sc001")
+		{
+			return;
+		}
+		if (Application.loadedLevelName != "sc001")
+		{
+			// A player still at the start of the story (-1) would be sent back to it by the pet list reply
+			// (PetTeamManager); the hub's player has finished the story and the tutorial, as TeachProcess records it.
+			if (Server.Player.NewPlayerState == -1)
+			{
+				Singleton<PlayerInfo>.instance().Set_NewPlayerState(-2);
+				Assert.True(Run(() => Server.Player.NewPlayerState == -2, 30f), "tutorial state not saved");
+			}
+			Singleton<SceneMgrEX>.instance().LoadLevel("sc001");
+		}
+		Main_Control main = null;
+		Assert.True(Run(() => Application.loadedLevelName == "sc001" && (main = (Main_Control)UnityEngine.Object.FindObjectOfType(typeof(Main_Control))) != null, 60f), "sc001 not loaded");
+		// Main_Control asks for the profile half a second after its Start.
+		Wait(1f);
+		Assert.True(Run(() => LoginQueueEmpty() && (bool)Field(PetTeam, "TeamSetDone") && Singleton<PlayerInfo>.instance().PlayerName == Server.Player.Name, 60f),
+			"hub profile not loaded");
+		hub = main;
+	}
+
+	// The LoginProtocolMgr queue holds no protocol (private list, read for waiting only).
+	public static bool LoginQueueEmpty()
+	{
+		return ((System.Collections.ICollection)Field(Singleton<LoginProtocolMgr>.instance(), "listModifyProcotol")).Count == 0;
+	}
+
+	// PetTeamManager.instance (the class is internal to the game's assembly).
+	public static object PetTeam
+	{
+		get { return typeof(LoginProtocolMgr).Assembly.GetType("PetTeamManager").GetField("instance").GetValue(null); }
+	}
+
+	// A field of a game object that the tests cannot name (internal class or private field).
+	public static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 	}
 }

@@ -173,6 +173,8 @@ namespace muse
         /// Handle sessionkey update.
         /// </summary>
         private static SessionKeyUpdator sessionKeyUpdator = null;
+        // Held here so the pointer handed to native code stays valid after the call.
+        private static _SessionKeyUpdator sessionKeyUpdatorProxyRef = sessionKeyUpdatorProxy;
 
         /// <summary>
         /// Set the muse callback dispatcher.
@@ -239,7 +241,7 @@ namespace muse
             // The proxy is registered with native code first, then the Java helper is told to use
             // it, and only then is the game's updator stored; a key request arriving in between
             // falls to the empty-key branch.
-            _setSessionKeyUpdator(sessionKeyUpdatorProxy);
+            _setSessionKeyUpdator(sessionKeyUpdatorProxyRef);
             using (AndroidJavaClass cls = new AndroidJavaClass("com.dalverex.muse.unity.UnityHelper"))
             {
                 cls.CallStatic("setSessionKeyUpdator");

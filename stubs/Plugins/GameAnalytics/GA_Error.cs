@@ -1,4 +1,4 @@
-// Stands in for GameAnalytics' error-event sender and its severity enum: nothing is sent.
+// Stands in for GameAnalytics' error-event sender and its severity enum: nothing is sent; the last message is kept.
 public class GA_Error
 {
 	public enum SeverityType
@@ -6,7 +6,10 @@ public class GA_Error
 		critical
 	}
 
+	public string LastMessage;
+
 	public void NewEvent(SeverityType severity, string message)
 	{
+		LastMessage = message;
 	}
 }

@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class CoreFlowTests
+{
+	// J4: the role made on CreateRole (sex, random name, first pet) is on the server, and the game goes on to NewPlayer_Story.
+	[Fact]
+	public void CreateRoleStoresRoleAndFirstPetAndGoesToStory()
+	{
+		GameWorld.EnsureRole();
+		PlayerState p = GameWorld.Server.Player;
+		Assert.True(p.Created);
+		Assert.Equal(GameWorld.RoleSex, p.Sex);
+		Assert.Contains(p.Name, Singleton<RandomNameMgr>.instance().m_listRandomName);
+		Assert.Contains(p.Pets.Values, x => x.PetID == GameWorld.FirstPetID);
+		int at = GameWorld.ScenesLoaded.IndexOf("CreateRole");
+		Assert.True(at >= 0 && GameWorld.ScenesLoaded.IndexOf("NewPlayer_Story", at) > at, "NewPlayer_Story not chosen after CreateRole");
+	}
+
+	// J5: Main_Control.GetDataFromServer (LoginProtocolMgr queue) fills PlayerInfo, backpacks, pets and teams from the server.
+	[Fact]
+	public void HubLoadsPlayerProfileFromServer()
+	{
+		GameWorld.EnterHub();
+		PlayerState p = GameWorld.Server.Player;
+		foreach (int id in new[] { 100001, 200001 })
+		{
+			ItemRec item = new ItemRec { DBID = p.NextDBID++, ItemID = id };
+			p.Items[item.DBID] = item;
+		}
+		// The first hub visit of a session asks for everything.
+		Singleton<BackpackMgr>.instance().Main_Control_Time = 0;
+		Singleton<SceneMgrEX>.instance().LoadLevel("sc001");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "sc001" && Singleton<BackpackMgr>.instance().Main_Control_Time == 1
+			&& GameWorld.LoginQueueEmpty() && ItemUIDs(Singleton<BackpackMgr>.instance().GetEqBackpackData()).Count == p.Items.Values.Count(i => i.IsEquip), 60f),
+			"profile not loaded");
+		Assert.True(GameWorld.Run(() => (bool)GameWorld.Field(GameWorld.PetTeam, "TeamSetDone"), 30f), "teams not loaded");
+
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		Assert.Equal(new object[] { p.Name, p.Level, p.Money, p.Gem, p.Energy }, new object[] { info.PlayerName, info.PlayerLevel, info.PlayerGameMoney, info.PlayerGem, info.PlayerEnerge });
+		Assert.Equal(p.Items.Values.Where(i => !i.IsEquip).Select(i => i.UID).OrderBy(u => u), ItemUIDs(Singleton<BackpackMgr>.instance().GetItemBackpackData()));
+		Assert.Equal(p.Items.Values.Where(i => i.IsEquip).Select(i => i.UID).OrderBy(u => u), ItemUIDs(Singleton<BackpackMgr>.instance().GetEqBackpackData()));
+		IDictionary pets = (IDictionary)GameWorld.Field(GameWorld.PetTeam, "PetDict");
+		Assert.Equal(p.Pets.Keys, pets.Keys.Cast<int>().OrderBy(k => k));
+		IList teams = (IList)GameWorld.Field(GameWorld.PetTeam, "TeamList");
+		for (int i = 0; i < p.Teams.Length; i++)
+		{
+			Assert.Equal(p.Teams[i].Pets, (List<int>)GameWorld.Field(teams[i], "PetIndexList"));
+			Assert.Equal(p.Teams[i].Leader - 1, (int)GameWorld.Field(teams[i], "LeaderIndex"));
+		}
+	}
+
+	// J6: Main_Control.Update -> DirtyDataMgr -> GM_SynDirtyData: the action words the server lists are applied (energy, gems,
+	// mail list); a resume (OnApplicationPause false, not true) re-reads the energy.
+	[Fact]
+	public void BackgroundSyncAppliesDirtyActionsAndResumeSyncsEnergy()
+	{
+		GameWorld.EnterHub();
+		PlayerState p = GameWorld.Server.Player;
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		// Changes made outside the client's own requests (another device, the GM).
+		p.Energy = OtherEnergy(info.PlayerEnerge);
+		p.EnergyTime = DateTime.Now;
+		p.Gem += 7;
+		MailRec mail = new MailRec { MailID = p.NextMailID++, Title = "Sync", Type = 3, Value = "10" };
+		p.Mails.Add(mail);
+		p.DirtyActions.AddRange(new[] { "Energy", "PlayerAttr", "UpdateGift" });
+		// The sync goes out once 60 s have passed since the last one.
+		typeof(DirtyDataMgr).GetField("PreActionTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
+		Assert.True(GameWorld.Run(() => info.PlayerEnerge == p.Energy && info.PlayerGem == p.Gem
+			&& Singleton<GiftMgr>.instance().GetGiftList().Any(g => g.GiftID == mail.MailID), 30f), "dirty actions not applied");
+		Assert.Empty(p.DirtyActions);
+		Assert.Empty(Singleton<DirtyDataMgr>.instance().listAction);
+
+		p.Energy = OtherEnergy(info.PlayerEnerge);
+		p.EnergyTime = DateTime.Now;
+		EngineHost.SendApplicationPause(true);
+		GameWorld.Wait(1.5f);
+		Assert.NotEqual(p.Energy, info.PlayerEnerge);
+		EngineHost.SendApplicationPause(false);
+		Assert.True(GameWorld.Run(() => info.PlayerEnerge == p.Energy, 30f), "energy not synced on resume");
+	}
+
+	static int OtherEnergy(int energy)
+	{
+		return energy > 3 ? energy - 3 : energy + 3;
+	}
+
+	static List<ulong> ItemUIDs(List<CItemData> items)
+	{
+		return items.Select(i => i.GetItemUID()).OrderBy(u => u).ToList();
+	}
+
+	// J1 refusal: a login code the service refuses keeps the session and shows LoginController's error on the title, once.
+	[Fact]
+	public void RefusedLoginShowsErrorOnTitleAndKeepsSession()
+	{
+		GameWorld.ToTitle();
+		string session = WebServices.Instance.sessionKey;
+		UILabel prompt = GameObject.Find("TapToStart").GetComponent<UILabel>();
+		WebServices.Instance.Login("wrong-code", int.Parse(muse.Muse.getAppId()), null);
+		Assert.True(GameWorld.Run(() => prompt.text == "登入失敗 Login refused", 30f), "login error not shown");
+		Assert.Equal(string.Empty, LoginController.Instance.GetErrorString());
+		Assert.Equal(session, WebServices.Instance.sessionKey);
+		Assert.True(LoginController.Instance.CheckLoginResult());
+	}
+
+	// Refusal by the game service: a request with an unknown session (2001) raises Event_Network_Error and the "log in again"
+	// message (CheckErrorCodeType); its "yes" reconnects: a new OTP, then Event_Game_Start_Reset.
+	[Fact]
+	public void RefusedSessionShowsLogoutMessageAndYesReconnects()
+	{
+		GameWorld.ToTitle();
+		List<object[]> errors = Listen(Const.Event_Network_Error);
+		List<object[]> resets = Listen(Const.Event_Game_Start_Reset);
+		MessageUIMgr messages = Singleton<MessageUIMgr>.instance();
+		messages.ChoiceSystemKeyWord = string.Empty;
+		WebServices.Instance.mGameService.Player_CheckCreateRoleAsyncEX("unknown-session", WebServices.Instance.OTP, null);
+		Assert.True(GameWorld.Run(() => messages.ChoiceSystemKeyWord == "NetWorkError_Logout", 30f), "logout message not shown");
+		Assert.Equal(GameServerHost.ErrorBadSession, errors.Single(e => (string)e[1] == "Player_CheckCreateRole")[0]);
+
+		string otp = WebServices.Instance.OTP;
+		GameObject.Find("__LoadingMgr__").SendMessage("ChoiceYes");
+		Assert.True(GameWorld.Run(() => resets.Count == 1, 30f), "no reconnection");
+		Assert.NotEqual(otp, WebServices.Instance.OTP);
+		Assert.True(LoginController.Instance.CheckLoginResult());
+	}
+
+	// Transport errors: a request to a server that is down (a closed local port) is resent four times, then reported (-1003,
+	// Event_Network_Retry_Three_Time, the "check the network" message); a request that cannot be sent at all (no service
+	// URL yet) is reported as no network (-1005) and queued, and checkRetryData sends it once the URL is there.
+	[Fact]
+	public void TransportErrorsReportNetworkErrorAndQueuedRequestIsResent()
+	{
+		GameWorld.ToTitle();
+		List<object[]> errors = Listen(Const.Event_Network_Error);
+		List<object[]> gaveUp = Listen(Const.Event_Network_Retry_Three_Time);
+		MessageUIMgr messages = Singleton<MessageUIMgr>.instance();
+		messages.ChoiceSystemKeyWord = string.Empty;
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameService down = new GameService();
+		down.Url = "http://127.0.0.1:" + port + "/GameService.asmx";
+		down.Player_CheckCreateRoleAsyncEX(WebServices.Instance.sessionKey, WebServices.Instance.OTP, null);
+		Assert.True(GameWorld.Run(() => messages.ChoiceSystemKeyWord == "NetWorkError", 30f), "network error message not shown");
+		Assert.Equal((int)NetErrorCode.APBE_Exception_Error_Unreadable, errors.Single(e => (string)e[1] == "Player_CheckCreateRole")[0]);
+		Assert.Contains(gaveUp, e => (string)e[0] == "Player_CheckCreateRole");
+
+		errors.Clear();
+		GameService unset = new GameService();
+		object reply = null;
+		unset.Player_CheckCreateRoleCompletedEX += (code, result, state) => reply = result;
+		unset.Player_CheckCreateRoleAsyncEX(WebServices.Instance.sessionKey, WebServices.Instance.OTP, null);
+		Assert.True(GameWorld.Run(() => errors.Count > 0, 30f), "no network error");
+		Assert.Equal((int)NetErrorCode.APBE_Exception_No_Network, errors.Single(e => (string)e[1] == "Player_CheckCreateRole")[0]);
+		unset.Url = GameWorld.Server.GameServiceUrl;
+		unset.checkRetryData();
+		Assert.True(GameWorld.Run(() => reply != null, 30f), "queued request not resent");
+	}
+
+	static List<object[]> Listen(string eventName)
+	{
+		List<object[]> seen = new List<object[]>();
+		Singleton<EventSystemMgr>.instance().RegisterEvent(eventName, (name, args) => seen.Add(args));
+		return seen;
+	}
+}

@@ -1,0 +1,469 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class PetTests
+{
+	// J9: the arena page shows the challengers (with their leaders), score, rank and PK points; a challenge spends a
+	// point on the server and starts the pkScene battle; leaving that battle records a lost PK.
+	[Fact]
+	public void ArenaShowsChallengersAndChallengeSpendsPKPoint()
+	{
+		GameWorld.EnterHub();
+		PlayerState p = GameWorld.Server.Player;
+		PKDataMgr pk = Singleton<PKDataMgr>.instance();
+		GameObject arena = PlaceArena();
+		Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString()
+			&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
+		Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
+		Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
+		Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
+		Assert.Equal(p.PKPoint, pk.PKPoint);
+		Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
+
+		GameObject team = new GameObject("UI_ArenaTeam");
+		team.SetActive(false);
+		team.AddComponent<Button_PKStart>();
+		EnemyUnit enemy = PlaceEnemyRow(team, arena);
+		PKData target = pk.GetChallengeList()[0];
+		Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
+		enemy.gameObject.SendMessage("OnClick");
+		Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
+		Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
+
+		int points = p.PKPoint;
+		int lost = p.PKLose;
+		int score = p.PKScore;
+		team.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
+		Assert.Equal(points - 1, p.PKPoint);
+
+		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+		Assert.Equal(score - 10, p.PKScore);
+		GameWorld.EnterHub();
+	}
+
+	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
+	[Fact]
+	public void ChallengeWithoutPKPointsAsksToBuyPoints()
+	{
+		GameWorld.EnterHub();
+		PlayerState p = GameWorld.Server.Player;
+		int saved = p.PKPoint;
+		p.PKPoint = 0;
+		p.PKRecoverTime = DateTime.Now;
+		try
+		{
+			GameObject arena = PlaceArena();
+			Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && Singleton<PKDataMgr>.instance().PKPoint == 0, 30f), "arena data not shown");
+			SystemMsgChoice choice = PlaceChoice();
+			GameObject team = new GameObject("UI_ArenaTeam");
+			team.SetActive(false);
+			EnemyUnit enemy = PlaceEnemyRow(team, arena);
+			ProcessingInfo.instance.PK_AccountID = 0;
+			enemy.gameObject.SendMessage("OnClick");
+			string ask = string.Format(StringMap.instance().Get("Shop_ChkBuy_AreanStar"), Config.instance().Get("AreanStarGem"));
+			Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf && choice.UITextData.text == ask, 5f), "buy prompt not shown");
+			Assert.True(arena.activeSelf && !team.activeSelf);
+			Assert.Equal(0, ProcessingInfo.instance.PK_AccountID);
+			UnityEngine.Object.Destroy(arena);
+			UnityEngine.Object.Destroy(choice.gameObject);
+		}
+		finally
+		{
+			p.PKPoint = saved;
+		}
+	}
+
+	// J10: a member picked on the team page and saved is stored on the server and in PetTeamManager; the leader button
+	// makes that member the leader.
+	[Fact]
+	public void SavedTeamMemberAndLeaderAreStoredOnServer()
+	{
+		int uid = GivePet(501, 1);
+		PlayerState p = GameWorld.Server.Player;
+		int team = Singleton<PlayerInfo>.instance().TeamID;
+		Assert.True(TeamPets(team).Contains(0), "team already full");
+		object mgr = GameWorld.PetTeam;
+		mgr.GetType().GetField("TempTeamID").SetValue(mgr, team);
+		GameObject cost = new GameObject("Label_Cost_ChangeMember");
+		cost.AddComponent<UILabel>();
+		PetList list = PlacePetList("TeamGrid", PetUnitType.Team, null);
+		Unit(list, uid).SendMessage("OnClick");
+		new GameObject("Button_SaveTeam").AddComponent<Button_SaveTeam>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.Teams[team].Pets.Contains(uid) && TeamPets(team).Contains(uid), 10f), "team not saved");
+		int slot = Array.IndexOf(p.Teams[team].Pets, uid);
+		Assert.Equal(slot, TeamPets(team).IndexOf(uid));
+
+		GameObject page = new GameObject("LeaderPage");
+		GameObject members = Add<CenterChildIndex>(page, "TeamMembers").gameObject;
+		members.GetComponent<CenterChildIndex>().Index = team;
+		GameObject member = Add<PetUnit_Team>(members, "Member").gameObject;
+		member.GetComponent<PetUnit_Team>().MemberIndex = slot;
+		GameObject captain = Add<UISprite>(member, "Sprite_OKCaptain").gameObject;
+		captain.SetActive(false);
+		Add<Button_Leader>(member, "Button_Leader").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.Teams[team].Leader == slot + 1 && (int)GameWorld.Field(TeamOf(team), "LeaderIndex") == slot && captain.activeSelf, 10f), "leader not set");
+		UnityEngine.Object.Destroy(list.transform.parent.gameObject);
+		UnityEngine.Object.Destroy(cost);
+		UnityEngine.Object.Destroy(page);
+	}
+
+	// J11: the sell page sells a picked pet: the server drops it and pays its Pet_Value, the game removes it and adds the
+	// money; a pet in a team cannot be picked.
+	[Fact]
+	public void SellPageSellsPickedPetButNotTeamMember()
+	{
+		int uid = GivePet(503, 1);
+		PlayerState p = GameWorld.Server.Player;
+		int member = TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
+		GameObject page = new GameObject("UI_PartnerSell");
+		page.SetActive(false);
+		Add<UISprite>(page, "UI_List_Box");
+		SellPage sell = page.AddComponent<SellPage>();
+		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
+		page.SetActive(true);
+		SystemMsgChoice choice = PlaceChoice();
+
+		Unit(list, member).SendMessage("OnClick");
+		Unit(list, uid).SendMessage("OnClick");
+		Assert.Equal(new List<int> { uid }, sell.SellPetIDlist);
+		int money = Singleton<PlayerInfo>.instance().PlayerGameMoney;
+		int serverMoney = p.Money;
+		int value = EntityManager.Instance.PetTable.ReadField_AsInt("Pet_Value", 503);
+		new GameObject("Button_SellPet").AddComponent<Button_SellPet>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "sell prompt not shown");
+		choice.SendMessage("OnPressOK");
+		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
+			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money + value, 10f), "pet not sold");
+		Assert.Equal(serverMoney + value, p.Money);
+		Assert.True(p.Pets.ContainsKey(member) && PetDict().ContainsKey(member));
+		UnityEngine.Object.Destroy(page);
+		UnityEngine.Object.Destroy(choice.gameObject);
+	}
+
+	// J11: evolving a pet at Max_Lv is refused without its Evolution_Need materials; with them the server turns 501 into
+	// 511 and takes the materials and the price, and the game shows the new id and money.
+	[Fact]
+	public void EvolutionNeedsMaterialsThenTurnsPetIntoEvolutionId()
+	{
+		int uid = GivePet(501, 10);
+		PlayerState p = GameWorld.Server.Player;
+		SetItems(100011, 100012);
+		EnsureMoney(3000);
+		ProcessingInfo.instance.PetUID = uid;
+		GameObject page = PlaceEvolutionPage();
+		GameObject start = GameObject.Find("Button_StartCvolution");
+		Assert.False(EvolutionPage.instance.ItemEnought);
+		start.SendMessage("OnClick");
+		GameWorld.Wait(0.5f);
+		Assert.Equal(501, p.Pets[uid].PetID);
+
+		SetItems(100011, 100011, 100012);
+		page.SetActive(false);
+		page.SetActive(true);
+		Assert.True(EvolutionPage.instance.ItemEnought && EvolutionPage.instance.MoneyEnought);
+		int money = Singleton<PlayerInfo>.instance().PlayerGameMoney;
+		int serverMoney = p.Money;
+		start.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.Pets[uid].PetID == 511 && PetDict()[uid].ID == 511
+			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money - 2700, 10f), "pet not evolved");
+		Assert.Equal(serverMoney - 2700, p.Money);
+		Assert.DoesNotContain(p.Items.Values, i => i.ItemID == 100011 || i.ItemID == 100012);
+		UnityEngine.Object.Destroy(page);
+	}
+
+	// J11: feeding materials on the composite page: with none chosen nothing is sent; with two chosen the server takes
+	// them, raises the pet's level and exp as the tables give, and charges Lvup_Gold per item, as the game shows.
+	[Fact]
+	public void CompositeFeedsChosenMaterialsToRaisePetLevel()
+	{
+		int uid = GivePet(501, 1);
+		PlayerState p = GameWorld.Server.Player;
+		SetItems(100002, 100002);
+		EnsureMoney(1000);
+		ProcessingInfo.instance.PetUID = uid;
+		GameObject page = PlaceCompositePage();
+		GameObject start = GameObject.Find("Button_Start_Composite");
+		start.SendMessage("OnClick");
+		GameWorld.Wait(0.5f);
+		Assert.Equal(2, p.Items.Values.Count(i => i.ItemID == 100002));
+
+		Transform grid = GameObject.Find("CompositeGrid").transform;
+		for (int i = 0; i < grid.childCount; i++)
+		{
+			GameObject icon = grid.GetChild(i).FindChild("ItemIcon").gameObject;
+			if (icon.activeInHierarchy && icon.GetComponent<ItemIconUnit>().ItemID == 100002)
+			{
+				icon.SendMessage("OnClick");
+			}
+		}
+		int money = Singleton<PlayerInfo>.instance().PlayerGameMoney;
+		int serverMoney = p.Money;
+		start.SendMessage("OnClick");
+		// 2 x 100 exp x 1.5 (any job) = 300 from LV1: 50+75+100 to LV4, 75 into LV4; price 2 x Lvup_Gold(1) = 200.
+		Assert.True(GameWorld.Run(() => p.Pets[uid].LV == 4 && PetDict()[uid].LV == 4
+			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money - 200, 10f), "pet not fed");
+		Assert.Equal(75, p.Pets[uid].Exp);
+		Assert.Equal(75, PetDict()[uid].Exp);
+		Assert.Equal(serverMoney - 200, p.Money);
+		Assert.DoesNotContain(p.Items.Values, i => i.ItemID == 100002);
+		page.SetActive(false);
+	}
+
+	#region helpers
+
+	static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go.AddComponent<T>();
+	}
+
+	static UILabel Label(GameObject parent, string name)
+	{
+		return parent.transform.FindChild(name).GetComponent<UILabel>();
+	}
+
+	// PetTeamManager is internal to the game's assembly: its pet dictionary and teams read by name.
+	static Dictionary<int, PetData> PetDict()
+	{
+		return (Dictionary<int, PetData>)GameWorld.Field(GameWorld.PetTeam, "PetDict");
+	}
+
+	static object TeamOf(int team)
+	{
+		return ((IList)GameWorld.Field(GameWorld.PetTeam, "TeamList"))[team];
+	}
+
+	static List<int> TeamPets(int team)
+	{
+		return (List<int>)GameWorld.Field(TeamOf(team), "PetIndexList");
+	}
+
+	// Setup: a pet on the server's account (the jobs under test do not create pets), loaded by the game's pet list request.
+	static int GivePet(int petId, int lv)
+	{
+		GameWorld.EnterHub();
+		PlayerState p = GameWorld.Server.Player;
+		PetRec pet = new PetRec();
+		pet.DBID = p.NextDBID++;
+		pet.PetID = petId;
+		pet.LV = lv;
+		pet.Skill = new[] { 1, 2, 3, 4 };
+		p.Pets[pet.DBID] = pet;
+		Singleton<PataponNetwork>.instance().Net_GetAllPetInfo();
+		int used = p.UsedTeam;
+		Assert.True(GameWorld.Run(() => PetDict().ContainsKey(pet.DBID) && GameWorld.LoginQueueEmpty()
+			&& TeamPets(used).SequenceEqual(p.Teams[used].Pets), 10f), "pet not loaded");
+		return pet.DBID;
+	}
+
+	// Setup: exactly these materials of their kinds on the server, loaded by the game's backpack request and counted.
+	static void SetItems(params int[] ids)
+	{
+		PlayerState p = GameWorld.Server.Player;
+		foreach (ItemRec old in p.Items.Values.Where(i => ids.Contains(i.ItemID)).ToList())
+		{
+			p.RemoveItem(old.UID);
+		}
+		foreach (int id in ids)
+		{
+			ItemRec item = new ItemRec();
+			item.DBID = p.NextDBID++;
+			item.ItemID = id;
+			p.Items[item.DBID] = item;
+		}
+		Singleton<BackpackMgr>.instance().UpdateItemBackpack();
+		Assert.True(GameWorld.Run(() => GameWorld.LoginQueueEmpty() && Singleton<BackpackMgr>.instance().GetItemBackpackData().Count(d => ids.Contains((int)d.Get("ItemID"))) == ids.Length, 10f), "items not loaded");
+		GameWorld.PetTeam.GetType().GetMethod("UpdateItemCount").Invoke(GameWorld.PetTeam, null);
+	}
+
+	// Setup: enough money on the server, loaded by the game's attribute request.
+	static void EnsureMoney(int money)
+	{
+		PlayerState p = GameWorld.Server.Player;
+		if (p.Money < money)
+		{
+			p.Money = money;
+		}
+		Singleton<PataponNetwork>.instance().Net_GetPlayerAttr();
+		Assert.True(GameWorld.Run(() => Singleton<PlayerInfo>.instance().PlayerGameMoney == p.Money, 10f), "money not loaded");
+	}
+
+	static GameObject PlaceArena()
+	{
+		GameObject arena = new GameObject("UI_Arena");
+		arena.SetActive(false);
+		arena.AddComponent<Arena_Page>();
+		Add<UISprite>(arena, "PlayerRanking");
+		foreach (string name in new[] { "PlayerRankingText", "Label_PlayerScore", "Label_WinNum", "Label_LoseNum" })
+		{
+			Add<UILabel>(arena, name);
+		}
+		for (int i = 0; i < Singleton<PKDataMgr>.instance().MAX_PKPOINT; i++)
+		{
+			Add<UISprite>(arena, "Star" + i);
+		}
+		arena.SetActive(true);
+		return arena;
+	}
+
+	// One challenger row (first of the list); tapping it opens the team page and closes the arena.
+	static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena)
+	{
+		GameObject row = new GameObject("Row");
+		foreach (string name in new[] { "Name", "LVNum", "RankingText", "StarNum", "ScoreNum" })
+		{
+			Add<UILabel>(row, name);
+		}
+		foreach (string name in new[] { "Ranking", "PetIcon", "PetQuality" })
+		{
+			Add<UISprite>(row, name);
+		}
+		EnemyUnit enemy = Add<EnemyUnit>(row, "Enemy");
+		enemy.PlayerIcon_UI = Add<UITexture>(row, "PlayerIcon");
+		Button_Return back = enemy.gameObject.AddComponent<Button_Return>();
+		back.OpenObj = teamPage;
+		back.CloseObj = arena;
+		ProcessingInfo.instance.Arena_ListType = "Challenger";
+		enemy.ID = 0;
+		return enemy;
+	}
+
+	static SystemMsgChoice PlaceChoice()
+	{
+		GameObject go = new GameObject("SystemMsgChoice");
+		go.SetActive(false);
+		SystemMsgChoice choice = go.AddComponent<SystemMsgChoice>();
+		choice.UITextData = Add<UILabel>(go, "Label_Msg");
+		choice.UIBackground = Add<UISprite>(null, "Background");
+		go.SetActive(true);
+		go.SetActive(false);
+		return choice;
+	}
+
+	// A pet list (UIGrid) under a draggable panel with a scroll bar, filled from a pet card prefab.
+	static PetList PlacePetList(string name, PetUnitType type, GameObject parent)
+	{
+		UIDraggablePanel panel = Add<UIDraggablePanel>(parent, name + "Panel");
+		panel.verticalScrollBar = Add<UIScrollBar>(panel.gameObject, "Scroll Bar");
+		GameObject unit = new GameObject("PetUnit");
+		unit.SetActive(false);
+		foreach (string label in new[] { "Label_PartnerName", "Label_LVNum", "Label_Cost", "Label_Star", "Label_State" })
+		{
+			Add<UILabel>(unit, label);
+		}
+		foreach (string sprite in new[] { "Sprite_Job", "Sprite Quality", "Sprite_Star" })
+		{
+			Add<UISprite>(unit, sprite);
+		}
+		Add<UISlicedSprite>(unit, "SlicedSprite_Common_Main_Menubg02").gameObject.AddComponent<PetIconPress>();
+		new GameObject("Equip_Unit0").transform.parent = unit.transform;
+		new GameObject("Equip_Unit1").transform.parent = unit.transform;
+		unit.AddComponent<PetUnit>();
+		GameObject grid = new GameObject(name);
+		grid.transform.parent = panel.transform;
+		grid.SetActive(false);
+		grid.AddComponent<UIGrid>();
+		PetList list = grid.AddComponent<PetList>();
+		list.PetUnit_Prefab = unit;
+		list.UnitType = type;
+		grid.SetActive(true);
+		return list;
+	}
+
+	static GameObject Unit(PetList list, int uid)
+	{
+		for (int i = 0; i < list.transform.childCount; i++)
+		{
+			GameObject go = list.transform.GetChild(i).gameObject;
+			if (go.GetComponent<PetUnit>().UID == uid)
+			{
+				return go;
+			}
+		}
+		return null;
+	}
+
+	static GameObject PlaceEvolutionPage()
+	{
+		GameObject page = new GameObject("UI_PartnerEvolution1");
+		page.SetActive(false);
+		EvolutionPage evolution = page.AddComponent<EvolutionPage>();
+		evolution.ShowPage = new GameObject("EvolutionShow");
+		Add<UILabel>(page, "Label_MoneyCost");
+		for (int i = 0; i < Const.MaxEvolutionNum; i++)
+		{
+			GameObject slot = new GameObject("EvolutionSlot" + i);
+			slot.transform.parent = page.transform;
+			Add<UISprite>(slot, "ItemQuality");
+			Add<UISlicedSprite>(slot, "Icon_Evolution" + i).gameObject.AddComponent<ItemIconUnit>();
+			Add<UILabel>(page, "Label_Evolution_Num" + i);
+		}
+		Add<Button_StartEvolution>(page, "Button_StartCvolution");
+		page.SetActive(true);
+		return page;
+	}
+
+	static GameObject PlaceCompositePage()
+	{
+		GameObject page = new GameObject("UI_PartnerComposite1");
+		page.SetActive(false);
+		page.AddComponent<CompositePage>().ShowPage = new GameObject("CompositeShow");
+		foreach (string name in new[] { "Name", "LV", "ToLV", "ToLVMax", "HP", "ToHP", "ExtendHP", "Heal", "ToHeal", "ExtendHeal",
+			"Damage", "ToDamage", "ExtendDamage", "Defense", "ToDefense", "ExtendDefense", "Exp" })
+		{
+			Add<UILabel>(page, "Label_Composite_" + name);
+		}
+		Add<UILabel>(page, "Label_MoneyCost");
+		Add<UIFilledSprite>(page, "Sprite_Composite_Exp");
+		Add<UIFilledSprite>(page, "Sprite_Composite_AddExp");
+		Add<UISlicedSprite>(page, "Label_Composite_Icon");
+		Add<UISprite>(page, "Sprite_Composite_Quality");
+		Add<UISprite>(page, "Sprite_Composite_Job");
+		for (int i = 0; i < Const.Max_Star_Num; i++)
+		{
+			new GameObject("Sprite_Composite_Star" + i).transform.parent = page.transform;
+		}
+		for (int i = 0; i < Const.MaxCompositeNum; i++)
+		{
+			ItemIcon(page, "Icon_Composite_" + i);
+		}
+		GameObject icon = ItemIcon(null, "ItemIconUnit");
+		icon.SetActive(false);
+		Add<UISprite>(icon, "ItemStar");
+		Add<UILabel>(icon, "Lable_LV");
+		new GameObject("Lable_Extra").transform.parent = icon.transform;
+		ItemList list = Add<ItemList>(page, "CompositeGrid");
+		list.gameObject.AddComponent<UIGrid>();
+		list.Type = ItemType.Item;
+		list.ItemIcon = icon;
+		Add<Button_StartComposite>(page, "Button_Start_Composite").MainPage = page;
+		page.SetActive(true);
+		return page;
+	}
+
+	// An item icon: ItemIcon (ItemIconUnit) beside its ItemQuality frame.
+	static GameObject ItemIcon(GameObject parent, string name)
+	{
+		GameObject slot = new GameObject(name);
+		if (parent != null)
+		{
+			slot.transform.parent = parent.transform;
+		}
+		Add<UISprite>(slot, "ItemQuality");
+		Add<UISlicedSprite>(slot, "ItemIcon").gameObject.AddComponent<ItemIconUnit>();
+		return slot;
+	}
+
+	#endregion
+}

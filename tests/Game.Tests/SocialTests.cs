@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests
+{
+	// Players the server stand-in seeds with a new role; the last one has asked to be a friend.
+	const int Stranger = 10002;
+	const int Asker = 10004;
+	const string AskerName = "Chen";
+
+	static PlayerState Server
+	{
+		get { return GameWorld.Server.Player; }
+	}
+
+	static bool Run(Func<bool> done)
+	{
+		return GameWorld.Run(done, 30f);
+	}
+
+	// In the hub with no queued request in flight, so no earlier refresh overwrites what a test loads.
+	static void EnterHub()
+	{
+		GameWorld.EnterHub();
+		Assert.True(Run(GameWorld.LoginQueueEmpty), "requests still queued");
+	}
+
+	// Builds the object inactive, gives the component its scene fields, then switches it on (Awake/OnEnable run then).
+	static T Place<T>(GameObject go, Action<T> fields) where T : Component
+	{
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		fields(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	// A tap on a button whose ClickEvent names the UI event.
+	static void Tap(string eventName)
+	{
+		GameObject button = new GameObject(eventName);
+		button.AddComponent<ClickEvent>().EventName = eventName;
+		button.SendMessage("OnClick");
+		UnityEngine.Object.Destroy(button);
+	}
+
+	static GameObject[] Rows(GameObject list)
+	{
+		GameObject[] rows = new GameObject[Const.m_iFriendNumberPerPage];
+		for (int i = 0; i < rows.Length; i++)
+		{
+			rows[i] = Scenes.Child(list, "Friend" + (i + 1));
+			Scenes.Label(rows[i], "Label_Name");
+		}
+		return rows;
+	}
+
+	static List<string> RowNames(GameObject[] rows)
+	{
+		return rows.Select(r => r.transform.FindChild("Label_Name").GetComponent<UILabel>().text).ToList();
+	}
+
+	static SocialUIMgr social;
+
+	// The hub's social screen, placed once per hub load (a second one would answer the same UI events).
+	static SocialUIMgr SocialUI()
+	{
+		if (social == null)
+		{
+			social = PlaceSocialUI();
+		}
+		return social;
+	}
+
+	static SocialUIMgr PlaceSocialUI()
+	{
+		GameObject root = new GameObject("UI_Social");
+		return Place<SocialUIMgr>(root, ui =>
+		{
+			Scenes.Child(root, "DefaultFBIcon").AddComponent<UITexture>();
+			ui.FriendUI = Scenes.Child(root, "UI_Friend");
+			ui.FriendList = Rows(ui.FriendUI);
+			ui.FriendCountLabel = Scenes.Label(ui.FriendUI, "Label_FriendCount");
+			Scenes.Label(ui.FriendUI, "FriendPageNumber");
+			ui.VerfyUI = Scenes.Child(root, "UI_FriendVerify");
+			ui.FriendVerifyList = Rows(ui.VerfyUI);
+			Scenes.Label(ui.VerfyUI, "FriendVerifyPageNumber");
+			ui.VerfyUI.AddComponent<FriendVerifyList>();
+			ui.FriendUI.AddComponent<FriendDataList>();
+			ui.FriendFunctionUI = Scenes.Child(root, "UI_FriendFunction");
+			ui.FriendFunctionUI.AddComponent<UITexture>();
+			ui.FriendVerfyUI = Scenes.Child(root, "UI_FriendVerifyFunction");
+			ui.FriendVerfyUI.AddComponent<UITexture>();
+			ui.FBRecommandUI = Scenes.Child(root, "UI_FBRecommand");
+			ui.NewFriend = Scenes.Child(root, "NewFriend");
+			ui.NewVerify = Scenes.Child(root, "NewVerify");
+			ui.NewMail = Scenes.Child(root, "NewMail");
+		});
+	}
+
+	// Captures the texts of the system messages the game opens until the returned id is cancelled.
+	static int CaptureMessages(List<string> shown)
+	{
+		return Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg, (name, args) => shown.Add(args[0] as string));
+	}
+
+	// J18: the social screen lists player 10004's request; accepting it makes them friends, and an energy gift from the ranking row reaches the server.
+	[Fact]
+	public void FriendRequestAcceptedAndEnergyGiftSent()
+	{
+		EnterHub();
+		FriendDataMgr friends = Singleton<FriendDataMgr>.instance();
+		Assert.Contains(Asker, Server.FriendReqs);
+		friends.GetAddFriendReqFromServer();
+		Assert.True(Run(() => friends.GetAddFriendReqByIndex(0).Exists(f => f.ID == Asker)), "requests not loaded");
+		SocialUIMgr ui = SocialUI();
+
+		Tap("VerifyFriendListEnable");
+		Assert.True(Run(() => RowNames(ui.FriendVerifyList).Contains(AskerName)), "request not listed");
+		ui.FriendVerfyUI.SetActive(false);
+		ui.VerfyUI.SendMessage("VerifyFriend", new object[] { (RowNames(ui.FriendVerifyList).IndexOf(AskerName) + 1).ToString() });
+		Assert.True(Run(() => ui.FriendVerfyUI.activeSelf));
+		Tap("AddVerifyFriend");
+		Assert.True(Run(() => Server.Friends.Contains(Asker) && friends.GetFriendDataByFriendID(Asker) != null), "request not accepted");
+		Assert.DoesNotContain(Asker, Server.FriendReqs);
+		Tap("FriendListEnable");
+		Assert.True(Run(() => RowNames(ui.FriendList).Contains(AskerName)), "friend not listed");
+
+		int value = Server.FriendValue;
+		GameObject row = new GameObject("FriendRank1");
+		Scenes.Label(row, "Label_Name");
+		Scenes.Label(row, "Label_PlayerScore");
+		Scenes.Label(row, "Label_PlayerRank");
+		Scenes.Child(row, "Player_Icon").AddComponent<UITexture>();
+		GameObject button = Scenes.Child(row, "Friend_ButtonHandsel");
+		button.AddComponent<UISlicedSprite>();
+		button.AddComponent<Button_SendEnergy>();
+		FriendRankUnit unit = row.AddComponent<FriendRankUnit>();
+		unit.ID = Asker;
+		unit.SetAddEnergy(true);
+		button.SendMessage("OnClick");
+		Assert.True(Run(() => friends.GetFriendDataByFriendID(Asker).IsSendEnergy), "energy gift not answered");
+		Assert.Contains(Asker, Server.EnergyGiven);
+		Assert.Equal(value + 10, Server.FriendValue);
+		UnityEngine.Object.Destroy(row);
+	}
+
+	// J18: a friend request to oneself (or with an ID that is no number) is refused before anything is sent; one to another player is sent.
+	[Fact]
+	public void FriendRequestToOneselfIsRefused()
+	{
+		EnterHub();
+		FriendDataMgr friends = Singleton<FriendDataMgr>.instance();
+		int self = Singleton<PlayerInfo>.instance().AccountID;
+		Assert.Equal(Server.AccountID, self);
+		GameObject root = new GameObject("UI_AddFriend");
+		AddFriendController add = Place<AddFriendController>(root, a =>
+		{
+			a.RecommandBtn = Scenes.Child(root, "Button_Recommand");
+			a.AddFriendLabel = Scenes.Label(root, "Label_EnterID");
+		});
+		List<string> shown = new List<string>();
+		int capture = CaptureMessages(shown);
+		try
+		{
+			add.AddFriendLabel.text = self.ToString();
+			root.SendMessage("AddFriend");
+			add.AddFriendLabel.text = "abc";
+			root.SendMessage("AddFriend");
+			GameWorld.Wait(1f);
+			Assert.Equal(2, shown.Count);
+			Assert.False(friends.NeedApplyFriendMap.ContainsKey(self));
+
+			add.AddFriendLabel.text = Stranger.ToString();
+			root.SendMessage("AddFriend");
+			Assert.True(Run(() => Server.SentReqs.Contains(Stranger) && shown.Count == 3), "request not sent");
+		}
+		finally
+		{
+			Singleton<EventSystemMgr>.instance().CancelEvent(capture);
+			UnityEngine.Object.Destroy(root);
+		}
+	}
+
+	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a post goes to the plugin and its energy reward is asked of the server, after which the energy is read back.
+	[Fact]
+	public void FacebookCallsReachPluginAndRewardIsRequested()
+	{
+		EnterHub();
+		FaceBookMgr fb = FaceBookMgr.instance();
+		Assert.False(fb.FBLoginValid());
+		SocialUIMgr ui = SocialUI();
+		fb.WaitLoginFlag = false;
+		ui.FBRecommandUI.SetActive(false);
+		Tap("RecommandFriendEnable");
+		Assert.True(Run(() => ui.FBRecommandUI.activeSelf), "recommend page not opened");
+		Assert.True(fb.WaitLoginFlag);
+		GameWorld.Wait(0.5f);
+		Assert.True(fb.WaitLoginFlag);
+
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		info.PlayerEnerge = -1;
+		try
+		{
+			fb.FBPostMessageAndLink("New pet!", string.Empty);
+			Singleton<FriendDataMgr>.instance().FB_POEnergyToServer();
+			Assert.True(Run(() => info.PlayerEnerge >= 0), "reward reply not followed by an energy sync");
+			Assert.Equal(Server.Energy, info.PlayerEnerge);
+		}
+		finally
+		{
+			info.PlayerEnerge = Server.Energy;
+		}
+	}
+
+	// The mail of this type and value, the server's seeded one or (if a test took it) a new one.
+	static MailRec EnsureMail(int type, string value, string title)
+	{
+		MailRec m = Server.Mails.Find(x => x.Type == type && x.Value == value);
+		if (m == null)
+		{
+			m = new MailRec { MailID = Server.NextMailID++, Title = title, Type = type, Value = value };
+			Server.Mails.Add(m);
+		}
+		GiftMgr gifts = Singleton<GiftMgr>.instance();
+		gifts.ClearGift();
+		gifts.GetAllGiftFromServer();
+		Assert.True(Run(() => gifts.GetGiftList().Exists(g => g.GiftID == m.MailID)), "mail not loaded");
+		return m;
+	}
+
+	static MailCell Cell(string title)
+	{
+		for (int i = 0; i < Singleton<GiftMgr>.instance().GetGiftList().Count; i++)
+		{
+			GameObject cell = GameObject.Find("Mail" + i);
+			if (cell != null && cell.GetComponent<MailCell>().MailTittle.text == title)
+			{
+				return cell.GetComponent<MailCell>();
+			}
+		}
+		return null;
+	}
+
+	// J20: the mailbox lists the server's two mails; taking them adds 1000 money and 10 gems on the server and in the game.
+	[Fact]
+	public void MailGiftsTakenAndApplied()
+	{
+		EnterHub();
+		MailRec moneyMail = EnsureMail(3, "1000", "Welcome");
+		MailRec gemMail = EnsureMail(6, "199993;10", "Gift");
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		GiftMgr gifts = Singleton<GiftMgr>.instance();
+		GameObject box = new GameObject("UI_Mail");
+		GameObject holder = Scenes.Child(box, "MailList");
+		Place<MailMgr>(holder, m =>
+		{
+			m.MailGrid = Scenes.Child(holder, "Grid");
+			m.MailGrid.AddComponent<UIGrid>();
+			m.TempleteMail = Scenes.Child(holder, "MailTemplete");
+			m.TempleteMail.SetActive(false);
+			m.TempleteMail.AddComponent<MailCell>().MailTittle = Scenes.Label(m.TempleteMail, "Label_Title");
+		});
+		Assert.NotNull(Cell(moneyMail.Title));
+		Assert.NotNull(Cell(gemMail.Title));
+
+		int money = Server.Money;
+		int gem = Server.Gem;
+		int clientMoney = info.PlayerGameMoney;
+		int clientGem = info.PlayerGem;
+		Cell(moneyMail.Title).SendMessage("TakeContent");
+		Assert.True(Run(() => !gifts.GetGiftList().Exists(g => g.GiftID == moneyMail.MailID) && Cell(moneyMail.Title) == null), "money mail not taken");
+		Assert.Equal(money + 1000, Server.Money);
+		Assert.Equal(clientMoney + 1000, info.PlayerGameMoney);
+
+		Cell(gemMail.Title).SendMessage("TakeContent");
+		Assert.True(Run(() => !gifts.GetGiftList().Exists(g => g.GiftID == gemMail.MailID)), "gem mail not taken");
+		Assert.Equal(gem + 10, Server.Gem);
+		Assert.Equal(clientGem + 10, info.PlayerGem);
+		Assert.DoesNotContain(Server.Mails, m => m.MailID == moneyMail.MailID || m.MailID == gemMail.MailID);
+		UnityEngine.Object.Destroy(box);
+	}
+
+	// J20: a mail taken twice (a second tap before the reply) pays once; the server refuses the second claim.
+	[Fact]
+	public void MailTakenTwiceIsRefused()
+	{
+		EnterHub();
+		MailRec mail = EnsureMail(3, "1000", "Welcome");
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		int money = Server.Money;
+		int clientMoney = info.PlayerGameMoney;
+		Singleton<GiftMgr>.instance().ReceiveGift(mail.MailID);
+		Singleton<GiftMgr>.instance().ReceiveGift(mail.MailID);
+		Assert.True(Run(() => !Singleton<GiftMgr>.instance().GetGiftList().Exists(g => g.GiftID == mail.MailID)), "mail not taken");
+		GameWorld.Wait(1f);
+		Assert.Equal(money + 1000, Server.Money);
+		Assert.Equal(clientMoney + 1000, info.PlayerGameMoney);
+	}
+
+	// J20: the GM bulletin shows the server's GM message for the arena, and the marquee plays the server's broadcast.
+	[Fact]
+	public void GMBulletinAndBroadcastShown()
+	{
+		EnterHub();
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		info.GetAllGMFromServer();
+		Assert.True(Run(() => info.GetGMMsg((int)eBulletinType.Arena) != string.Empty), "GM messages not loaded");
+
+		GameObject root = new GameObject("GMBulletin");
+		GMBulletinAnyTime bulletin = Place<GMBulletinAnyTime>(root, g =>
+		{
+			g.GM_MessageObj = Scenes.Child(root, "UI_GMBulletin");
+			Scenes.Label(g.GM_MessageObj, "Label_Title");
+			g.GM_Message_Parent = Scenes.Child(g.GM_MessageObj, "MessagePanel");
+			g.GM_Message_Parent.AddComponent<BoxCollider>();
+			g.GM_Message = Scenes.Label(g.GM_Message_Parent, "Label_Message").gameObject;
+			g.ScrollBar = Scenes.Child(g.GM_MessageObj, "ScrollBar");
+			g.ScrollBar.AddComponent<UIScrollBar>();
+			g.GM_MessageObj.SetActive(false);
+		});
+		Queue<eBulletinType> queue = new Queue<eBulletinType>();
+		queue.Enqueue(eBulletinType.Arena);
+		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Show_GMMsg, queue);
+		Assert.True(Run(() => bulletin.GM_MessageObj.activeSelf), "bulletin not opened");
+		Assert.Contains(GameServiceHandlers.GMMessageText, bulletin.GM_Message.GetComponent<UILabel>().text);
+		Assert.Equal(StringMap.instance().Get("Default_Bulletin_Tittle"), bulletin.GM_MessageObj.transform.FindChild("Label_Title").GetComponent<UILabel>().text);
+		UnityEngine.Object.Destroy(root);
+
+		GameObject marquee = new GameObject("BroadCast");
+		BroadCastUIMgr ui = Place<BroadCastUIMgr>(marquee, b =>
+		{
+			b.Marquee = Scenes.Child(marquee, "Marquee");
+			b.Marquee.AddComponent<UILabel>().font = Scenes.Child(marquee, "Font").AddComponent<UIFont>();
+			b.Marquee.AddComponent<TweenPosition>();
+			b.Marquee2 = Scenes.Child(marquee, "Marquee2");
+			b.Marquee2.AddComponent<UILabel>();
+			b.Marquee2.AddComponent<TweenPosition>();
+		});
+		Singleton<BoardCastMgr>.instance().BoardCast_GetMsgID();
+		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == GameServiceHandlers.BroadcastText), "broadcast not shown");
+		UnityEngine.Object.Destroy(marquee);
+	}
+
+	// The first Attainment row, which the server seeds as reached; claimed or not as given, and loaded by the game.
+	static int SeedAward(bool claimed)
+	{
+		int id = Singleton<AchievementMgr>.instance().GetAllAchievement().Keys.Min();
+		Server.Achievements[id] = false;
+		PlayerAchieveData data = Singleton<PlayerAchieveData>.instance();
+		data.ClearAchieveData();
+		Singleton<PataponNetwork>.instance().Net_GetAchievement();
+		Assert.True(Run(() => data.IsReached(id)), "achievements not loaded");
+		Server.Achievements[id] = claimed;
+		return id;
+	}
+
+	static AwareUnit PlaceAward(int id)
+	{
+		GameObject row = new GameObject("Award" + id);
+		row.AddComponent<BoxCollider>();
+		GameObject button = Scenes.Child(row, "Button");
+		AwareUnit unit = Place<AwareUnit>(button, u =>
+		{
+			u.Button = button.AddComponent<UISlicedSprite>();
+			u.Msg = Scenes.Label(row, "Label_Msg");
+			u.Received = Scenes.Label(row, "Label_Received");
+		});
+		unit.ID = id;
+		return unit;
+	}
+
+	// J21: the reached award is offered; claiming it marks it received, and the server pays the table's award.
+	[Fact]
+	public void AchievementAwardClaimed()
+	{
+		EnterHub();
+		int id = SeedAward(false);
+		Dictionary<string, object> row = Singleton<AchievementMgr>.instance().GetGroupAchievementByID(id);
+		int award = (int)row["Award"];
+		int count = Server.Items.Values.Count(i => i.ItemID == award);
+		AwareUnit unit = PlaceAward(id);
+		BoxCollider button = unit.transform.parent.GetComponent<BoxCollider>();
+		Assert.True(button.enabled);
+		Assert.False(unit.Received.enabled);
+
+		unit.SendMessage("ButtonClick");
+		Assert.True(Run(() => Server.Achievements[id] && Singleton<PlayerAchieveData>.instance().IsReceived(id)), "award not claimed");
+		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
+		Assert.True(unit.Received.enabled);
+		Assert.False(button.enabled);
+		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
+	}
+
+	// J21: an award the server has already paid is refused; nothing is paid and the row is offered again.
+	[Fact]
+	public void AchievementAwardPaidAlreadyIsRefused()
+	{
+		EnterHub();
+		int id = SeedAward(true);
+		int items = Server.Items.Count;
+		AwareUnit unit = PlaceAward(id);
+		BoxCollider button = unit.transform.parent.GetComponent<BoxCollider>();
+		unit.SendMessage("ButtonClick");
+		Assert.False(button.enabled);
+		Assert.True(Run(() => button.enabled), "refusal not shown");
+		Assert.False(unit.Received.enabled);
+		Assert.False(Singleton<PlayerAchieveData>.instance().IsReceived(id));
+		Assert.Equal(items, Server.Items.Count);
+		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
+	}
+}
