@@ -33,6 +33,12 @@ namespace GameServer
 			get { return handlers.Player; }
 		}
 
+		// Held while a game-service call runs; a host reading Player while calls are in flight takes it too.
+		public object Gate
+		{
+			get { return gate; }
+		}
+
 		private HttpListener listener;
 		private readonly GameServiceHandlers handlers;
 		private readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);

@@ -75,6 +75,15 @@ public static class GameWorld
 	public static bool Run(Func<bool> done, float seconds = 60f)
 	{
 		Start();
+		Func<bool> check = done;
+		// The server answers on its own threads: read its state under its lock.
+		done = () =>
+		{
+			lock (server.Gate)
+			{
+				return check();
+			}
+		};
 		float end = Time.time + seconds;
 		while (EngineHost.RunUntil(done, end - Time.time))
 		{
