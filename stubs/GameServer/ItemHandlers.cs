@@ -95,11 +95,16 @@ namespace GameServer
 			return Ok();
 		}
 
-		// StrengthType is a StringMap key naming the value (Equip_Function_Atk for the first, _Def for the second).
-		private static Dictionary<string, object> StrengthInfo(int result, int lv, int value, string type)
+		// StrengthType is a StringMap key naming the value: the n-th Equip_Function_* column of the item holding "x;base",
+		// in the client's order (ItemMgr.GetStrengthType); BasicValue is that base.
+		private Dictionary<string, object> StrengthInfo(ItemRec item, int n, int result, int lv, int value)
 		{
-			return D("StrengthResult", result, "NewStrengthLV", lv, "MaxStrengthLV", 10, "NewStrengthValue", value,
-				"MaxStrengthValue", 100, "StrengthType", type, "BasicValue", 0);
+			string type = new[] { "Atk", "Def", "MaxHp", "Cure", "Cri", "Uncri" }.Select(f => "Equip_Function_" + f)
+				.Where(f => data.Field("Equip", item.ItemID, f).Contains(';')).ElementAtOrDefault(n) ?? string.Empty;
+			int basic;
+			int.TryParse(data.Field("Equip", item.ItemID, type).Split(';').Last(), out basic);
+			return D("StrengthResult", result, "NewStrengthLV", lv, "MaxStrengthLV", data.FieldInt("Equip", item.ItemID, "Max_Lv", 10), "NewStrengthValue", value,
+				"MaxStrengthValue", 100, "StrengthType", type, "BasicValue", basic);
 		}
 
 		// Rolls a strengthening (type 0 money, type 1 gems plus part money); kept until the save call.
@@ -112,16 +117,16 @@ namespace GameServer
 			{
 				return Fail(-1, "No such equipment");
 			}
-			if (item.StrengthLV >= 10)
+			if (item.StrengthLV >= data.FieldInt("Equip", item.ItemID, "Max_Lv", 10))
 			{
 				return Fail(-1, "Strength level is at its top");
 			}
-			int money = 100 * item.StrengthLV;
+			int money = data.FieldInt("Equip", item.ItemID, "Equip_Strength_Gold", 0);
 			int gem = 0;
 			if (type == 1)
 			{
 				money = money * Cfg("EqStrengtheningGem", 50) / 100;
-				gem = 5;
+				gem = data.FieldInt("Equip", item.ItemID, "Equip_Strength_Gem", 0);
 				Dictionary<string, object> refused = SpendGem(gem);
 				if (refused != null)
 				{
@@ -143,7 +148,7 @@ namespace GameServer
 			s.Value2 = Math.Clamp(item.Value2 + up2, 0, 100);
 			p.Strength = s;
 			return Ok("UseStrengthType", type, "StrengthMoney", money, "StrengthGem", gem,
-				"Info0", StrengthInfo(up1, s.LV, s.Value1, "Equip_Function_Atk"), "Info1", StrengthInfo(up2, s.LV, s.Value2, "Equip_Function_Def"));
+				"Info0", StrengthInfo(item, 0, up1, s.LV, s.Value1), "Info1", StrengthInfo(item, 1, up2, s.LV, s.Value2));
 		}
 
 		public object Shop_EquipStrengthSaveServerTwo(Req r)
@@ -163,7 +168,7 @@ namespace GameServer
 		}
 
 		// Feeds one piece of equipment to another and turns it into its Equip_Evolution_To, for
-		// Equip_Evolution_Gold and the Equip_Evolution_Item materials ("ID|Number;...").
+		// Equip_Evolution_Gold and the Equip_Evolution_Item materials ("ID;Number|...", as the client reads them).
 		public object Shop_EquipUpgrade(Req r)
 		{
 			JsonNode info = r.J("jsonInfo");
@@ -181,9 +186,9 @@ namespace GameServer
 				return Fail(-1, "This equipment cannot be upgraded");
 			}
 			Dictionary<string, object> used = new Dictionary<string, object>();
-			foreach (string need in data.Field("Equip", item.ItemID, "Equip_Evolution_Item").Split(';', StringSplitOptions.RemoveEmptyEntries))
+			foreach (string need in data.Field("Equip", item.ItemID, "Equip_Evolution_Item").Split('|', StringSplitOptions.RemoveEmptyEntries))
 			{
-				string[] part = need.Split('|');
+				string[] part = need.Split(';');
 				int itemId = int.Parse(part[0]);
 				int count = part.Length > 1 ? int.Parse(part[1]) : 1;
 				List<ItemRec> have = p.Items.Values.Where(i => i.ItemID == itemId && !used.ContainsKey(i.DBID.ToString())).Take(count).ToList();

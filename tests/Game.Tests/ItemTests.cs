@@ -551,13 +551,14 @@ public class ItemTests
 		EqStrength eq = StrengthScreen();
 		Singleton<BackpackMgr>.instance().SetFocusItemUID(sword);
 		int lv = P.FindItem(sword).StrengthLV;
+		int cost = Singleton<ItemDataMgr>.instance().GetItemDataByItemUID(sword).GetStrengthGameMoney();
 		int money = P.Money;
 		int clientMoney = Info.PlayerGameMoney;
 		eq.SendMessage("StrengthGameMoneyAndGameGem");
 		GameObject save = eq.transform.FindChild("Button_Main_Buttonsave").gameObject;
 		Assert.True(GameWorld.Run(() => save.activeSelf, 10f), "no strengthening result");
-		Assert.Equal(clientMoney - 100 * lv, Info.PlayerGameMoney);
-		Assert.Equal(money - 100 * lv, P.Money);
+		Assert.Equal(clientMoney - cost, Info.PlayerGameMoney);
+		Assert.Equal(money - cost, P.Money);
 		eq.SendMessage("PressSave");
 		Assert.True(GameWorld.Run(() => P.FindItem(sword).StrengthLV == lv + 1
 			&& Convert.ToInt32(Singleton<ItemDataMgr>.instance().GetItemDataByItemUID(sword).Get("StrengthLV")) == lv + 1, 10f), "strengthening not saved");
