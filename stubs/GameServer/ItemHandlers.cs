@@ -228,9 +228,19 @@ namespace GameServer
 			{
 				return Fail(-1, "No such equipment");
 			}
+			// The gems the client asks the player to confirm (Const.Equip_ResetSub_Gem by Quality_Icon).
+			int[] gemByQuality = { 0, 0, 20, 30, 50, 70, 90, 110, 130, 150 };
+			int cost = gemByQuality[Math.Min(data.FieldInt("Equip", item.ItemID, "Quality_Icon", 0), gemByQuality.Length - 1)];
+			Dictionary<string, object> refused = SpendGem(cost);
+			if (refused != null)
+			{
+				return refused;
+			}
 			List<int> subs = data.Keys("Sepower");
 			item.Addition = subs.Count == 0 ? string.Empty : Pick(subs) + "," + Pick(subs);
-			return Ok("ItemDBID", item.DBID, "ItemID", item.ItemID, "NewSub", item.Addition);
+			Actions a = new Actions();
+			a.Gem = -cost;
+			return a.Into(Ok("ItemDBID", item.DBID, "ItemID", item.ItemID, "NewSub", item.Addition));
 		}
 
 		public object Shop_BuyEnergy(Req r)

@@ -154,4 +154,83 @@ public class EquipTests
 			evo.gameObject.SetActive(false);
 		}
 	}
+	// Server and client gem counts set to the same value (the game's own gem sync).
+	static void Gems(int gems)
+	{
+		P.Gem = gems;
+		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Send_Server_Info, Const.Net_SynGemNumber);
+		Assert.True(GameWorld.Run(() => Info.PlayerGem == gems && GameWorld.LoginQueueEmpty(), 10f), "gems not synced");
+	}
+
+	static string Addition(ulong uid)
+	{
+		return Convert.ToString(Singleton<ItemDataMgr>.instance().GetItemDataByItemUID(uid).Get("AdditionValue"));
+	}
+
+	// J12: ItemDescUI's reset of a focused piece's sub-attributes: after the choice is confirmed the server rolls a new
+	// Addition for Equip_ResetSub_Gem[Quality_Icon] gems; below quality 2 it is refused at once, without gems by the server.
+	[Fact]
+	public void ResetSubAttributesRollsNewAdditionForGems()
+	{
+		GameWorld.EnterHub();
+		ulong low = Grant(200001, 0);
+		ulong piece = Grant(200002, 0);
+		Refresh();
+		int cost = Const.Equip_ResetSub_Gem[2];
+		List<string> shown = new List<string>();
+		List<string> replies = new List<string>();
+		int listener = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg, (name, args) => shown.Add(args[0] as string));
+		GameService.CompleteCallback reply = (code, result, state) => replies.Add(result.ToString());
+		WebServices.Instance.mGameService.Equip_Reset_SubCompletedEX += reply;
+		GameObject c = new GameObject("SystemMsgChoice");
+		c.SetActive(false);
+		SystemMsgChoice choice = c.AddComponent<SystemMsgChoice>();
+		choice.UITextData = Ui<UILabel>("Text", c);
+		choice.UIBackground = Ui<UISprite>("Background", c);
+		c.SetActive(true);
+		GameObject desc = new GameObject("ItemDescUI");
+		desc.AddComponent<ItemDescUI>();
+		GameWorld.Wait(0.1f);
+		try
+		{
+			desc.SendMessage("SetItemUID", new object[] { low, true });
+			desc.SendMessage("ResetAddition");
+			string failure = StringMap.instance().Get("Shop_ChkEquip_Reset_Sub_Failure");
+			Assert.NotEmpty(failure);
+			Assert.True(GameWorld.Run(() => shown.Contains(failure), 5f), "low quality not refused");
+			Assert.Equal(string.Empty, choice.UITextData.text);
+
+			Gems(cost - 1);
+			desc.SendMessage("SetItemUID", new object[] { piece, true });
+			desc.SendMessage("ResetAddition");
+			string ask = string.Format(StringMap.instance().Get("Shop_ChkEquip_Reset_Sub"), cost);
+			Assert.Contains(cost.ToString(), ask);
+			Assert.True(GameWorld.Run(() => choice.UITextData.text == ask, 5f), "choice not shown");
+			choice.SendMessage("OnPressOK");
+			Assert.True(GameWorld.Run(() => replies.Count == 1, 10f), "no reply");
+			Assert.Contains("-3002", replies[0]);
+			Assert.Equal(cost - 1, P.Gem);
+			Assert.Equal(cost - 1, Info.PlayerGem);
+			Assert.Equal(string.Empty, P.FindItem(piece).Addition);
+
+			Gems(cost + 5);
+			choice.UITextData.text = string.Empty;
+			desc.SendMessage("ResetAddition");
+			Assert.True(GameWorld.Run(() => choice.UITextData.text == ask, 5f), "choice not shown again");
+			choice.SendMessage("OnPressOK");
+			Assert.True(GameWorld.Run(() => replies.Count == 2 && Addition(piece) != string.Empty, 10f), "sub-attributes not reset");
+			Assert.NotEqual(string.Empty, P.FindItem(piece).Addition);
+			Assert.Equal(P.FindItem(piece).Addition, Addition(piece));
+			Assert.Equal(5, P.Gem);
+			Assert.Equal(5, Info.PlayerGem);
+			Assert.Equal(string.Empty, P.FindItem(low).Addition);
+		}
+		finally
+		{
+			Singleton<EventSystemMgr>.instance().CancelEvent(listener);
+			WebServices.Instance.mGameService.Equip_Reset_SubCompletedEX -= reply;
+			desc.SetActive(false);
+			c.SetActive(false);
+		}
+	}
 }
