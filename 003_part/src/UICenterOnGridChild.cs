@@ -90,12 +90,16 @@ public class UICenterOnGridChild : MonoBehaviour
 		return Nearest;
 	}
 
+	void MovePanel(Vector3 NewPos)
+	{
+		MovePanel(transform.parent, NewPos);
+	}
+
 	/// <summary>
 	/// Moves the panel and shifts its clip area the other way, so the window stays in place.
 	/// </summary>
-	void MovePanel(Vector3 NewPos)
+	public static void MovePanel(Transform Panel, Vector3 NewPos)
 	{
-		Transform Panel = transform.parent;
 		Vector3 Offset = NewPos - Panel.localPosition;
 		Panel.localPosition = NewPos;
 		UIPanel PanelUI = Panel.GetComponent<UIPanel>();

@@ -116,20 +116,10 @@ public class UISingleLineCenter : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Moves the panel and shifts its clip area the other way, so the window stays in place.
+	/// Moves the panel the same way UICenterOnGridChild does.
 	/// </summary>
 	void MovePanel(Vector3 NewPos)
 	{
-		Transform Panel = transform.parent;
-		Vector3 Offset = NewPos - Panel.localPosition;
-		Panel.localPosition = NewPos;
-		UIPanel PanelUI = Panel.GetComponent<UIPanel>();
-		if (PanelUI != null)
-		{
-			Vector4 Clip = PanelUI.clipRange;
-			Clip.x -= Offset.x;
-			Clip.y -= Offset.y;
-			PanelUI.clipRange = Clip;
-		}
+		UICenterOnGridChild.MovePanel(transform.parent, NewPos);
 	}
 }

@@ -17,13 +17,6 @@ public class EquipTests
 		get { return Singleton<PlayerInfo>.instance(); }
 	}
 
-	static T Ui<T>(string name, GameObject parent) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
 	// An item the server grants the account (equipment at a strength level).
 	static ulong Grant(int itemId, int strengthLV)
 	{
@@ -53,9 +46,9 @@ public class EquipTests
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
 		EvoSlot slot = go.AddComponent<EvoSlot>();
-		slot.ItemIcon = Ui<UISprite>("Icon", go);
-		slot.ItemOutLine = Ui<UISprite>("OutLine", go);
-		slot.NeedNumber = Ui<UILabel>("Number", go);
+		slot.ItemIcon = GameWorld.Ui<UISprite>("Icon", go);
+		slot.ItemOutLine = GameWorld.Ui<UISprite>("OutLine", go);
+		slot.NeedNumber = GameWorld.Ui<UILabel>("Number", go);
 		return slot;
 	}
 
@@ -67,8 +60,8 @@ public class EquipTests
 		go.SetActive(false);
 		GameObject info = Scenes.Child(go, "DynamicInfo");
 		Slot("MainEvoEquip", info);
-		Ui<UILabel>("Label_Choose_EvoEquip", info);
-		Ui<UILabel>("Label_EvoMoneyCost", info);
+		GameWorld.Ui<UILabel>("Label_Choose_EvoEquip", info);
+		GameWorld.Ui<UILabel>("Label_EvoMoneyCost", info);
 		Scenes.Child(info, "GameMoneyIcon");
 		EqEvoInfoUI infoUI = info.AddComponent<EqEvoInfoUI>();
 		infoUI.AnimationList = Enumerable.Range(0, 5).Select(i => Scenes.Child(info, "Ani" + i)).ToArray();
@@ -76,9 +69,9 @@ public class EquipTests
 		need.AddComponent<EqEvoNeedUI>().NeedItemSlot = new[] { Slot("Need0", need).gameObject, Slot("Need1", need).gameObject };
 		EqEvolution evo = go.AddComponent<EqEvolution>();
 		evo.Btn_Evolution = Scenes.Child(go, "Button_Evolution");
-		evo.EquipGrid = Ui<UIGrid>("Grid", go).gameObject;
+		evo.EquipGrid = GameWorld.Ui<UIGrid>("Grid", go).gameObject;
 		evo.ItemIcon = Slot("EvoSlotTemplate", go).gameObject;
-		evo.ScrollBarObj = Ui<UIScrollBar>("ScrollBar", go).gameObject;
+		evo.ScrollBarObj = GameWorld.Ui<UIScrollBar>("ScrollBar", go).gameObject;
 		evo.DynamicInfoUI = info;
 		evo.NeedItemInfoUI = need;
 		go.SetActive(true);
@@ -185,8 +178,8 @@ public class EquipTests
 		GameObject c = new GameObject("SystemMsgChoice");
 		c.SetActive(false);
 		SystemMsgChoice choice = c.AddComponent<SystemMsgChoice>();
-		choice.UITextData = Ui<UILabel>("Text", c);
-		choice.UIBackground = Ui<UISprite>("Background", c);
+		choice.UITextData = GameWorld.Ui<UILabel>("Text", c);
+		choice.UIBackground = GameWorld.Ui<UISprite>("Background", c);
 		c.SetActive(true);
 		GameObject desc = new GameObject("ItemDescUI");
 		desc.AddComponent<ItemDescUI>();

@@ -99,6 +99,17 @@ public static class GameWorld
 		return false;
 	}
 
+	// A scene object with one component, under parent when given (what a test places).
+	public static T Ui<T>(string name, GameObject parent = null) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go.AddComponent<T>();
+	}
+
 	// Runs frames for a stretch of game time.
 	public static void Wait(float seconds)
 	{

@@ -17,16 +17,6 @@ public class ItemTests
 		get { return Singleton<PlayerInfo>.instance(); }
 	}
 
-	static T Ui<T>(string name, GameObject parent = null) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-		{
-			go.transform.parent = parent.transform;
-		}
-		return go.AddComponent<T>();
-	}
-
 	// The hub's message window (SystemMsgModify) and choice window (SystemMsgChoice), with the fields they use.
 	static SystemMsgModify msg;
 	static SystemMsgChoice choice;
@@ -39,20 +29,20 @@ public class ItemTests
 			GameObject m = new GameObject("SystemMsg");
 			m.SetActive(false);
 			msg = m.AddComponent<SystemMsgModify>();
-			msg.UITextData = Ui<UILabel>("Text", m);
-			msg.UITextTital = Ui<UILabel>("Title", m);
-			msg.UIButtonYes = Ui<UIButton>("Yes", m);
-			msg.UIButtonNo = Ui<UIButton>("No", m);
-			msg.UIButtonOnlyYes = Ui<UIButton>("OnlyYes", m);
+			msg.UITextData = GameWorld.Ui<UILabel>("Text", m);
+			msg.UITextTital = GameWorld.Ui<UILabel>("Title", m);
+			msg.UIButtonYes = GameWorld.Ui<UIButton>("Yes", m);
+			msg.UIButtonNo = GameWorld.Ui<UIButton>("No", m);
+			msg.UIButtonOnlyYes = GameWorld.Ui<UIButton>("OnlyYes", m);
 			m.SetActive(true);
 			GameObject c = new GameObject("SystemMsgChoice");
 			c.SetActive(false);
 			choice = c.AddComponent<SystemMsgChoice>();
-			choice.UITextData = Ui<UILabel>("Text", c);
-			choice.UIButtonYes = Ui<UIButton>("Yes", c);
-			choice.UIButtonNo = Ui<UIButton>("No", c);
-			choice.UIButtonOnlyYes = Ui<UIButton>("OnlyYes", c);
-			choice.UIBackground = Ui<UISprite>("Background", c);
+			choice.UITextData = GameWorld.Ui<UILabel>("Text", c);
+			choice.UIButtonYes = GameWorld.Ui<UIButton>("Yes", c);
+			choice.UIButtonNo = GameWorld.Ui<UIButton>("No", c);
+			choice.UIButtonOnlyYes = GameWorld.Ui<UIButton>("OnlyYes", c);
+			choice.UIBackground = GameWorld.Ui<UISprite>("Background", c);
 			c.SetActive(true);
 			// Drives the backpack refreshes the game asks for (BackpackMgr.UpdateBackpack).
 			GameObject n = new GameObject("BackpackNew");
@@ -205,9 +195,9 @@ public class ItemTests
 		GameObject root = new GameObject(type + "RotateUI");
 		root.SetActive(false);
 		GemRotateInit init = root.AddComponent<GemRotateInit>();
-		init.StartBtn = Ui<TweenPosition>("StartBtn", root).gameObject;
-		GameObject upward = Ui<FunctionUpWard>("Anim", root).gameObject;
-		UseHappyRotate button = Ui<UseHappyRotate>("Button_Rotate", upward);
+		init.StartBtn = GameWorld.Ui<TweenPosition>("StartBtn", root).gameObject;
+		GameObject upward = GameWorld.Ui<FunctionUpWard>("Anim", root).gameObject;
+		UseHappyRotate button = GameWorld.Ui<UseHappyRotate>("Button_Rotate", upward);
 		button.HappyRotateType = type;
 		root.SetActive(true);
 		GameWorld.Wait(0.1f);
@@ -278,34 +268,34 @@ public class ItemTests
 		GameObject page = new GameObject("UI_ItemChange");
 		GameObject unit = new GameObject("TargetUnit");
 		ItemListUnit ilu = unit.AddComponent<ItemListUnit>();
-		ilu.Num_UI = Ui<UILabel>("Label_Num", unit);
-		Ui<UISprite>("Sprite Quality", unit);
-		Ui<UISlicedSprite>("SlicedSprite_Icon", unit);
-		Ui<UILabel>("Label_StarNum", unit);
-		Ui<UISprite>("Sprite Star", unit);
-		Ui<UISlicedSprite>("Flash", unit).gameObject.AddComponent<UISpriteAnimation>();
+		ilu.Num_UI = GameWorld.Ui<UILabel>("Label_Num", unit);
+		GameWorld.Ui<UISprite>("Sprite Quality", unit);
+		GameWorld.Ui<UISlicedSprite>("SlicedSprite_Icon", unit);
+		GameWorld.Ui<UILabel>("Label_StarNum", unit);
+		GameWorld.Ui<UISprite>("Sprite Star", unit);
+		GameWorld.Ui<UISlicedSprite>("Flash", unit).gameObject.AddComponent<UISpriteAnimation>();
 		GameObject material = new GameObject("ItemUnit");
 		material.SetActive(false);
 		material.AddComponent<TweenPosition>();
 		material.AddComponent<TweenScale>();
 		material.AddComponent<TweenAlpha>();
-		Ui<UILabel>("Lable_Num", material);
+		GameWorld.Ui<UILabel>("Lable_Num", material);
 
 		GameObject go = new GameObject("TargetList");
 		go.transform.parent = page.transform;
 		go.SetActive(false);
 		go.AddComponent<UIGrid>();
 		ItemChangeTargetList list = go.AddComponent<ItemChangeTargetList>();
-		list.BackGround = Ui<UISlicedSprite>("BackGround", page);
-		list.Selected = Ui<UISprite>("Selected", page);
-		list.Money = Ui<UILabel>("Money", page);
-		list.Remain_Times = Ui<UILabel>("Remain_Times", page);
-		list.Count_Down = Ui<UILabel>("Count_Down", page);
+		list.BackGround = GameWorld.Ui<UISlicedSprite>("BackGround", page);
+		list.Selected = GameWorld.Ui<UISprite>("Selected", page);
+		list.Money = GameWorld.Ui<UILabel>("Money", page);
+		list.Remain_Times = GameWorld.Ui<UILabel>("Remain_Times", page);
+		list.Count_Down = GameWorld.Ui<UILabel>("Count_Down", page);
 		list.TargetUnit = unit;
-		list.ScrollBar = Ui<UIScrollBar>("ScrollBar", page);
-		list.SourceList = Ui<ItemChangeSourceList>("SourceList", page);
+		list.ScrollBar = GameWorld.Ui<UIScrollBar>("ScrollBar", page);
+		list.SourceList = GameWorld.Ui<ItemChangeSourceList>("SourceList", page);
 		list.SourceList.ItemUnit = material;
-		list.Button = Ui<Button_ExchangeStart>("Button_ExchangeStart", page);
+		list.Button = GameWorld.Ui<Button_ExchangeStart>("Button_ExchangeStart", page);
 		go.SetActive(true);
 		exchange = list;
 		return list;
@@ -390,8 +380,8 @@ public class ItemTests
 		c.BackBtn = new GameObject("Button_Back");
 		c.NewItem = new GameObject("NewItem");
 		c.NewEq = new GameObject("NewEq");
-		c.TittleLabel = Ui<UILabel>("Label_Tittle", go);
-		c.ItemNumberLabel = Ui<UILabel>("Label_ItemNumber", go);
+		c.TittleLabel = GameWorld.Ui<UILabel>("Label_Tittle", go);
+		c.ItemNumberLabel = GameWorld.Ui<UILabel>("Label_ItemNumber", go);
 		go.SetActive(true);
 		return c;
 	}
@@ -402,23 +392,23 @@ public class ItemTests
 		{
 			if (GameObject.Find(label) == null)
 			{
-				Ui<UILabel>(label);
+				GameWorld.Ui<UILabel>(label);
 			}
 		}
 		if (GameObject.Find(template) == null)
 		{
-			ItemSlot slot = Ui<ItemSlot>(template);
+			ItemSlot slot = GameWorld.Ui<ItemSlot>(template);
 			slot.gameObject.AddComponent<UISlicedSprite>();
-			Ui<UISprite>("ItemIcon", slot.gameObject);
+			GameWorld.Ui<UISprite>("ItemIcon", slot.gameObject);
 		}
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
 		T panel = go.AddComponent<T>();
-		GameObject grid = Ui<UIGrid>("Grid", go).gameObject;
+		GameObject grid = GameWorld.Ui<UIGrid>("Grid", go).gameObject;
 		if (panel is EqBackpackSlot)
 		{
 			((EqBackpackSlot)(object)panel).EquipmentGrid = grid;
-			((EqBackpackSlot)(object)panel).BackpackLabel = Ui<UILabel>("BackpackLabel", go).gameObject;
+			((EqBackpackSlot)(object)panel).BackpackLabel = GameWorld.Ui<UILabel>("BackpackLabel", go).gameObject;
 		}
 		else
 		{
@@ -500,22 +490,22 @@ public class ItemTests
 		go.SetActive(false);
 		foreach (string name in new[] { "Before_Item_Icon", "Before_Item_OutLine", "After_Item_Icon", "After_Item_OutLine" })
 		{
-			Ui<UISlicedSprite>(name, go);
+			GameWorld.Ui<UISlicedSprite>(name, go);
 		}
 		foreach (string name in new[] { "Before_Label_PropsName", "After_Label_PropsName", "Before_Label_PropsText", "After_Label_PropsText",
 			"Before_Label_LVXXX", "After_Label_LVXXX", "GameMoney_Strength_Text", "GameGem_Strength_Text", "GameGem_Strength_GameMoney" })
 		{
-			Ui<UILabel>(name, go);
+			GameWorld.Ui<UILabel>(name, go);
 		}
 		foreach (string name in new[] { "After_Background", "GameGem_Strength_Bg", "GameMoney_Strength_Bg", "Button_Main_Buttonsave" })
 		{
 			Scenes.Child(go, name);
 		}
 		EqStrength eq = go.AddComponent<EqStrength>();
-		eq.StrengthAni = Ui<UISpriteAnimation>("StrengthAni", go).gameObject;
-		eq.StrengthParticle = Ui<UISpriteAnimation>("StrengthParticle", go).gameObject;
-		eq.SaveAni = Ui<UISpriteAnimation>("SaveAni", go).gameObject;
-		eq.SaveParticle = Ui<UISpriteAnimation>("SaveParticle", go).gameObject;
+		eq.StrengthAni = GameWorld.Ui<UISpriteAnimation>("StrengthAni", go).gameObject;
+		eq.StrengthParticle = GameWorld.Ui<UISpriteAnimation>("StrengthParticle", go).gameObject;
+		eq.SaveAni = GameWorld.Ui<UISpriteAnimation>("SaveAni", go).gameObject;
+		eq.SaveParticle = GameWorld.Ui<UISpriteAnimation>("SaveParticle", go).gameObject;
 		go.SetActive(true);
 		return eq;
 	}
@@ -534,7 +524,7 @@ public class ItemTests
 		int warrior = GivePet(501);
 		ulong sword = Give(200001)[0];
 		int swordDb = (int)(sword >> 31);
-		Button_EquipChange change = Ui<Button_EquipChange>("Button_EquipChange");
+		Button_EquipChange change = GameWorld.Ui<Button_EquipChange>("Button_EquipChange");
 		change.ItemUID = sword;
 		ProcessingInfo.instance.ItemUID = 0;
 		ProcessingInfo.instance.PetUID = P.Pets.Values.First(p => p.PetID == 502).DBID;

@@ -101,13 +101,13 @@ public class PetTests
 		Assert.Equal(slot, TeamPets(team).IndexOf(uid));
 
 		GameObject page = new GameObject("LeaderPage");
-		GameObject members = Add<CenterChildIndex>(page, "TeamMembers").gameObject;
+		GameObject members = GameWorld.Ui<CenterChildIndex>("TeamMembers", page).gameObject;
 		members.GetComponent<CenterChildIndex>().Index = team;
-		GameObject member = Add<PetUnit_Team>(members, "Member").gameObject;
+		GameObject member = GameWorld.Ui<PetUnit_Team>("Member", members).gameObject;
 		member.GetComponent<PetUnit_Team>().MemberIndex = slot;
-		GameObject captain = Add<UISprite>(member, "Sprite_OKCaptain").gameObject;
+		GameObject captain = GameWorld.Ui<UISprite>("Sprite_OKCaptain", member).gameObject;
 		captain.SetActive(false);
-		Add<Button_Leader>(member, "Button_Leader").SendMessage("OnClick");
+		GameWorld.Ui<Button_Leader>("Button_Leader", member).SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => p.Teams[team].Leader == slot + 1 && (int)GameWorld.Field(TeamOf(team), "LeaderIndex") == slot && captain.activeSelf, 10f), "leader not set");
 		UnityEngine.Object.Destroy(list.transform.parent.gameObject);
 		UnityEngine.Object.Destroy(cost);
@@ -124,7 +124,7 @@ public class PetTests
 		int member = TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
 		GameObject page = new GameObject("UI_PartnerSell");
 		page.SetActive(false);
-		Add<UISprite>(page, "UI_List_Box");
+		GameWorld.Ui<UISprite>("UI_List_Box", page);
 		SellPage sell = page.AddComponent<SellPage>();
 		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
 		page.SetActive(true);
@@ -218,16 +218,6 @@ public class PetTests
 
 	#region helpers
 
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-		{
-			go.transform.parent = parent.transform;
-		}
-		return go.AddComponent<T>();
-	}
-
 	static UILabel Label(GameObject parent, string name)
 	{
 		return parent.transform.FindChild(name).GetComponent<UILabel>();
@@ -304,14 +294,14 @@ public class PetTests
 		GameObject arena = new GameObject("UI_Arena");
 		arena.SetActive(false);
 		arena.AddComponent<Arena_Page>();
-		Add<UISprite>(arena, "PlayerRanking");
+		GameWorld.Ui<UISprite>("PlayerRanking", arena);
 		foreach (string name in new[] { "PlayerRankingText", "Label_PlayerScore", "Label_WinNum", "Label_LoseNum" })
 		{
-			Add<UILabel>(arena, name);
+			GameWorld.Ui<UILabel>(name, arena);
 		}
 		for (int i = 0; i < Singleton<PKDataMgr>.instance().MAX_PKPOINT; i++)
 		{
-			Add<UISprite>(arena, "Star" + i);
+			GameWorld.Ui<UISprite>("Star" + i, arena);
 		}
 		arena.SetActive(true);
 		return arena;
@@ -323,14 +313,14 @@ public class PetTests
 		GameObject row = new GameObject("Row");
 		foreach (string name in new[] { "Name", "LVNum", "RankingText", "StarNum", "ScoreNum" })
 		{
-			Add<UILabel>(row, name);
+			GameWorld.Ui<UILabel>(name, row);
 		}
 		foreach (string name in new[] { "Ranking", "PetIcon", "PetQuality" })
 		{
-			Add<UISprite>(row, name);
+			GameWorld.Ui<UISprite>(name, row);
 		}
-		EnemyUnit enemy = Add<EnemyUnit>(row, "Enemy");
-		enemy.PlayerIcon_UI = Add<UITexture>(row, "PlayerIcon");
+		EnemyUnit enemy = GameWorld.Ui<EnemyUnit>("Enemy", row);
+		enemy.PlayerIcon_UI = GameWorld.Ui<UITexture>("PlayerIcon", row);
 		Button_Return back = enemy.gameObject.AddComponent<Button_Return>();
 		back.OpenObj = teamPage;
 		back.CloseObj = arena;
@@ -344,8 +334,8 @@ public class PetTests
 		GameObject go = new GameObject("SystemMsgChoice");
 		go.SetActive(false);
 		SystemMsgChoice choice = go.AddComponent<SystemMsgChoice>();
-		choice.UITextData = Add<UILabel>(go, "Label_Msg");
-		choice.UIBackground = Add<UISprite>(null, "Background");
+		choice.UITextData = GameWorld.Ui<UILabel>("Label_Msg", go);
+		choice.UIBackground = GameWorld.Ui<UISprite>("Background", null);
 		go.SetActive(true);
 		go.SetActive(false);
 		return choice;
@@ -354,19 +344,19 @@ public class PetTests
 	// A pet list (UIGrid) under a draggable panel with a scroll bar, filled from a pet card prefab.
 	static PetList PlacePetList(string name, PetUnitType type, GameObject parent)
 	{
-		UIDraggablePanel panel = Add<UIDraggablePanel>(parent, name + "Panel");
-		panel.verticalScrollBar = Add<UIScrollBar>(panel.gameObject, "Scroll Bar");
+		UIDraggablePanel panel = GameWorld.Ui<UIDraggablePanel>(name + "Panel", parent);
+		panel.verticalScrollBar = GameWorld.Ui<UIScrollBar>("Scroll Bar", panel.gameObject);
 		GameObject unit = new GameObject("PetUnit");
 		unit.SetActive(false);
 		foreach (string label in new[] { "Label_PartnerName", "Label_LVNum", "Label_Cost", "Label_Star", "Label_State" })
 		{
-			Add<UILabel>(unit, label);
+			GameWorld.Ui<UILabel>(label, unit);
 		}
 		foreach (string sprite in new[] { "Sprite_Job", "Sprite Quality", "Sprite_Star" })
 		{
-			Add<UISprite>(unit, sprite);
+			GameWorld.Ui<UISprite>(sprite, unit);
 		}
-		Add<UISlicedSprite>(unit, "SlicedSprite_Common_Main_Menubg02").gameObject.AddComponent<PetIconPress>();
+		GameWorld.Ui<UISlicedSprite>("SlicedSprite_Common_Main_Menubg02", unit).gameObject.AddComponent<PetIconPress>();
 		new GameObject("Equip_Unit0").transform.parent = unit.transform;
 		new GameObject("Equip_Unit1").transform.parent = unit.transform;
 		unit.AddComponent<PetUnit>();
@@ -400,16 +390,16 @@ public class PetTests
 		page.SetActive(false);
 		EvolutionPage evolution = page.AddComponent<EvolutionPage>();
 		evolution.ShowPage = new GameObject("EvolutionShow");
-		Add<UILabel>(page, "Label_MoneyCost");
+		GameWorld.Ui<UILabel>("Label_MoneyCost", page);
 		for (int i = 0; i < Const.MaxEvolutionNum; i++)
 		{
 			GameObject slot = new GameObject("EvolutionSlot" + i);
 			slot.transform.parent = page.transform;
-			Add<UISprite>(slot, "ItemQuality");
-			Add<UISlicedSprite>(slot, "Icon_Evolution" + i).gameObject.AddComponent<ItemIconUnit>();
-			Add<UILabel>(page, "Label_Evolution_Num" + i);
+			GameWorld.Ui<UISprite>("ItemQuality", slot);
+			GameWorld.Ui<UISlicedSprite>("Icon_Evolution" + i, slot).gameObject.AddComponent<ItemIconUnit>();
+			GameWorld.Ui<UILabel>("Label_Evolution_Num" + i, page);
 		}
-		Add<Button_StartEvolution>(page, "Button_StartCvolution");
+		GameWorld.Ui<Button_StartEvolution>("Button_StartCvolution", page);
 		page.SetActive(true);
 		return page;
 	}
@@ -422,14 +412,14 @@ public class PetTests
 		foreach (string name in new[] { "Name", "LV", "ToLV", "ToLVMax", "HP", "ToHP", "ExtendHP", "Heal", "ToHeal", "ExtendHeal",
 			"Damage", "ToDamage", "ExtendDamage", "Defense", "ToDefense", "ExtendDefense", "Exp" })
 		{
-			Add<UILabel>(page, "Label_Composite_" + name);
+			GameWorld.Ui<UILabel>("Label_Composite_" + name, page);
 		}
-		Add<UILabel>(page, "Label_MoneyCost");
-		Add<UIFilledSprite>(page, "Sprite_Composite_Exp");
-		Add<UIFilledSprite>(page, "Sprite_Composite_AddExp");
-		Add<UISlicedSprite>(page, "Label_Composite_Icon");
-		Add<UISprite>(page, "Sprite_Composite_Quality");
-		Add<UISprite>(page, "Sprite_Composite_Job");
+		GameWorld.Ui<UILabel>("Label_MoneyCost", page);
+		GameWorld.Ui<UIFilledSprite>("Sprite_Composite_Exp", page);
+		GameWorld.Ui<UIFilledSprite>("Sprite_Composite_AddExp", page);
+		GameWorld.Ui<UISlicedSprite>("Label_Composite_Icon", page);
+		GameWorld.Ui<UISprite>("Sprite_Composite_Quality", page);
+		GameWorld.Ui<UISprite>("Sprite_Composite_Job", page);
 		for (int i = 0; i < Const.Max_Star_Num; i++)
 		{
 			new GameObject("Sprite_Composite_Star" + i).transform.parent = page.transform;
@@ -440,14 +430,14 @@ public class PetTests
 		}
 		GameObject icon = ItemIcon(null, "ItemIconUnit");
 		icon.SetActive(false);
-		Add<UISprite>(icon, "ItemStar");
-		Add<UILabel>(icon, "Lable_LV");
+		GameWorld.Ui<UISprite>("ItemStar", icon);
+		GameWorld.Ui<UILabel>("Lable_LV", icon);
 		new GameObject("Lable_Extra").transform.parent = icon.transform;
-		ItemList list = Add<ItemList>(page, "CompositeGrid");
+		ItemList list = GameWorld.Ui<ItemList>("CompositeGrid", page);
 		list.gameObject.AddComponent<UIGrid>();
 		list.Type = ItemType.Item;
 		list.ItemIcon = icon;
-		Add<Button_StartComposite>(page, "Button_Start_Composite").MainPage = page;
+		GameWorld.Ui<Button_StartComposite>("Button_Start_Composite", page).MainPage = page;
 		page.SetActive(true);
 		return page;
 	}
@@ -460,8 +450,8 @@ public class PetTests
 		{
 			slot.transform.parent = parent.transform;
 		}
-		Add<UISprite>(slot, "ItemQuality");
-		Add<UISlicedSprite>(slot, "ItemIcon").gameObject.AddComponent<ItemIconUnit>();
+		GameWorld.Ui<UISprite>("ItemQuality", slot);
+		GameWorld.Ui<UISlicedSprite>("ItemIcon", slot).gameObject.AddComponent<ItemIconUnit>();
 		return slot;
 	}
 
