@@ -1,6 +1,7 @@
 // The start: runs the server stand-in, points the game at it, places the first scene and runs frames up to the title screen.
 using System;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 
@@ -26,7 +27,9 @@ public static class Program
 			Console.WriteLine("game service:   " + WebServices.Instance.mGameService.Url);
 			Console.WriteLine("tables loaded:  " + StaticTableMgr.getIsDataDone());
 			Console.WriteLine("role checked:   " + NetworkConst.Instance.bHasCheckedCreateRole + " (role exists: " + NetworkConst.Instance.bIsCreatedRole + ")");
-			Console.WriteLine("destination:    " + (NetworkConst.Instance.bIsCreatedRole ? "sc001" : "CreateRole"));
+			FristPage title = (FristPage)UnityEngine.Object.FindObjectOfType(typeof(FristPage));
+			object destination = title == null ? null : typeof(FristPage).GetField("ScName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(title);
+			Console.WriteLine("destination:    " + destination);
 			Console.WriteLine("title ready:    " + ready);
 			return ready ? 0 : 1;
 		}

@@ -69,8 +69,7 @@ public class BuyMgr : Singleton<BuyMgr>
         }
         else if (ReceiveMsg == "GemResetPetElement")
         {
-            // Only this tag reads BuyData; index 2 must hold the pet ID and index 3 the pet level,
-            // both in string form.
+            // Index 2 of BuyData must hold the pet ID and index 3 the pet level, both in string form.
             int PetID = System.Convert.ToInt32(BuyData[2].ToString());
             int PetLevel = System.Convert.ToInt32(BuyData[3].ToString());
             Singleton<PataponNetwork>.instance().Net_Pet_Reset_Skill(PetID, PetLevel);

@@ -1372,8 +1372,7 @@ public class EntityManager : MonoBehaviour
 
     void _setAllEntityIsAction(bool IsAction, bool Player, bool NPC, bool keepMove, bool Isdisplayemotion)
     {
-        // keepMove leaves the players' animators running while the rest pauses; Isdisplayemotion lets them cheer.
-        if (Player && Isdisplayemotion) _playAction("GoodTempo");
+        // keepMove leaves the players' animators running while the rest pauses.
         if (IsAction == false)
         {
             if (Player)

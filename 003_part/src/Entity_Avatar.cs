@@ -17,7 +17,8 @@ public enum PlayerTempoState{
 	Busy,
 	Normal,
 	OnMoving,
-	BasicAttack = Normal, Fever = Rampage,
+	BasicAttack = Normal,
+	Fever = Rampage,
 }
 
 

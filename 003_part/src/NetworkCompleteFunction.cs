@@ -101,7 +101,7 @@ public class NetworkCompleteFunction : MonoBehaviour
 			Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Network_Retry_Three_Time, methodName);
 		}
 
-		bool bServerCode = errorCode != (int)NetErrorCode.APBE_Exception_Retry_TimeOut && (errorCode > -1001 || errorCode < -1005);
+		bool bServerCode = errorCode != (int)NetErrorCode.APBE_Exception_Retry_TimeOut && (errorCode > (int)NetErrorCode.APBE_Exception_Server_Unknown || errorCode < (int)NetErrorCode.APBE_Exception_No_Network);
 		if (methodName == "Login")
 		{
 			if (errorCode == (int)NetErrorCode.APBE_Exception_No_Network)

@@ -16,7 +16,12 @@ public enum NewTipType
 	DonateTemple = 9,				// 捐贈廟宇
 	Temple = 10,					// 神廟
 	DonateAmount = 11,				// 達成指定捐贈數額
-	PetList, EqBackPack, ProbBackPack, Friend, FriendReq, GiftList,
+	PetList,
+	EqBackPack,
+	ProbBackPack,
+	Friend,
+	FriendReq,
+	GiftList,
 }
 
 /// <summary>

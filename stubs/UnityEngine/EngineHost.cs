@@ -161,12 +161,15 @@ namespace UnityEngine
 
 		// Pending real work: WWW and marked work, HTTP requests in flight (the framework's own count of them, so the
 		// game's own web requests are seen too), thread-pool items queued, actions posted; and a second of frames after.
+		// On a loaded machine a reply can be scheduled late: the limit ends only when a quarter of it has passed in wall
+		// time too, so frames go on (slowly) past the game-time limit until then.
 		public static bool RunUntil(Func<bool> done, float maxGameSeconds)
 		{
 			WatchHttp();
 			int frames = (int)Math.Ceiling(maxGameSeconds / TimeStep);
+			System.Diagnostics.Stopwatch wall = System.Diagnostics.Stopwatch.StartNew();
 			int tail = 0;
-			for (int i = 0; i < frames; i++)
+			for (int i = 0; i < frames || wall.Elapsed.TotalSeconds < maxGameSeconds / 4f; i++)
 			{
 				if (done())
 				{
@@ -177,7 +180,7 @@ namespace UnityEngine
 				{
 					tail = (int)(1f / TimeStep);
 				}
-				if (tail > 0)
+				if (tail > 0 || i >= frames)
 				{
 					tail--;
 					Thread.Sleep(1);

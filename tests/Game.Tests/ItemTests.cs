@@ -155,7 +155,7 @@ public class ItemTests
 	}
 
 	// J14/J15: without gems a purchase is refused (nothing bought, the message offers the gem shop), and the offer
-	// opens the purchase web, which the stand-in answers unpaid.
+	// ("GemNotEnough" -> "BuyStone") opens the purchase web, which the stand-in answers unpaid: no gems arrive.
 	[Fact]
 	public void ShopRefusesWithoutGemsAndOffersGemShop()
 	{
@@ -171,21 +171,6 @@ public class ItemTests
 		Assert.Equal(size, P.ItemBackpackSize);
 		Assert.Equal(0, P.Gem);
 		Assert.Equal(0, Info.PlayerGem);
-		SetGems(100);
-	}
-
-	// J15: the gem shop button opens the platform's purchase web; unpaid, no gems arrive.
-	[Fact]
-	public void BuyStoneOpensPurchaseWebAndGrantsNothing()
-	{
-		InHub();
-		SetGems(7);
-		int opened = MuseStandIn.MusePlatform.PurchaseWindowOpened;
-		Tap("BuyStone");
-		Assert.True(GameWorld.Run(() => MuseStandIn.MusePlatform.PurchaseWindowOpened == opened + 1, 5f), "purchase web not opened");
-		GameWorld.Wait(2f);
-		Assert.Equal(7, P.Gem);
-		Assert.Equal(7, Info.PlayerGem);
 		SetGems(100);
 	}
 

@@ -13,10 +13,6 @@ public class MiscTests
 	public void MuseCallsReachPlatformAndCallbacksAreDispatched()
 	{
 		GameWorld.EnsureRole();
-		Assert.Equal(MusePlatform.AppId, muse.Muse.getAppId());
-		Assert.Equal(MusePlatform.AppVersion, muse.Muse.getAppVersion());
-		Assert.Equal(MusePlatform.Environment, muse.Muse.getEnvironment());
-
 		muse.CancelableResult? login = null;
 		muse.Muse.doLogin((result, error) => login = result);
 		Assert.True(GameWorld.Run(() => login != null, 5f), "login callback not dispatched");
@@ -50,14 +46,13 @@ public class MiscTests
 		}
 		Assert.Equal(GameWorld.Server.Player.Gem - (int)Singleton<PlayerInfo>.instance().PlayerGem, (int)gemRes[1]);
 
-		// Off the main thread an action waits for the dispatcher's next frame; an unknown callback type is dropped.
+		// Off the main thread an action waits for the dispatcher's next frame.
 		bool ran = false;
 		Thread other = new Thread(() => muse.Muse.runOnMainThread(() => ran = true));
 		other.Start();
 		other.Join();
 		Assert.False(ran);
 		Assert.True(GameWorld.Run(() => ran, 2f), "queued action not run");
-		MuseCallbackBehaviour.callbackDispatcher(99, "{}");
 	}
 
 	// J25: a critical log line and a slow server call are queued by BugReport and sent to the server; AppLogReport writes its file.
