@@ -147,13 +147,6 @@ public class EquipTests
 			evo.gameObject.SetActive(false);
 		}
 	}
-	// Server and client gem counts set to the same value (the game's own gem sync).
-	static void Gems(int gems)
-	{
-		P.Gem = gems;
-		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Send_Server_Info, Const.Net_SynGemNumber);
-		Assert.True(GameWorld.Run(() => Info.PlayerGem == gems && GameWorld.LoginQueueEmpty(), 10f), "gems not synced");
-	}
 
 	static string Addition(ulong uid)
 	{
@@ -193,7 +186,7 @@ public class EquipTests
 			Assert.True(GameWorld.Run(() => shown.Contains(failure), 5f), "low quality not refused");
 			Assert.Equal(string.Empty, choice.UITextData.text);
 
-			Gems(cost - 1);
+			GameWorld.SetGems(cost - 1);
 			desc.SendMessage("SetItemUID", new object[] { piece, true });
 			desc.SendMessage("ResetAddition");
 			string ask = string.Format(StringMap.instance().Get("Shop_ChkEquip_Reset_Sub"), cost);
@@ -206,7 +199,7 @@ public class EquipTests
 			Assert.Equal(cost - 1, Info.PlayerGem);
 			Assert.Equal(string.Empty, P.FindItem(piece).Addition);
 
-			Gems(cost + 5);
+			GameWorld.SetGems(cost + 5);
 			choice.UITextData.text = string.Empty;
 			desc.SendMessage("ResetAddition");
 			Assert.True(GameWorld.Run(() => choice.UITextData.text == ask, 5f), "choice not shown again");

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GameServer;
 using UnityEngine;
@@ -249,6 +250,34 @@ public static class GameWorld
 		Assert.True(Run(() => LoginQueueEmpty() && (bool)Field(PetTeam, "TeamSetDone") && Singleton<PlayerInfo>.instance().PlayerName == Server.Player.Name, 60f),
 			"hub profile not loaded");
 		hub = main;
+	}
+
+	// Setup: the server's gems, read into the client by the game's own gem sync.
+	public static void SetGems(int gems)
+	{
+		Server.Player.Gem = gems;
+		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Send_Server_Info, Const.Net_SynGemNumber);
+		Assert.True(Run(() => Singleton<PlayerInfo>.instance().PlayerGem == gems && LoginQueueEmpty(), 10f), "gems not synced");
+	}
+
+	// Setup: a pet the server grants the account (the jobs under test do not create pets), loaded by the game's own
+	// pet list request together with the team in use.
+	public static int GivePet(int petId, int lv = 1)
+	{
+		EnterHub();
+		PlayerState p = Server.Player;
+		PetRec pet = new PetRec();
+		pet.DBID = p.NextDBID++;
+		pet.PetID = petId;
+		pet.LV = lv;
+		pet.Skill = new[] { 1, 2, 3, 4 };
+		p.Pets[pet.DBID] = pet;
+		Singleton<PataponNetwork>.instance().Net_GetAllPetInfo();
+		int used = p.UsedTeam;
+		Assert.True(Run(() => ((System.Collections.IDictionary)Field(PetTeam, "PetDict")).Contains(pet.DBID) && LoginQueueEmpty()
+			&& ((List<int>)Field(((System.Collections.IList)Field(PetTeam, "TeamList"))[used], "PetIndexList")).SequenceEqual(p.Teams[used].Pets), 10f),
+			"pet not loaded");
+		return pet.DBID;
 	}
 
 	// The LoginProtocolMgr queue holds no protocol (private list, read for waiting only).

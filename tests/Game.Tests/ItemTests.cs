@@ -70,14 +70,6 @@ public class ItemTests
 		UnityEngine.Object.Destroy(go);
 	}
 
-	// The server's gems, read into the client by the game's own gem sync.
-	static void SetGems(int gems)
-	{
-		P.Gem = gems;
-		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Send_Server_Info, Const.Net_SynGemNumber);
-		Assert.True(GameWorld.Run(() => Info.PlayerGem == gems && GameWorld.LoginQueueEmpty(), 10f), "gems not synced");
-	}
-
 	static void SetEnergy(int energy)
 	{
 		P.Energy = energy;
@@ -125,7 +117,7 @@ public class ItemTests
 	public void ShopBuysBackpackSpaceEnergyAndMoney()
 	{
 		InHub();
-		SetGems(100);
+		GameWorld.SetGems(100);
 		int size = Info.ItemBackpackSize;
 		int serverSize = P.ItemBackpackSize;
 		Tap("BuyItemBackpack");
@@ -160,7 +152,7 @@ public class ItemTests
 	public void ShopRefusesWithoutGemsAndOffersGemShop()
 	{
 		InHub();
-		SetGems(0);
+		GameWorld.SetGems(0);
 		int size = P.ItemBackpackSize;
 		int opened = MuseStandIn.MusePlatform.PurchaseWindowOpened;
 		Tap("BuyItemBackpack");
@@ -171,7 +163,7 @@ public class ItemTests
 		Assert.Equal(size, P.ItemBackpackSize);
 		Assert.Equal(0, P.Gem);
 		Assert.Equal(0, Info.PlayerGem);
-		SetGems(100);
+		GameWorld.SetGems(100);
 	}
 
 	// The gacha machine as the shop holds it: GemRotateInit, a FunctionUpWard child, the UseHappyRotate button below.
@@ -194,7 +186,7 @@ public class ItemTests
 	public void GachaDrawsAddPetAndEquipment()
 	{
 		InHub();
-		SetGems(100);
+		GameWorld.SetGems(100);
 		int pets = P.Pets.Count;
 		UseHappyRotate pet = Machine("Pet");
 		pet.SendMessage("OnClick");
@@ -217,7 +209,7 @@ public class ItemTests
 	public void GachaUsesTicketFirstAndRefusesWithoutGems()
 	{
 		InHub();
-		SetGems(0);
+		GameWorld.SetGems(0);
 		Give(100101);
 		int tickets = Count(100101);
 		int pets = P.Pets.Count;
@@ -238,7 +230,7 @@ public class ItemTests
 		Assert.Equal(pets + 1, P.Pets.Count);
 		Assert.Equal(0, P.Gem);
 		button.transform.parent.parent.gameObject.SetActive(false);
-		SetGems(100);
+		GameWorld.SetGems(100);
 	}
 
 	// The exchange screen's list (ItemChangeTargetList) with the parts it reads: offer units, material list, button.
@@ -454,20 +446,6 @@ public class ItemTests
 		backpack.gameObject.SetActive(false);
 	}
 
-	// A pet the server grants the account, then the game's own pet list request.
-	static int GivePet(int petId)
-	{
-		PetRec pet = new PetRec();
-		pet.DBID = P.NextDBID++;
-		pet.PetID = petId;
-		pet.Skill = new int[] { 1, 2, 3, 4 };
-		P.Pets[pet.DBID] = pet;
-		Singleton<LoginProtocolMgr>.instance().PushProtocal(Const.Login_Net_GetAllPetInfo);
-		Assert.True(GameWorld.Run(() => ((System.Collections.IDictionary)GameWorld.Field(GameWorld.PetTeam, "PetDict")).Contains(pet.DBID)
-			&& GameWorld.LoginQueueEmpty(), 10f), "pet list not read");
-		return pet.DBID;
-	}
-
 	// The strengthening screen (EqStrength) with the objects it finds by name.
 	static EqStrength StrengthScreen()
 	{
@@ -506,7 +484,7 @@ public class ItemTests
 	public void EquipmentIsWornAndStrengthened()
 	{
 		InHub();
-		int warrior = GivePet(501);
+		int warrior = GameWorld.GivePet(501);
 		ulong sword = Give(200001)[0];
 		int swordDb = (int)(sword >> 31);
 		Button_EquipChange change = GameWorld.Ui<Button_EquipChange>("Button_EquipChange");

@@ -85,7 +85,7 @@ public class PetTests
 	[Fact]
 	public void SavedTeamMemberAndLeaderAreStoredOnServer()
 	{
-		int uid = GivePet(501, 1);
+		int uid = GameWorld.GivePet(501, 1);
 		PlayerState p = GameWorld.Server.Player;
 		int team = Singleton<PlayerInfo>.instance().TeamID;
 		Assert.True(TeamPets(team).Contains(0), "team already full");
@@ -119,7 +119,7 @@ public class PetTests
 	[Fact]
 	public void SellPageSellsPickedPetButNotTeamMember()
 	{
-		int uid = GivePet(503, 1);
+		int uid = GameWorld.GivePet(503, 1);
 		PlayerState p = GameWorld.Server.Player;
 		int member = TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
 		GameObject page = new GameObject("UI_PartnerSell");
@@ -152,7 +152,7 @@ public class PetTests
 	[Fact]
 	public void EvolutionNeedsMaterialsThenTurnsPetIntoEvolutionId()
 	{
-		int uid = GivePet(501, 10);
+		int uid = GameWorld.GivePet(501, 10);
 		PlayerState p = GameWorld.Server.Player;
 		SetItems(100011, 100012);
 		EnsureMoney(3000);
@@ -183,7 +183,7 @@ public class PetTests
 	[Fact]
 	public void CompositeFeedsChosenMaterialsToRaisePetLevel()
 	{
-		int uid = GivePet(501, 1);
+		int uid = GameWorld.GivePet(501, 1);
 		PlayerState p = GameWorld.Server.Player;
 		SetItems(100002, 100002);
 		EnsureMoney(1000);
@@ -237,24 +237,6 @@ public class PetTests
 	static List<int> TeamPets(int team)
 	{
 		return (List<int>)GameWorld.Field(TeamOf(team), "PetIndexList");
-	}
-
-	// Setup: a pet on the server's account (the jobs under test do not create pets), loaded by the game's pet list request.
-	static int GivePet(int petId, int lv)
-	{
-		GameWorld.EnterHub();
-		PlayerState p = GameWorld.Server.Player;
-		PetRec pet = new PetRec();
-		pet.DBID = p.NextDBID++;
-		pet.PetID = petId;
-		pet.LV = lv;
-		pet.Skill = new[] { 1, 2, 3, 4 };
-		p.Pets[pet.DBID] = pet;
-		Singleton<PataponNetwork>.instance().Net_GetAllPetInfo();
-		int used = p.UsedTeam;
-		Assert.True(GameWorld.Run(() => PetDict().ContainsKey(pet.DBID) && GameWorld.LoginQueueEmpty()
-			&& TeamPets(used).SequenceEqual(p.Teams[used].Pets), 10f), "pet not loaded");
-		return pet.DBID;
 	}
 
 	// Setup: exactly these materials of their kinds on the server, loaded by the game's backpack request and counted.
