@@ -21,6 +21,7 @@ namespace GameServer
 		// ErrorCode values this server puts in its error body (status 500).
 		public const int ErrorBadSession = 2001;
 		public const int ErrorBadRequest = 2003;
+		public const int ErrorNoMethod = 2004;
 
 		public string BaseUrl;
 		public string LoginUrl;
@@ -31,6 +32,18 @@ namespace GameServer
 		public PlayerState Player
 		{
 			get { return handlers.Player; }
+		}
+
+		// The login codes CBToGetNewLC handed out and no login has used yet.
+		public List<string> LoginCodes
+		{
+			get { return handlers.LoginCodes; }
+		}
+
+		// What the server announces to every player.
+		public NewsState News
+		{
+			get { return handlers.News; }
 		}
 
 		// Held while a game-service call runs; a host reading Player while calls are in flight takes it too.
@@ -158,32 +171,31 @@ namespace GameServer
 		private string Login(Req req)
 		{
 			// A refused code is answered, as the game's WebServices.Login expects, by a reply without ';'.
-			if (req.S("LCCode") != LoginCode)
-			{
-				return "Login refused";
-			}
 			string sessionKey;
-			string otp;
 			lock (gate)
 			{
+				if (req.S("LCCode") != LoginCode && !handlers.UseLoginCode(req.S("LCCode")))
+				{
+					return "Login refused";
+				}
 				sessionKey = handlers.NewSession();
-				otp = handlers.Otp;
+				return sessionKey + ";" + GameServiceUrl + ";" + handlers.Otp(sessionKey) + ";" + DownloadUrl + ";0";
 			}
-			return sessionKey + ";" + GameServiceUrl + ";" + otp + ";" + DownloadUrl + ";0";
 		}
 
 		private string Call(string methodName, Req req)
 		{
 			lock (gate)
 			{
-				if (req.Has("sessionKey") && !handlers.IsSession(req.S("sessionKey")))
+				// A new OTP is asked for with the session key alone (the old OTP may be the one refused).
+				if (req.Has("sessionKey") && !handlers.IsSession(req.S("sessionKey"), methodName == "CBToGetNewOTP" ? null : req.S("OTP")))
 				{
-					throw new ServerError(ErrorBadSession, "Session key is not valid");
+					throw new ServerError(ErrorBadSession, "Session key or OTP is not valid");
 				}
 				MethodInfo m;
 				if (!methods.TryGetValue(methodName, out m))
 				{
-					return "{\"Result\":0}";
+					throw new ServerError(ErrorNoMethod, "No such method: " + methodName);
 				}
 				object reply;
 				try

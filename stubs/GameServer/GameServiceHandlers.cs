@@ -51,8 +51,15 @@ namespace GameServer
 			get { return p; }
 		}
 		private readonly Random rnd = new Random();
-		private readonly List<string> sessions = new List<string>();
-		public string Otp = "OTP-1";
+		// Session key -> its current OTP; login codes handed out by CBToGetNewLC, each good for one login.
+		private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
+		private readonly HashSet<string> loginCodes = new HashSet<string>();
+		private readonly NewsState news = new NewsState();
+
+		public NewsState News
+		{
+			get { return news; }
+		}
 
 		// Plain JSON text: quotes as \" and letters as they are (the client's JSON reader takes both forms).
 		public static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -65,13 +72,25 @@ namespace GameServer
 		public string NewSession()
 		{
 			string key = Guid.NewGuid().ToString("N");
-			sessions.Add(key);
+			sessions[key] = "OTP-" + rnd.Next(100000, 999999);
 			return key;
 		}
 
-		public bool IsSession(string key)
+		public string Otp(string key)
 		{
-			return sessions.Contains(key);
+			return sessions[key];
+		}
+
+		// The session is known and, unless otp is null, its current OTP is otp.
+		public bool IsSession(string key, string otp)
+		{
+			string current;
+			return sessions.TryGetValue(key, out current) && (otp == null || otp == current);
+		}
+
+		public bool UseLoginCode(string code)
+		{
+			return loginCodes.Remove(code);
 		}
 
 		#region helpers
@@ -105,7 +124,12 @@ namespace GameServer
 
 		private static string Now()
 		{
-			return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			return Time(DateTime.Now);
+		}
+
+		private static string Time(DateTime t)
+		{
+			return t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
 		private int Cfg(string key, int def)
@@ -279,14 +303,23 @@ namespace GameServer
 
 		public object CBToGetNewOTP(Req r)
 		{
-			Otp = "OTP-" + rnd.Next(100000, 999999);
-			return Otp;
+			string otp = "OTP-" + rnd.Next(100000, 999999);
+			sessions[r.S("sessionKey")] = otp;
+			return otp;
 		}
 
-		// A new login code for the Muse session-key updater.
+		// A new login code for the Muse session-key updater, made from the session and good for one login.
 		public object CBToGetNewLC(Req r)
 		{
-			return GameServerHost.LoginCode;
+			string code = "LC-" + r.S("sessionKey").Substring(0, 8) + "-" + rnd.Next(100000, 999999);
+			loginCodes.Add(code);
+			return code;
+		}
+
+		// The codes CBToGetNewLC handed out and no login has used yet, for the hosts to read back.
+		public List<string> LoginCodes
+		{
+			get { return loginCodes.ToList(); }
 		}
 
 		public object Net_GetAccountID(Req r)
@@ -339,17 +372,12 @@ namespace GameServer
 				"PetSkill0", pet.Skill[0], "PetSkill1", pet.Skill[1], "PetSkill2", pet.Skill[2], "PetSkill3", pet.Skill[3]);
 		}
 
-		// What a new account finds: two mails, one reached achievement, three other players (one asking to be a friend).
+		// What a new account finds: two mails, three other players (one asking to be a friend).
 		private void SeedWorld(int firstPetId)
 		{
 			// MailType numbers follow eClientGiftType { Unknown, FriendValue, Item, GameMoney, Gem, Energy, GameTowerGift }.
 			p.Mails.Add(new MailRec { MailID = p.NextMailID++, Title = "Welcome", Type = 3, Value = "1000" });
 			p.Mails.Add(new MailRec { MailID = p.NextMailID++, Title = "Gift", Type = 6, Value = "199993;10" });
-			List<int> goals = data.Keys("Attainment");
-			if (goals.Count > 0)
-			{
-				p.Achievements[goals[0]] = false;
-			}
 			List<int> pets = PetIDs();
 			string[] names = { "Aki", "Bo", "Chen" };
 			for (int i = 0; i < names.Length; i++)
@@ -425,34 +453,93 @@ namespace GameServer
 			return Ok("PKPoint", p.PKPoint, "LastRecoverTime", p.PKRecoverTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
 		}
 
+		// The gifts the GameTower platform holds for the player go to the mailbox (the client reloads it on "UpdateGift").
 		public object Player_GetGameTowerGift(Req r)
 		{
+			foreach (MailRec m in p.GameTowerGifts)
+			{
+				m.MailID = p.NextMailID++;
+				p.Mails.Add(m);
+			}
+			if (p.GameTowerGifts.Count > 0 && !p.DirtyActions.Contains("UpdateGift"))
+			{
+				p.DirtyActions.Add("UpdateGift");
+			}
+			p.GameTowerGifts.Clear();
 			return Ok();
 		}
 
-		// Every reached achievement is listed with Get "" until it is claimed.
+		// The start of an Attainment row's ClearDate cycle: 0 ever, 1 today, 2 the last two weeks.
+		private static DateTime CycleStart(int clearDate)
+		{
+			return clearDate == 1 ? DateTime.Today : clearDate == 2 ? DateTime.Today.AddDays(-13) : DateTime.MinValue;
+		}
+
+		// The row's Action counted over its cycle, held against Value by Compare.
+		private bool Reached(int id)
+		{
+			DateTime from = CycleStart(data.FieldInt("Attainment", id, "ClearDate", 0));
+			int n = 0;
+			switch (data.Field("Attainment", id, "Action"))
+			{
+				case "PlayerLevel":
+					n = p.Level;
+					break;
+				case "FinishStage":
+					n = p.StageFinishes.Count(t => t >= from);
+					break;
+				case "Total_Win":
+					n = p.PKResults.Count(x => x.Time >= from && x.Win);
+					break;
+				case "Total_Figth":
+					n = p.PKResults.Count(x => x.Time >= from);
+					break;
+			}
+			int v = data.FieldInt("Attainment", id, "Value", 0);
+			switch (data.Field("Attainment", id, "Compare"))
+			{
+				case ">":
+					return n > v;
+				case "<":
+					return n < v;
+				case "<=":
+					return n <= v;
+				case "=":
+				case "==":
+					return n == v;
+				default:
+					return n >= v;
+			}
+		}
+
+		private bool Paid(int id)
+		{
+			DateTime t;
+			return p.AchievementPaid.TryGetValue(id, out t) && t >= CycleStart(data.FieldInt("Attainment", id, "ClearDate", 0));
+		}
+
+		// The reached rows, by ClearDate in AwardList, D_AwardList and TW_AwardList; Get is "" until the award is paid.
 		public object Player_GetAchievement(Req r)
 		{
-			List<object> list = new List<object>();
-			foreach (KeyValuePair<int, bool> a in p.Achievements)
+			List<object>[] lists = { new List<object>(), new List<object>(), new List<object>() };
+			foreach (int id in data.Keys("Attainment").Where(Reached))
 			{
-				list.Add(D("ID", a.Key, "Award", data.FieldInt("Attainment", a.Key, "Award", 199992),
-					"Number", data.FieldInt("Attainment", a.Key, "Number", 100), "Get", a.Value ? "1" : string.Empty));
+				lists[Math.Clamp(data.FieldInt("Attainment", id, "ClearDate", 0), 0, 2)].Add(D("ID", id, "Award", data.FieldInt("Attainment", id, "Award", 0),
+					"Number", data.FieldInt("Attainment", id, "Number", 0), "Get", Paid(id) ? Time(p.AchievementPaid[id]) : string.Empty));
 			}
-			return Ok("AwardList", list, "D_AwardList", new List<object>(), "TW_AwardList", new List<object>());
+			return Ok("AwardList", lists[0], "D_AwardList", lists[1], "TW_AwardList", lists[2]);
 		}
 
 		public object Player_GetAchievementGift(Req r)
 		{
 			int id = r.I("iAchievementID");
-			bool got;
-			if (!p.Achievements.TryGetValue(id, out got) || got)
+			if (!data.Table("Attainment").ContainsKey(id) || !Reached(id) || Paid(id))
 			{
 				return Fail(-1, "Achievement gift is not available");
 			}
-			p.Achievements[id] = true;
+			p.AchievementPaid[id] = DateTime.Now;
 			Actions a = new Actions();
-			Reward(a, data.FieldInt("Attainment", id, "Award", 199992), data.FieldInt("Attainment", id, "Number", 100));
+			Reward(a, data.FieldInt("Attainment", id, "Award", 0), data.FieldInt("Attainment", id, "Number", 0));
 			return a.Into(Ok());
 		}
 
@@ -482,12 +569,26 @@ namespace GameServer
 			return Ok();
 		}
 
-		// One GM message of type 2 (eBulletinType.Arena); GMMessage is JSON text {"<type>":["<text>"]}.
-		public const string GMMessageText = "Arena season opens today";
+		public object GM_ReportAnalyzeLog(Req r)
+		{
+			p.AnalyzeLogs.Add(r.S("strCriticalLog_"));
+			return Ok();
+		}
 
+		// GMMessage is JSON text {"<type>":["<text>",...]} of the server's GM messages.
 		public object GM_GetGMMessage(Req r)
 		{
-			return Ok("GMMessage", Js(D("2", new List<string> { GMMessageText })));
+			Dictionary<string, List<string>> byType = new Dictionary<string, List<string>>();
+			foreach (GMMessageRec m in news.GMMessages)
+			{
+				string key = m.Type.ToString();
+				if (!byType.ContainsKey(key))
+				{
+					byType[key] = new List<string>();
+				}
+				byType[key].Add(m.Text);
+			}
+			return Ok("GMMessage", Js(byType));
 		}
 
 		public object GM_GetAllGMMessage(Req r)
@@ -495,27 +596,38 @@ namespace GameServer
 			return GM_GetGMMessage(r);
 		}
 
-		// One broadcast, ID 1, for a client that holds none yet (MaxSerial is its highest ID).
-		public const string BroadcastText = "Welcome to the game";
-
+		// IDList is JSON text of the IDs above MaxSerial, the client's highest.
 		public object BoardCast_GetMsgID(Req r)
 		{
-			return Ok("IDList", r.I("MaxSerial") < 1 ? "[1]" : "[]");
+			return Ok("IDList", Js(news.Broadcasts.Keys.Where(id => id > r.I("MaxSerial")).ToList()));
 		}
 
 		public object BoardCast_GetGMMsgID(Req r)
 		{
-			return Ok("IDList", "[]");
+			return Ok("IDList", Js(news.GMBroadcasts.Keys.Where(id => id > r.I("MaxSerial")).ToList()));
 		}
 
+		// Info is JSON text {"<ID>":"<text>"} of the asked IDs the server holds.
 		public object BoardCast_GetMsgListByIDList(Req r)
 		{
-			return Ok("Info", Req.UList(r.J("jsonID")).Contains(1UL) ? Js(D("1", BroadcastText)) : "{}");
+			Dictionary<string, object> info = new Dictionary<string, object>();
+			foreach (int id in Req.UList(r.J("jsonID")).Select(u => (int)u).Where(news.Broadcasts.ContainsKey))
+			{
+				info[id.ToString()] = news.Broadcasts[id];
+			}
+			return Ok("Info", Js(info));
 		}
 
+		// Info is JSON text {"<ID>":{Msg,LoopTime,StartTime,EndTime}}.
 		public object BoardCast_GetGMMsgListByIDList(Req r)
 		{
-			return Ok("Info", "{}");
+			Dictionary<string, object> info = new Dictionary<string, object>();
+			foreach (int id in Req.UList(r.J("jsonID")).Select(u => (int)u).Where(news.GMBroadcasts.ContainsKey))
+			{
+				GMBroadcastRec b = news.GMBroadcasts[id];
+				info[id.ToString()] = D("Msg", b.Msg, "LoopTime", b.LoopTime, "StartTime", Time(b.StartTime), "EndTime", Time(b.EndTime));
+			}
+			return Ok("Info", Js(info));
 		}
 
 		#endregion

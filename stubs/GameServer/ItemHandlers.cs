@@ -73,10 +73,21 @@ namespace GameServer
 			return Ok();
 		}
 
+		// Pays the items' Item_Value / Equip_Value (the sum the client shows); the client reads its money back on "PlayerAttr".
 		public object Shop_SellMultiItem(Req r)
 		{
 			List<ulong> uids = Req.UList(r.J("strDictionary")?["ItemList"]);
-			return TakeItems(uids) ? Ok() : Fail(-1, "No such item");
+			int price = uids.Select(p.FindItem).Where(i => i != null).Sum(i => data.FieldInt(i.IsEquip ? "Equip" : "Item", i.ItemID, i.IsEquip ? "Equip_Value" : "Item_Value", 0));
+			if (!TakeItems(uids))
+			{
+				return Fail(-1, "No such item");
+			}
+			p.Money += price;
+			if (!p.DirtyActions.Contains("PlayerAttr"))
+			{
+				p.DirtyActions.Add("PlayerAttr");
+			}
+			return Ok();
 		}
 
 		// Breaks equipment down into one MillStoneItemID item each.

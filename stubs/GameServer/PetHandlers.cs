@@ -237,6 +237,8 @@ namespace GameServer
 			return Ok("ItemIDListJson", Js(got));
 		}
 
+		// Turns each pet into one reset pill: the Item row whose Item_Profession is 10 + the pet's Pet_star (as
+		// Button_ReplaceElement looks it up). The game shows no price for it, so none is charged.
 		public object Pet_Replace(Req r)
 		{
 			List<int> ids = TakePets(r, "strPetUIDList");
@@ -244,7 +246,13 @@ namespace GameServer
 			{
 				return Fail(-1, "These pets cannot be replaced");
 			}
+			List<int> pills = ids.Select(id => data.Keys("Item").FirstOrDefault(i => data.FieldInt("Item", i, "Item_Profession", 0) == 10 + data.FieldInt("Pet", p.Pets[id].PetID, "Pet_star", 0))).ToList();
+			if (pills.Contains(0))
+			{
+				return Fail(-1, "No reset pill for these pets");
+			}
 			ids.ForEach(p.RemovePet);
+			pills.ForEach(i => AddItem(i));
 			return Ok();
 		}
 

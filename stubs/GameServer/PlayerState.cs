@@ -60,6 +60,8 @@ namespace GameServer
 		public int PetLV;
 		public int[] Skill = new int[] { 1, 2, 3, 4 };
 		public int PKScore;
+		// Best score per stage played.
+		public Dictionary<int, int> StageScore = new Dictionary<int, int>();
 	}
 
 	// A strengthening result waiting for Shop_EquipStrengthSaveServerTwo.
@@ -76,9 +78,55 @@ namespace GameServer
 	{
 		public int Type;
 		public int SceneID;
+		public int Energy;
+		public int NeedMoney;
 		public int Money;
 		public int Exp;
 		public List<int> DropIDs = new List<int>();
+	}
+
+	// A GM broadcast: shown every LoopTime minutes between StartTime and EndTime.
+	public class GMBroadcastRec
+	{
+		public string Msg;
+		public int LoopTime;
+		public DateTime StartTime = DateTime.Now;
+		public DateTime EndTime = DateTime.Now.AddDays(1);
+	}
+
+	// A GM message of a type (eBulletinType) or a numbered system bulletin (above 100).
+	public class GMMessageRec
+	{
+		public int Type;
+		public string Text;
+	}
+
+	// A stage bonus: Kind (Treasure, AIObject, Equipment, Item, Pet, Money) times Rate between From and To.
+	public class StageBonusRec
+	{
+		public int Type;
+		public int SceneID;
+		public string Kind;
+		public float Rate;
+		public DateTime From = DateTime.Now;
+		public DateTime To = DateTime.Now.AddDays(1);
+	}
+
+	// What the server announces to every player: broadcasts by ID, GM broadcasts by ID, GM messages and stage bonuses.
+	public class NewsState
+	{
+		public SortedDictionary<int, string> Broadcasts = new SortedDictionary<int, string>();
+		public SortedDictionary<int, GMBroadcastRec> GMBroadcasts = new SortedDictionary<int, GMBroadcastRec>();
+		public List<GMMessageRec> GMMessages = new List<GMMessageRec>();
+		public List<StageBonusRec> StageBonuses = new List<StageBonusRec>();
+	}
+
+	// One PK result as PK_End records it.
+	public class PKResult
+	{
+		public DateTime Time;
+		public bool Win;
+		public int Score;
 	}
 
 	public class PlayerState
@@ -108,29 +156,32 @@ namespace GameServer
 		public List<OtherPlayer> Others = new List<OtherPlayer>();
 		public HashSet<int> Friends = new HashSet<int>();
 		public HashSet<int> FriendReqs = new HashSet<int>();
+		// Gifts the GameTower platform holds for the player, moved to the mailbox by Player_GetGameTowerGift.
+		public List<MailRec> GameTowerGifts = new List<MailRec>();
 		public HashSet<int> SentReqs = new HashSet<int>();
 		public HashSet<int> EnergyAsked = new HashSet<int>();
 		public HashSet<int> EnergyGiven = new HashSet<int>();
 		public int Recommander;
-		public SortedDictionary<int, bool> Achievements = new SortedDictionary<int, bool>();
+		public List<List<string>> InstallPushes = new List<List<string>>();
+		// Attainment ID -> when its award was last paid.
+		public Dictionary<int, DateTime> AchievementPaid = new Dictionary<int, DateTime>();
 		public SortedSet<int> ClearedNormal = new SortedSet<int>();
 		public SortedSet<int> ClearedActivity = new SortedSet<int>();
 		public Dictionary<int, int> StageScore = new Dictionary<int, int>();
+		public List<DateTime> StageFinishes = new List<DateTime>();
 		public Dictionary<int, int> ExchangeUsed = new Dictionary<int, int>();
 		public PendingBattle Battle;
 		public PendingStrength Strength;
 		public int PKScore = 1000;
 		public int PKPoint;
 		public DateTime PKRecoverTime = DateTime.Now;
-		public int PKWin;
-		public int PKLose;
-		public int PKContinueWin;
-		public int PKContinueLose;
+		public List<PKResult> PKResults = new List<PKResult>();
 		public int NextDBID = 1;
 		public int NextMailID = 1;
 		// Action words for the client's next GM_SynDirtyData (DirtyDataMgr.DoDrityAction), set when the account changes outside its requests.
 		public List<string> DirtyActions = new List<string>();
 		public List<string> CriticalLogs = new List<string>();
+		public List<string> AnalyzeLogs = new List<string>();
 
 		public PlayerState()
 		{

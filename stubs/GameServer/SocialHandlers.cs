@@ -128,8 +128,33 @@ namespace GameServer
 			{
 				return D("Result", -2, "Msg", "Already done", "From", p.AccountID, "TO", id);
 			}
-			p.FriendValue = Math.Min(Cfg("MaxFriendValue", 100000), p.FriendValue + 10);
+			AddFriendValue(10);
 			return Ok("From", p.AccountID, "TO", id);
+		}
+
+		// Up to MaxFriendValue; the client learns the new value through its friend-value sync (DirtyDataMgr "FriendValue").
+		private void AddFriendValue(int n)
+		{
+			p.FriendValue = Math.Min(Cfg("MaxFriendValue", 100000), p.FriendValue + n);
+			if (!p.DirtyActions.Contains("FriendValue"))
+			{
+				p.DirtyActions.Add("FriendValue");
+			}
+		}
+
+		// A Facebook post of a new pet: POFriendEnergy energy, up to MaxEnergy (the client then syncs its energy).
+		public object Friend_FBPOEnergy(Req r)
+		{
+			RefreshEnergy();
+			p.Energy = Math.Max(p.Energy, Math.Min(MaxEnergy(), p.Energy + Cfg("POFriendEnergy", 0)));
+			return Ok();
+		}
+
+		// A Facebook post of a stage rank: POFriendEnergy friend value, as BattleFinishControl offers it.
+		public object Friend_FBPOFriendValue(Req r)
+		{
+			AddFriendValue(Cfg("POFriendEnergy", 0));
+			return Ok();
 		}
 
 		public object Friend_NeedEnergy(Req r)
@@ -169,14 +194,31 @@ namespace GameServer
 			return SpaceList(r);
 		}
 
+		// Info is JSON text {"<stage>":[friend IDs]}: per stage the player has a score on, the friends whose best score there is lower.
 		public object Friend_GetMaxOutPose(Req r)
 		{
-			return Ok("Info", "{}");
+			Dictionary<string, object> info = new Dictionary<string, object>();
+			foreach (KeyValuePair<int, int> s in p.StageScore)
+			{
+				List<int> beaten = p.Others.Where(o => p.Friends.Contains(o.ID) && o.StageScore.ContainsKey(s.Key) && o.StageScore[s.Key] < s.Value)
+					.Select(o => o.ID).ToList();
+				if (beaten.Count > 0)
+				{
+					info[s.Key.ToString()] = beaten;
+				}
+			}
+			return Ok("Info", Js(info));
 		}
 
+		// ParentStageInfo {"<friend ID>":[parent stage]}: the parent (Normal_Stage_Frist_No) of the friend's furthest stage.
 		public object Friend_GetParentStage(Req r)
 		{
-			return Ok("ParentStageInfo", new Dictionary<string, object>());
+			Dictionary<string, object> info = new Dictionary<string, object>();
+			foreach (OtherPlayer o in p.Others.Where(o => p.Friends.Contains(o.ID) && o.StageScore.Count > 0))
+			{
+				info[o.ID.ToString()] = new List<int> { data.FieldInt("Normal_Stage_Son", o.StageScore.Keys.Max(), "Normal_Stage_Frist_No", 0) };
+			}
+			return Ok("ParentStageInfo", info);
 		}
 
 		// -1 oneself, -99 already named a recommender.
@@ -195,13 +237,27 @@ namespace GameServer
 			return Ok();
 		}
 
+		// nOut: how many invitations the player has sent.
 		public object FB_QueryInstallPush(Req r)
 		{
-			return Ok("DBResult", Js(D("nOut", 0)));
+			return Ok("DBResult", Js(D("nOut", p.InstallPushes.Count)));
 		}
 
+		// Keeps the invited Facebook IDs; while fewer than two invitations were sent, each ID gives PushFriendsEnergy energy
+		// (RecommandUIMgr shows that sum).
 		public object FB_UpdateInstallPush(Req r)
 		{
+			List<string> ids = new List<string>();
+			if (r.J("strFBIDList") is System.Text.Json.Nodes.JsonArray a)
+			{
+				ids = a.Select(n => n.ToString()).ToList();
+			}
+			if (p.InstallPushes.Count < 2)
+			{
+				RefreshEnergy();
+				p.Energy += ids.Count * Cfg("PushFriendsEnergy", 0);
+			}
+			p.InstallPushes.Add(ids);
 			return Ok();
 		}
 
@@ -213,7 +269,31 @@ namespace GameServer
 		{
 			List<object> list = p.Others.Select(o => (object)D("AccountID", o.ID, "PlayerName", o.Name, "PlayerLevel", o.Level,
 				"PKRank", PKRank(o.PKScore), "PlayerIcon", string.Empty, "PKScore", o.PKScore)).ToList();
-			return Ok("Percentage", 50, "ChallengeInfo", list);
+			return Ok("Percentage", PKPercentage(), "ChallengeInfo", list);
+		}
+
+		// The player's place among all players by PK score, as a percentage (first of four is 25).
+		private int PKPercentage()
+		{
+			return (p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1);
+		}
+
+		// The counts, under prefix, of the PK results since from: wins, losses and the current run of either.
+		private void PKCounts(Dictionary<string, object> d, string prefix, DateTime from)
+		{
+			List<PKResult> results = p.PKResults.Where(x => x.Time >= from).ToList();
+			int run = 0;
+			for (int i = results.Count - 1; i >= 0 && results[i].Win == results[results.Count - 1].Win; i--)
+			{
+				run++;
+			}
+			bool won = results.Count > 0 && results[results.Count - 1].Win;
+			d[prefix + "WinnerCount"] = results.Count(x => x.Win);
+			d[prefix + "LoseCount"] = results.Count(x => !x.Win);
+			d[prefix + "RevengeCount"] = 0;
+			d[prefix + "RevengeSuccessCount"] = 0;
+			d[prefix + "ContinueWin"] = won ? run : 0;
+			d[prefix + "ContinueLose"] = won ? 0 : run;
 		}
 
 		// {"<pet UID>":{PetLV,IsLeader}} for the player's used team or another player's one pet.
@@ -243,20 +323,16 @@ namespace GameServer
 			return team;
 		}
 
+		// LastRoundRank is the rank of the score the player ended the last day with (a round is a day); 99 (none) if they did not play.
 		public object PK_GetSelfPKData(Req r)
 		{
 			RefreshPKPoint();
-			Dictionary<string, object> d = Ok("PKScore", p.PKScore, "LastRoundRank", 99, "PKPoint", p.PKPoint,
-				"LastRecoverTime", p.PKRecoverTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), "PKInfo", new List<object>());
-			foreach (string prefix in new[] { string.Empty, "D_", "TW_" })
-			{
-				d[prefix + "WinnerCount"] = p.PKWin;
-				d[prefix + "LoseCount"] = p.PKLose;
-				d[prefix + "RevengeCount"] = 0;
-				d[prefix + "RevengeSuccessCount"] = 0;
-				d[prefix + "ContinueWin"] = p.PKContinueWin;
-				d[prefix + "ContinueLose"] = p.PKContinueLose;
-			}
+			PKResult last = p.PKResults.LastOrDefault(x => x.Time < DateTime.Today);
+			Dictionary<string, object> d = Ok("PKScore", p.PKScore, "LastRoundRank", last == null ? 99 : PKRank(last.Score), "PKPoint", p.PKPoint,
+				"LastRecoverTime", Time(p.PKRecoverTime), "PKInfo", new List<object>());
+			PKCounts(d, string.Empty, DateTime.MinValue);
+			PKCounts(d, "D_", DateTime.Today);
+			PKCounts(d, "TW_", DateTime.Today.AddDays(-13));
 			return d;
 		}
 
@@ -278,20 +354,9 @@ namespace GameServer
 
 		public object PK_End(Req r)
 		{
-			if (Req.ToI(r.J("JsonInfo")?["IsWin"]) == 1)
-			{
-				p.PKWin++;
-				p.PKContinueWin++;
-				p.PKContinueLose = 0;
-				p.PKScore += 20;
-			}
-			else
-			{
-				p.PKLose++;
-				p.PKContinueLose++;
-				p.PKContinueWin = 0;
-				p.PKScore = Math.Max(0, p.PKScore - 10);
-			}
+			bool win = Req.ToI(r.J("JsonInfo")?["IsWin"]) == 1;
+			p.PKScore = win ? p.PKScore + 20 : Math.Max(0, p.PKScore - 10);
+			p.PKResults.Add(new PKResult { Time = DateTime.Now, Win = win, Score = p.PKScore });
 			return Ok();
 		}
 
@@ -359,14 +424,25 @@ namespace GameServer
 
 		#region battle
 
+		// {"<stage>":"<Kind>_<from>;<to>;<rate>\\..."} of the stage bonuses (StageBonusRec) of one stage type.
+		private object Bonus(int type)
+		{
+			Dictionary<string, string> bonus = new Dictionary<string, string>();
+			foreach (IGrouping<int, StageBonusRec> g in news.StageBonuses.Where(b => b.Type == type).GroupBy(b => b.SceneID))
+			{
+				bonus[g.Key.ToString()] = string.Join("\\", g.Select(b => b.Kind + "_" + Time(b.From) + ";" + Time(b.To) + ";" + b.Rate.ToString(CultureInfo.InvariantCulture)));
+			}
+			return bonus.Count == 0 ? string.Empty : Js(bonus);
+		}
+
 		public object getNormalBonus(Req r)
 		{
-			return string.Empty;
+			return Bonus(0);
 		}
 
 		public object getActiveBonus(Req r)
 		{
-			return string.Empty;
+			return Bonus(1);
 		}
 
 		public object readFinishBattleScene(Req r)
@@ -379,12 +455,25 @@ namespace GameServer
 			return Js(p.ClearedActivity);
 		}
 
+		// A battle still open (the game stopped before EndBattle or LeaveBattle) is closed and its energy and money given back:
+		// {"Energy":"<n>","GameMoney":"<n>"}; "" when there is none.
 		public object checkIsInBattle(Req r)
 		{
-			return string.Empty;
+			PendingBattle b = p.Battle;
+			if (b == null)
+			{
+				return string.Empty;
+			}
+			p.Battle = null;
+			RefreshEnergy();
+			p.Energy += b.Energy;
+			p.Money += b.NeedMoney;
+			return Js(D("Energy", b.Energy.ToString(), "GameMoney", b.NeedMoney.ToString()));
 		}
 
-		// Takes the stage's energy and Stage_Need_Money and rolls its drops; answers an error word or the drop list.
+		// Takes the stage's energy and Stage_Need_Money; refuses a stage whose previous one (_Brother) is not cleared. Each of the
+		// stage's _Many enemies carries the next of the scene's drops (SceneDropItem) until they run out, the money drops times
+		// the stage's Money bonus. Answers an error word the game handles or the enemy list.
 		public object StartBattle(Req r)
 		{
 			int type = r.I("BattleType");
@@ -392,7 +481,9 @@ namespace GameServer
 			string table = type == 0 ? "Normal_Stage_Son" : "Activity_Stage_Son";
 			string prefix = type == 0 ? "Normal_Stage_" : "Activity_Stage_";
 			// The arena battle (client's pkScene, BattleType 1, SceneID 1087) has no stage row.
-			if (data.Table(table).Count > 0 && !data.Table(table).ContainsKey(scene) && !(type == 1 && scene == 1087))
+			bool pk = type == 1 && scene == 1087;
+			int before = data.FieldInt(table, scene, prefix + "Brother", 0);
+			if (!pk && data.Table(table).Count > 0 && (!data.Table(table).ContainsKey(scene) || before > 0 && !(type == 0 ? p.ClearedNormal : p.ClearedActivity).Contains(before)))
 			{
 				return "No Scene";
 			}
@@ -402,32 +493,41 @@ namespace GameServer
 				return "Get Team Error";
 			}
 			RefreshEnergy();
-			int energy = data.FieldInt(table, scene, prefix + "Energy", 0);
-			if (p.Energy < energy)
+			PendingBattle b = new PendingBattle();
+			b.Energy = data.FieldInt(table, scene, prefix + "Energy", 0);
+			if (p.Energy < b.Energy)
 			{
 				return "No Energy";
 			}
-			int needMoney = data.FieldInt(table, scene, "Stage_Need_Money", 0);
-			if (p.Money < needMoney)
+			b.NeedMoney = data.FieldInt(table, scene, "Stage_Need_Money", 0);
+			if (p.Money < b.NeedMoney)
 			{
 				return "Not Enough GameMoney";
 			}
-			p.Energy -= energy;
-			p.Money -= needMoney;
-			PendingBattle b = new PendingBattle();
+			p.Energy -= b.Energy;
+			p.Money -= b.NeedMoney;
 			b.Type = type;
 			b.SceneID = scene;
 			b.Exp = data.FieldInt(table, scene, prefix + "Exp", 10);
-			b.Money = data.FieldInt(table, scene, "Stage_Money", 0) + 50;
-			b.DropIDs.Add(Pick(SceneDrops(data.Field(table, scene, prefix + "Sence"))));
-			p.Battle = b;
+			float rate = news.StageBonuses.Where(x => x.Type == type && x.SceneID == scene && x.Kind == "Money" && x.From <= DateTime.Now && DateTime.Now <= x.To)
+				.Select(x => x.Rate).DefaultIfEmpty(1f).Max();
+			b.Money = (int)(data.FieldInt(table, scene, "Stage_Money", 0) * rate);
+			List<int> drops = SceneDrops(data.Field(table, scene, prefix + "Sence"));
 			List<object> npcs = new List<object>();
-			npcs.Add(D("NPCIdx", 1, "Key", b.DropIDs[0] < 100000 ? 3 : b.DropIDs[0] < 200000 ? 2 : 1, "Value", b.DropIDs[0]));
-			npcs.Add(D("NPCIdx", 2, "Key", 4, "Value", 50));
+			for (int i = 1; i <= data.FieldInt(table, scene, prefix + "Many", 0); i++)
+			{
+				int id = i <= drops.Count ? drops[i - 1] : 0;
+				if (id > 0)
+				{
+					b.DropIDs.Add(id);
+				}
+				npcs.Add(D("NPCIdx", i, "Key", id == 0 ? 0 : id < 100000 ? 3 : id < 200000 ? 2 : 1, "Value", id));
+			}
+			p.Battle = b;
 			return Js(npcs);
 		}
 
-		// The scene's SceneDropItem list ({"<scene>":[ids]}), else any material.
+		// The scene's SceneDropItem list ({"<scene>":[ids]}); none when the scene has no entry.
 		private List<int> SceneDrops(string sceneName)
 		{
 			try
@@ -446,7 +546,7 @@ namespace GameServer
 			catch (JsonException)
 			{
 			}
-			return ItemIDs();
+			return new List<int>();
 		}
 
 		// Pays out the drops, money and exp rolled by StartBattle; "" when no battle is running.
@@ -490,6 +590,13 @@ namespace GameServer
 				p.Level++;
 			}
 			(b.Type == 0 ? p.ClearedNormal : p.ClearedActivity).Add(b.SceneID);
+			p.StageFinishes.Add(DateTime.Now);
+			// The story battle (NewComerStory: scene 1) done, the hub starts the tutorial at step 0 (DontDestroyMgr reads it
+			// from the player's attributes).
+			if (b.Type == 0 && b.SceneID == 1 && p.NewPlayerState == -1)
+			{
+				p.NewPlayerState = 0;
+			}
 			int best;
 			p.StageScore.TryGetValue(b.SceneID, out best);
 			p.StageScore[b.SceneID] = Math.Max(best, r.I("Score"));

@@ -104,7 +104,7 @@ public class BattleTests
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "BattleFinish", 30f), "BattleFinish not reached");
 		Assert.Null(p.Battle);
 		Assert.Contains(101, p.ClearedNormal);
-		Assert.Equal(money + 150, p.Money);
+		Assert.Equal(money + 100, p.Money);
 		Assert.Equal(items + 1, p.Items.Count + p.Pets.Count);
 		Assert.True(p.Level > level || p.Exp == exp, "exp not paid");
 		Assert.True(BattleInfoMgr.instance().IsOK);

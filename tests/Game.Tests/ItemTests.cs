@@ -448,11 +448,19 @@ public class ItemTests
 		backpack.SendMessage("BackPackOpen", new string[] { "PropSell" });
 		PickSlot(props, items[0]);
 		Assert.Equal(new List<ulong> { items[0] }, Singleton<BackpackMgr>.instance().SellItemList);
+		int price = Singleton<ItemMgr>.instance().GetItemPrice(100002);
+		Assert.True(price > 0);
+		int money = P.Money;
 		Tap("SellItems");
-		Confirm(string.Format(StringMap.instance().Get("Equip_Sell"), 1, 0));
+		Confirm(string.Format(StringMap.instance().Get("Equip_Sell"), 1, price));
 		Assert.True(GameWorld.Run(() => !BackpackUids().Contains(items[0]) && GameWorld.LoginQueueEmpty(), 10f), "sold item still in the backpack");
 		Assert.Null(P.FindItem(items[0]));
 		Assert.NotNull(P.FindItem(items[1]));
+		Assert.Equal(money + price, P.Money);
+		// A minute on, the hub's background sync reads the money back.
+		typeof(DirtyDataMgr).GetField("PreActionTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
+		Assert.True(GameWorld.Run(() => Info.PlayerGameMoney == P.Money, 10f), "money not read back");
 		props.transform.parent.gameObject.SetActive(false);
 
 		int stones = Count(100201);

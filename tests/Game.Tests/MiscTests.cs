@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using MuseStandIn;
 using UnityEngine;
@@ -23,10 +24,10 @@ public class MiscTests
 		Assert.Equal(muse.CancelableResult.success, login.Value);
 		Assert.Equal(MuseSignIn.LoginCode, muse.Muse.getSessionKey());
 
-		// The platform asks for the next key: the game gets a new LC from the server and hands it back.
+		// The platform asks for the next key: the game gets a new LC for its session from the server and hands it back.
 		MusePlatform.SessionKey = string.Empty;
 		MusePlatform.RequestSessionKey();
-		Assert.True(GameWorld.Run(() => MusePlatform.SessionKey == GameServer.GameServerHost.LoginCode, 10f), "session key not updated");
+		Assert.True(GameWorld.Run(() => GameWorld.Server.LoginCodes.Contains(MusePlatform.SessionKey), 10f), "session key not updated");
 
 		// A paid purchase reports an award: the game's listener re-reads the gems from the server.
 		object[] gemRes = null;
@@ -111,19 +112,33 @@ public class MiscTests
 		GameWorld.EnsureRole();
 	}
 
-	// J26: in the hub DontDestroyMgr starts the tutorial at the saved step, a tap on the step's target moves it on and the
-	// step is saved on the server; past the last step the tutorial ends and saves -2.
+	// J26: a new player's story battle (the story tap, then the battle's end) leaves the tutorial at step 0 on the server; in
+	// the hub DontDestroyMgr starts it there, a tap on the step's target moves it on and the step is saved; the composite
+	// start button ends it and saves -2.
 	[Fact]
-	public void TutorialAdvancesOnTapAndSavesStep()
+	public void StoryBattleStartsTutorialWhichAdvancesOnTapAndEnds()
 	{
 		GameWorld.EnterHub();
-		int saved = GameWorld.Server.Player.NewPlayerState;
+		GameServer.PlayerState p = GameWorld.Server.Player;
+		lock (GameWorld.Server.Gate)
+		{
+			// As a new player's account, before the story.
+			p.NewPlayerState = -1;
+		}
+		GameObject story = new GameObject("NewComerStory");
+		story.AddComponent<BoxCollider>();
+		story.AddComponent<NewComerStory>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NewPlayer", 60f), "story battle not started");
+		Assert.Equal(1, p.Battle.SceneID);
+		// The story battle's end sends its result.
+		BattleInfoMgr.instance().SendEndBattle();
+		Assert.True(GameWorld.Run(() => p.Battle == null && Application.loadedLevelName == "BattleFinish", 30f), "story battle not ended");
+		Assert.Equal(0, p.NewPlayerState);
+		GameWorld.EnterHub();
+		Assert.Equal(0, Singleton<PlayerInfo>.instance().NewPlayerState);
+
 		List<GameObject> placed = new List<GameObject>();
 		GameObject camera = GameObject.Find("Camera2D");
-		if (camera == null)
-		{
-			placed.Add(camera = new GameObject("Camera2D"));
-		}
 		if (camera.transform.FindChild("Panel") == null)
 		{
 			placed.Add(Scenes.Child(camera, "Panel"));
@@ -156,7 +171,6 @@ public class MiscTests
 		prefab.AddComponent<TeachProcess>();
 		placed.Add(prefab);
 
-		Singleton<PlayerInfo>.instance().Set_NewPlayerState(0);
 		GameObject holder = new GameObject("DontDestroyMgr");
 		holder.SetActive(false);
 		holder.AddComponent<DontDestroyMgr>().TeachProcessOBJ = prefab;
@@ -169,18 +183,18 @@ public class MiscTests
 		Assert.Equal(0, teach.Step);
 		Assert.Equal("NewPlayer:Step:0", GA.API.Design.LastEvent);
 		copy.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => teach.Step == 1 && GameWorld.Server.Player.NewPlayerState == 1, 10f), "step 1 not reached and saved");
+		Assert.True(GameWorld.Run(() => teach.Step == 1 && p.NewPlayerState == 1, 10f), "step 1 not reached and saved");
 
-		teach.updateTip(38);
-		Assert.True(GameWorld.Run(() => GameWorld.Server.Player.NewPlayerState == -2 && GameObject.Find("TeachProcess(Clone)") == null, 10f), "tutorial not ended");
+		// The partner page opened on the first pet, then its composite start tapped.
+		ProcessingInfo.instance.PetUID = p.Pets.Keys.First();
+		placed.Add(PetTests.PlaceCompositePage());
+		GameObject.Find("Button_Start_Composite").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.NewPlayerState == -2 && GameObject.Find("TeachProcess(Clone)") == null, 10f), "tutorial not ended");
 		foreach (GameObject go in placed)
 		{
 			UnityEngine.Object.Destroy(go);
 		}
-		if (saved != -2)
-		{
-			Singleton<PlayerInfo>.instance().Set_NewPlayerState(saved);
-		}
+		UnityEngine.Object.Destroy(story);
 		GameWorld.Wait(0.2f);
 	}
 

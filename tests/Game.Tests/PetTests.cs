@@ -21,7 +21,9 @@ public class PetTests
 			&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
 		Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
 		Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
-		Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
+		// The player's place among all players by score, as a percentage.
+		Assert.Equal((p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1) + "%", Label(arena, "PlayerRankingText").text);
+		Assert.Equal(p.PKResults.Count(r => !r.Win).ToString(), Label(arena, "Label_LoseNum").text);
 		Assert.Equal(p.PKPoint, pk.PKPoint);
 		Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
 
@@ -36,16 +38,23 @@ public class PetTests
 		Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
 
 		int points = p.PKPoint;
-		int lost = p.PKLose;
+		int lost = p.PKResults.Count(r => !r.Win);
+		int lostToday = pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount);
 		int score = p.PKScore;
 		team.SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
 		Assert.Equal(points - 1, p.PKPoint);
 
 		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+		Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
 		Assert.Equal(score - 10, p.PKScore);
 		GameWorld.EnterHub();
+		// The arena read again counts the loss today and over two weeks; no earlier day was played, so no last round rank.
+		arena = PlaceArena();
+		Assert.True(GameWorld.Run(() => pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount) == lostToday + 1, 30f), "today's loss not counted");
+		Assert.Equal(lostToday + 1, pk.GetBattleCountData(eCoutCycle.TwoWeek, eBattleCountType.LoseCount));
+		Assert.Equal(ePKRank.NoJoin, pk.LastRoundRank);
+		UnityEngine.Object.Destroy(arena);
 	}
 
 	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
@@ -289,7 +298,7 @@ public class PetTests
 		Assert.True(GameWorld.Run(() => Singleton<PlayerInfo>.instance().PlayerGameMoney == p.Money, 10f), "money not loaded");
 	}
 
-	static GameObject PlaceArena()
+	internal static GameObject PlaceArena()
 	{
 		GameObject arena = new GameObject("UI_Arena");
 		arena.SetActive(false);
@@ -308,7 +317,7 @@ public class PetTests
 	}
 
 	// One challenger row (first of the list); tapping it opens the team page and closes the arena.
-	static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena)
+	internal static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena)
 	{
 		GameObject row = new GameObject("Row");
 		foreach (string name in new[] { "Name", "LVNum", "RankingText", "StarNum", "ScoreNum" })
@@ -404,7 +413,7 @@ public class PetTests
 		return page;
 	}
 
-	static GameObject PlaceCompositePage()
+	internal static GameObject PlaceCompositePage()
 	{
 		GameObject page = new GameObject("UI_PartnerComposite1");
 		page.SetActive(false);

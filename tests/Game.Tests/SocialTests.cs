@@ -302,14 +302,23 @@ public class SocialTests
 		Assert.Equal(clientMoney + 1000, info.PlayerGameMoney);
 	}
 
-	// J20: the GM bulletin shows the server's GM message for the arena, and the marquee plays the server's broadcast.
+	// J20: the GM bulletin shows the GM message the server holds for the arena, and the marquee plays the server's broadcast
+	// and then its GM broadcast.
 	[Fact]
 	public void GMBulletinAndBroadcastShown()
 	{
 		EnterHub();
+		string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+		NewsState news = GameWorld.Server.News;
+		lock (GameWorld.Server.Gate)
+		{
+			news.GMMessages.Add(new GMMessageRec { Type = (int)eBulletinType.Arena, Text = "Arena " + mark });
+			news.Broadcasts[news.Broadcasts.Count + 1] = "News " + mark;
+			news.GMBroadcasts[news.GMBroadcasts.Count + 1] = new GMBroadcastRec { Msg = "GM " + mark, StartTime = DateTime.Now.AddMinutes(-1) };
+		}
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
 		info.GetAllGMFromServer();
-		Assert.True(Run(() => info.GetGMMsg((int)eBulletinType.Arena) != string.Empty), "GM messages not loaded");
+		Assert.True(Run(() => info.GetGMMsg((int)eBulletinType.Arena).Contains("Arena " + mark)), "GM messages not loaded");
 
 		GameObject root = new GameObject("GMBulletin");
 		GMBulletinAnyTime bulletin = Place<GMBulletinAnyTime>(root, g =>
@@ -327,7 +336,7 @@ public class SocialTests
 		queue.Enqueue(eBulletinType.Arena);
 		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Show_GMMsg, queue);
 		Assert.True(Run(() => bulletin.GM_MessageObj.activeSelf), "bulletin not opened");
-		Assert.Contains(GameServiceHandlers.GMMessageText, bulletin.GM_Message.GetComponent<UILabel>().text);
+		Assert.Contains("Arena " + mark, bulletin.GM_Message.GetComponent<UILabel>().text);
 		Assert.Equal(StringMap.instance().Get("Default_Bulletin_Tittle"), bulletin.GM_MessageObj.transform.FindChild("Label_Title").GetComponent<UILabel>().text);
 		UnityEngine.Object.Destroy(root);
 
@@ -342,21 +351,28 @@ public class SocialTests
 			b.Marquee2.AddComponent<TweenPosition>();
 		});
 		Singleton<BoardCastMgr>.instance().BoardCast_GetMsgID();
-		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == GameServiceHandlers.BroadcastText), "broadcast not shown");
+		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == "News " + mark), "broadcast not shown");
+		Singleton<BoardCastMgr>.instance().BoardCast_GetGMMsgID();
+		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == "GM " + mark), "GM broadcast not shown");
 		UnityEngine.Object.Destroy(marquee);
 	}
 
-	// The first Attainment row, which the server seeds as reached; claimed or not as given, and loaded by the game.
-	static int SeedAward(bool claimed)
+	// Plays one arena challenge and leaves it (a lost PK), as J9's player does, and returns to the hub.
+	static void PlayLostPK()
 	{
-		int id = Singleton<AchievementMgr>.instance().GetAllAchievement().Keys.Min();
-		Server.Achievements[id] = false;
-		PlayerAchieveData data = Singleton<PlayerAchieveData>.instance();
-		data.ClearAchieveData();
-		Singleton<PataponNetwork>.instance().Net_GetAchievement();
-		Assert.True(Run(() => data.IsReached(id)), "achievements not loaded");
-		Server.Achievements[id] = claimed;
-		return id;
+		PKDataMgr pk = Singleton<PKDataMgr>.instance();
+		int played = Server.PKResults.Count;
+		GameObject arena = PetTests.PlaceArena();
+		Assert.True(Run(() => pk.GetChallengeList().Count == Server.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0)), "arena data not shown");
+		GameObject team = new GameObject("UI_ArenaTeam");
+		team.SetActive(false);
+		team.AddComponent<Button_PKStart>();
+		PetTests.PlaceEnemyRow(team, arena).gameObject.SendMessage("OnClick");
+		team.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
+		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Server.PKResults.Count == played + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+		GameWorld.EnterHub();
 	}
 
 	static AwareUnit PlaceAward(int id)
@@ -374,43 +390,40 @@ public class SocialTests
 		return unit;
 	}
 
-	// J21: the reached award is offered; claiming it marks it received, and the server pays the table's award.
+	// J21: a played arena challenge reaches the "fights" award (Attainment 3, Total_Figth >= 1) while the level award (1) stays
+	// out of reach; the hub offers it, claiming it marks it received and the server pays the table's award; a second claim
+	// of the paid award is refused and pays nothing.
 	[Fact]
-	public void AchievementAwardClaimed()
+	public void AchievementReachedByPlayingIsClaimedOnce()
 	{
 		EnterHub();
-		int id = SeedAward(false);
-		Dictionary<string, object> row = Singleton<AchievementMgr>.instance().GetGroupAchievementByID(id);
+		PlayLostPK();
+		PlayerAchieveData reached = Singleton<PlayerAchieveData>.instance();
+		const int fights = 3;
+		Assert.True(Run(() => reached.IsReached(fights)), "award not reached");
+		Assert.True(Server.Level < 5);
+		Assert.False(reached.IsReached(1));
+		Dictionary<string, object> row = Singleton<AchievementMgr>.instance().GetGroupAchievementByID(fights);
+		Assert.Equal("Total_Figth", row["Action"]);
 		int award = (int)row["Award"];
 		int count = Server.Items.Values.Count(i => i.ItemID == award);
-		AwareUnit unit = PlaceAward(id);
+		AwareUnit unit = PlaceAward(fights);
 		BoxCollider button = unit.transform.parent.GetComponent<BoxCollider>();
 		Assert.True(button.enabled);
 		Assert.False(unit.Received.enabled);
 
 		unit.SendMessage("ButtonClick");
-		Assert.True(Run(() => Server.Achievements[id] && Singleton<PlayerAchieveData>.instance().IsReceived(id)), "award not claimed");
+		Assert.True(Run(() => Server.AchievementPaid.ContainsKey(fights) && reached.IsReceived(fights)), "award not claimed");
 		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
 		Assert.True(unit.Received.enabled);
 		Assert.False(button.enabled);
 		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
-	}
 
-	// J21: an award the server has already paid is refused; nothing is paid and the row is offered again.
-	[Fact]
-	public void AchievementAwardPaidAlreadyIsRefused()
-	{
-		EnterHub();
-		int id = SeedAward(true);
-		int items = Server.Items.Count;
-		AwareUnit unit = PlaceAward(id);
-		BoxCollider button = unit.transform.parent.GetComponent<BoxCollider>();
-		unit.SendMessage("ButtonClick");
-		Assert.False(button.enabled);
-		Assert.True(Run(() => button.enabled), "refusal not shown");
-		Assert.False(unit.Received.enabled);
-		Assert.False(Singleton<PlayerAchieveData>.instance().IsReceived(id));
-		Assert.Equal(items, Server.Items.Count);
-		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
+		bool refused = false;
+		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.AchievementGift_Fail, (n, a) => refused = (int)a[0] == fights);
+		Singleton<PataponNetwork>.instance().Net_GetAchievementGiftByAchieveID(fights);
+		Assert.True(Run(() => refused), "second claim not refused");
+		Singleton<EventSystemMgr>.instance().CancelEvent(listen);
+		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
 	}
 }
