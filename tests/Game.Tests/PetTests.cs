@@ -156,6 +156,49 @@ public class PetTests
 		UnityEngine.Object.Destroy(choice.gameObject);
 	}
 
+	// J11: the sell page turns a picked pet into a reset pill (the Item of Item_Profession 10 + Pet_star), free as the game
+	// shows it; the partner page's reset button then spends that pill on another pet of the same star for new elements.
+	[Fact]
+	public void ReplacedPetBecomesResetPillThatResetsElements()
+	{
+		int uid = GivePet(503, 1);
+		int other = GivePet(501, 1);
+		PlayerState p = GameWorld.Server.Player;
+		int pill = EntityManager.Instance.ItemTable.GetRowKeys().First(i => EntityManager.Instance.ItemTable.ReadField_AsInt("Item_Profession", i)
+			== 10 + EntityManager.Instance.PetTable.ReadField_AsInt("Pet_star", 503));
+		int pills = p.Items.Values.Count(i => i.ItemID == pill);
+		int money = p.Money;
+		GameObject page = new GameObject("UI_PartnerSell");
+		page.SetActive(false);
+		GameWorld.Ui<UISprite>("UI_List_Box", page);
+		page.AddComponent<SellPage>();
+		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
+		page.SetActive(true);
+		SystemMsgChoice choice = PlaceChoice();
+		// The hub's backpack marker drives the backpack refreshes the game asks for.
+		GameObject marker = new GameObject("BackpackNew");
+		marker.SetActive(false);
+		marker.AddComponent<BackpackNew>().Target = new GameObject("NewMark");
+		marker.SetActive(true);
+
+		Unit(list, uid).SendMessage("OnClick");
+		GameWorld.Ui<Button_ReplacePet>("Button_ReplacePet", page).SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "replace prompt not shown");
+		choice.SendMessage("OnPressOK");
+		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
+			&& Singleton<BackpackMgr>.instance().GetItemBackpackData().Count(d => (int)d.Get("ItemID") == pill) == pills + 1, 10f), "pet not turned into a pill");
+		Assert.Equal(pills + 1, p.Items.Values.Count(i => i.ItemID == pill));
+		Assert.Equal(money, p.Money);
+
+		ProcessingInfo.instance.PetUID = other;
+		new GameObject("Button_ReplaceElement").AddComponent<Button_ReplaceElement>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.Items.Values.Count(i => i.ItemID == pill) == pills
+			&& Enumerable.Range(0, 4).All(i => (int)PetDict()[other].petElementInfo[i] == p.Pets[other].Skill[i]), 10f), "pill not used for new elements");
+		UnityEngine.Object.Destroy(page);
+		UnityEngine.Object.Destroy(marker);
+		UnityEngine.Object.Destroy(choice.gameObject);
+	}
+
 	// J11: evolving a pet at Max_Lv is refused without its Evolution_Need materials; with them the server turns 501 into
 	// 511 and takes the materials and the price, and the game shows the new id and money.
 	[Fact]

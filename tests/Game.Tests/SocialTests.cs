@@ -146,7 +146,16 @@ public class SocialTests
 		Assert.True(Run(() => friends.GetFriendDataByFriendID(Asker).IsSendEnergy), "energy gift not answered");
 		Assert.Contains(Asker, Server.EnergyGiven);
 		Assert.Equal(value + 10, Server.FriendValue);
+		SyncAfterAMinute();
+		Assert.True(Run(() => Singleton<PlayerInfo>.instance().FriendValue == Server.FriendValue), "friend value not read back");
 		UnityEngine.Object.Destroy(row);
+	}
+
+	// A minute on, the hub's background sync (DirtyDataMgr) applies the action words the server has for the game.
+	static void SyncAfterAMinute()
+	{
+		typeof(DirtyDataMgr).GetField("PreActionTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
 	}
 
 	// J18: a friend request to oneself (or with an ID that is no number) is refused before anything is sent; one to another player is sent.
@@ -186,7 +195,8 @@ public class SocialTests
 		}
 	}
 
-	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a post goes to the plugin and its energy reward is asked of the server, after which the energy is read back.
+	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a pet post goes to the plugin and its
+	// POFriendEnergy energy reward is paid by the server and read back; a rank post's friend-value reward likewise.
 	[Fact]
 	public void FacebookCallsReachPluginAndRewardIsRequested()
 	{
@@ -203,18 +213,35 @@ public class SocialTests
 		Assert.True(fb.WaitLoginFlag);
 
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		int reward = int.Parse(Config.instance().Get("POFriendEnergy"));
+		int energy;
+		lock (GameWorld.Server.Gate)
+		{
+			// Energy spent down to 10, so the reward fits under MaxEnergy.
+			Server.Energy = 10;
+			Server.EnergyTime = DateTime.Now;
+			energy = Server.Energy;
+		}
 		info.PlayerEnerge = -1;
 		try
 		{
 			fb.FBPostMessageAndLink("New pet!", string.Empty);
 			Singleton<FriendDataMgr>.instance().FB_POEnergyToServer();
 			Assert.True(Run(() => info.PlayerEnerge >= 0), "reward reply not followed by an energy sync");
+			Assert.Equal(energy + reward, Server.Energy);
 			Assert.Equal(Server.Energy, info.PlayerEnerge);
 		}
 		finally
 		{
 			info.PlayerEnerge = Server.Energy;
 		}
+
+		int value = Server.FriendValue;
+		fb.FBPostMessageAndLink("Rank up!", string.Empty);
+		Singleton<FriendDataMgr>.instance().FB_POFriendValueToServer();
+		Assert.True(Run(() => Server.FriendValue == Math.Min(value + reward, int.Parse(Config.instance().Get("MaxFriendValue")))), "friend value reward not paid");
+		SyncAfterAMinute();
+		Assert.True(Run(() => info.FriendValue == Server.FriendValue), "friend value not read back");
 	}
 
 	// The mail of this type and value, the server's seeded one or (if a test took it) a new one.
