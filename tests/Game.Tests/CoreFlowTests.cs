@@ -89,6 +89,42 @@ public class CoreFlowTests
 		Assert.True(GameWorld.Run(() => info.PlayerEnerge == p.Energy, 30f), "energy not synced on resume");
 	}
 
+	// J5: a stage left open (the game stopped between StartBattle and the battle's end) is closed when the profile is loaded
+	// again: the server gives back the energy it took, and the game re-reads its energy and shows the refund.
+	[Fact]
+	public void ProfileLoadRefundsInterruptedBattle()
+	{
+		GameWorld.EnterHub();
+		PlayerState p = GameWorld.Server.Player;
+		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		// What the stage button leaves for the start button.
+		ProcessingInfo.instance.Type = 0;
+		ProcessingInfo.instance.SceneID = 101;
+		ProcessingInfo.instance.SceneName = "NS01_01";
+		int energy;
+		lock (GameWorld.Server.Gate)
+		{
+			p.Energy = energy = 40;
+			p.EnergyTime = DateTime.Now;
+		}
+		GameObject start = new GameObject("Button_GameStart");
+		start.AddComponent<Button_GameStart>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
+		Assert.True(energy > p.Energy && p.Battle != null);
+
+		// The game starts again in the hub, which loads the pets and teams.
+		Singleton<SceneMgrEX>.instance().LoadLevel("sc001");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "sc001", 60f), "hub not loaded");
+		List<string> shown = new List<string>();
+		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Is_InBattle, (n, a) => shown.Add(n));
+		Singleton<LoginProtocolMgr>.instance().PushProtocal(Const.Login_Net_GetAllPetInfo);
+		Assert.True(GameWorld.Run(() => shown.Count == 1 && info.PlayerEnerge == energy, 30f), "refund not made");
+		Singleton<EventSystemMgr>.instance().CancelEvent(listen);
+		Assert.Null(p.Battle);
+		Assert.Equal(energy, p.Energy);
+		GameWorld.EnterHub();
+	}
+
 	static int OtherEnergy(int energy)
 	{
 		return energy > 3 ? energy - 3 : energy + 3;
