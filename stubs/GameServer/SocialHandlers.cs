@@ -472,8 +472,8 @@ namespace GameServer
 		}
 
 		// Takes the stage's energy and Stage_Need_Money; refuses a stage whose previous one (_Brother) is not cleared. Each of the
-		// stage's _Many enemies carries the next of the scene's drops (SceneDropItem) until they run out, the money drops times
-		// the stage's Money bonus. Answers an error word the game handles or the enemy list.
+		// stage's _Many enemies carries the next of the scene's drops (SceneDropItem) until they run out; the pay is Stage_Money.
+		// Answers an error word the game handles or the enemy list.
 		public object StartBattle(Req r)
 		{
 			int type = r.I("BattleType");
@@ -509,9 +509,7 @@ namespace GameServer
 			b.Type = type;
 			b.SceneID = scene;
 			b.Exp = data.FieldInt(table, scene, prefix + "Exp", 10);
-			float rate = news.StageBonuses.Where(x => x.Type == type && x.SceneID == scene && x.Kind == "Money" && x.From <= DateTime.Now && DateTime.Now <= x.To)
-				.Select(x => x.Rate).DefaultIfEmpty(1f).Max();
-			b.Money = (int)(data.FieldInt(table, scene, "Stage_Money", 0) * rate);
+			b.Money = data.FieldInt(table, scene, "Stage_Money", 0);
 			List<int> drops = SceneDrops(data.Field(table, scene, prefix + "Sence"));
 			List<object> npcs = new List<object>();
 			for (int i = 1; i <= data.FieldInt(table, scene, prefix + "Many", 0); i++)
