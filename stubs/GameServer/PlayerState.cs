@@ -1,4 +1,4 @@
-// Stands in for the game's server: the one in-memory player account and the few other players it meets.
+// Stands in for the game's server: the one in-memory player account, the few other players it meets, and what it announces to all.
 using System;
 using System.Collections.Generic;
 

@@ -65,7 +65,8 @@ namespace GameServer
 				"URL", string.Empty, "GTInfo", null, "PetInfo", PetInfo(o)));
 		}
 
-		// -2 already asked, -3 they asked first, -4 already friends, -6 friend list full.
+		// -2 already asked, -3 they asked first, -4 already friends, -6 friend list full; -1 no such player (none of the codes
+		// FriendDataMgr maps fits that case, so the game says nothing to it).
 		public object Friend_SendAddFriendReq(Req r)
 		{
 			OtherPlayer o = p.FindOther(r.I("TargerID_"));

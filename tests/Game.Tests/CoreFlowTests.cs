@@ -89,26 +89,41 @@ public class CoreFlowTests
 		Assert.True(GameWorld.Run(() => info.PlayerEnerge == p.Energy, 30f), "energy not synced on resume");
 	}
 
-	// J5: a stage left open (the game stopped between StartBattle and the battle's end) is closed when the profile is loaded
-	// again: the server gives back the energy it took, and the game re-reads its energy and shows the refund.
+	// J5/J8: the server refuses to start a stage whose previous stage is not cleared (the game resets its start button); a
+	// stage left open (the game stopped between StartBattle and the battle's end) is closed when the profile is loaded again:
+	// the server gives back the energy it took, and the game re-reads its energy and shows the refund.
 	[Fact]
-	public void ProfileLoadRefundsInterruptedBattle()
+	public void LockedStageIsRefusedAndInterruptedBattleRefunded()
 	{
 		GameWorld.EnterHub();
 		PlayerState p = GameWorld.Server.Player;
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
-		// What the stage button leaves for the start button.
-		ProcessingInfo.instance.Type = 0;
-		ProcessingInfo.instance.SceneID = 101;
-		ProcessingInfo.instance.SceneName = "NS01_01";
 		int energy;
 		lock (GameWorld.Server.Gate)
 		{
 			p.Energy = energy = 40;
 			p.EnergyTime = DateTime.Now;
 		}
+		StaticTable stages = new StaticTable("Normal_Stage_Son");
+		int locked = stages.GetRowKeys().First(id => stages.ReadField_AsInt("Normal_Stage_Brother", id) > 0
+			&& !p.ClearedNormal.Contains(stages.ReadField_AsInt("Normal_Stage_Brother", id)));
+		// What the stage button leaves for the start button.
+		ProcessingInfo.instance.Type = 0;
+		ProcessingInfo.instance.SceneID = locked;
+		ProcessingInfo.instance.SceneName = stages.ReadField_AsString("Normal_Stage_Sence", locked);
 		GameObject start = new GameObject("Button_GameStart");
-		start.AddComponent<Button_GameStart>().SendMessage("OnClick");
+		start.AddComponent<Button_GameStart>();
+		bool reset = false;
+		int listenReset = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Game_Start_Reset, (n, a) => reset = true);
+		start.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => reset, 10f), "locked stage not refused");
+		Singleton<EventSystemMgr>.instance().CancelEvent(listenReset);
+		Assert.Null(p.Battle);
+		Assert.Equal(energy, p.Energy);
+
+		ProcessingInfo.instance.SceneID = 101;
+		ProcessingInfo.instance.SceneName = "NS01_01";
+		start.SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
 		Assert.True(energy > p.Energy && p.Battle != null);
 
