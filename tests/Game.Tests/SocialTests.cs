@@ -196,7 +196,8 @@ public class SocialTests
 	}
 
 	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a pet post goes to the plugin and its
-	// POFriendEnergy energy reward is paid by the server and read back; a rank post's friend-value reward likewise.
+	// POFriendEnergy energy reward is paid by the server and read back; a rank post's friend-value reward likewise; invitations
+	// are kept and paid.
 	[Fact]
 	public void FacebookCallsReachPluginAndRewardIsRequested()
 	{
@@ -242,6 +243,19 @@ public class SocialTests
 		Assert.True(Run(() => Server.FriendValue == Math.Min(value + reward, int.Parse(Config.instance().Get("MaxFriendValue")))), "friend value reward not paid");
 		SyncAfterAMinute();
 		Assert.True(Run(() => info.FriendValue == Server.FriendValue), "friend value not read back");
+
+		// Inviting two Facebook friends (the recommend page's push): kept by the server, each paying PushFriendsEnergy while
+		// fewer than two invitations were made, as the page shows; the invitation count is read back.
+		int pushes = Server.InstallPushes.Count;
+		energy = Server.Energy;
+		int sent = info.IsInstallPush;
+		Singleton<FriendDataMgr>.instance().Net_QueryIntallPush(new List<string> { "fb-1", "fb-2" });
+		Assert.True(Run(() => info.IsInstallPush == sent + 1 && info.PlayerEnerge == Server.Energy), "invitation not answered");
+		Assert.Equal(new List<string> { "fb-1", "fb-2" }, Server.InstallPushes[pushes]);
+		Assert.Equal(energy + (pushes < 2 ? 2 * int.Parse(Config.instance().Get("PushFriendsEnergy")) : 0), Server.Energy);
+		info.IsInstallPush = -1;
+		Singleton<FriendDataMgr>.instance().Net_QueryIntallPush();
+		Assert.True(Run(() => info.IsInstallPush == Server.InstallPushes.Count), "invitation count not read back");
 	}
 
 	// The mail of this type and value, the server's seeded one or (if a test took it) a new one.
