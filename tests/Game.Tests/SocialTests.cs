@@ -343,6 +343,23 @@ public class SocialTests
 		Assert.Equal(clientMoney + 1000, info.PlayerGameMoney);
 	}
 
+	// J20: a gift the GameTower platform holds for the player reaches the mailbox when the hub asks for it (FriendDataMgr, first
+	// visit), once the background sync reloads the mail.
+	[Fact]
+	public void GameTowerGiftReachesMailbox()
+	{
+		EnterHub();
+		string title = "Tower " + Guid.NewGuid().ToString("N").Substring(0, 8);
+		lock (GameWorld.Server.Gate)
+		{
+			Server.GameTowerGifts.Add(new MailRec { Title = title, Type = 6, Value = "100101;1" });
+		}
+		Singleton<FriendDataMgr>.instance().Player_GetGameTowerGiftFromServer();
+		Assert.True(Run(() => Server.GameTowerGifts.Count == 0), "gift not asked for");
+		SyncAfterAMinute();
+		Assert.True(Run(() => Singleton<GiftMgr>.instance().GetGiftList().Exists(g => g.GiftTitle == title)), "gift not in the mailbox");
+	}
+
 	// J20: the GM bulletin shows the GM message the server holds for the arena, and the marquee plays the server's broadcast
 	// and then its GM broadcast.
 	[Fact]
