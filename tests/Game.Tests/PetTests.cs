@@ -21,7 +21,9 @@ public class PetTests
 			&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
 		Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
 		Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
-		Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
+		// The player's place among all players by score, as a percentage.
+		Assert.Equal((p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1) + "%", Label(arena, "PlayerRankingText").text);
+		Assert.Equal(p.PKResults.Count(r => !r.Win).ToString(), Label(arena, "Label_LoseNum").text);
 		Assert.Equal(p.PKPoint, pk.PKPoint);
 		Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
 
@@ -36,16 +38,23 @@ public class PetTests
 		Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
 
 		int points = p.PKPoint;
-		int lost = p.PKLose;
+		int lost = p.PKResults.Count(r => !r.Win);
+		int lostToday = pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount);
 		int score = p.PKScore;
 		team.SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
 		Assert.Equal(points - 1, p.PKPoint);
 
 		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+		Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
 		Assert.Equal(score - 10, p.PKScore);
 		GameWorld.EnterHub();
+		// The arena read again counts the loss today and over two weeks; no earlier day was played, so no last round rank.
+		arena = PlaceArena();
+		Assert.True(GameWorld.Run(() => pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount) == lostToday + 1, 30f), "today's loss not counted");
+		Assert.Equal(lostToday + 1, pk.GetBattleCountData(eCoutCycle.TwoWeek, eBattleCountType.LoseCount));
+		Assert.Equal(ePKRank.NoJoin, pk.LastRoundRank);
+		UnityEngine.Object.Destroy(arena);
 	}
 
 	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
@@ -144,6 +153,49 @@ public class PetTests
 		Assert.Equal(serverMoney + value, p.Money);
 		Assert.True(p.Pets.ContainsKey(member) && PetDict().ContainsKey(member));
 		UnityEngine.Object.Destroy(page);
+		UnityEngine.Object.Destroy(choice.gameObject);
+	}
+
+	// J11: the sell page turns a picked pet into a reset pill (the Item of Item_Profession 10 + Pet_star), free as the game
+	// shows it; the partner page's reset button then spends that pill on another pet of the same star for new elements.
+	[Fact]
+	public void ReplacedPetBecomesResetPillThatResetsElements()
+	{
+		int uid = GivePet(503, 1);
+		int other = GivePet(501, 1);
+		PlayerState p = GameWorld.Server.Player;
+		int pill = EntityManager.Instance.ItemTable.GetRowKeys().First(i => EntityManager.Instance.ItemTable.ReadField_AsInt("Item_Profession", i)
+			== 10 + EntityManager.Instance.PetTable.ReadField_AsInt("Pet_star", 503));
+		int pills = p.Items.Values.Count(i => i.ItemID == pill);
+		int money = p.Money;
+		GameObject page = new GameObject("UI_PartnerSell");
+		page.SetActive(false);
+		GameWorld.Ui<UISprite>("UI_List_Box", page);
+		page.AddComponent<SellPage>();
+		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
+		page.SetActive(true);
+		SystemMsgChoice choice = PlaceChoice();
+		// The hub's backpack marker drives the backpack refreshes the game asks for.
+		GameObject marker = new GameObject("BackpackNew");
+		marker.SetActive(false);
+		marker.AddComponent<BackpackNew>().Target = new GameObject("NewMark");
+		marker.SetActive(true);
+
+		Unit(list, uid).SendMessage("OnClick");
+		GameWorld.Ui<Button_ReplacePet>("Button_ReplacePet", page).SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "replace prompt not shown");
+		choice.SendMessage("OnPressOK");
+		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
+			&& Singleton<BackpackMgr>.instance().GetItemBackpackData().Count(d => (int)d.Get("ItemID") == pill) == pills + 1, 10f), "pet not turned into a pill");
+		Assert.Equal(pills + 1, p.Items.Values.Count(i => i.ItemID == pill));
+		Assert.Equal(money, p.Money);
+
+		ProcessingInfo.instance.PetUID = other;
+		new GameObject("Button_ReplaceElement").AddComponent<Button_ReplaceElement>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.Items.Values.Count(i => i.ItemID == pill) == pills
+			&& Enumerable.Range(0, 4).All(i => (int)PetDict()[other].petElementInfo[i] == p.Pets[other].Skill[i]), 10f), "pill not used for new elements");
+		UnityEngine.Object.Destroy(page);
+		UnityEngine.Object.Destroy(marker);
 		UnityEngine.Object.Destroy(choice.gameObject);
 	}
 
@@ -271,7 +323,7 @@ public class PetTests
 		Assert.True(GameWorld.Run(() => Singleton<PlayerInfo>.instance().PlayerGameMoney == p.Money, 10f), "money not loaded");
 	}
 
-	static GameObject PlaceArena()
+	internal static GameObject PlaceArena()
 	{
 		GameObject arena = new GameObject("UI_Arena");
 		arena.SetActive(false);
@@ -290,7 +342,7 @@ public class PetTests
 	}
 
 	// One challenger row (first of the list); tapping it opens the team page and closes the arena.
-	static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena)
+	internal static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena)
 	{
 		GameObject row = new GameObject("Row");
 		foreach (string name in new[] { "Name", "LVNum", "RankingText", "StarNum", "ScoreNum" })
@@ -386,7 +438,7 @@ public class PetTests
 		return page;
 	}
 
-	static GameObject PlaceCompositePage()
+	internal static GameObject PlaceCompositePage()
 	{
 		GameObject page = new GameObject("UI_PartnerComposite1");
 		page.SetActive(false);

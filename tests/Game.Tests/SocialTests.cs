@@ -146,7 +146,16 @@ public class SocialTests
 		Assert.True(Run(() => friends.GetFriendDataByFriendID(Asker).IsSendEnergy), "energy gift not answered");
 		Assert.Contains(Asker, Server.EnergyGiven);
 		Assert.Equal(value + 10, Server.FriendValue);
+		SyncAfterAMinute();
+		Assert.True(Run(() => Singleton<PlayerInfo>.instance().FriendValue == Server.FriendValue), "friend value not read back");
 		UnityEngine.Object.Destroy(row);
+	}
+
+	// A minute on, the hub's background sync (DirtyDataMgr) applies the action words the server has for the game.
+	static void SyncAfterAMinute()
+	{
+		typeof(DirtyDataMgr).GetField("PreActionTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
 	}
 
 	// J18: a friend request to oneself (or with an ID that is no number) is refused before anything is sent; one to another player is sent.
@@ -186,7 +195,9 @@ public class SocialTests
 		}
 	}
 
-	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a post goes to the plugin and its energy reward is asked of the server, after which the energy is read back.
+	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a pet post goes to the plugin and its
+	// POFriendEnergy energy reward is paid by the server and read back; a rank post's friend-value reward likewise; invitations
+	// are kept and paid.
 	[Fact]
 	public void FacebookCallsReachPluginAndRewardIsRequested()
 	{
@@ -203,18 +214,48 @@ public class SocialTests
 		Assert.True(fb.WaitLoginFlag);
 
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
+		int reward = int.Parse(Config.instance().Get("POFriendEnergy"));
+		int energy;
+		lock (GameWorld.Server.Gate)
+		{
+			// Energy spent down to 10, so the reward fits under MaxEnergy.
+			Server.Energy = 10;
+			Server.EnergyTime = DateTime.Now;
+			energy = Server.Energy;
+		}
 		info.PlayerEnerge = -1;
 		try
 		{
 			fb.FBPostMessageAndLink("New pet!", string.Empty);
 			Singleton<FriendDataMgr>.instance().FB_POEnergyToServer();
 			Assert.True(Run(() => info.PlayerEnerge >= 0), "reward reply not followed by an energy sync");
+			Assert.Equal(energy + reward, Server.Energy);
 			Assert.Equal(Server.Energy, info.PlayerEnerge);
 		}
 		finally
 		{
 			info.PlayerEnerge = Server.Energy;
 		}
+
+		int value = Server.FriendValue;
+		fb.FBPostMessageAndLink("Rank up!", string.Empty);
+		Singleton<FriendDataMgr>.instance().FB_POFriendValueToServer();
+		Assert.True(Run(() => Server.FriendValue == Math.Min(value + reward, int.Parse(Config.instance().Get("MaxFriendValue")))), "friend value reward not paid");
+		SyncAfterAMinute();
+		Assert.True(Run(() => info.FriendValue == Server.FriendValue), "friend value not read back");
+
+		// Inviting two Facebook friends (the recommend page's push): kept by the server, each paying PushFriendsEnergy while
+		// fewer than two invitations were made, as the page shows; the invitation count is read back.
+		int pushes = Server.InstallPushes.Count;
+		energy = Server.Energy;
+		int sent = info.IsInstallPush;
+		Singleton<FriendDataMgr>.instance().Net_QueryIntallPush(new List<string> { "fb-1", "fb-2" });
+		Assert.True(Run(() => info.IsInstallPush == sent + 1 && info.PlayerEnerge == Server.Energy), "invitation not answered");
+		Assert.Equal(new List<string> { "fb-1", "fb-2" }, Server.InstallPushes[pushes]);
+		Assert.Equal(energy + (pushes < 2 ? 2 * int.Parse(Config.instance().Get("PushFriendsEnergy")) : 0), Server.Energy);
+		info.IsInstallPush = -1;
+		Singleton<FriendDataMgr>.instance().Net_QueryIntallPush();
+		Assert.True(Run(() => info.IsInstallPush == Server.InstallPushes.Count), "invitation count not read back");
 	}
 
 	// The mail of this type and value, the server's seeded one or (if a test took it) a new one.
@@ -302,14 +343,40 @@ public class SocialTests
 		Assert.Equal(clientMoney + 1000, info.PlayerGameMoney);
 	}
 
-	// J20: the GM bulletin shows the server's GM message for the arena, and the marquee plays the server's broadcast.
+	// J20: a gift the GameTower platform holds for the player reaches the mailbox when the hub asks for it (FriendDataMgr, first
+	// visit), once the background sync reloads the mail.
+	[Fact]
+	public void GameTowerGiftReachesMailbox()
+	{
+		EnterHub();
+		string title = "Tower " + Guid.NewGuid().ToString("N").Substring(0, 8);
+		lock (GameWorld.Server.Gate)
+		{
+			Server.GameTowerGifts.Add(new MailRec { Title = title, Type = 6, Value = "100101;1" });
+		}
+		Singleton<FriendDataMgr>.instance().Player_GetGameTowerGiftFromServer();
+		Assert.True(Run(() => Server.GameTowerGifts.Count == 0), "gift not asked for");
+		SyncAfterAMinute();
+		Assert.True(Run(() => Singleton<GiftMgr>.instance().GetGiftList().Exists(g => g.GiftTitle == title)), "gift not in the mailbox");
+	}
+
+	// J20: the GM bulletin shows the GM message the server holds for the arena, and the marquee plays the server's broadcast
+	// and then its GM broadcast.
 	[Fact]
 	public void GMBulletinAndBroadcastShown()
 	{
 		EnterHub();
+		string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+		NewsState news = GameWorld.Server.News;
+		lock (GameWorld.Server.Gate)
+		{
+			news.GMMessages.Add(new GMMessageRec { Type = (int)eBulletinType.Arena, Text = "Arena " + mark });
+			news.Broadcasts[news.Broadcasts.Count + 1] = "News " + mark;
+			news.GMBroadcasts[news.GMBroadcasts.Count + 1] = new GMBroadcastRec { Msg = "GM " + mark, StartTime = DateTime.Now.AddMinutes(-1) };
+		}
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
 		info.GetAllGMFromServer();
-		Assert.True(Run(() => info.GetGMMsg((int)eBulletinType.Arena) != string.Empty), "GM messages not loaded");
+		Assert.True(Run(() => info.GetGMMsg((int)eBulletinType.Arena).Contains("Arena " + mark)), "GM messages not loaded");
 
 		GameObject root = new GameObject("GMBulletin");
 		GMBulletinAnyTime bulletin = Place<GMBulletinAnyTime>(root, g =>
@@ -327,7 +394,7 @@ public class SocialTests
 		queue.Enqueue(eBulletinType.Arena);
 		Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Show_GMMsg, queue);
 		Assert.True(Run(() => bulletin.GM_MessageObj.activeSelf), "bulletin not opened");
-		Assert.Contains(GameServiceHandlers.GMMessageText, bulletin.GM_Message.GetComponent<UILabel>().text);
+		Assert.Contains("Arena " + mark, bulletin.GM_Message.GetComponent<UILabel>().text);
 		Assert.Equal(StringMap.instance().Get("Default_Bulletin_Tittle"), bulletin.GM_MessageObj.transform.FindChild("Label_Title").GetComponent<UILabel>().text);
 		UnityEngine.Object.Destroy(root);
 
@@ -342,21 +409,28 @@ public class SocialTests
 			b.Marquee2.AddComponent<TweenPosition>();
 		});
 		Singleton<BoardCastMgr>.instance().BoardCast_GetMsgID();
-		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == GameServiceHandlers.BroadcastText), "broadcast not shown");
+		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == "News " + mark), "broadcast not shown");
+		Singleton<BoardCastMgr>.instance().BoardCast_GetGMMsgID();
+		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == "GM " + mark), "GM broadcast not shown");
 		UnityEngine.Object.Destroy(marquee);
 	}
 
-	// The first Attainment row, which the server seeds as reached; claimed or not as given, and loaded by the game.
-	static int SeedAward(bool claimed)
+	// Plays one arena challenge and leaves it (a lost PK), as J9's player does, and returns to the hub.
+	static void PlayLostPK()
 	{
-		int id = Singleton<AchievementMgr>.instance().GetAllAchievement().Keys.Min();
-		Server.Achievements[id] = false;
-		PlayerAchieveData data = Singleton<PlayerAchieveData>.instance();
-		data.ClearAchieveData();
-		Singleton<PataponNetwork>.instance().Net_GetAchievement();
-		Assert.True(Run(() => data.IsReached(id)), "achievements not loaded");
-		Server.Achievements[id] = claimed;
-		return id;
+		PKDataMgr pk = Singleton<PKDataMgr>.instance();
+		int played = Server.PKResults.Count;
+		GameObject arena = PetTests.PlaceArena();
+		Assert.True(Run(() => pk.GetChallengeList().Count == Server.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0)), "arena data not shown");
+		GameObject team = new GameObject("UI_ArenaTeam");
+		team.SetActive(false);
+		team.AddComponent<Button_PKStart>();
+		PetTests.PlaceEnemyRow(team, arena).gameObject.SendMessage("OnClick");
+		team.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
+		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Server.PKResults.Count == played + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+		GameWorld.EnterHub();
 	}
 
 	static AwareUnit PlaceAward(int id)
@@ -374,43 +448,40 @@ public class SocialTests
 		return unit;
 	}
 
-	// J21: the reached award is offered; claiming it marks it received, and the server pays the table's award.
+	// J21: a played arena challenge reaches the "fights" award (Attainment 3, Total_Figth >= 1) while the level award (1) stays
+	// out of reach; the hub offers it, claiming it marks it received and the server pays the table's award; a second claim
+	// of the paid award is refused and pays nothing.
 	[Fact]
-	public void AchievementAwardClaimed()
+	public void AchievementReachedByPlayingIsClaimedOnce()
 	{
 		EnterHub();
-		int id = SeedAward(false);
-		Dictionary<string, object> row = Singleton<AchievementMgr>.instance().GetGroupAchievementByID(id);
+		PlayLostPK();
+		PlayerAchieveData reached = Singleton<PlayerAchieveData>.instance();
+		const int fights = 3;
+		Assert.True(Run(() => reached.IsReached(fights)), "award not reached");
+		Assert.True(Server.Level < 5);
+		Assert.False(reached.IsReached(1));
+		Dictionary<string, object> row = Singleton<AchievementMgr>.instance().GetGroupAchievementByID(fights);
+		Assert.Equal("Total_Figth", row["Action"]);
 		int award = (int)row["Award"];
 		int count = Server.Items.Values.Count(i => i.ItemID == award);
-		AwareUnit unit = PlaceAward(id);
+		AwareUnit unit = PlaceAward(fights);
 		BoxCollider button = unit.transform.parent.GetComponent<BoxCollider>();
 		Assert.True(button.enabled);
 		Assert.False(unit.Received.enabled);
 
 		unit.SendMessage("ButtonClick");
-		Assert.True(Run(() => Server.Achievements[id] && Singleton<PlayerAchieveData>.instance().IsReceived(id)), "award not claimed");
+		Assert.True(Run(() => Server.AchievementPaid.ContainsKey(fights) && reached.IsReceived(fights)), "award not claimed");
 		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
 		Assert.True(unit.Received.enabled);
 		Assert.False(button.enabled);
 		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
-	}
 
-	// J21: an award the server has already paid is refused; nothing is paid and the row is offered again.
-	[Fact]
-	public void AchievementAwardPaidAlreadyIsRefused()
-	{
-		EnterHub();
-		int id = SeedAward(true);
-		int items = Server.Items.Count;
-		AwareUnit unit = PlaceAward(id);
-		BoxCollider button = unit.transform.parent.GetComponent<BoxCollider>();
-		unit.SendMessage("ButtonClick");
-		Assert.False(button.enabled);
-		Assert.True(Run(() => button.enabled), "refusal not shown");
-		Assert.False(unit.Received.enabled);
-		Assert.False(Singleton<PlayerAchieveData>.instance().IsReceived(id));
-		Assert.Equal(items, Server.Items.Count);
-		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
+		bool refused = false;
+		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.AchievementGift_Fail, (n, a) => refused = (int)a[0] == fights);
+		Singleton<PataponNetwork>.instance().Net_GetAchievementGiftByAchieveID(fights);
+		Assert.True(Run(() => refused), "second claim not refused");
+		Singleton<EventSystemMgr>.instance().CancelEvent(listen);
+		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
 	}
 }
