@@ -161,8 +161,8 @@ public class PetTests
 	[Fact]
 	public void ReplacedPetBecomesResetPillThatResetsElements()
 	{
-		int uid = GivePet(503, 1);
-		int other = GivePet(501, 1);
+		int uid = GameWorld.GivePet(503, 1);
+		int other = GameWorld.GivePet(501, 1);
 		PlayerState p = GameWorld.Server.Player;
 		int pill = EntityManager.Instance.ItemTable.GetRowKeys().First(i => EntityManager.Instance.ItemTable.ReadField_AsInt("Item_Profession", i)
 			== 10 + EntityManager.Instance.PetTable.ReadField_AsInt("Pet_star", 503));
