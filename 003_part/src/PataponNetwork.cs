@@ -1704,6 +1704,7 @@ public class PataponNetwork : Singleton<PataponNetwork>
         if (iResult != 0)
         {
             NetworkCompleteFunction.Instance.ShowServerError(iResult, Json_Object["Msg"].ToString(), "發生問題");
+            Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Game_Start_Reset);
             return;
         }
 

@@ -11,18 +11,58 @@ using Xunit;
 
 public class CoreFlowTests
 {
-	// J4: the role made on CreateRole (sex, random name, first pet) is on the server, and the game goes on to NewPlayer_Story.
+	// J4: a new player on CreateRole; a name FilterText strips to nothing is refused by the server, then "done" with a random
+	// name makes the role (sex, name, first pet) on the server and goes on to NewPlayer_Story, whose tap starts the story
+	// battle (stage 1, scene NewPlayer).
 	[Fact]
-	public void CreateRoleStoresRoleAndFirstPetAndGoesToStory()
+	public void CreateRoleAfterRefusalThenStoryTapStartsStoryBattle()
 	{
 		GameWorld.EnsureRole();
+		// A new player: the role is deleted as the debug console's DeletePlayer deletes it.
+		PlayerState old = GameWorld.Server.Player;
+		WebServices.Instance.mGameService.GM_DeletePlayerAsyncEX(WebServices.Instance.sessionKey, WebServices.Instance.OTP, null);
+		Assert.True(GameWorld.Run(() => GameWorld.Server.Player != old, 10f), "player not deleted");
+		Singleton<SceneMgrEX>.instance().LoadLevel("StartPage");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "StartPage" && NetworkConst.Instance.bHasCheckedCreateRole
+			&& !NetworkConst.Instance.bIsCreatedRole, 30f), "role not checked again");
+		GameWorld.ToCreateRole();
+		GameObject.Find("Button_PlayerSelect" + GameWorld.RoleSex).SendMessage("OnClick");
+		GameObject.Find("BasicPetUnit" + GameWorld.FirstPetID).SendMessage("OnClick");
+		GameWorld.EnterName("!?");
+		Assert.Equal(string.Empty, NewPlayerInfo.instance.PlayerName);
+		List<string> replies = new List<string>();
+		GameService.CompleteCallback reply = (code, result, state) => replies.Add(result.ToString());
+		WebServices.Instance.mGameService.Player_CreateRoleSetInfoCompletedEX += reply;
+		try
+		{
+			GameObject.Find("Button_CreateDone").SendMessage("OnClick");
+			Assert.True(GameWorld.Run(() => replies.Count == 1, 30f), "no reply");
+			GameWorld.Wait(0.2f);
+		}
+		finally
+		{
+			WebServices.Instance.mGameService.Player_CreateRoleSetInfoCompletedEX -= reply;
+		}
+		Assert.Contains("Name is empty", replies[0]);
+		Assert.False(GameWorld.Server.Player.Created);
+
+		GameWorld.EnterName(null);
+		GameObject.Find("Button_CreateDone").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => GameWorld.Server.Player.Created && Application.loadedLevelName == "NewPlayer_Story", 60f), "role not created");
 		PlayerState p = GameWorld.Server.Player;
-		Assert.True(p.Created);
 		Assert.Equal(GameWorld.RoleSex, p.Sex);
 		Assert.Contains(p.Name, Singleton<RandomNameMgr>.instance().m_listRandomName);
 		Assert.Contains(p.Pets.Values, x => x.PetID == GameWorld.FirstPetID);
-		int at = GameWorld.ScenesLoaded.IndexOf("CreateRole");
-		Assert.True(at >= 0 && GameWorld.ScenesLoaded.IndexOf("NewPlayer_Story", at) > at, "NewPlayer_Story not chosen after CreateRole");
+
+		GameObject story = GameObject.Find("NewComerStory");
+		Assert.True(GameWorld.Run(() => story.GetComponent<BoxCollider>().enabled, 10f), "story not ready");
+		story.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NewPlayer", 60f), "story battle not started");
+		Assert.Equal(1, p.Battle.SceneID);
+		Assert.Equal(0, p.Battle.Type);
+		// The player leaves the battle (its fight is not placed here).
+		GameWorld.Ui<BattleSettingLeaveOKBtn>("BattleSettingLeaveOKBtn").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => p.Battle == null && Application.loadedLevelName != "NewPlayer", 60f), "story battle not left");
 	}
 
 	// J5: Main_Control.GetDataFromServer (LoginProtocolMgr queue) fills PlayerInfo, backpacks, pets and teams from the server.

@@ -137,6 +137,15 @@ public static class GameWorld
 		{
 			PlaceCreateRole();
 		}
+		else if (name == "NewPlayer_Story")
+		{
+			// The story screen's collider turns on after Waiting seconds.
+			GameObject story = new GameObject("NewComerStory");
+			story.SetActive(false);
+			story.AddComponent<BoxCollider>().enabled = false;
+			story.AddComponent<NewComerStory>().Waiting = 1;
+			story.SetActive(true);
+		}
 		else if (name == "sc001")
 		{
 			new GameObject("Camera2D");
@@ -197,6 +206,19 @@ public static class GameWorld
 		{
 			return;
 		}
+		ToCreateRole();
+		GameObject.Find("Button_PlayerSelect" + RoleSex).SendMessage("OnClick");
+		GameObject.Find("BasicPetUnit" + FirstPetID).SendMessage("OnClick");
+		EnterName(null);
+		Assert.True(Run(() => NewPlayerInfo.instance.FirstPetID == FirstPetID && NewPlayerInfo.instance.PlayerSex == RoleSex
+			&& NewPlayerInfo.instance.PlayerName != string.Empty, 5f), "role choices not taken");
+		GameObject.Find("Button_CreateDone").SendMessage("OnClick");
+		Assert.True(Run(() => Server.Player.Created && Application.loadedLevelName == "NewPlayer_Story", 60f), "role not created");
+	}
+
+	// From the title of a player without a role: the tap that loads CreateRole.
+	public static void ToCreateRole()
+	{
 		ToTitle();
 		// The title goes by the last role check it has seen; after the role was deleted it loads anew once the check is answered.
 		Assert.True(Run(() => !NetworkConst.Instance.bIsCreatedRole, 30f), "role check not answered");
@@ -209,15 +231,21 @@ public static class GameWorld
 		}
 		GameObject.Find("FristPage").SendMessage("OnClick");
 		Assert.True(Run(() => Application.loadedLevelName == "CreateRole" && GameObject.Find("Button_CreateDone") != null, 60f), "CreateRole not loaded");
-		GameObject.Find("Button_PlayerSelect" + RoleSex).SendMessage("OnClick");
-		GameObject.Find("BasicPetUnit" + FirstPetID).SendMessage("OnClick");
-		GameObject.Find("CreateRoleRandomName").SendMessage("OnClick");
+	}
+
+	// On CreateRole: the typed name (null: a random one), as FilterText leaves it, taken by the name button.
+	public static void EnterName(string typed)
+	{
+		if (typed == null)
+		{
+			GameObject.Find("CreateRoleRandomName").SendMessage("OnClick");
+		}
+		else
+		{
+			GameObject.Find("Label_EditingName").GetComponent<UILabel>().text = typed;
+		}
 		Wait(0.2f);
 		GameObject.Find("Button_EnterName").SendMessage("OnClick");
-		Assert.True(Run(() => NewPlayerInfo.instance.FirstPetID == FirstPetID && NewPlayerInfo.instance.PlayerSex == RoleSex
-			&& NewPlayerInfo.instance.PlayerName != string.Empty, 5f), "role choices not taken");
-		GameObject.Find("Button_CreateDone").SendMessage("OnClick");
-		Assert.True(Run(() => Server.Player.Created && Application.loadedLevelName == "NewPlayer_Story", 60f), "role not created");
 	}
 
 	static Main_Control hub;
