@@ -31,7 +31,7 @@ public class AppLogReport
     /// Errors are not flushed right away; exceptions are, so the trace is on disk even if a crash
     /// follows.
     /// </summary>
-    static void AppLog(string condition, string stackTrace, LogType type)
+    public static void AppLog(string condition, string stackTrace, LogType type)
     {
 		// 写本机log文件，会极大影响性能
         if (fileWriter != null && !Application.isEditor)
@@ -55,9 +55,8 @@ public class AppLogReport
             }
         }
 
-        // Logging from inside this handler would call it again if it were registered as the log
-        // callback.
-        Debug.Log("~~AppLog");
+        // Called from the log callback: only errors and exceptions are logged again here, as
+        // normal messages, which this handler does not log again.
         try
         {
             string strLog = string.Empty;

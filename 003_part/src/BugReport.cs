@@ -80,6 +80,7 @@ public class BugReport : Singleton<BugReport>
         }
 
         mut.ReleaseMutex();
+        AppLogReport.AppLog(logString, stackTrace, logType);
     }
 
     public static void AddBugReportMsg(string strMsg)

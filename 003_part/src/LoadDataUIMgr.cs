@@ -126,6 +126,7 @@ public class LoadDataUIMgr : MonoBehaviour
         if (IsOK)
         {
             // Kill follows Quit so the process ends at once instead of waiting for Quit to finish.
+            AppLogReport.Release();
             Application.Quit();
             Process.GetCurrentProcess().Kill();
         }

@@ -1461,12 +1461,11 @@ class PetTeamManager : MonoBehaviour
 
 	public string GetSpriteName(int TeamIndex , int Index)
     {
-		// Slot 3 is the friend pet. If no friend pet is set, it falls through and reads team slot
-		// 3.
+		// Slot 3 is the friend pet. If no friend pet is set, it gets the empty-slot icon.
 		if(Index == 3 && FriendPet.ID != 0)
 		{
 			return EntityManager.Instance.PetTable.ReadField_AsString("Icon" , FriendPet.ID);
-		}else
+		}else if(Index != 3)
 		{
             int PetUID_ = TeamList[TeamIndex].PetIndexList[Index];
             if(PetUID_ != 0)

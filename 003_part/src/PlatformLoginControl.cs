@@ -12,6 +12,7 @@ public class PlatformLoginControl : MonoBehaviour {
 	void Awake () {
 		// Touches the singleton so it is created before Start begins logging in.
 		NetworkCompleteFunction.Instance.ToString ();
+		AppLogReport.Initialize();
 	}
     void Start()
     {

@@ -60,7 +60,8 @@ public class MiscTests
 		MuseCallbackBehaviour.callbackDispatcher(99, "{}");
 	}
 
-	// J25: a critical log line and a slow server call are queued by BugReport and sent to the server; AppLogReport writes its file.
+	// J25: a critical log line and a slow server call are queued by BugReport and sent to the server; the errors are also in
+	// the AppLog.log the game opened at its start.
 	[Fact]
 	public void ErrorsAreQueuedAndSentAndLogFileIsWritten()
 	{
@@ -78,11 +79,17 @@ public class MiscTests
 		Singleton<ActionModify>.instance().ReportResult(action, "Finish");
 		Assert.True(GameWorld.Run(() => Sent("[dandan] [" + Singleton<PlayerInfo>.instance().AccountID + "] [" + action + "] [" + mark + "-slow]"), 10f), "slow call not sent");
 
-		AppLogReport.Initialize();
-		AppLogReport.Release();
-		string log = File.ReadAllText(Path.Combine(Application.persistentDataPath, AppLogReport.LogFilename));
+		// The log the game opened at its start holds the errors; an exception puts them on disk.
+		Debug.LogException(new InvalidOperationException(mark + "-exception"));
+		string log;
+		using (FileStream f = new FileStream(Path.Combine(Application.persistentDataPath, AppLogReport.LogFilename), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+		{
+			log = new StreamReader(f).ReadToEnd();
+		}
 		Assert.StartsWith("Start Log @", log);
-		Assert.Contains("End Log @", log);
+		Assert.Contains("[J25][Default][CRITICAL]:" + mark, log);
+		Assert.Contains(mark + "-exception", log);
+		Assert.DoesNotContain(mark + "-debug", log);
 	}
 
 	// J25: the debug button registers the console's DeletePlayer command and toggles the console; the command deletes the
