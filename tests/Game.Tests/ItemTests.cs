@@ -314,17 +314,34 @@ public class ItemTests
 		}
 	}
 
-	// J17: the permanent exchange trades three 100001 and 100 money for one 100002 and counts down its rest.
+	// J17: the permanent exchange trades three 100001 and 100 money for one 100002 and counts down its rest; with two
+	// 100001 the game itself refuses it and sends nothing.
 	[Fact]
 	public void ExchangeTradesItemsAndCountsRest()
 	{
 		InHub();
-		Give(100001, 100001, 100001);
+		foreach (ItemRec item in P.Items.Values.Where(i => i.ItemID == 100001).ToList())
+		{
+			P.Items.Remove(item.DBID);
+		}
+		Give(100001, 100001);
 		ItemChangeTargetList list = ExchangeScreen();
 		Assert.True(GameWorld.Run(() => Singleton<PlayerExchangeData>.instance().ChkTimeStamp(), 10f), "rest counts not read");
 		Pick(list, 1);
 		int rest = Singleton<PlayerExchangeData>.instance().GetRestExchangeTime(1);
 		Assert.Equal(rest.ToString(), list.Remain_Times.text);
+		string refusal = StringMap.instance().Get("Exchange_No_Item");
+		Assert.NotEmpty(refusal);
+		Assert.Equal(refusal, list.Button.Msg);
+		msg.UITextData.text = string.Empty;
+		list.Button.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => msg.UITextData.text == refusal, 5f), "refusal not shown");
+		GameWorld.Wait(1f);
+		Assert.Equal(2, Count(100001));
+		Assert.Equal(rest, Singleton<PlayerExchangeData>.instance().GetRestExchangeTime(1));
+
+		Give(100001);
+		Pick(list, 1);
 		Assert.Equal(string.Empty, list.Button.Msg);
 		int have = Count(100001);
 		int got = Count(100002);
@@ -528,8 +545,10 @@ public class ItemTests
 		change.ItemUID = sword;
 		ProcessingInfo.instance.ItemUID = 0;
 		ProcessingInfo.instance.PetUID = P.Pets.Values.First(p => p.PetID == 502).DBID;
+		string refused = StringMap.instance().Get("Pet_EquipNotCompare");
+		Assert.NotEmpty(refused);
 		change.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => msg.UITextData.text == StringMap.instance().Get("Pet_EquipNotCompare"), 5f), "wrong profession not refused");
+		Assert.True(GameWorld.Run(() => msg.UITextData.text == refused, 5f), "wrong profession not refused");
 		Assert.DoesNotContain(swordDb, P.Pets.Values.SelectMany(p => p.EquipDBID));
 
 		ProcessingInfo.instance.PetUID = warrior;

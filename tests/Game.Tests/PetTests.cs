@@ -137,7 +137,9 @@ public class PetTests
 		int serverMoney = p.Money;
 		int value = EntityManager.Instance.PetTable.ReadField_AsInt("Pet_Value", 503);
 		new GameObject("Button_SellPet").AddComponent<Button_SellPet>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "sell prompt not shown");
+		string ask = string.Format(StringMap.instance().Get("Pet_Translate_Money"), 1, value);
+		Assert.Contains(value.ToString(), ask);
+		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf && choice.UITextData.text == ask, 5f), "sell prompt not shown");
 		choice.SendMessage("OnPressOK");
 		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
 			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money + value, 10f), "pet not sold");
@@ -178,7 +180,7 @@ public class PetTests
 		UnityEngine.Object.Destroy(page);
 	}
 
-	// J11: feeding materials on the composite page: with none chosen nothing is sent; with two chosen the server takes
+	// J11: feeding materials on the composite page: with none chosen nothing is sent and Pet_No_Item is shown; with two chosen the server takes
 	// them, raises the pet's level and exp as the tables give, and charges Lvup_Gold per item, as the game shows.
 	[Fact]
 	public void CompositeFeedsChosenMaterialsToRaisePetLevel()
@@ -190,9 +192,14 @@ public class PetTests
 		ProcessingInfo.instance.PetUID = uid;
 		GameObject page = PlaceCompositePage();
 		GameObject start = GameObject.Find("Button_Start_Composite");
+		List<string> shown = new List<string>();
+		int listener = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg, (name, args) => shown.Add(args[0] as string));
 		start.SendMessage("OnClick");
 		GameWorld.Wait(0.5f);
+		Singleton<EventSystemMgr>.instance().CancelEvent(listener);
 		Assert.Equal(2, p.Items.Values.Count(i => i.ItemID == 100002));
+		Assert.NotEmpty(StringMap.instance().Get("Pet_No_Item"));
+		Assert.Equal(new[] { StringMap.instance().Get("Pet_No_Item") }, shown);
 
 		Transform grid = GameObject.Find("CompositeGrid").transform;
 		for (int i = 0; i < grid.childCount; i++)
