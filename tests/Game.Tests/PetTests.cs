@@ -114,6 +114,75 @@ public class PetTests
 		UnityEngine.Object.Destroy(page);
 	}
 
+	// J10: the team page (StageConfigPage on UI_TeamAttack) shows each team's pets; with no friend helper chosen its friend
+	// slot (slot 3) shows the empty icon and the page goes on to the stage's enemy count.
+	[Fact]
+	public void TeamPageShowsTeamsAndEmptyFriendSlot()
+	{
+		GameWorld.EnterHub();
+		object mgr = GameWorld.PetTeam;
+		Assert.Equal(0, ((PetData)GameWorld.Field(mgr, "FriendPet")).ID);
+		ProcessingInfo.instance.Type = 0;
+		ProcessingInfo.instance.SceneID = 101;
+		GameObject page = new GameObject("UI_TeamAttack");
+		page.SetActive(false);
+		GameWorld.Ui<UILabel>("Label_Stage_Title", page);
+		foreach (string name in new[] { "Label_Used_Pet_LV_Friend", "Label_NoFriendData", "Label_LevelNumber_Check" })
+		{
+			GameWorld.Ui<UILabel>(name, page);
+		}
+		GameWorld.Ui<UISprite>("Sprite_Quality_TeamAttack", page);
+		GameWorld.Ui<PetIconPress>("SlicedSprite_Used_Pet_Friend", page).gameObject.AddComponent<UISlicedSprite>();
+		Scenes.Child(page, "Sprite_Main_FriendDirectionR");
+		Scenes.Child(page, "Sprite_Main_FriendDirectionL");
+		PlaceEquipUnit(page, "EquipUnit0");
+		PlaceEquipUnit(page, "EquipUnit1");
+		for (int i = 0; i < Const.Team_Number; i++)
+		{
+			GameObject team = Scenes.Child(page, "LevelTeam" + i);
+			for (int j = 0; j < Const.Pet_In_Team_Number; j++)
+			{
+				GameWorld.Ui<PetIconPress>("SlicedSprite_Used_Pet" + j, team).gameObject.AddComponent<UISlicedSprite>();
+				GameWorld.Ui<UILabel>("Label_Used_Pet_LV" + j, team);
+				GameWorld.Ui<UISprite>("Sprite_Quality" + j, team);
+				PlaceEquipUnit(team, "EquipUnit0_" + j);
+				PlaceEquipUnit(team, "EquipUnit1_" + j);
+			}
+		}
+		for (int i = 0; i < Const.Friend_Rank_Num; i++)
+		{
+			GameObject row = Scenes.Child(page, "FriendRank_Unit" + i);
+			foreach (string name in new[] { "Label_Name", "Label_PlayerScore", "Label_PlayerRank" })
+			{
+				GameWorld.Ui<UILabel>(name, row);
+			}
+			GameWorld.Ui<UISlicedSprite>("Friend_ButtonHandsel", row);
+			GameWorld.Ui<UITexture>("Player_Icon", row);
+			row.AddComponent<FriendRankUnit>();
+		}
+		page.AddComponent<StageConfigPage>();
+		page.SetActive(true);
+		try
+		{
+			Assert.Equal("Icon_Normal", page.transform.FindChild("SlicedSprite_Used_Pet_Friend").GetComponent<UISlicedSprite>().spriteName);
+			int first = TeamPets(0)[0];
+			Assert.Equal(EntityManager.Instance.PetTable.ReadField_AsString("Icon", PetDict()[first].ID),
+				page.transform.FindChild("LevelTeam0/SlicedSprite_Used_Pet0").GetComponent<UISlicedSprite>().spriteName);
+			Assert.EndsWith(new StaticTable("Normal_Stage_Son").ReadField_AsInt("Normal_Stage_Many", 101).ToString(), page.transform.FindChild("Label_LevelNumber_Check").GetComponent<UILabel>().text);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(page);
+		}
+	}
+
+	static void PlaceEquipUnit(GameObject parent, string name)
+	{
+		GameObject unit = Scenes.Child(parent, name);
+		unit.AddComponent<UISlicedSprite>();
+		unit.AddComponent<EquipUnit>();
+	}
+
 	// J11: the sell page sells a picked pet: the server drops it and pays its Pet_Value, the game removes it and adds the
 	// money; a pet in a team cannot be picked.
 	[Fact]
