@@ -545,7 +545,10 @@ namespace GameServer
 
 		public object GM_DeletePlayer(Req r)
 		{
+			// Record IDs go on counting, as a database's do, so the next role's pets and items are new to the game.
+			int nextDBID = p.NextDBID;
 			p = new PlayerState();
+			p.NextDBID = nextDBID;
 			return Ok();
 		}
 

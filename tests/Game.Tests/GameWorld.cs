@@ -138,6 +138,15 @@ public static class GameWorld
 		{
 			PlaceCreateRole();
 		}
+		else if (name == "NewPlayer_Story")
+		{
+			// The story screen's collider turns on after Waiting seconds.
+			GameObject story = new GameObject("NewComerStory");
+			story.SetActive(false);
+			story.AddComponent<BoxCollider>().enabled = false;
+			story.AddComponent<NewComerStory>().Waiting = 1;
+			story.SetActive(true);
+		}
 		else if (name == "sc001")
 		{
 			new GameObject("Camera2D");
@@ -198,6 +207,19 @@ public static class GameWorld
 		{
 			return;
 		}
+		ToCreateRole();
+		GameObject.Find("Button_PlayerSelect" + RoleSex).SendMessage("OnClick");
+		GameObject.Find("BasicPetUnit" + FirstPetID).SendMessage("OnClick");
+		EnterName(null);
+		Assert.True(Run(() => NewPlayerInfo.instance.FirstPetID == FirstPetID && NewPlayerInfo.instance.PlayerSex == RoleSex
+			&& NewPlayerInfo.instance.PlayerName != string.Empty, 5f), "role choices not taken");
+		GameObject.Find("Button_CreateDone").SendMessage("OnClick");
+		Assert.True(Run(() => Server.Player.Created && Application.loadedLevelName == "NewPlayer_Story", 60f), "role not created");
+	}
+
+	// From the title of a player without a role: the tap that loads CreateRole.
+	public static void ToCreateRole()
+	{
 		ToTitle();
 		// The title goes by the last role check it has seen; after the role was deleted it loads anew once the check is answered.
 		Assert.True(Run(() => !NetworkConst.Instance.bIsCreatedRole, 30f), "role check not answered");
@@ -210,15 +232,21 @@ public static class GameWorld
 		}
 		GameObject.Find("FristPage").SendMessage("OnClick");
 		Assert.True(Run(() => Application.loadedLevelName == "CreateRole" && GameObject.Find("Button_CreateDone") != null, 60f), "CreateRole not loaded");
-		GameObject.Find("Button_PlayerSelect" + RoleSex).SendMessage("OnClick");
-		GameObject.Find("BasicPetUnit" + FirstPetID).SendMessage("OnClick");
-		GameObject.Find("CreateRoleRandomName").SendMessage("OnClick");
+	}
+
+	// On CreateRole: the typed name (null: a random one), as FilterText leaves it, taken by the name button.
+	public static void EnterName(string typed)
+	{
+		if (typed == null)
+		{
+			GameObject.Find("CreateRoleRandomName").SendMessage("OnClick");
+		}
+		else
+		{
+			GameObject.Find("Label_EditingName").GetComponent<UILabel>().text = typed;
+		}
 		Wait(0.2f);
 		GameObject.Find("Button_EnterName").SendMessage("OnClick");
-		Assert.True(Run(() => NewPlayerInfo.instance.FirstPetID == FirstPetID && NewPlayerInfo.instance.PlayerSex == RoleSex
-			&& NewPlayerInfo.instance.PlayerName != string.Empty, 5f), "role choices not taken");
-		GameObject.Find("Button_CreateDone").SendMessage("OnClick");
-		Assert.True(Run(() => Server.Player.Created && Application.loadedLevelName == "NewPlayer_Story", 60f), "role not created");
 	}
 
 	static Main_Control hub;
@@ -228,15 +256,16 @@ public static class GameWorld
 	public static void EnterHub()
 	{
 		EnsureRole();
-		if (hub != null && Application.loadedLevelName == "sc001")
+		// A player still at the start of the story (-1) would be sent back to it by the pet list reply
+		// (PetTeamManager); the hub's player has finished the story and the tutorial, as TeachProcess records it.
+		bool story = Server.Player.NewPlayerState == -1;
+		if (hub != null && Application.loadedLevelName == "sc001" && !story)
 		{
 			return;
 		}
-		if (Application.loadedLevelName != "sc001")
+		if (Application.loadedLevelName != "sc001" || story)
 		{
-			// A player still at the start of the story (-1) would be sent back to it by the pet list reply
-			// (PetTeamManager); the hub's player has finished the story and the tutorial, as TeachProcess records it.
-			if (Server.Player.NewPlayerState == -1)
+			if (story)
 			{
 				Singleton<PlayerInfo>.instance().Set_NewPlayerState(-2);
 				Assert.True(Run(() => Server.Player.NewPlayerState == -2, 30f), "tutorial state not saved");

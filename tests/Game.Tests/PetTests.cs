@@ -123,6 +123,75 @@ public class PetTests
 		UnityEngine.Object.Destroy(page);
 	}
 
+	// J10: the team page (StageConfigPage on UI_TeamAttack) shows each team's pets; with no friend helper chosen its friend
+	// slot (slot 3) shows the empty icon and the page goes on to the stage's enemy count.
+	[Fact]
+	public void TeamPageShowsTeamsAndEmptyFriendSlot()
+	{
+		GameWorld.EnterHub();
+		object mgr = GameWorld.PetTeam;
+		Assert.Equal(0, ((PetData)GameWorld.Field(mgr, "FriendPet")).ID);
+		ProcessingInfo.instance.Type = 0;
+		ProcessingInfo.instance.SceneID = 101;
+		GameObject page = new GameObject("UI_TeamAttack");
+		page.SetActive(false);
+		GameWorld.Ui<UILabel>("Label_Stage_Title", page);
+		foreach (string name in new[] { "Label_Used_Pet_LV_Friend", "Label_NoFriendData", "Label_LevelNumber_Check" })
+		{
+			GameWorld.Ui<UILabel>(name, page);
+		}
+		GameWorld.Ui<UISprite>("Sprite_Quality_TeamAttack", page);
+		GameWorld.Ui<PetIconPress>("SlicedSprite_Used_Pet_Friend", page).gameObject.AddComponent<UISlicedSprite>();
+		Scenes.Child(page, "Sprite_Main_FriendDirectionR");
+		Scenes.Child(page, "Sprite_Main_FriendDirectionL");
+		PlaceEquipUnit(page, "EquipUnit0");
+		PlaceEquipUnit(page, "EquipUnit1");
+		for (int i = 0; i < Const.Team_Number; i++)
+		{
+			GameObject team = Scenes.Child(page, "LevelTeam" + i);
+			for (int j = 0; j < Const.Pet_In_Team_Number; j++)
+			{
+				GameWorld.Ui<PetIconPress>("SlicedSprite_Used_Pet" + j, team).gameObject.AddComponent<UISlicedSprite>();
+				GameWorld.Ui<UILabel>("Label_Used_Pet_LV" + j, team);
+				GameWorld.Ui<UISprite>("Sprite_Quality" + j, team);
+				PlaceEquipUnit(team, "EquipUnit0_" + j);
+				PlaceEquipUnit(team, "EquipUnit1_" + j);
+			}
+		}
+		for (int i = 0; i < Const.Friend_Rank_Num; i++)
+		{
+			GameObject row = Scenes.Child(page, "FriendRank_Unit" + i);
+			foreach (string name in new[] { "Label_Name", "Label_PlayerScore", "Label_PlayerRank" })
+			{
+				GameWorld.Ui<UILabel>(name, row);
+			}
+			GameWorld.Ui<UISlicedSprite>("Friend_ButtonHandsel", row);
+			GameWorld.Ui<UITexture>("Player_Icon", row);
+			row.AddComponent<FriendRankUnit>();
+		}
+		page.AddComponent<StageConfigPage>();
+		page.SetActive(true);
+		try
+		{
+			Assert.Equal("Icon_Normal", page.transform.FindChild("SlicedSprite_Used_Pet_Friend").GetComponent<UISlicedSprite>().spriteName);
+			int first = TeamPets(0)[0];
+			Assert.Equal(EntityManager.Instance.PetTable.ReadField_AsString("Icon", PetDict()[first].ID),
+				page.transform.FindChild("LevelTeam0/SlicedSprite_Used_Pet0").GetComponent<UISlicedSprite>().spriteName);
+			Assert.EndsWith(new StaticTable("Normal_Stage_Son").ReadField_AsInt("Normal_Stage_Many", 101).ToString(), page.transform.FindChild("Label_LevelNumber_Check").GetComponent<UILabel>().text);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(page);
+		}
+	}
+
+	static void PlaceEquipUnit(GameObject parent, string name)
+	{
+		GameObject unit = Scenes.Child(parent, name);
+		unit.AddComponent<UISlicedSprite>();
+		unit.AddComponent<EquipUnit>();
+	}
+
 	// J11: the sell page sells a picked pet: the server drops it and pays its Pet_Value, the game removes it and adds the
 	// money; a pet in a team cannot be picked.
 	[Fact]
@@ -146,7 +215,9 @@ public class PetTests
 		int serverMoney = p.Money;
 		int value = EntityManager.Instance.PetTable.ReadField_AsInt("Pet_Value", 503);
 		new GameObject("Button_SellPet").AddComponent<Button_SellPet>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "sell prompt not shown");
+		string ask = string.Format(StringMap.instance().Get("Pet_Translate_Money"), 1, value);
+		Assert.Contains(value.ToString(), ask);
+		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf && choice.UITextData.text == ask, 5f), "sell prompt not shown");
 		choice.SendMessage("OnPressOK");
 		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
 			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money + value, 10f), "pet not sold");
@@ -230,7 +301,7 @@ public class PetTests
 		UnityEngine.Object.Destroy(page);
 	}
 
-	// J11: feeding materials on the composite page: with none chosen nothing is sent; with two chosen the server takes
+	// J11: feeding materials on the composite page: with none chosen nothing is sent and Pet_No_Item is shown; with two chosen the server takes
 	// them, raises the pet's level and exp as the tables give, and charges Lvup_Gold per item, as the game shows.
 	[Fact]
 	public void CompositeFeedsChosenMaterialsToRaisePetLevel()
@@ -242,9 +313,14 @@ public class PetTests
 		ProcessingInfo.instance.PetUID = uid;
 		GameObject page = PlaceCompositePage();
 		GameObject start = GameObject.Find("Button_Start_Composite");
+		List<string> shown = new List<string>();
+		int listener = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg, (name, args) => shown.Add(args[0] as string));
 		start.SendMessage("OnClick");
 		GameWorld.Wait(0.5f);
+		Singleton<EventSystemMgr>.instance().CancelEvent(listener);
 		Assert.Equal(2, p.Items.Values.Count(i => i.ItemID == 100002));
+		Assert.NotEmpty(StringMap.instance().Get("Pet_No_Item"));
+		Assert.Equal(new[] { StringMap.instance().Get("Pet_No_Item") }, shown);
 
 		Transform grid = GameObject.Find("CompositeGrid").transform;
 		for (int i = 0; i < grid.childCount; i++)
