@@ -55,8 +55,9 @@ public class AppLogReport
             }
         }
 
-        // Called from the log callback: only errors and exceptions are logged again here, as
-        // normal messages, which this handler does not log again.
+        // Logging from inside this handler would call it again if it were registered as the log
+        // callback.
+        Debug.Log("~~AppLog");
         try
         {
             string strLog = string.Empty;

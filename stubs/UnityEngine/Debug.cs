@@ -34,6 +34,8 @@ namespace UnityEngine
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.ToString());
 		}
 
+		static bool inHandler;
+
 		static void Write(LogType type, string message, string stackTrace)
 		{
 			string prefix = type == LogType.Log ? "" : "[" + type + "] ";
@@ -52,6 +54,12 @@ namespace UnityEngine
 			}
 			if (EngineHost.OnMainThread)
 			{
+				// A message logged by the handler itself goes to the console only, not to the handler again.
+				if (inHandler)
+				{
+					return;
+				}
+				inHandler = true;
 				try
 				{
 					handler(message, stackTrace, type);
@@ -59,6 +67,10 @@ namespace UnityEngine
 				catch (Exception e)
 				{
 					Console.WriteLine("[Exception] log callback: " + e);
+				}
+				finally
+				{
+					inHandler = false;
 				}
 			}
 			else
