@@ -9,43 +9,47 @@ using Xunit;
 public class PetTests
 {
 	// J9: the arena page shows the challengers (with their leaders), score, rank and PK points; a challenge spends a
-	// point on the server and starts the pkScene battle; leaving that battle records a lost PK.
+	// point on the server and starts the pkScene battle; leaving that battle records a lost PK. A second challenge in a
+	// row loads pkScene again (its bundle is held from the first).
 	[Fact]
 	public void ArenaShowsChallengersAndChallengeSpendsPKPoint()
 	{
 		GameWorld.EnterHub();
 		PlayerState p = GameWorld.Server.Player;
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
-		GameObject arena = PlaceArena();
-		Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString()
-			&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
-		Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
-		Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
-		Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
-		Assert.Equal(p.PKPoint, pk.PKPoint);
-		Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
+		p.PKPoint = Math.Max(p.PKPoint, 2);
+		for (int round = 0; round < 2; round++)
+		{
+			GameObject arena = PlaceArena();
+			Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && pk.PKPoint == p.PKPoint
+				&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
+			Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
+			Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
+			Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
+			Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
 
-		GameObject team = new GameObject("UI_ArenaTeam");
-		team.SetActive(false);
-		team.AddComponent<Button_PKStart>();
-		EnemyUnit enemy = PlaceEnemyRow(team, arena);
-		PKData target = pk.GetChallengeList()[0];
-		Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
-		enemy.gameObject.SendMessage("OnClick");
-		Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
-		Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
+			GameObject team = new GameObject("UI_ArenaTeam");
+			team.SetActive(false);
+			team.AddComponent<Button_PKStart>();
+			EnemyUnit enemy = PlaceEnemyRow(team, arena);
+			PKData target = pk.GetChallengeList()[0];
+			Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
+			enemy.gameObject.SendMessage("OnClick");
+			Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
+			Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
 
-		int points = p.PKPoint;
-		int lost = p.PKLose;
-		int score = p.PKScore;
-		team.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
-		Assert.Equal(points - 1, p.PKPoint);
+			int points = p.PKPoint;
+			int lost = p.PKLose;
+			int score = p.PKScore;
+			team.SendMessage("OnClick");
+			Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle " + round + " not started");
+			Assert.Equal(points - 1, p.PKPoint);
 
-		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
-		Assert.Equal(score - 10, p.PKScore);
-		GameWorld.EnterHub();
+			new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+			Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+			Assert.Equal(score - 10, p.PKScore);
+			GameWorld.EnterHub();
+		}
 	}
 
 	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
