@@ -206,14 +206,12 @@ public class BattleTests
 	{
 		GameObject t = Root(roots, "StageEntry");
 		t.SetActive(false);
-		EntryParts(t);
 		StageBtn b = t.AddComponent<StageBtn>();
-		b.stateLab = Scenes.Child(t, "State");
-		b.stateLab.AddComponent<UISprite>();
-		b.MainImg = Scenes.Child(t, "MainImg");
-		b.MainImg.AddComponent<UISprite>();
-		b.nameLab = Scenes.Label(t, "Name").gameObject;
-		b.nameLab1 = Scenes.Label(t, "Note").gameObject;
+		GameObject[] parts = EntryParts(t);
+		b.stateLab = parts[0];
+		b.MainImg = parts[1];
+		b.nameLab = parts[2];
+		b.nameLab1 = parts[3];
 		b.bonusLab = Scenes.Label(t, "Bonus").gameObject;
 		b.remainingLab = Scenes.Label(t, "Remaining").gameObject;
 		b.GiftNum = Scenes.Label(t, "GiftNum").gameObject;
@@ -234,7 +232,6 @@ public class BattleTests
 	{
 		GameObject t = Root(roots, "SonStageEntry");
 		t.SetActive(false);
-		EntryParts(t);
 		for (int i = 0; i < Const.Stage_Friend_Number; i++)
 		{
 			GameObject friend = Scenes.Child(t, "Friend" + i);
@@ -243,12 +240,11 @@ public class BattleTests
 		}
 		Scenes.Child(t, "Sprite_Money");
 		SonStageBtn b = t.AddComponent<SonStageBtn>();
-		b.stateLab = Scenes.Child(t, "State");
-		b.stateLab.AddComponent<UISprite>();
-		b.MainImg = Scenes.Child(t, "MainImg");
-		b.MainImg.AddComponent<UISprite>();
-		b.nameLab = Scenes.Label(t, "Name").gameObject;
-		b.nameLab1 = Scenes.Label(t, "Note").gameObject;
+		GameObject[] parts = EntryParts(t);
+		b.stateLab = parts[0];
+		b.MainImg = parts[1];
+		b.nameLab = parts[2];
+		b.nameLab1 = parts[3];
 		b.EnergyLab = Scenes.Label(t, "Energy").gameObject;
 		b.money = Scenes.Label(t, "Money").gameObject;
 		b.EnemyNumbLab = Scenes.Label(t, "EnemyNumb").gameObject;
@@ -259,11 +255,17 @@ public class BattleTests
 		return t;
 	}
 
-	static void EntryParts(GameObject t)
+	// The parts both entry kinds hold; returns the state and main image sprites, the name and note labels.
+	static GameObject[] EntryParts(GameObject t)
 	{
 		t.AddComponent<UIPanel>();
 		t.AddComponent<UIDragPanelContents>();
 		Scenes.Child(t, "SlicedSprite_Common_Main_Menubg01");
+		GameObject state = Scenes.Child(t, "State");
+		state.AddComponent<UISprite>();
+		GameObject main = Scenes.Child(t, "MainImg");
+		main.AddComponent<UISprite>();
+		return new[] { state, main, Scenes.Label(t, "Name").gameObject, Scenes.Label(t, "Note").gameObject };
 	}
 
 	// J22: the NPC's tree (BLNPC_Behave) ticked by NPC_AI: an NPC with no target idles, one with no HP left runs Dead.
