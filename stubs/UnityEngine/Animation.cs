@@ -1,4 +1,4 @@
-// Stand-in for Unity's legacy Animation (Animation, AnimationState, AnimationClip, AnimationCurve, WrapMode) and the Animator: states with a play clock, nothing is posed.
+// Stand-in for Unity's legacy Animation (Animation, AnimationState, AnimationClip, AnimationCurve, WrapMode) and the Animator: states with a play clock, nothing is posed; the curve values and states a clip would give come from the host (EngineHost.SetCurve/SetAnimatorState).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -414,11 +414,14 @@ namespace UnityEngine
 		public int nameHash;
 	}
 
-	// Holds the parameters the scripts set; there is no state machine, so the state infos stay blank.
+	// Holds the parameters the scripts set; there is no state machine: the states and the curve-driven parameters are the host's.
 	public class Animator : Behaviour
 	{
 		public float speed = 1f;
 		private Dictionary<string, object> m_Params = new Dictionary<string, object>();
+		internal readonly Dictionary<string, float> curves = new Dictionary<string, float>();
+		internal int currentState;
+		internal int nextState;
 
 		public static int StringToHash(string name)
 		{
@@ -430,8 +433,14 @@ namespace UnityEngine
 			return (int)h;
 		}
 
+		// A parameter a clip's curve drives reads the curve's value.
 		private T Get<T>(string name)
 		{
+			float c;
+			if (typeof(T) == typeof(float) && curves.TryGetValue(name, out c))
+			{
+				return (T)(object)c;
+			}
 			object v;
 			return m_Params.TryGetValue(name, out v) && v is T ? (T)v : default(T);
 		}
@@ -447,17 +456,17 @@ namespace UnityEngine
 
 		public bool IsParameterControlledByCurve(string name)
 		{
-			return false;
+			return curves.ContainsKey(name);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo();
+			return new AnimatorStateInfo { nameHash = layerIndex == 0 ? currentState : 0 };
 		}
 
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo();
+			return new AnimatorStateInfo { nameHash = layerIndex == 0 ? nextState : 0 };
 		}
 
 		public string GetLayerName(int layerIndex)

@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public static class EngineHost
+	public static partial class EngineHost
 	{
 		static readonly object sync = new object();
 		static readonly List<GameObject> sceneObjects = new List<GameObject>();

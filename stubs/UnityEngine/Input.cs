@@ -1,4 +1,6 @@
-// Stand-in for Unity's Input, Touch, TouchPhase, KeyCode and Screen: there is no input device here, so every query answers "nothing".
+// Stand-in for Unity's Input, Touch, TouchPhase, KeyCode and Screen: touches are the ones a host puts down, moves and lifts (EngineHost.TouchDown/Move/Up); no keys are pressed.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -37,14 +39,79 @@ namespace UnityEngine
 
 	public static class Input
 	{
+		// The host's fingers; a change shows in the next frame, as the device reports it then.
+		class Finger
+		{
+			public Touch touch;
+			public int frame;
+		}
+
+		static readonly List<Finger> fingers = new List<Finger>();
+
+		// Began and Moved last one frame (then Stationary); an Ended touch is gone the frame after.
+		static List<Touch> Current()
+		{
+			List<Touch> list = new List<Touch>();
+			lock (fingers)
+			{
+				foreach (Finger f in fingers.ToArray())
+				{
+					if (Time.frameCount > f.frame + 1)
+					{
+						if (f.touch.phase == TouchPhase.Ended || f.touch.phase == TouchPhase.Canceled)
+						{
+							fingers.Remove(f);
+							continue;
+						}
+						f.touch.phase = TouchPhase.Stationary;
+						f.touch.deltaPosition = Vector2.zero;
+					}
+					else if (Time.frameCount <= f.frame)
+					{
+						continue;
+					}
+					list.Add(f.touch);
+				}
+			}
+			return list;
+		}
+
+		internal static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
+		{
+			lock (fingers)
+			{
+				Finger f = fingers.Find(x => x.touch.fingerId == fingerId);
+				if (f == null)
+				{
+					f = new Finger();
+					f.touch.fingerId = fingerId;
+					f.touch.position = position;
+					fingers.Add(f);
+				}
+				f.touch.deltaPosition = position - f.touch.position;
+				f.touch.position = position;
+				f.touch.phase = phase;
+				f.frame = Time.frameCount;
+			}
+		}
+
+		internal static Vector2 TouchPosition(int fingerId)
+		{
+			lock (fingers)
+			{
+				Finger f = fingers.Find(x => x.touch.fingerId == fingerId);
+				return f != null ? f.touch.position : Vector2.zero;
+			}
+		}
+
 		public static int touchCount
 		{
-			get { return 0; }
+			get { return Current().Count; }
 		}
 
 		public static Touch GetTouch(int index)
 		{
-			return new Touch();
+			return Current()[index];
 		}
 
 		public static bool GetKeyDown(KeyCode key)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics types (Collider and kin, Rigidbody, ConstantForce, Collision, Physics): property holders, there is no simulation and rays hit nothing.
+// Stand-in for Unity's physics types (Collider and kin, Rigidbody, ConstantForce, Collision, Physics): property holders with no simulation; rays hit a collider's box, contacts come from the host (EngineHost.Contact).
 using System;
 
 namespace UnityEngine
@@ -52,11 +52,44 @@ namespace UnityEngine
 			get { return new Bounds(transform.position, Vector3.zero); }
 		}
 
-		// Nothing is hit: there is no physics scene.
+		// The ray against the collider's world box (rotation ignored); a disabled collider is not hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			if (!enabled)
+			{
+				return false;
+			}
+			Bounds b = bounds;
+			float near = 0f;
+			float far = distance;
+			for (int axis = 0; axis < 3; axis++)
+			{
+				float o = ray.origin[axis];
+				float d = ray.direction[axis];
+				float min = b.center[axis] - b.extents[axis];
+				float max = b.center[axis] + b.extents[axis];
+				if (Math.Abs(d) < 1e-8f)
+				{
+					if (o < min || o > max)
+					{
+						return false;
+					}
+					continue;
+				}
+				float t1 = (min - o) / d;
+				float t2 = (max - o) / d;
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+				if (near > far)
+				{
+					return false;
+				}
+			}
+			hitInfo.collider = this;
+			hitInfo.distance = near;
+			hitInfo.point = ray.origin + ray.direction * near;
+			return true;
 		}
 
 		protected Vector3 WorldCenter(Vector3 center)
@@ -157,6 +190,23 @@ namespace UnityEngine
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
 		{
 			return s_Ignored[layer1, layer2];
+		}
+
+		// The nearest collider of the active scene objects that the ray hits (NGUI's UICamera picks its target so).
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		{
+			hitInfo = new RaycastHit();
+			bool any = false;
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+			{
+				RaycastHit hit;
+				if (((Collider)o).Raycast(ray, out hit, distance) && (!any || hit.distance < hitInfo.distance))
+				{
+					hitInfo = hit;
+					any = true;
+				}
+			}
+			return any;
 		}
 	}
 }

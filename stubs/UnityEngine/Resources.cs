@@ -143,16 +143,16 @@ namespace UnityEngine
 			return Placeholder(name, type);
 		}
 
-		// A blank object of the asked type: a prefab-like GameObject (not in the scene) by default.
+		// A blank object of the asked type: a prefab-like GameObject (not in the scene) by default, holding what the host says it holds.
 		internal static Object Placeholder(string name, Type type)
 		{
 			if (IsAny(type) || type == typeof(GameObject))
 			{
-				return new GameObject(name, true);
+				return EngineHost.AssetMade(name, new GameObject(name, true));
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				return new GameObject(name, true).AddComponent(type);
+				return EngineHost.AssetMade(name, new GameObject(name, true)).AddComponent(type);
 			}
 			if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract)
 			{

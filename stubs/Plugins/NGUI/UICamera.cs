@@ -1,4 +1,5 @@
-// Stand-in for NGUI 2's UICamera: the camera that sends touch events to the UI; events reach the game via SendMessage from the host.
+// Stand-in for NGUI 2's UICamera: the camera that sends touch events to the UI: a finger down on a collider sends it OnPress(true), lifting sends OnPress(false) and, still over it, OnClick.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -6,12 +7,56 @@ public class UICamera : MonoBehaviour
 	// The camera that handles UI input.
 	public static Camera currentCamera;
 
+	// The object each finger pressed.
+	readonly Dictionary<int, GameObject> pressed = new Dictionary<int, GameObject>();
+
 	void Awake()
 	{
 		if (currentCamera == null)
 		{
 			currentCamera = GetComponent<Camera>();
 		}
+	}
+
+	void Update()
+	{
+		Camera cam = GetComponent<Camera>();
+		if (cam == null)
+		{
+			return;
+		}
+		for (int i = 0; i < Input.touchCount; i++)
+		{
+			Touch touch = Input.GetTouch(i);
+			if (touch.phase == TouchPhase.Began)
+			{
+				GameObject target = Hit(cam, touch.position);
+				pressed[touch.fingerId] = target;
+				if (target != null)
+				{
+					target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+			else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+			{
+				GameObject target;
+				if (pressed.TryGetValue(touch.fingerId, out target) && target != null)
+				{
+					target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+					if (touch.phase == TouchPhase.Ended && Hit(cam, touch.position) == target)
+					{
+						target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+					}
+				}
+				pressed.Remove(touch.fingerId);
+			}
+		}
+	}
+
+	static GameObject Hit(Camera cam, Vector2 position)
+	{
+		RaycastHit hit;
+		return Physics.Raycast(cam.ScreenPointToRay(position), out hit, 1000f) ? hit.collider.gameObject : null;
 	}
 
 	void OnDestroy()
