@@ -37,6 +37,7 @@ public static class Scenes
 		managers.AddComponent<SkillMgr>();
 		managers.AddComponent<MusicMgr>();
 		managers.AddComponent<BugReportUI>();
+		managers.AddComponent<InputMgr>();
 		new GameObject("PlatformLoginControl").AddComponent<PlatformLoginControl>();
 	}
 

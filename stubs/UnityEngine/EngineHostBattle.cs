@@ -12,17 +12,37 @@ namespace UnityEngine
 
 		internal static GameObject AssetMade(string name, GameObject asset)
 		{
-			if (OnAssetLoad != null)
+			if (OnAssetLoad == null)
 			{
-				try
+				return asset;
+			}
+			// Switched off while the host fills it, so no script on a child wakes; then the whole tree is asset, not scene.
+			asset.SetActiveRaw(false);
+			try
+			{
+				OnAssetLoad(name, asset);
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+			List<GameObject> tree = Subtree(asset);
+			lock (sync)
+			{
+				foreach (GameObject go in tree)
 				{
-					OnAssetLoad(name, asset);
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
+					go.isAsset = true;
+					sceneObjects.Remove(go);
+					foreach (Component c in go.ComponentList)
+					{
+						if (c is MonoBehaviour)
+						{
+							behaviours.Remove((MonoBehaviour)c);
+						}
+					}
 				}
 			}
+			asset.SetActiveRaw(true);
 			return asset;
 		}
 

@@ -192,15 +192,15 @@ namespace UnityEngine
 			return s_Ignored[layer1, layer2];
 		}
 
-		// The nearest collider of the active scene objects that the ray hits (NGUI's UICamera picks its target so).
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		// The nearest collider of the active scene objects on the mask's layers that the ray hits (NGUI's UICamera picks its target so).
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
 			bool any = false;
 			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
 			{
 				RaycastHit hit;
-				if (((Collider)o).Raycast(ray, out hit, distance) && (!any || hit.distance < hitInfo.distance))
+				if ((layerMask & (1 << ((Collider)o).gameObject.layer)) != 0 && ((Collider)o).Raycast(ray, out hit, distance) && (!any || hit.distance < hitInfo.distance))
 				{
 					hitInfo = hit;
 					any = true;

@@ -70,7 +70,11 @@ public class BattleTests
 	[Fact]
 	public void GameStartPlaysStageAndWinPaysOut()
 	{
+		System.IO.StreamWriter log = new System.IO.StreamWriter("/tmp/j8.log");
+		log.AutoFlush = true;
+		System.Console.SetOut(log);
 		GameWorld.EnterHub();
+		BattleHost.Install();
 		ProcessingInfo.instance.Type = 0;
 		ProcessingInfo.instance.SceneID = 101;
 		ProcessingInfo.instance.SceneName = "NS01_01";
@@ -98,8 +102,7 @@ public class BattleTests
 		int level = p.Level;
 		int exp = p.Exp + p.Battle.Exp;
 
-		PlaceBattleResultUI();
-		DebugConsole.Execute("EndBattle", "1");
+		BattleHost.Play();
 		Assert.Equal(1, BattleInfoMgr.instance().IsWin);
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "BattleFinish", 30f), "BattleFinish not reached");
 		Assert.Null(p.Battle);
@@ -110,23 +113,6 @@ public class BattleTests
 		Assert.True(BattleInfoMgr.instance().IsOK);
 		Assert.Equal(101, System.Convert.ToInt32(BattleInfoMgr.instance().BattleDropInfo["BattleSceneIdx"]));
 		Assert.NotEqual(string.Empty, BattleInfoMgr.instance().BattleDropInfo["Drop_info"]);
-	}
-
-	// The battle UI scripts the result (BattleInfoMgr.IsWin) looks up, switched off: their Start/Update drive the fight, which
-	// is not placed.
-	static void PlaceBattleResultUI()
-	{
-		GameObject ui = new GameObject("BattleUI");
-		ui.SetActive(false);
-		ui.AddComponent<TempoControl>().enabled = false;
-		ui.AddComponent<SuperSkillUIModule>().enabled = false;
-		ui.AddComponent<PlayerAvatarObj>().enabled = false;
-		TouchMoveNewUI touch = ui.AddComponent<TouchMoveNewUI>();
-		touch.enabled = false;
-		touch.MainSprite = touch.MakePoweSprite = touch.MoveRightSprite = touch.MoveLeftSprite = touch.MoveUpSprite
-			= touch.MoveDownSprite = touch.MoveMakePowerSprite = touch.InitTempoSprite = Scenes.Child(ui, "Sprite").AddComponent<UISprite>();
-		touch.TempoNotifyUI = Scenes.Child(ui, "TempoNotify");
-		ui.SetActive(true);
 	}
 
 	// The live entry of the stage lists by name (both list panels take turns).
@@ -299,6 +285,236 @@ public class BattleTests
 		go.GetComponent<EntityCommAttr>().HP = 0;
 		Assert.True(GameWorld.Run(() => ai.mState == NPC_AI.NPCState.IsDead, 5f), "Dead did not run");
 		Object.Destroy(go);
+		GameWorld.Wait(0.1f);
+	}
+}
+
+// The engine's part of a battle: what the battle prefabs, the pet models and the stage scenes hold (scripts, the references
+// and children they look up), and the player's touches.
+public static class BattleHost
+{
+	// Script references a prefab or scene fills: each one that is unset gets a child of its own, named after the field.
+	public static void Fill(GameObject root)
+	{
+		foreach (MonoBehaviour mb in root.GetComponents<MonoBehaviour>())
+		{
+			foreach (System.Reflection.FieldInfo f in mb.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+			{
+				if (f.DeclaringType.Assembly != typeof(BattleUIObj).Assembly || f.GetValue(mb) != null && !(f.GetValue(mb) is System.Collections.IList list && list.Count == 0))
+				{
+					continue;
+				}
+				System.Type t = f.FieldType;
+				System.Type item = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+				if (item != null && (item == typeof(GameObject) || typeof(Component).IsAssignableFrom(item) && !item.IsAbstract))
+				{
+					System.Collections.IList parts = t.IsArray ? (System.Collections.IList)System.Array.CreateInstance(item, 4) : (System.Collections.IList)System.Activator.CreateInstance(t);
+					for (int i = 0; i < 4; i++)
+					{
+						object part = Part(root, f.Name + i, item);
+						if (t.IsArray)
+						{
+							parts[i] = part;
+						}
+						else
+						{
+							parts.Add(part);
+						}
+					}
+					f.SetValue(mb, parts);
+				}
+				else if (item == null)
+				{
+					object part = Part(root, f.Name, t);
+					if (part != null)
+					{
+						f.SetValue(mb, part);
+					}
+				}
+			}
+		}
+	}
+
+	// A child holding the asked component (or the child itself for a GameObject); null for other kinds of reference.
+	static object Part(GameObject root, string name, System.Type type)
+	{
+		if (type == typeof(GameObject))
+		{
+			return Scenes.Child(root, name);
+		}
+		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
+		{
+			return null;
+		}
+		return Scenes.Child(root, name).AddComponent(type);
+	}
+
+	// What a prefab or model the game loads holds (EngineHost.OnAssetLoad).
+	public static void Asset(string name, GameObject prefab)
+	{
+		if (name == "BattleUI")
+		{
+			BattleUI(prefab);
+		}
+		else if (name == "SupermanBG")
+		{
+			prefab.AddComponent<SuperManModule>();
+		}
+		else if (name == "PetPosition" || name == "PKPosition")
+		{
+			for (int i = 1; i <= 4; i++)
+			{
+				Scenes.Child(prefab, "Pet" + i).transform.localPosition = new Vector3(-2f * i, 0f, 0f);
+			}
+		}
+		else if (name == "BloodUI")
+		{
+			Scenes.Child(prefab, "Attr").AddComponent<UISprite>();
+			Scenes.Child(prefab, "Blood").AddComponent<UIFilledSprite>();
+		}
+		else if (name.StartsWith("pet"))
+		{
+			Model(prefab);
+		}
+		Fill(prefab);
+	}
+
+	// A character model: animator, body and rigidbody; the attack range sphere under Bip01; the skill points.
+	public static void Model(GameObject model)
+	{
+		model.AddComponent<Animator>();
+		model.AddComponent<Rigidbody>();
+		model.AddComponent<SphereCollider>();
+		SphereCollider range = Scenes.Child(Scenes.Child(model, "Bip01"), "Range").AddComponent<SphereCollider>();
+		range.isTrigger = true;
+		foreach (string point in new[] { "HP_head", "HP_chest", "HP_skill01", "HP_skill02" })
+		{
+			Scenes.Child(model, point);
+		}
+	}
+
+	// The battle UI: its scripts, the UI camera, and the control buttons (a collider each, apart on the screen).
+	static void BattleUI(GameObject ui)
+	{
+		foreach (System.Type t in new[] { typeof(BattleUIObj), typeof(TempoControl), typeof(PlayerAvatarObj), typeof(SuperSkillUIModule),
+			typeof(StartUIControl), typeof(ControlMgr), typeof(TouchMoveNewUI), typeof(DialogueManager), typeof(BattleSettingAudioOpenUI),
+			typeof(BattleSettingMusicOpenUI) })
+		{
+			ui.AddComponent(t);
+		}
+		GameObject cam = Scenes.Child(ui, "Camera2D");
+		Camera camera = cam.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 1f;
+		cam.transform.localPosition = new Vector3(0f, 0f, -10f);
+		cam.AddComponent<UICamera>();
+		ui.GetComponent<BattleUIObj>().Camera2DObj = camera;
+		ControlMgr control = ui.GetComponent<ControlMgr>();
+		control.ATKBtn = Button(ui, "ATKBtn", KeyCode.S, 0);
+		control.DefBtn = Button(ui, "DefBtn", KeyCode.X, 1);
+		control.JumpBtn = Button(ui, "JumpBtn", KeyCode.W, 2);
+		Button(ui, "GoBtn", KeyCode.D, 3);
+		Button(ui, "BackBtn", KeyCode.A, 4);
+		DialogueManager talk = ui.GetComponent<DialogueManager>();
+		talk.BG = Scenes.Child(ui, "TalkBG");
+		talk.BG.AddComponent<UISprite>();
+		talk.Player_Img = Scenes.Child(ui, "Player_Img");
+		talk.Player_Img.AddComponent<UISprite>();
+		talk.NPC_Img = Scenes.Child(ui, "NPC_Img");
+		talk.NPC_Img.AddComponent<UISprite>();
+		talk.Player_Label = Scenes.Label(ui, "Player_Label").gameObject;
+		talk.NPC_Label = Scenes.Label(ui, "NPC_Label").gameObject;
+		BattleUIObj obj = ui.GetComponent<BattleUIObj>();
+		obj.SceneCondUI = Scenes.Child(ui, "SceneCondUI");
+		obj.SceneCondUI.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 1f);
+		obj.SceneCondUI.AddComponent<clickSceneCondUI>();
+		Fill(ui);
+		obj.ClockTimeLabel.gameObject.AddComponent<TweenColor>();
+		obj.BloodUIObj.gameObject.AddComponent<TweenColor>();
+		SetLayer(ui.transform);
+	}
+
+	static void SetLayer(Transform t)
+	{
+		t.gameObject.layer = UILayer;
+		for (int i = 0; i < t.childCount; i++)
+		{
+			SetLayer(t.GetChild(i));
+		}
+	}
+
+	// The layer of the battle UI and its camera.
+	const int UILayer = 5;
+
+	static GameObject Button(GameObject ui, string name, KeyCode key, int slot)
+	{
+		GameObject b = Scenes.Child(ui, name);
+		b.transform.localPosition = new Vector3(-1f + 0.4f * slot, -0.8f, 0f);
+		b.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
+		b.AddComponent<BoxCollider>();
+		Scenes.Child(b, "Background").AddComponent<UISlicedSprite>().spriteName = "Btn_" + name + "00";
+		b.AddComponent<InputBtn>().DebugKeyCode = key;
+		return b;
+	}
+
+	// The stage scenes' scripts (placed on load): the battle's main control, the camera, the drop template, the enemy.
+	public static void Install()
+	{
+		GameWorld.ScenePlacers["NS01_01"] = () => Stage(true);
+		GameWorld.ScenePlacers["pkScene"] = () => Stage(false);
+	}
+
+	static void Stage(bool mob)
+	{
+		new GameObject("BattleMainControl").AddComponent<BattleMainControl>();
+		GameObject cam = new GameObject("CameraControl");
+		cam.SetActive(false);
+		CameraControl control = cam.AddComponent<CameraControl>();
+		GameObject main = Scenes.Child(cam, "MainCamera");
+		main.AddComponent<Camera>();
+		main.transform.localPosition = new Vector3(0f, 3f, -15f);
+		control.MainCamera = main;
+		Fill(cam);
+		cam.SetActive(true);
+		if (mob)
+		{
+			GameObject enemy = new GameObject("Mob1");
+			enemy.SetActive(false);
+			Model(enemy);
+			enemy.AddComponent<EntityNPC>().NPCid = 7001;
+			enemy.transform.position = new Vector3(12f, 0f, 0f);
+			enemy.SetActive(true);
+		}
+	}
+
+	// The player's part: waits for the start, holds "forward" and drums "attack" while the engine gives the pets' moves
+	// and hit frames and the contacts, until the stage is decided.
+	public static void Play()
+	{
+		Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0 && StartUIControl.instance != null, 60f), "pets not spawned");
+		// The stage's talk: a tap on the screen for each line.
+		System.Console.WriteLine("DBG talk " + DialogueManager.Instance.touchEvent + " go " + StartUIControl.instance.IsStartGO);
+		for (int i = 0; i < 10 && DialogueManager.Instance.touchEvent; i++)
+		{
+			System.Console.WriteLine("DBG tap " + i + " " + GameWorld.Field(DialogueManager.Instance, "readerIndex") + " " + GameWorld.Field(DialogueManager.Instance, "showImg_Flag") + " tweens " + DialogueManager.Instance.GetComponents<iTween>().Length + " pos " + DialogueManager.Instance.Player_Img.transform.localPosition + " live " + DialogueManager.Instance.gameObject.activeInHierarchy + " ts " + Time.timeScale);
+			GameWorld.Wait(1.5f);
+			Tap(new Vector2(480f, 320f));
+		}
+		System.Console.WriteLine("DBG after talk " + DialogueManager.Instance.touchEvent + " cond " + BattleUIObj.mInstance.SceneCondUI.activeSelf + " go " + StartUIControl.instance.IsStartGO + " img3 " + StartUIControl.instance.Img3.gameObject.activeSelf+ " idx " + GameWorld.Field(DialogueManager.Instance, "readerIndex"));
+		// The stage's conditions, when it has any, closed by a tap.
+		if (BattleUIObj.mInstance.SceneCondUI.activeSelf)
+		{
+			Tap(new Vector2(480f, 320f));
+		}
+		Assert.True(GameWorld.Run(() => StartUIControl.instance.IsStartGO, 30f), "battle not started");
+	}
+
+	// A finger down and lifted at a screen point.
+	public static void Tap(Vector2 at)
+	{
+		EngineHost.TouchDown(0, at);
+		GameWorld.Wait(0.1f);
+		EngineHost.TouchUp(0);
 		GameWorld.Wait(0.1f);
 	}
 }

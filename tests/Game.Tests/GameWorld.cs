@@ -57,6 +57,7 @@ public static class GameWorld
 		Environment.SetEnvironmentVariable("GAME_LOGIN_URL", server.LoginUrl);
 		EngineHost.Init(data, Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
 		MuseStandIn.MusePlatform.Install();
+		EngineHost.OnAssetLoad = BattleHost.Asset;
 		EngineHost.OnSceneLoad = name =>
 		{
 			ScenesLoaded.Add(name);

@@ -1,4 +1,4 @@
-// Stand-in for NGUI 2's UICamera: the camera that sends touch events to the UI: a finger down on a collider sends it OnPress(true), lifting sends OnPress(false) and, still over it, OnClick.
+// Stand-in for NGUI 2's UICamera: the camera that sends touch events to the UI (colliders on the camera's own layer): a finger down on one sends it OnPress(true), lifting sends OnPress(false) and, still over it, OnClick.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,7 +30,7 @@ public class UICamera : MonoBehaviour
 			Touch touch = Input.GetTouch(i);
 			if (touch.phase == TouchPhase.Began)
 			{
-				GameObject target = Hit(cam, touch.position);
+				GameObject target = Hit(cam, touch.position, gameObject.layer);
 				pressed[touch.fingerId] = target;
 				if (target != null)
 				{
@@ -43,7 +43,7 @@ public class UICamera : MonoBehaviour
 				if (pressed.TryGetValue(touch.fingerId, out target) && target != null)
 				{
 					target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-					if (touch.phase == TouchPhase.Ended && Hit(cam, touch.position) == target)
+					if (touch.phase == TouchPhase.Ended && Hit(cam, touch.position, gameObject.layer) == target)
 					{
 						target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 					}
@@ -53,10 +53,10 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	static GameObject Hit(Camera cam, Vector2 position)
+	static GameObject Hit(Camera cam, Vector2 position, int layer)
 	{
 		RaycastHit hit;
-		return Physics.Raycast(cam.ScreenPointToRay(position), out hit, 1000f) ? hit.collider.gameObject : null;
+		return Physics.Raycast(cam.ScreenPointToRay(position), out hit, 1000f, 1 << layer) ? hit.collider.gameObject : null;
 	}
 
 	void OnDestroy()
