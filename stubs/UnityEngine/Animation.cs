@@ -442,7 +442,16 @@ namespace UnityEngine
 				return (T)(object)c;
 			}
 			object v;
-			return m_Params.TryGetValue(name, out v) && v is T ? (T)v : default(T);
+			if (!m_Params.TryGetValue(name, out v))
+			{
+				return default(T);
+			}
+			// A number set as int reads as float and back (one parameter, whichever setter the script used last).
+			if ((v is int || v is float) && (typeof(T) == typeof(int) || typeof(T) == typeof(float)))
+			{
+				return (T)Convert.ChangeType(v, typeof(T));
+			}
+			return v is T ? (T)v : default(T);
 		}
 
 		public bool GetBool(string name) { return Get<bool>(name); }

@@ -63,7 +63,7 @@ namespace UnityEngine
 		}
 
 		// Two colliders come into contact: with a trigger among them both sides get OnTriggerEnter(other collider),
-		// else OnCollisionEnter(collision); each on the collider's object and on its rigidbody's object when that differs.
+		// else OnCollisionEnter(collision, one contact point midway); each on the collider's object and on its rigidbody's object when that differs.
 		public static void Contact(Collider a, Collider b)
 		{
 			SendContact(a, b, "Enter");
@@ -87,7 +87,8 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				object arg = trigger ? (object)other : new Collision { collider = other };
+				ContactPoint point = new ContactPoint { point = (self.bounds.center + other.bounds.center) * 0.5f };
+				object arg = trigger ? (object)other : new Collision { collider = other, contacts = new[] { point } };
 				foreach (GameObject go in Receivers(self))
 				{
 					if (!Object.IsNull(go))
@@ -132,6 +133,12 @@ namespace UnityEngine
 		{
 			animator.currentState = current == string.Empty ? 0 : Animator.StringToHash(current);
 			animator.nextState = next == string.Empty ? 0 : Animator.StringToHash(next);
+		}
+
+		// The components of a type on the active scene objects (what the host moves and brings into contact).
+		public static T[] Objects<T>() where T : Component
+		{
+			return Array.ConvertAll(Object.FindObjectsOfType(typeof(T)), o => (T)o);
 		}
 
 		// Root motion: the clip moves the model by delta.

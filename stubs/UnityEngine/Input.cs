@@ -81,6 +81,15 @@ namespace UnityEngine
 			lock (fingers)
 			{
 				Finger f = fingers.Find(x => x.touch.fingerId == fingerId);
+				if (f != null && phase == TouchPhase.Began)
+				{
+					fingers.Remove(f);
+					f = null;
+				}
+				if (f == null && phase != TouchPhase.Began)
+				{
+					return;
+				}
 				if (f == null)
 				{
 					f = new Finger();

@@ -376,6 +376,12 @@ public static class BattleHost
 		{
 			Model(prefab);
 		}
+		else if (name == "P_Skill_Ball")
+		{
+			prefab.AddComponent<ParticleSystem>();
+			prefab.AddComponent<Rigidbody>();
+			prefab.AddComponent<SphereCollider>();
+		}
 		Fill(prefab);
 	}
 
@@ -470,7 +476,7 @@ public static class BattleHost
 		GameObject cam = new GameObject("CameraControl");
 		cam.SetActive(false);
 		CameraControl control = cam.AddComponent<CameraControl>();
-		GameObject main = Scenes.Child(cam, "MainCamera");
+		GameObject main = Scenes.Child(cam, "BattleMainCamera");
 		main.AddComponent<Camera>();
 		main.transform.localPosition = new Vector3(0f, 3f, -15f);
 		control.MainCamera = main;
@@ -507,6 +513,139 @@ public static class BattleHost
 			Tap(new Vector2(480f, 320f));
 		}
 		Assert.True(GameWorld.Run(() => StartUIControl.instance.IsStartGO, 30f), "battle not started");
+		contacts.Clear();
+		clips.Clear();
+		// Forward held, then the drum beaten on each beat, until the stage is decided.
+		EngineHost.TouchDown(1, OnScreen("GoBtn"));
+		float beat = 0f;
+		float dbg = 0f;
+		bool reached = false;
+		GameWorld.Run(() =>
+		{
+			Engine();
+			if (Time.time >= dbg)
+			{
+				dbg = Time.time + 1f;
+				string st = "DBG t " + Time.time.ToString("0.0") + " win " + BattleInfoMgr.instance().IsWin + " dk " + GameWorld.Field(TempoControl.m_instance, "DebugKeyCode") + " robot " + TempoControl.m_instance.isStartRobot;
+				foreach (GameObject f in EntityManager.GetAllAvatarObjects()) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " spd " + f.GetComponent<Animator>().GetFloat("Speed") + " atk " + f.GetComponent<Animator>().GetBool("Attack");
+				foreach (GameObject f in EntityManager.Instance.npcEntityContainer.Values) if (f != null) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " st " + f.GetComponent<NPC_AI>().mState;
+				foreach (Battle b in EngineHost.Objects<Battle>()) st += " | ball x " + b.transform.position.x.ToString("0.0") + " v " + b.rigidbody.velocity + " trig " + b.collider.isTrigger + " en " + b.collider.enabled;
+				System.Console.WriteLine(st + " contacts " + contacts.Count + " hitframe " + EntityManager.GetAllAvatarObjects()[0].GetComponent<Animator>().IsParameterControlledByCurve("HitFrame"));
+			}
+			if (contacts.Count > 0 && !reached)
+			{
+				reached = true;
+				EngineHost.TouchUp(1);
+			}
+			if (Time.time >= beat)
+			{
+				beat = Time.time + 0.5f;
+				EngineHost.TouchDown(2, OnScreen("ATKBtn"));
+			}
+			else if (Time.time >= beat - 0.4f)
+			{
+				EngineHost.TouchUp(2);
+			}
+			return BattleInfoMgr.instance().IsWin != -99;
+		}, 180f);
+		EngineHost.TouchUp(1);
+		EngineHost.TouchUp(2);
+	}
+
+	// Where a battle button is on the screen.
+	static Vector2 OnScreen(string button)
+	{
+		return UICamera.currentCamera.WorldToScreenPoint(GameObject.Find(button).transform.position);
+	}
+
+	static readonly HashSet<string> contacts = new HashSet<string>();
+	static readonly Dictionary<Animator, float> clips = new Dictionary<Animator, float>();
+	static readonly string[] actions = { "Attack", "Defence", "Super", "God" };
+
+	// One frame of what the engine and the art give the fighters: walking moves the model (root motion), an action's
+	// clip reaches its hit frame and ends, and an attack range that reaches a body touches it.
+	static void Engine()
+	{
+		List<GameObject> fighters = new List<GameObject>(EntityManager.GetAllAvatarObjects());
+		fighters.AddRange(EntityManager.Instance.npcEntityContainer.Values);
+		fighters.RemoveAll(f => f == null);
+		foreach (GameObject f in fighters)
+		{
+			Animator a = f.GetComponent<Animator>();
+			float speed = a.GetFloat("Speed");
+			float dx = (f.tag == "Player" ? 2f : -2f) * speed * a.speed * Time.deltaTime;
+			// Bodies do not pass through one another.
+			if (dx != 0f && !fighters.Exists(g => g.tag != f.tag && Mathf.Abs(g.transform.position.x - f.transform.position.x - dx)
+				< g.GetComponent<SphereCollider>().bounds.extents.x + f.GetComponent<SphereCollider>().bounds.extents.x))
+			{
+				EngineHost.MoveModel(f, new Vector3(dx, 0f, 0f));
+			}
+			Clip(a);
+		}
+		foreach (GameObject f in fighters)
+		{
+			foreach (GameObject g in fighters)
+			{
+				if (f != g && f.tag != g.tag)
+				{
+					Touching(f.transform.FindChild("Bip01").GetComponentInChildren<SphereCollider>(), g.GetComponent<SphereCollider>());
+				}
+			}
+		}
+		// Skill objects fly with their rigidbody's velocity and touch the fighters they reach.
+		foreach (Battle b in EngineHost.Objects<Battle>())
+		{
+			b.transform.position = b.transform.position + b.rigidbody.velocity * Time.deltaTime;
+			foreach (GameObject g in fighters)
+			{
+				Touching(b.GetComponent<SphereCollider>(), g.GetComponent<SphereCollider>());
+			}
+		}
+	}
+
+	static void Clip(Animator a)
+	{
+		string action = System.Array.Find(actions, a.GetBool);
+		float start;
+		if (!clips.TryGetValue(a, out start))
+		{
+			if (action != null)
+			{
+				clips[a] = Time.time;
+				EngineHost.SetAnimatorState(a, "Base Layer.idle", "Base Layer.attack");
+			}
+			return;
+		}
+		float t = Time.time - start;
+		EngineHost.SetAnimatorState(a, "Base Layer.attack", string.Empty);
+		if (t >= 0.2f && t < 0.3f)
+		{
+			EngineHost.SetCurve(a, "HitFrame", 1f);
+		}
+		else
+		{
+			EngineHost.ClearCurve(a, "HitFrame");
+		}
+		if (t >= 0.5f)
+		{
+			EngineHost.SetAnimatorState(a, "Base Layer.idle", string.Empty);
+			clips.Remove(a);
+		}
+	}
+
+	// Enter when the range sphere first reaches the body, exit when it no longer does.
+	static void Touching(SphereCollider range, SphereCollider body)
+	{
+		string key = range.GetHashCode() + ":" + body.GetHashCode();
+		bool now = range.enabled && body.enabled && Mathf.Abs(range.bounds.center.x - body.bounds.center.x) <= range.bounds.extents.x + body.bounds.extents.x;
+		if (now && contacts.Add(key))
+		{
+			EngineHost.Contact(range, body);
+		}
+		else if (!now && contacts.Remove(key))
+		{
+			EngineHost.Separate(range, body);
+		}
 	}
 
 	// A finger down and lifted at a screen point.
