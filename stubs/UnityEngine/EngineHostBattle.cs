@@ -62,7 +62,7 @@ namespace UnityEngine
 			Input.SetTouch(fingerId, Input.TouchPosition(fingerId), TouchPhase.Ended);
 		}
 
-		// Two colliders come into contact: with a trigger among them both sides get OnTriggerEnter(other collider),
+		// Two colliders come into contact (unless their layers ignore each other): with a trigger among them both sides get OnTriggerEnter(other collider),
 		// else OnCollisionEnter(collision, one contact point midway); each on the collider's object and on its rigidbody's object when that differs.
 		public static void Contact(Collider a, Collider b)
 		{
@@ -77,6 +77,11 @@ namespace UnityEngine
 
 		static void SendContact(Collider a, Collider b, string when)
 		{
+			// Layers set to ignore each other never touch.
+			if (Physics.GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer))
+			{
+				return;
+			}
 			bool trigger = a.isTrigger || b.isTrigger;
 			Collider[] pair = { a, b };
 			for (int i = 0; i < 2; i++)

@@ -529,6 +529,7 @@ public static class BattleHost
 				string st = "DBG t " + Time.time.ToString("0.0") + " win " + BattleInfoMgr.instance().IsWin + " dk " + GameWorld.Field(TempoControl.m_instance, "DebugKeyCode") + " robot " + TempoControl.m_instance.isStartRobot;
 				foreach (GameObject f in EntityManager.GetAllAvatarObjects()) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " spd " + f.GetComponent<Animator>().GetFloat("Speed") + " atk " + f.GetComponent<Animator>().GetBool("Attack");
 				foreach (GameObject f in EntityManager.Instance.npcEntityContainer.Values) if (f != null) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " st " + f.GetComponent<NPC_AI>().mState;
+				st += " enemies " + EntityManager.GetAllAvatarObjects()[0].GetComponent<Avatar_AI>().GetEnemyList().Count;
 				foreach (Battle b in EngineHost.Objects<Battle>()) st += " | ball x " + b.transform.position.x.ToString("0.0") + " v " + b.rigidbody.velocity + " trig " + b.collider.isTrigger + " en " + b.collider.enabled;
 				System.Console.WriteLine(st + " contacts " + contacts.Count + " hitframe " + EntityManager.GetAllAvatarObjects()[0].GetComponent<Animator>().IsParameterControlledByCurve("HitFrame"));
 			}
@@ -596,6 +597,7 @@ public static class BattleHost
 		foreach (Battle b in EngineHost.Objects<Battle>())
 		{
 			b.transform.position = b.transform.position + b.rigidbody.velocity * Time.deltaTime;
+			System.Console.WriteLine("DBG ball " + b.transform.position + " " + Time.time);
 			foreach (GameObject g in fighters)
 			{
 				Touching(b.GetComponent<SphereCollider>(), g.GetComponent<SphereCollider>());
@@ -640,7 +642,10 @@ public static class BattleHost
 		bool now = range.enabled && body.enabled && Mathf.Abs(range.bounds.center.x - body.bounds.center.x) <= range.bounds.extents.x + body.bounds.extents.x;
 		if (now && contacts.Add(key))
 		{
+			if (range.GetComponent<Battle>() != null) System.Console.WriteLine("DBG ballstate cast " + GameWorld.Field(range.GetComponent<Battle>(), "castConst") + " atk " + range.GetComponent<Battle>().AtkType + " sst " + SuperSkillUIModule.instance.IsStartTime + " n " + range.GetComponents<Battle>().Length);
+			System.Console.WriteLine("DBG contact " + range.name + " " + body.name + " layers " + range.gameObject.layer + "/" + body.gameObject.layer + " ign " + Physics.GetIgnoreLayerCollision(range.gameObject.layer, body.gameObject.layer) + " trig " + range.isTrigger + " at " + Time.time + " tag " + body.tag + " hp " + (body.GetComponent<EntityCommAttr>() != null ? body.GetComponent<EntityCommAttr>().HP : -1));
 			EngineHost.Contact(range, body);
+			if (range.GetComponent<Battle>() != null) System.Console.WriteLine("DBG after cast " + GameWorld.Field(range.GetComponent<Battle>(), "castConst") + " hp " + body.GetComponent<EntityCommAttr>().HP + " sktype " + GameWorld.Field(range.GetComponent<Battle>(), "SkillType"));
 		}
 		else if (!now && contacts.Remove(key))
 		{
