@@ -70,9 +70,6 @@ public class BattleTests
 	[Fact]
 	public void GameStartPlaysStageAndWinPaysOut()
 	{
-		System.IO.StreamWriter log = new System.IO.StreamWriter("/tmp/j8.log");
-		log.AutoFlush = true;
-		System.Console.SetOut(log);
 		GameWorld.EnterHub();
 		BattleHost.Install();
 		ProcessingInfo.instance.Type = 0;
@@ -101,9 +98,11 @@ public class BattleTests
 		Assert.NotNull(p.Battle);
 		int level = p.Level;
 		int exp = p.Exp + p.Battle.Exp;
+		EntityCommAttr boss = GameObject.Find("Mob1").GetComponent<EntityCommAttr>();
 
-		BattleHost.Play();
+		BattleHost.Play(true);
 		Assert.Equal(1, BattleInfoMgr.instance().IsWin);
+		Assert.True(boss.HP <= 0, "boss not beaten");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "BattleFinish", 30f), "BattleFinish not reached");
 		Assert.Null(p.Battle);
 		Assert.Contains(101, p.ClearedNormal);
@@ -367,6 +366,10 @@ public static class BattleHost
 				Scenes.Child(prefab, "Pet" + i).transform.localPosition = new Vector3(-2f * i, 0f, 0f);
 			}
 		}
+		else if (name.StartsWith("Blood") && name.EndsWith("Label") || name.StartsWith("BloodSubLabel") || name == "BuffTxt")
+		{
+			Scenes.Label(prefab, "Label");
+		}
 		else if (name == "BloodUI")
 		{
 			Scenes.Child(prefab, "Attr").AddComponent<UISprite>();
@@ -404,7 +407,7 @@ public static class BattleHost
 	{
 		foreach (System.Type t in new[] { typeof(BattleUIObj), typeof(TempoControl), typeof(PlayerAvatarObj), typeof(SuperSkillUIModule),
 			typeof(StartUIControl), typeof(ControlMgr), typeof(TouchMoveNewUI), typeof(DialogueManager), typeof(BattleSettingAudioOpenUI),
-			typeof(BattleSettingMusicOpenUI) })
+			typeof(BattleSettingMusicOpenUI), typeof(BattleFinishUIControl) })
 		{
 			ui.AddComponent(t);
 		}
@@ -437,6 +440,9 @@ public static class BattleHost
 		Fill(ui);
 		obj.ClockTimeLabel.gameObject.AddComponent<TweenColor>();
 		obj.BloodUIObj.gameObject.AddComponent<TweenColor>();
+		BattleFinishUIControl finish = ui.GetComponent<BattleFinishUIControl>();
+		finish.UpImgBG.AddComponent<TweenAlpha>();
+		finish.CenterImgBG.AddComponent<TweenAlpha>();
 		SetLayer(ui.transform);
 	}
 
@@ -473,6 +479,7 @@ public static class BattleHost
 	static void Stage(bool mob)
 	{
 		new GameObject("BattleMainControl").AddComponent<BattleMainControl>();
+		new GameObject("Scenes");
 		GameObject cam = new GameObject("CameraControl");
 		cam.SetActive(false);
 		CameraControl control = cam.AddComponent<CameraControl>();
@@ -493,21 +500,17 @@ public static class BattleHost
 		}
 	}
 
-	// The player's part: waits for the start, holds "forward" and drums "attack" while the engine gives the pets' moves
-	// and hit frames and the contacts, until the stage is decided.
-	public static void Play()
+	// The player's part: taps through the stage's talk and conditions, then holds "forward" until the first enemy is in
+	// reach and, when fighting, beats the drum ("attack") on each beat, while the engine gives the fighters' moves, hit
+	// frames and contacts (Engine), until the stage is decided.
+	public static void Play(bool fight)
 	{
 		Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0 && StartUIControl.instance != null, 60f), "pets not spawned");
-		// The stage's talk: a tap on the screen for each line.
-		System.Console.WriteLine("DBG talk " + DialogueManager.Instance.touchEvent + " go " + StartUIControl.instance.IsStartGO);
 		for (int i = 0; i < 10 && DialogueManager.Instance.touchEvent; i++)
 		{
-			System.Console.WriteLine("DBG tap " + i + " " + GameWorld.Field(DialogueManager.Instance, "readerIndex") + " " + GameWorld.Field(DialogueManager.Instance, "showImg_Flag") + " tweens " + DialogueManager.Instance.GetComponents<iTween>().Length + " pos " + DialogueManager.Instance.Player_Img.transform.localPosition + " live " + DialogueManager.Instance.gameObject.activeInHierarchy + " ts " + Time.timeScale);
 			GameWorld.Wait(1.5f);
 			Tap(new Vector2(480f, 320f));
 		}
-		System.Console.WriteLine("DBG after talk " + DialogueManager.Instance.touchEvent + " cond " + BattleUIObj.mInstance.SceneCondUI.activeSelf + " go " + StartUIControl.instance.IsStartGO + " img3 " + StartUIControl.instance.Img3.gameObject.activeSelf+ " idx " + GameWorld.Field(DialogueManager.Instance, "readerIndex"));
-		// The stage's conditions, when it has any, closed by a tap.
 		if (BattleUIObj.mInstance.SceneCondUI.activeSelf)
 		{
 			Tap(new Vector2(480f, 320f));
@@ -515,35 +518,23 @@ public static class BattleHost
 		Assert.True(GameWorld.Run(() => StartUIControl.instance.IsStartGO, 30f), "battle not started");
 		contacts.Clear();
 		clips.Clear();
-		// Forward held, then the drum beaten on each beat, until the stage is decided.
 		EngineHost.TouchDown(1, OnScreen("GoBtn"));
 		float beat = 0f;
-		float dbg = 0f;
 		bool reached = false;
 		GameWorld.Run(() =>
 		{
 			Engine();
-			if (Time.time >= dbg)
-			{
-				dbg = Time.time + 1f;
-				string st = "DBG t " + Time.time.ToString("0.0") + " win " + BattleInfoMgr.instance().IsWin + " dk " + GameWorld.Field(TempoControl.m_instance, "DebugKeyCode") + " robot " + TempoControl.m_instance.isStartRobot;
-				foreach (GameObject f in EntityManager.GetAllAvatarObjects()) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " spd " + f.GetComponent<Animator>().GetFloat("Speed") + " atk " + f.GetComponent<Animator>().GetBool("Attack");
-				foreach (GameObject f in EntityManager.Instance.npcEntityContainer.Values) if (f != null) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " st " + f.GetComponent<NPC_AI>().mState;
-				st += " enemies " + EntityManager.GetAllAvatarObjects()[0].GetComponent<Avatar_AI>().GetEnemyList().Count;
-				foreach (Battle b in EngineHost.Objects<Battle>()) st += " | ball x " + b.transform.position.x.ToString("0.0") + " v " + b.rigidbody.velocity + " trig " + b.collider.isTrigger + " en " + b.collider.enabled;
-				System.Console.WriteLine(st + " contacts " + contacts.Count + " hitframe " + EntityManager.GetAllAvatarObjects()[0].GetComponent<Animator>().IsParameterControlledByCurve("HitFrame"));
-			}
-			if (contacts.Count > 0 && !reached)
+			if (fight && contacts.Count > 0 && !reached)
 			{
 				reached = true;
 				EngineHost.TouchUp(1);
 			}
-			if (Time.time >= beat)
+			if (fight && Time.time >= beat)
 			{
 				beat = Time.time + 0.5f;
 				EngineHost.TouchDown(2, OnScreen("ATKBtn"));
 			}
-			else if (Time.time >= beat - 0.4f)
+			else if (fight && Time.time >= beat - 0.4f)
 			{
 				EngineHost.TouchUp(2);
 			}
@@ -597,7 +588,6 @@ public static class BattleHost
 		foreach (Battle b in EngineHost.Objects<Battle>())
 		{
 			b.transform.position = b.transform.position + b.rigidbody.velocity * Time.deltaTime;
-			System.Console.WriteLine("DBG ball " + b.transform.position + " " + Time.time);
 			foreach (GameObject g in fighters)
 			{
 				Touching(b.GetComponent<SphereCollider>(), g.GetComponent<SphereCollider>());
@@ -642,10 +632,7 @@ public static class BattleHost
 		bool now = range.enabled && body.enabled && Mathf.Abs(range.bounds.center.x - body.bounds.center.x) <= range.bounds.extents.x + body.bounds.extents.x;
 		if (now && contacts.Add(key))
 		{
-			if (range.GetComponent<Battle>() != null) System.Console.WriteLine("DBG ballstate cast " + GameWorld.Field(range.GetComponent<Battle>(), "castConst") + " atk " + range.GetComponent<Battle>().AtkType + " sst " + SuperSkillUIModule.instance.IsStartTime + " n " + range.GetComponents<Battle>().Length);
-			System.Console.WriteLine("DBG contact " + range.name + " " + body.name + " layers " + range.gameObject.layer + "/" + body.gameObject.layer + " ign " + Physics.GetIgnoreLayerCollision(range.gameObject.layer, body.gameObject.layer) + " trig " + range.isTrigger + " at " + Time.time + " tag " + body.tag + " hp " + (body.GetComponent<EntityCommAttr>() != null ? body.GetComponent<EntityCommAttr>().HP : -1));
 			EngineHost.Contact(range, body);
-			if (range.GetComponent<Battle>() != null) System.Console.WriteLine("DBG after cast " + GameWorld.Field(range.GetComponent<Battle>(), "castConst") + " hp " + body.GetComponent<EntityCommAttr>().HP + " sktype " + GameWorld.Field(range.GetComponent<Battle>(), "SkillType"));
 		}
 		else if (!now && contacts.Remove(key))
 		{
