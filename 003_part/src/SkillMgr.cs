@@ -131,7 +131,7 @@ public class SkillMgr : MonoBehaviour {
         }
     }
     // 取出一個要用的粒子
-    public GameObject GetParticle(string name, bool AddBattleSC = true)
+    public GameObject GetParticle(string name, bool AddBattleSC = false)
     {
         string path = sParticlePath + name + ".prefab";
         // Both a pool and a loaded prefab must exist, otherwise null is returned.

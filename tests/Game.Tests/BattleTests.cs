@@ -379,11 +379,15 @@ public static class BattleHost
 		{
 			Model(prefab);
 		}
-		else if (name == "P_Skill_Ball")
+		else if (name.StartsWith("P_"))
 		{
+			// An effect; the skill ball also flies and hits.
 			prefab.AddComponent<ParticleSystem>();
-			prefab.AddComponent<Rigidbody>();
-			prefab.AddComponent<SphereCollider>();
+			if (name == "P_Skill_Ball")
+			{
+				prefab.AddComponent<Rigidbody>();
+				prefab.AddComponent<SphereCollider>();
+			}
 		}
 		Fill(prefab);
 	}
@@ -440,6 +444,7 @@ public static class BattleHost
 		Fill(ui);
 		obj.ClockTimeLabel.gameObject.AddComponent<TweenColor>();
 		obj.BloodUIObj.gameObject.AddComponent<TweenColor>();
+		ui.GetComponent<PlayerAvatarObj>().ExclamationAniClip = new AnimationClip();
 		BattleFinishUIControl finish = ui.GetComponent<BattleFinishUIControl>();
 		finish.UpImgBG.AddComponent<TweenAlpha>();
 		finish.CenterImgBG.AddComponent<TweenAlpha>();
@@ -489,7 +494,15 @@ public static class BattleHost
 		control.MainCamera = main;
 		Fill(cam);
 		cam.SetActive(true);
-		if (mob)
+		if (!mob)
+		{
+			GameObject pk = new GameObject("PKPosition");
+			for (int i = 1; i <= 4; i++)
+			{
+				Scenes.Child(pk, "Pet" + i).transform.localPosition = new Vector3(12f + 2f * i, 0f, 0f);
+			}
+		}
+		else
 		{
 			GameObject enemy = new GameObject("Mob1");
 			enemy.SetActive(false);
@@ -518,13 +531,23 @@ public static class BattleHost
 		Assert.True(GameWorld.Run(() => StartUIControl.instance.IsStartGO, 30f), "battle not started");
 		contacts.Clear();
 		clips.Clear();
+		inReach = false;
 		EngineHost.TouchDown(1, OnScreen("GoBtn"));
 		float beat = 0f;
 		bool reached = false;
+		float dbg = 0f;
 		GameWorld.Run(() =>
 		{
 			Engine();
-			if (fight && contacts.Count > 0 && !reached)
+			if (Time.time >= dbg)
+			{
+				dbg = Time.time + 2f;
+				string st = "DBG t " + Time.time.ToString("0.0") + " pool " + NPCPKMgr.instance.HP;
+				foreach (GameObject f in EntityManager.GetAllAvatarObjects()) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " atk " + f.GetComponent<Animator>().GetBool("Attack") + " en " + f.GetComponent<Avatar_AI>().GetEnemyList().Count;
+				foreach (GameObject f in EntityManager.Instance.npcEntityContainer.Values) if (f != null) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " st " + f.GetComponent<NPC_AI>().mState + " tag " + f.tag;
+				System.Console.WriteLine(st + " contacts " + contacts.Count);
+			}
+			if (fight && inReach && !reached)
 			{
 				reached = true;
 				EngineHost.TouchUp(1);
@@ -551,6 +574,8 @@ public static class BattleHost
 	}
 
 	static readonly HashSet<string> contacts = new HashSet<string>();
+	// A pet's attack range has reached an enemy.
+	static bool inReach;
 	static readonly Dictionary<Animator, float> clips = new Dictionary<Animator, float>();
 	static readonly string[] actions = { "Attack", "Defence", "Super", "God" };
 
@@ -578,9 +603,10 @@ public static class BattleHost
 		{
 			foreach (GameObject g in fighters)
 			{
-				if (f != g && f.tag != g.tag)
+				if (f != g && f.tag != g.tag && Touching(f.transform.FindChild("Bip01").GetComponentInChildren<SphereCollider>(), g.GetComponent<SphereCollider>())
+					&& f.tag == "Player")
 				{
-					Touching(f.transform.FindChild("Bip01").GetComponentInChildren<SphereCollider>(), g.GetComponent<SphereCollider>());
+					inReach = true;
 				}
 			}
 		}
@@ -625,8 +651,8 @@ public static class BattleHost
 		}
 	}
 
-	// Enter when the range sphere first reaches the body, exit when it no longer does.
-	static void Touching(SphereCollider range, SphereCollider body)
+	// Enter when the range sphere first reaches the body, exit when it no longer does; true while they touch.
+	static bool Touching(SphereCollider range, SphereCollider body)
 	{
 		string key = range.GetHashCode() + ":" + body.GetHashCode();
 		bool now = range.enabled && body.enabled && Mathf.Abs(range.bounds.center.x - body.bounds.center.x) <= range.bounds.extents.x + body.bounds.extents.x;
@@ -638,6 +664,7 @@ public static class BattleHost
 		{
 			EngineHost.Separate(range, body);
 		}
+		return now;
 	}
 
 	// A finger down and lifted at a screen point.

@@ -10,7 +10,7 @@ public class PetTests
 {
 	// J9: the arena page shows the challengers (with their leaders), score, rank and PK points; a challenge spends a
 	// point on the server and starts the pkScene battle; leaving that battle records a lost PK. A second challenge in a
-	// row loads pkScene again (its bundle is held from the first).
+	// row loads pkScene again (its bundle is held from the first), and winning that fight records a won PK.
 	[Fact]
 	public void ArenaShowsChallengersAndChallengeSpendsPKPoint()
 	{
@@ -18,6 +18,8 @@ public class PetTests
 		PlayerState p = GameWorld.Server.Player;
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		p.PKPoint = Math.Max(p.PKPoint, 2);
+		BattleHost.Install();
+		var LOGW = new System.IO.StreamWriter("/tmp/j9.log"); LOGW.AutoFlush = true; Console.SetOut(LOGW);
 		for (int round = 0; round < 2; round++)
 		{
 			GameObject arena = PlaceArena();
@@ -45,9 +47,24 @@ public class PetTests
 			Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle " + round + " not started");
 			Assert.Equal(points - 1, p.PKPoint);
 
-			new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-			Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
-			Assert.Equal(score - 10, p.PKScore);
+			if (round == 0)
+			{
+				GameWorld.Wait(3f);
+				Console.WriteLine("DBG bmc " + (GameObject.Find("BattleMainControl") != null) + " ui " + (BattleUIObj.mInstance != null) + " pao " + (PlayerAvatarObj.instance != null) + " pk " + GameWorld.PetTeam.GetType().GetField("PkTeamData").GetValue(GameWorld.PetTeam) + " level " + Application.loadedLevelName + " cnt " + EntityManager.Instance.avatarEntityContainer.Count + " sc " + ProcessingInfo.instance.SceneName + " cur " + string.Join(",", (System.Collections.Generic.List<string>)GameWorld.Field(DownloadMgr.instance(), "curDownloadList")) + " wait " + ((System.Collections.ICollection)GameWorld.Field(DownloadMgr.instance(), "waitDownloadList")).Count + " dic " + ((System.Collections.ICollection)GameWorld.Field(DownloadMgr.instance(), "downloadInfoDic")).Count);
+				Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0, 30f), "pets not spawned");
+				new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+				Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+				Assert.Equal(score - 10, p.PKScore);
+			}
+			else
+			{
+				// The second one is fought and won: the opponents' shared HP runs out.
+				int won = p.PKWin;
+				BattleHost.Play(true);
+				Assert.Equal(1, BattleInfoMgr.instance().IsWin);
+				Assert.True(GameWorld.Run(() => p.PKWin == won + 1 && Application.loadedLevelName == "BattleFinish", 60f), "PK win not recorded");
+				Assert.Equal(score + 20, p.PKScore);
+			}
 			GameWorld.EnterHub();
 		}
 	}
