@@ -253,38 +253,35 @@ public class BattleTests
 		return new[] { state, main, Scenes.Label(t, "Name").gameObject, Scenes.Label(t, "Note").gameObject };
 	}
 
-	// J22: the NPC's tree (BLNPC_Behave) ticked by NPC_AI: an NPC with no target idles, one with no HP left runs Dead.
+	// J22: in a stage battle both behaviour trees run their actions: the enemy's (BTNPC_BehaveC0T0 ticked by NPC_AI) fights,
+	// its attacks taking the pet's HP down, and when the pet falls the pet's (BTAvatar_BehaveC0T0 ticked by Avatar_AI)
+	// runs Dead; the battle is lost.
 	[Fact]
-	public void NpcTreeIdlesWithoutTargetAndRunsDeadAtZeroHp()
+	public void BattleTreesFightAndRunDead()
 	{
-		GameWorld.ToTitle();
-		Assert.Null(BLNPC_Behave.InstantiateTree(BLNPC_Behave.TreeType.Unknown, null));
 		Assert.True(BLNPC_Behave.IsAction((int)BLNPC_Behave.ActionType.Defence) && !BLNPC_Behave.IsAction(6) && BLNPC_Behave.IsDecorator(6));
 		Assert.True(BLAvatar_Behave.IsAction((int)BLAvatar_Behave.ActionType.Dead) && BLAvatar_Behave.IsDecorator(5) && !BLAvatar_Behave.IsAction(5));
+		GameWorld.EnterHub();
+		BattleHost.Install();
+		ProcessingInfo.instance.Type = 0;
+		ProcessingInfo.instance.SceneID = 101;
+		ProcessingInfo.instance.SceneName = "NS01_01";
+		GameWorld.Server.Player.Energy = 50;
+		new GameObject("Button_GameStart").AddComponent<Button_GameStart>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
+		NPC_AI enemy = GameObject.Find("Mob1").GetComponent<NPC_AI>();
 
-		// The health bar prefab NPCBloodUI instantiates: the parts it looks up.
-		GameObject bar = (GameObject)Resources.Load("BloodUI");
-		if (bar.transform.FindChild("Attr") == null)
-		{
-			Scenes.Child(bar, "Attr").AddComponent<UISprite>();
-			Scenes.Child(bar, "Blood").AddComponent<UIFilledSprite>();
-		}
-		GameObject go = new GameObject("Enemy_J22");
-		go.SetActive(false);
-		go.AddComponent<Rigidbody>();
-		go.AddComponent<SphereCollider>();
-		EntityNPC npc = go.AddComponent<EntityNPC>();
-		npc.NPCid = 7002;
-		NPC_AI ai = go.GetComponent<NPC_AI>();
-		ai.IsSkillCast = true;
-		go.SetActive(true);
-		Assert.True(GameWorld.Run(() => !ai.IsSkillCast, 5f), "Idle did not run");
-		Assert.Equal(NPC_AI.NPCState.Idle, ai.mState);
-
-		go.GetComponent<EntityCommAttr>().HP = 0;
-		Assert.True(GameWorld.Run(() => ai.mState == NPC_AI.NPCState.IsDead, 5f), "Dead did not run");
-		Object.Destroy(go);
-		GameWorld.Wait(0.1f);
+		BattleHost.Play(false);
+		Assert.Equal(0, BattleInfoMgr.instance().IsWin);
+		Assert.True(PlayerAvatarObj.instance.IsDead && PlayerAvatarObj.instance.mBloodValue == 0, "team not beaten");
+		GameWorld.Wait(1f);
+		GameObject pet = GameObject.Find("Pet0");
+		Assert.True(pet.GetComponent<ActionMatcher>().isDead, "Dead did not run");
+		Assert.Equal(RigidbodyConstraints.FreezeAll, pet.rigidbody.constraints);
+		Assert.NotEqual(NPC_AI.NPCState.IsDead, enemy.mState);
+		Assert.NotEqual(1, BattleInfoMgr.instance().IsWin);
+		BattleInfoMgr.instance().leaveBattle("sc001");
+		GameWorld.EnterHub();
 	}
 }
 
@@ -366,7 +363,7 @@ public static class BattleHost
 				Scenes.Child(prefab, "Pet" + i).transform.localPosition = new Vector3(-2f * i, 0f, 0f);
 			}
 		}
-		else if (name.StartsWith("Blood") && name.EndsWith("Label") || name.StartsWith("BloodSubLabel") || name == "BuffTxt")
+		else if (name.StartsWith("Blood") && name.EndsWith("Label") || name.StartsWith("BloodSubLabel") || name == "BuffTxt" || name == "BubbleTalk" || name == "BombLabel")
 		{
 			Scenes.Label(prefab, "Label");
 		}
@@ -445,6 +442,7 @@ public static class BattleHost
 		obj.ClockTimeLabel.gameObject.AddComponent<TweenColor>();
 		obj.BloodUIObj.gameObject.AddComponent<TweenColor>();
 		ui.GetComponent<PlayerAvatarObj>().ExclamationAniClip = new AnimationClip();
+		ui.GetComponent<SuperSkillUIModule>().SuperPetImgList.ForEach(i => i.gameObject.AddComponent<OnClickSuperPet>());
 		BattleFinishUIControl finish = ui.GetComponent<BattleFinishUIControl>();
 		finish.UpImgBG.AddComponent<TweenAlpha>();
 		finish.CenterImgBG.AddComponent<TweenAlpha>();
@@ -535,18 +533,9 @@ public static class BattleHost
 		EngineHost.TouchDown(1, OnScreen("GoBtn"));
 		float beat = 0f;
 		bool reached = false;
-		float dbg = 0f;
 		GameWorld.Run(() =>
 		{
 			Engine();
-			if (Time.time >= dbg)
-			{
-				dbg = Time.time + 2f;
-				string st = "DBG t " + Time.time.ToString("0.0") + " pool " + NPCPKMgr.instance.HP;
-				foreach (GameObject f in EntityManager.GetAllAvatarObjects()) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " atk " + f.GetComponent<Animator>().GetBool("Attack") + " en " + f.GetComponent<Avatar_AI>().GetEnemyList().Count;
-				foreach (GameObject f in EntityManager.Instance.npcEntityContainer.Values) if (f != null) st += " | " + f.name + " x " + f.transform.position.x.ToString("0.0") + " hp " + f.GetComponent<EntityCommAttr>().HP + " st " + f.GetComponent<NPC_AI>().mState + " tag " + f.tag;
-				System.Console.WriteLine(st + " contacts " + contacts.Count);
-			}
 			if (fight && inReach && !reached)
 			{
 				reached = true;
@@ -573,7 +562,7 @@ public static class BattleHost
 		return UICamera.currentCamera.WorldToScreenPoint(GameObject.Find(button).transform.position);
 	}
 
-	static readonly HashSet<string> contacts = new HashSet<string>();
+	static readonly Dictionary<string, Collider[]> contacts = new Dictionary<string, Collider[]>();
 	// A pet's attack range has reached an enemy.
 	static bool inReach;
 	static readonly Dictionary<Animator, float> clips = new Dictionary<Animator, float>();
@@ -608,6 +597,14 @@ public static class BattleHost
 				{
 					inReach = true;
 				}
+			}
+		}
+		// A collider switched off or gone (a skill object back in its pool) leaves its contacts.
+		foreach (KeyValuePair<string, Collider[]> c in new List<KeyValuePair<string, Collider[]>>(contacts))
+		{
+			if (c.Value[0] == null || c.Value[1] == null || !c.Value[0].gameObject.activeInHierarchy || !c.Value[1].gameObject.activeInHierarchy)
+			{
+				contacts.Remove(c.Key);
 			}
 		}
 		// Skill objects fly with their rigidbody's velocity and touch the fighters they reach.
@@ -656,11 +653,12 @@ public static class BattleHost
 	{
 		string key = range.GetHashCode() + ":" + body.GetHashCode();
 		bool now = range.enabled && body.enabled && Mathf.Abs(range.bounds.center.x - body.bounds.center.x) <= range.bounds.extents.x + body.bounds.extents.x;
-		if (now && contacts.Add(key))
+		if (now && !contacts.ContainsKey(key))
 		{
+			contacts[key] = new Collider[] { range, body };
 			EngineHost.Contact(range, body);
 		}
-		else if (!now && contacts.Remove(key))
+		else if (!now && contacts.Remove(key) && range.gameObject.activeInHierarchy && body.gameObject.activeInHierarchy)
 		{
 			EngineHost.Separate(range, body);
 		}

@@ -19,7 +19,6 @@ public class PetTests
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		p.PKPoint = Math.Max(p.PKPoint, 2);
 		BattleHost.Install();
-		var LOGW = new System.IO.StreamWriter("/tmp/j9.log"); LOGW.AutoFlush = true; Console.SetOut(LOGW);
 		for (int round = 0; round < 2; round++)
 		{
 			GameObject arena = PlaceArena();
@@ -49,8 +48,6 @@ public class PetTests
 
 			if (round == 0)
 			{
-				GameWorld.Wait(3f);
-				Console.WriteLine("DBG bmc " + (GameObject.Find("BattleMainControl") != null) + " ui " + (BattleUIObj.mInstance != null) + " pao " + (PlayerAvatarObj.instance != null) + " pk " + GameWorld.PetTeam.GetType().GetField("PkTeamData").GetValue(GameWorld.PetTeam) + " level " + Application.loadedLevelName + " cnt " + EntityManager.Instance.avatarEntityContainer.Count + " sc " + ProcessingInfo.instance.SceneName + " cur " + string.Join(",", (System.Collections.Generic.List<string>)GameWorld.Field(DownloadMgr.instance(), "curDownloadList")) + " wait " + ((System.Collections.ICollection)GameWorld.Field(DownloadMgr.instance(), "waitDownloadList")).Count + " dic " + ((System.Collections.ICollection)GameWorld.Field(DownloadMgr.instance(), "downloadInfoDic")).Count);
 				Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0, 30f), "pets not spawned");
 				new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
 				Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
