@@ -19,6 +19,9 @@ public class PetTests
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		p.PKPoint = Math.Max(p.PKPoint, 2);
 		BattleHost.Install();
+		// The first challenger's team is a level-1 pet, no stronger than the player's.
+		int level = p.Others[0].PetLV;
+		p.Others[0].PetLV = 1;
 		for (int round = 0; round < 2; round++)
 		{
 			GameObject arena = PlaceArena();
@@ -64,6 +67,7 @@ public class PetTests
 			}
 			GameWorld.EnterHub();
 		}
+		p.Others[0].PetLV = level;
 	}
 
 	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
