@@ -64,9 +64,10 @@ public class BattleTests
 		}
 	}
 
-	// J8: "start" on the team page sends StartBattle: refused while the server has no energy; else the stage scene loads, and
-	// the battle's win (the console's EndBattle command) sends EndBattle: the server pays out drops, money and exp and the
-	// game goes on to BattleFinish with the drop list.
+	// J8: "start" on the team page sends StartBattle: refused while the server has no energy; else stage 101 loads, its pets
+	// spawn from their bundles and the player fights (touches on forward and the drum; the engine's moves, contacts and hit
+	// frames) until the boss falls to the game's own damage: the win sends EndBattle, the server pays out drops, money and
+	// exp and the game goes on to BattleFinish with the drop list.
 	[Fact]
 	public void GameStartPlaysStageAndWinPaysOut()
 	{
@@ -99,11 +100,14 @@ public class BattleTests
 		int level = p.Level;
 		int exp = p.Exp + p.Battle.Exp;
 		EntityCommAttr boss = GameObject.Find("Mob1").GetComponent<EntityCommAttr>();
+		TapjoyPlugin.SizeX = 0;
 
 		BattleHost.Play(true);
 		Assert.Equal(1, BattleInfoMgr.instance().IsWin);
 		Assert.True(boss.HP <= 0, "boss not beaten");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "BattleFinish", 30f), "BattleFinish not reached");
+		// J28: the results page asks Tapjoy for its banner.
+		Assert.True(GameWorld.Run(() => TapjoyPlugin.SizeX == 768, 5f), "banner not asked for");
 		Assert.Null(p.Battle);
 		Assert.Contains(101, p.ClearedNormal);
 		Assert.Equal(money + 150, p.Money);
@@ -477,6 +481,14 @@ public static class BattleHost
 	{
 		GameWorld.ScenePlacers["NS01_01"] = () => Stage(true);
 		GameWorld.ScenePlacers["pkScene"] = () => Stage(false);
+		GameWorld.ScenePlacers["BattleFinish"] = () =>
+		{
+			GameObject finish = new GameObject("BattleFinishControl");
+			finish.SetActive(false);
+			finish.AddComponent<BattleFinishControl>();
+			Fill(finish);
+			finish.SetActive(true);
+		};
 	}
 
 	static void Stage(bool mob)
