@@ -284,7 +284,8 @@ public class BattleTests
 		Assert.Equal(RigidbodyConstraints.FreezeAll, pet.rigidbody.constraints);
 		Assert.NotEqual(NPC_AI.NPCState.IsDead, enemy.mState);
 		Assert.NotEqual(1, BattleInfoMgr.instance().IsWin);
-		BattleInfoMgr.instance().leaveBattle("sc001");
+		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "sc001", 60f), "battle not left");
 		GameWorld.EnterHub();
 	}
 }
