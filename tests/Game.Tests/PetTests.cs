@@ -22,52 +22,58 @@ public class PetTests
 		// The first challenger's team is a level-1 pet, no stronger than the player's.
 		int level = p.Others[0].PetLV;
 		p.Others[0].PetLV = 1;
-		for (int round = 0; round < 2; round++)
+		try
 		{
-			GameObject arena = PlaceArena();
-			Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && pk.PKPoint == p.PKPoint
-				&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
-			Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
-			Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
-			Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
-			Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
-
-			GameObject team = new GameObject("UI_ArenaTeam");
-			team.SetActive(false);
-			team.AddComponent<Button_PKStart>();
-			EnemyUnit enemy = PlaceEnemyRow(team, arena);
-			PKData target = pk.GetChallengeList()[0];
-			Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
-			enemy.gameObject.SendMessage("OnClick");
-			Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
-			Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
-
-			int points = p.PKPoint;
-			int lost = p.PKLose;
-			int score = p.PKScore;
-			team.SendMessage("OnClick");
-			Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle " + round + " not started");
-			Assert.Equal(points - 1, p.PKPoint);
-
-			if (round == 0)
+			for (int round = 0; round < 2; round++)
 			{
-				Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0, 30f), "pets not spawned");
-				new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-				Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
-				Assert.Equal(score - 10, p.PKScore);
+				GameObject arena = PlaceArena();
+				Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && pk.PKPoint == p.PKPoint
+					&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
+				Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
+				Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
+				Assert.Equal("50%", Label(arena, "PlayerRankingText").text);
+				Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
+
+				GameObject team = new GameObject("UI_ArenaTeam");
+				team.SetActive(false);
+				team.AddComponent<Button_PKStart>();
+				EnemyUnit enemy = PlaceEnemyRow(team, arena);
+				PKData target = pk.GetChallengeList()[0];
+				Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
+				enemy.gameObject.SendMessage("OnClick");
+				Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
+				Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
+
+				int points = p.PKPoint;
+				int lost = p.PKLose;
+				int score = p.PKScore;
+				team.SendMessage("OnClick");
+				Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle " + round + " not started");
+				Assert.Equal(points - 1, p.PKPoint);
+
+				if (round == 0)
+				{
+					Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0, 30f), "pets not spawned");
+					new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+					Assert.True(GameWorld.Run(() => p.PKLose == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+					Assert.Equal(score - 10, p.PKScore);
+				}
+				else
+				{
+					// The second one is fought and won: the opponents' shared HP runs out.
+					int won = p.PKWin;
+					BattleHost.Play(true);
+					Assert.Equal(1, BattleInfoMgr.instance().IsWin);
+					Assert.True(GameWorld.Run(() => p.PKWin == won + 1 && Application.loadedLevelName == "BattleFinish", 60f), "PK win not recorded");
+					Assert.Equal(score + 20, p.PKScore);
+				}
+				GameWorld.EnterHub();
 			}
-			else
-			{
-				// The second one is fought and won: the opponents' shared HP runs out.
-				int won = p.PKWin;
-				BattleHost.Play(true);
-				Assert.Equal(1, BattleInfoMgr.instance().IsWin);
-				Assert.True(GameWorld.Run(() => p.PKWin == won + 1 && Application.loadedLevelName == "BattleFinish", 60f), "PK win not recorded");
-				Assert.Equal(score + 20, p.PKScore);
-			}
-			GameWorld.EnterHub();
 		}
-		p.Others[0].PetLV = level;
+		finally
+		{
+			p.Others[0].PetLV = level;
+		}
 	}
 
 	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
