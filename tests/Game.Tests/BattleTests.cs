@@ -361,7 +361,7 @@ public static class BattleHost
 		{
 			prefab.AddComponent<SuperManModule>();
 		}
-		else if (name == "PetPosition" || name == "PKPosition")
+		else if (name == "PetPosition")
 		{
 			for (int i = 1; i <= 4; i++)
 			{
@@ -477,7 +477,8 @@ public static class BattleHost
 		return b;
 	}
 
-	// The stage scenes' scripts (placed on load): the battle's main control, the camera, the drop template, the enemy.
+	// What the battle scenes hold (placed on load): the battle's main control, the camera and the art's root, and the
+	// enemy (stage) or the opponents' places (arena); the results page's script.
 	public static void Install()
 	{
 		GameWorld.ScenePlacers["NS01_01"] = () => Stage(true);
