@@ -9,52 +9,86 @@ using Xunit;
 public class PetTests
 {
 	// J9: the arena page shows the challengers (with their leaders), score, rank and PK points; a challenge spends a
-	// point on the server and starts the pkScene battle; leaving that battle records a lost PK.
+	// point on the server and starts the pkScene battle; leaving that battle records a lost PK. A second challenge in a
+	// row loads pkScene again (its bundle is held from the first), and winning that fight records a won PK.
 	[Fact]
 	public void ArenaShowsChallengersAndChallengeSpendsPKPoint()
 	{
 		GameWorld.EnterHub();
 		PlayerState p = GameWorld.Server.Player;
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
-		GameObject arena = PlaceArena();
-		Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString()
-			&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
-		Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
-		Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
-		// The player's place among all players by score, as a percentage.
-		Assert.Equal((p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1) + "%", Label(arena, "PlayerRankingText").text);
-		Assert.Equal(p.PKResults.Count(r => !r.Win).ToString(), Label(arena, "Label_LoseNum").text);
-		Assert.Equal(p.PKPoint, pk.PKPoint);
-		Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
+		p.PKPoint = Math.Max(p.PKPoint, 2);
+		BattleHost.Install();
+		// The first challenger's team is a level-1 pet, no stronger than the player's.
+		int level = p.Others[0].PetLV;
+		p.Others[0].PetLV = 1;
+		int lostToday = 0;
+		try
+		{
+			for (int round = 0; round < 2; round++)
+			{
+				GameObject arena = PlaceArena();
+				// The arena read again after the first challenge counts its loss today.
+				Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && pk.PKPoint == p.PKPoint
+					&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0)
+					&& (round == 0 || pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount) == lostToday + 1), 30f), "arena data not shown");
+				Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
+				Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
+				// The player's place among all players by score, as a percentage.
+				Assert.Equal((p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1) + "%", Label(arena, "PlayerRankingText").text);
+				Assert.Equal(p.PKResults.Count(r => !r.Win).ToString(), Label(arena, "Label_LoseNum").text);
+				Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
+				if (round == 0)
+				{
+					lostToday = pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount);
+				}
+				else
+				{
+					// Over two weeks too; no earlier day was played, so no last round rank.
+					Assert.Equal(lostToday + 1, pk.GetBattleCountData(eCoutCycle.TwoWeek, eBattleCountType.LoseCount));
+					Assert.Equal(ePKRank.NoJoin, pk.LastRoundRank);
+				}
 
-		GameObject team = new GameObject("UI_ArenaTeam");
-		team.SetActive(false);
-		team.AddComponent<Button_PKStart>();
-		EnemyUnit enemy = PlaceEnemyRow(team, arena);
-		PKData target = pk.GetChallengeList()[0];
-		Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
-		enemy.gameObject.SendMessage("OnClick");
-		Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
-		Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
+				GameObject team = new GameObject("UI_ArenaTeam");
+				team.SetActive(false);
+				team.AddComponent<Button_PKStart>();
+				EnemyUnit enemy = PlaceEnemyRow(team, arena);
+				PKData target = pk.GetChallengeList()[0];
+				Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
+				enemy.gameObject.SendMessage("OnClick");
+				Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
+				Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
 
-		int points = p.PKPoint;
-		int lost = p.PKResults.Count(r => !r.Win);
-		int lostToday = pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount);
-		int score = p.PKScore;
-		team.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
-		Assert.Equal(points - 1, p.PKPoint);
+				int points = p.PKPoint;
+				int lost = p.PKResults.Count(r => !r.Win);
+				int score = p.PKScore;
+				team.SendMessage("OnClick");
+				Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle " + round + " not started");
+				Assert.Equal(points - 1, p.PKPoint);
 
-		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
-		Assert.Equal(score - 10, p.PKScore);
-		GameWorld.EnterHub();
-		// The arena read again counts the loss today and over two weeks; no earlier day was played, so no last round rank.
-		arena = PlaceArena();
-		Assert.True(GameWorld.Run(() => pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount) == lostToday + 1, 30f), "today's loss not counted");
-		Assert.Equal(lostToday + 1, pk.GetBattleCountData(eCoutCycle.TwoWeek, eBattleCountType.LoseCount));
-		Assert.Equal(ePKRank.NoJoin, pk.LastRoundRank);
-		UnityEngine.Object.Destroy(arena);
+				if (round == 0)
+				{
+					Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0, 30f), "pets not spawned");
+					new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
+					Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
+					Assert.Equal(score - 10, p.PKScore);
+				}
+				else
+				{
+					// The second one is fought and won: the opponents' shared HP runs out.
+					int won = p.PKResults.Count(r => r.Win);
+					BattleHost.Play(true);
+					Assert.Equal(1, BattleInfoMgr.instance().IsWin);
+					Assert.True(GameWorld.Run(() => p.PKResults.Count(r => r.Win) == won + 1 && Application.loadedLevelName == "BattleFinish", 60f), "PK win not recorded");
+					Assert.Equal(score + 20, p.PKScore);
+				}
+				GameWorld.EnterHub();
+			}
+		}
+		finally
+		{
+			p.Others[0].PetLV = level;
+		}
 	}
 
 	// J9 rule: with no PK point left a challenge is refused: the buy-points prompt opens and the team page does not.
