@@ -371,8 +371,6 @@ public class SocialTests
 		lock (GameWorld.Server.Gate)
 		{
 			news.GMMessages.Add(new GMMessageRec { Type = (int)eBulletinType.Arena, Text = "Arena " + mark });
-			news.Broadcasts[news.Broadcasts.Count + 1] = "News " + mark;
-			news.GMBroadcasts[news.GMBroadcasts.Count + 1] = new GMBroadcastRec { Msg = "GM " + mark, StartTime = DateTime.Now.AddMinutes(-1) };
 		}
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
 		info.GetAllGMFromServer();
@@ -408,6 +406,12 @@ public class SocialTests
 			b.Marquee2.AddComponent<UILabel>();
 			b.Marquee2.AddComponent<TweenPosition>();
 		});
+		// The news arrives once the marquee is there (the game's background sync may fetch it before the calls below).
+		lock (GameWorld.Server.Gate)
+		{
+			news.Broadcasts[news.Broadcasts.Count + 1] = "News " + mark;
+			news.GMBroadcasts[news.GMBroadcasts.Count + 1] = new GMBroadcastRec { Msg = "GM " + mark, StartTime = DateTime.Now.AddMinutes(-1) };
+		}
 		Singleton<BoardCastMgr>.instance().BoardCast_GetMsgID();
 		Assert.True(Run(() => ui.Marquee.GetComponent<UILabel>().text == "News " + mark), "broadcast not shown");
 		Singleton<BoardCastMgr>.instance().BoardCast_GetGMMsgID();
