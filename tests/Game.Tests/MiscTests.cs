@@ -114,13 +114,14 @@ public class MiscTests
 		GameWorld.EnsureRole();
 	}
 
-	// J26: a new player's story battle (the story tap, then the battle's end) leaves the tutorial at step 0 on the server; in
-	// the hub DontDestroyMgr starts it there, a tap on the step's target moves it on and the step is saved; the composite
-	// start button ends it and saves -2.
+	// J26: a new player's story battle (the story tap, then the battle fought to its win) leaves the tutorial at step 0 on
+	// the server; in the hub DontDestroyMgr starts it there, a tap on the step's target moves it on and the step is saved;
+	// the composite start button ends it and saves -2.
 	[Fact]
 	public void StoryBattleStartsTutorialWhichAdvancesOnTapAndEnds()
 	{
 		GameWorld.EnterHub();
+		BattleHost.Install();
 		GameServer.PlayerState p = GameWorld.Server.Player;
 		lock (GameWorld.Server.Gate)
 		{
@@ -132,8 +133,11 @@ public class MiscTests
 		story.AddComponent<NewComerStory>().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NewPlayer", 60f), "story battle not started");
 		Assert.Equal(1, p.Battle.SceneID);
-		// The story battle's end sends its result.
-		BattleInfoMgr.instance().SendEndBattle();
+		// The player fights the story battle to its win, which sends its result.
+		EntityCommAttr boss = GameObject.Find("Mob1").GetComponent<EntityCommAttr>();
+		BattleHost.Play(true);
+		Assert.Equal(1, BattleInfoMgr.instance().IsWin);
+		Assert.True(boss.HP <= 0, "story enemy not beaten");
 		Assert.True(GameWorld.Run(() => p.Battle == null && Application.loadedLevelName == "BattleFinish", 30f), "story battle not ended");
 		Assert.Equal(0, p.NewPlayerState);
 		GameWorld.EnterHub();
