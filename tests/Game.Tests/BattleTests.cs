@@ -482,7 +482,6 @@ public static class BattleHost
 	public static void Install()
 	{
 		GameWorld.ScenePlacers["NS01_01"] = () => Stage(true);
-		GameWorld.ScenePlacers["NewPlayer"] = () => Stage(true);
 		GameWorld.ScenePlacers["pkScene"] = () => Stage(false);
 		GameWorld.ScenePlacers["BattleFinish"] = () =>
 		{

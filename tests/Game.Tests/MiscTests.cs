@@ -130,8 +130,13 @@ public class MiscTests
 		}
 		GameObject story = new GameObject("NewComerStory");
 		story.AddComponent<BoxCollider>();
+		// The story scene holds what a stage scene holds: the battle's control, the camera and the enemy (placed for this
+		// battle only: J4 leaves its story battle before the fighters come).
+		GameWorld.ScenePlacers["NewPlayer"] = GameWorld.ScenePlacers["NS01_01"];
 		story.AddComponent<NewComerStory>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NewPlayer", 60f), "story battle not started");
+		bool loaded = GameWorld.Run(() => Application.loadedLevelName == "NewPlayer", 60f);
+		GameWorld.ScenePlacers.Remove("NewPlayer");
+		Assert.True(loaded, "story battle not started");
 		Assert.Equal(1, p.Battle.SceneID);
 		// The player fights the story battle to its win, which sends its result.
 		EntityCommAttr boss = GameObject.Find("Mob1").GetComponent<EntityCommAttr>();
