@@ -159,22 +159,27 @@ public class DebugLogger : Singleton<DebugLogger>
     /// <summary>
     /// An unknown channel is registered as enabled at ALL and passes. A known one passes when all
     /// bits of prior are in its mask, or when prior compares greater than the mask.
+    /// The server reply handlers log from worker threads, so the channel table is taken under its lock.
     /// </summary>
     bool IsEnable(string logID, LogPriority prior)
     {
-        if (!logSettingDict.ContainsKey(logID))
+        LogSetting setting;
+        lock (logSettingDict)
         {
-            LogSetting set = new LogSetting(true, LogPriority.ALL);
-            logSettingDict.Add(logID, set);
-            return true;
+            if (!logSettingDict.TryGetValue(logID, out setting))
+            {
+                LogSetting set = new LogSetting(true, LogPriority.ALL);
+                logSettingDict.Add(logID, set);
+                return true;
+            }
         }
 
-        if(!logSettingDict[logID].isEnable)
+        if(!setting.isEnable)
         {
             return false;
         }
 
-        LogPriority p = logSettingDict[logID].priority;
+        LogPriority p = setting.priority;
 
         if((p & prior) == prior)
         {
