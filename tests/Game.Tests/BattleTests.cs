@@ -72,6 +72,8 @@ public class BattleTests
 	public void GameStartPlaysStageAndWinPaysOut()
 	{
 		GameWorld.EnterHub();
+		// A team that beats the stage's boss in its time whatever the rolls: one pet of level 10.
+		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 10));
 		BattleHost.Install();
 		ProcessingInfo.instance.Type = 0;
 		ProcessingInfo.instance.SceneID = 101;
@@ -266,6 +268,8 @@ public class BattleTests
 		Assert.True(BLNPC_Behave.IsAction((int)BLNPC_Behave.ActionType.Defence) && !BLNPC_Behave.IsAction(6) && BLNPC_Behave.IsDecorator(6));
 		Assert.True(BLAvatar_Behave.IsAction((int)BLAvatar_Behave.ActionType.Dead) && BLAvatar_Behave.IsDecorator(5) && !BLAvatar_Behave.IsAction(5));
 		GameWorld.EnterHub();
+		// A team the stage's enemy beats well inside the stage's time: one pet of level 1.
+		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 1));
 		BattleHost.Install();
 		ProcessingInfo.instance.Type = 0;
 		ProcessingInfo.instance.SceneID = 101;

@@ -163,8 +163,23 @@ public class CoreFlowTests
 
 		ProcessingInfo.instance.SceneID = 101;
 		ProcessingInfo.instance.SceneName = "NS01_01";
-		start.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
+		// The game stops as the stage loads, before its battle is set up: the stage's objects are not placed here (a
+		// restart also ends what a set-up battle keeps beyond its scene, such as EntityManager's pets).
+		Action stage;
+		GameWorld.ScenePlacers.TryGetValue("NS01_01", out stage);
+		GameWorld.ScenePlacers.Remove("NS01_01");
+		try
+		{
+			start.SendMessage("OnClick");
+			Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
+		}
+		finally
+		{
+			if (stage != null)
+			{
+				GameWorld.ScenePlacers["NS01_01"] = stage;
+			}
+		}
 		Assert.True(energy > p.Energy && p.Battle != null);
 
 		// The game starts again in the hub, which loads the pets and teams.

@@ -302,12 +302,40 @@ public static class GameWorld
 		pet.LV = lv;
 		pet.Skill = new[] { 1, 2, 3, 4 };
 		p.Pets[pet.DBID] = pet;
+		LoadPets(pet.DBID);
+		return pet.DBID;
+	}
+
+	// Setup: the team in use on the server holds just this pet (a battle's outcome rests on the team), loaded by the
+	// game's own pet list request.
+	public static void UseTeam(int dbid)
+	{
+		PlayerState p = Server.Player;
+		lock (Server.Gate)
+		{
+			p.Teams[p.UsedTeam].Pets = new[] { dbid, 0, 0 };
+			p.Teams[p.UsedTeam].Leader = 1;
+		}
+		LoadPets(dbid);
+	}
+
+	// The game's pet list request, waited for until the pet and the team in use are read in.
+	static void LoadPets(int dbid)
+	{
+		PlayerState p = Server.Player;
 		Singleton<PataponNetwork>.instance().Net_GetAllPetInfo();
 		int used = p.UsedTeam;
-		Assert.True(Run(() => ((System.Collections.IDictionary)Field(PetTeam, "PetDict")).Contains(pet.DBID) && LoginQueueEmpty()
+		Assert.True(Run(() => ((System.Collections.IDictionary)Field(PetTeam, "PetDict")).Contains(dbid) && LoginQueueEmpty()
 			&& ((List<int>)Field(((System.Collections.IList)Field(PetTeam, "TeamList"))[used], "PetIndexList")).SequenceEqual(p.Teams[used].Pets), 10f),
 			"pet not loaded");
-		return pet.DBID;
+	}
+
+	// The team the server holds in use has all its pets in the battle (a battle left before then leaves late pets behind).
+	public static bool TeamSpawned()
+	{
+		PlayerState p = Server.Player;
+		int count = p.Teams[p.UsedTeam].Pets.Count(id => id != 0);
+		return EntityManager.Instance.avatarEntityContainer.Count >= count && count > 0;
 	}
 
 	// The LoginProtocolMgr queue holds no protocol (private list, read for waiting only).

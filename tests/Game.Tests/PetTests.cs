@@ -19,7 +19,8 @@ public class PetTests
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		p.PKPoint = Math.Max(p.PKPoint, 2);
 		BattleHost.Install();
-		// The first challenger's team is a level-1 pet, no stronger than the player's.
+		// The first challenger's team is a level-1 pet; the player's is one pet of level 10, which wins whatever the rolls.
+		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 10));
 		int level = p.Others[0].PetLV;
 		p.Others[0].PetLV = 1;
 		int lostToday = 0;
@@ -68,7 +69,7 @@ public class PetTests
 
 				if (round == 0)
 				{
-					Assert.True(GameWorld.Run(() => EntityManager.Instance.avatarEntityContainer.Count > 0, 30f), "pets not spawned");
+					Assert.True(GameWorld.Run(GameWorld.TeamSpawned, 30f), "pets not spawned");
 					new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
 					Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
 					Assert.Equal(score - 10, p.PKScore);

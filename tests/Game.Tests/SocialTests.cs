@@ -420,6 +420,8 @@ public class SocialTests
 	{
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		int played = Server.PKResults.Count;
+		// The battle scene as the engine gives it; it is left once the team is in it.
+		BattleHost.Install();
 		GameObject arena = PetTests.PlaceArena();
 		Assert.True(Run(() => pk.GetChallengeList().Count == Server.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0)), "arena data not shown");
 		GameObject team = new GameObject("UI_ArenaTeam");
@@ -427,7 +429,7 @@ public class SocialTests
 		team.AddComponent<Button_PKStart>();
 		PetTests.PlaceEnemyRow(team, arena).gameObject.SendMessage("OnClick");
 		team.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle not started");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene" && GameWorld.TeamSpawned(), 60f), "PK battle not started");
 		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Server.PKResults.Count == played + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
 		GameWorld.EnterHub();
