@@ -185,8 +185,6 @@ public class CoreFlowTests
 		// The game starts again in the hub, which loads the pets and teams.
 		Singleton<SceneMgrEX>.instance().LoadLevel("sc001");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "sc001", 60f), "hub not loaded");
-		// The old run's battle fighters went with it.
-		UnityEngine.Object.Destroy(EntityManager.Instance.gameObject);
 		List<string> shown = new List<string>();
 		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Is_InBattle, (n, a) => shown.Add(n));
 		Singleton<LoginProtocolMgr>.instance().PushProtocal(Const.Login_Net_GetAllPetInfo);
