@@ -168,12 +168,7 @@ public class EquipTests
 		int listener = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg, (name, args) => shown.Add(args[0] as string));
 		GameService.CompleteCallback reply = (code, result, state) => replies.Add(result.ToString());
 		WebServices.Instance.mGameService.Equip_Reset_SubCompletedEX += reply;
-		GameObject c = new GameObject("SystemMsgChoice");
-		c.SetActive(false);
-		SystemMsgChoice choice = c.AddComponent<SystemMsgChoice>();
-		choice.UITextData = GameWorld.Ui<UILabel>("Text", c);
-		choice.UIBackground = GameWorld.Ui<UISprite>("Background", c);
-		c.SetActive(true);
+		SystemMsgChoice choice = GameWorld.PlaceChoice();
 		GameObject desc = new GameObject("ItemDescUI");
 		desc.AddComponent<ItemDescUI>();
 		GameWorld.Wait(0.1f);
@@ -216,7 +211,7 @@ public class EquipTests
 			Singleton<EventSystemMgr>.instance().CancelEvent(listener);
 			WebServices.Instance.mGameService.Equip_Reset_SubCompletedEX -= reply;
 			desc.SetActive(false);
-			c.SetActive(false);
+			UnityEngine.Object.Destroy(choice.gameObject);
 		}
 	}
 }

@@ -325,8 +325,7 @@ public static class GameWorld
 		PlayerState p = Server.Player;
 		Singleton<PataponNetwork>.instance().Net_GetAllPetInfo();
 		int used = p.UsedTeam;
-		Assert.True(Run(() => ((System.Collections.IDictionary)Field(PetTeam, "PetDict")).Contains(dbid) && LoginQueueEmpty()
-			&& ((List<int>)Field(((System.Collections.IList)Field(PetTeam, "TeamList"))[used], "PetIndexList")).SequenceEqual(p.Teams[used].Pets), 10f),
+		Assert.True(Run(() => PetDict().ContainsKey(dbid) && LoginQueueEmpty() && TeamPets(used).SequenceEqual(p.Teams[used].Pets), 10f),
 			"pet not loaded");
 	}
 
@@ -336,6 +335,35 @@ public static class GameWorld
 		PlayerState p = Server.Player;
 		int count = p.Teams[p.UsedTeam].Pets.Count(id => id != 0);
 		return EntityManager.Instance.avatarEntityContainer.Count >= count && count > 0;
+	}
+
+	// PetTeamManager is internal to the game's assembly: its pet dictionary and teams read by name.
+	public static Dictionary<int, PetData> PetDict()
+	{
+		return (Dictionary<int, PetData>)Field(PetTeam, "PetDict");
+	}
+
+	public static object TeamOf(int team)
+	{
+		return ((System.Collections.IList)Field(PetTeam, "TeamList"))[team];
+	}
+
+	public static List<int> TeamPets(int team)
+	{
+		return (List<int>)Field(TeamOf(team), "PetIndexList");
+	}
+
+	// The choice window (SystemMsgChoice) as the scene holds it: it registers for its message on Awake and opens itself.
+	public static SystemMsgChoice PlaceChoice()
+	{
+		GameObject go = new GameObject("SystemMsgChoice");
+		go.SetActive(false);
+		SystemMsgChoice choice = go.AddComponent<SystemMsgChoice>();
+		choice.UITextData = Ui<UILabel>("Label_Msg", go);
+		choice.UIBackground = Ui<UISprite>("Background", null);
+		go.SetActive(true);
+		go.SetActive(false);
+		return choice;
 	}
 
 	// The LoginProtocolMgr queue holds no protocol (private list, read for waiting only).

@@ -190,7 +190,7 @@ public class ItemTests
 		int pets = P.Pets.Count;
 		UseHappyRotate pet = Machine("Pet");
 		pet.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => P.Pets.Count == pets + 1 && ((System.Collections.IDictionary)GameWorld.Field(GameWorld.PetTeam, "PetDict")).Contains(P.Pets.Keys.Max()), 10f), "no pet drawn");
+		Assert.True(GameWorld.Run(() => P.Pets.Count == pets + 1 && GameWorld.PetDict().ContainsKey(P.Pets.Keys.Max()), 10f), "no pet drawn");
 		Assert.True(GameWorld.Run(() => Info.PlayerGem == 75, 10f), "gems not synced after pet draw");
 		Assert.Equal(75, P.Gem);
 

@@ -105,7 +105,7 @@ public class PetTests
 		{
 			GameObject arena = PlaceArena();
 			Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && Singleton<PKDataMgr>.instance().PKPoint == 0, 30f), "arena data not shown");
-			SystemMsgChoice choice = PlaceChoice();
+			SystemMsgChoice choice = GameWorld.PlaceChoice();
 			GameObject team = new GameObject("UI_ArenaTeam");
 			team.SetActive(false);
 			EnemyUnit enemy = PlaceEnemyRow(team, arena);
@@ -132,7 +132,7 @@ public class PetTests
 		int uid = GameWorld.GivePet(501, 1);
 		PlayerState p = GameWorld.Server.Player;
 		int team = Singleton<PlayerInfo>.instance().TeamID;
-		Assert.True(TeamPets(team).Contains(0), "team already full");
+		Assert.True(GameWorld.TeamPets(team).Contains(0), "team already full");
 		object mgr = GameWorld.PetTeam;
 		mgr.GetType().GetField("TempTeamID").SetValue(mgr, team);
 		GameObject cost = new GameObject("Label_Cost_ChangeMember");
@@ -140,9 +140,9 @@ public class PetTests
 		PetList list = PlacePetList("TeamGrid", PetUnitType.Team, null);
 		Unit(list, uid).SendMessage("OnClick");
 		new GameObject("Button_SaveTeam").AddComponent<Button_SaveTeam>().SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.Teams[team].Pets.Contains(uid) && TeamPets(team).Contains(uid), 10f), "team not saved");
+		Assert.True(GameWorld.Run(() => p.Teams[team].Pets.Contains(uid) && GameWorld.TeamPets(team).Contains(uid), 10f), "team not saved");
 		int slot = Array.IndexOf(p.Teams[team].Pets, uid);
-		Assert.Equal(slot, TeamPets(team).IndexOf(uid));
+		Assert.Equal(slot, GameWorld.TeamPets(team).IndexOf(uid));
 
 		GameObject page = new GameObject("LeaderPage");
 		GameObject members = GameWorld.Ui<CenterChildIndex>("TeamMembers", page).gameObject;
@@ -152,7 +152,7 @@ public class PetTests
 		GameObject captain = GameWorld.Ui<UISprite>("Sprite_OKCaptain", member).gameObject;
 		captain.SetActive(false);
 		GameWorld.Ui<Button_Leader>("Button_Leader", member).SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.Teams[team].Leader == slot + 1 && (int)GameWorld.Field(TeamOf(team), "LeaderIndex") == slot && captain.activeSelf, 10f), "leader not set");
+		Assert.True(GameWorld.Run(() => p.Teams[team].Leader == slot + 1 && (int)GameWorld.Field(GameWorld.TeamOf(team), "LeaderIndex") == slot && captain.activeSelf, 10f), "leader not set");
 		UnityEngine.Object.Destroy(list.transform.parent.gameObject);
 		UnityEngine.Object.Destroy(cost);
 		UnityEngine.Object.Destroy(page);
@@ -209,8 +209,8 @@ public class PetTests
 		try
 		{
 			Assert.Equal("Icon_Normal", page.transform.FindChild("SlicedSprite_Used_Pet_Friend").GetComponent<UISlicedSprite>().spriteName);
-			int first = TeamPets(0)[0];
-			Assert.Equal(EntityManager.Instance.PetTable.ReadField_AsString("Icon", PetDict()[first].ID),
+			int first = GameWorld.TeamPets(0)[0];
+			Assert.Equal(EntityManager.Instance.PetTable.ReadField_AsString("Icon", GameWorld.PetDict()[first].ID),
 				page.transform.FindChild("LevelTeam0/SlicedSprite_Used_Pet0").GetComponent<UISlicedSprite>().spriteName);
 			Assert.EndsWith(new StaticTable("Normal_Stage_Son").ReadField_AsInt("Normal_Stage_Many", 101).ToString(), page.transform.FindChild("Label_LevelNumber_Check").GetComponent<UILabel>().text);
 		}
@@ -234,14 +234,14 @@ public class PetTests
 	{
 		int uid = GameWorld.GivePet(503, 1);
 		PlayerState p = GameWorld.Server.Player;
-		int member = TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
+		int member = GameWorld.TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
 		GameObject page = new GameObject("UI_PartnerSell");
 		page.SetActive(false);
 		GameWorld.Ui<UISprite>("UI_List_Box", page);
 		SellPage sell = page.AddComponent<SellPage>();
 		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
 		page.SetActive(true);
-		SystemMsgChoice choice = PlaceChoice();
+		SystemMsgChoice choice = GameWorld.PlaceChoice();
 
 		Unit(list, member).SendMessage("OnClick");
 		Unit(list, uid).SendMessage("OnClick");
@@ -254,10 +254,10 @@ public class PetTests
 		Assert.Contains(value.ToString(), ask);
 		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf && choice.UITextData.text == ask, 5f), "sell prompt not shown");
 		choice.SendMessage("OnPressOK");
-		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
+		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !GameWorld.PetDict().ContainsKey(uid)
 			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money + value, 10f), "pet not sold");
 		Assert.Equal(serverMoney + value, p.Money);
-		Assert.True(p.Pets.ContainsKey(member) && PetDict().ContainsKey(member));
+		Assert.True(p.Pets.ContainsKey(member) && GameWorld.PetDict().ContainsKey(member));
 		UnityEngine.Object.Destroy(page);
 		UnityEngine.Object.Destroy(choice.gameObject);
 	}
@@ -280,7 +280,7 @@ public class PetTests
 		page.AddComponent<SellPage>();
 		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
 		page.SetActive(true);
-		SystemMsgChoice choice = PlaceChoice();
+		SystemMsgChoice choice = GameWorld.PlaceChoice();
 		// The hub's backpack marker drives the backpack refreshes the game asks for.
 		GameObject marker = new GameObject("BackpackNew");
 		marker.SetActive(false);
@@ -291,7 +291,7 @@ public class PetTests
 		GameWorld.Ui<Button_ReplacePet>("Button_ReplacePet", page).SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "replace prompt not shown");
 		choice.SendMessage("OnPressOK");
-		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !PetDict().ContainsKey(uid)
+		Assert.True(GameWorld.Run(() => !p.Pets.ContainsKey(uid) && !GameWorld.PetDict().ContainsKey(uid)
 			&& Singleton<BackpackMgr>.instance().GetItemBackpackData().Count(d => (int)d.Get("ItemID") == pill) == pills + 1, 10f), "pet not turned into a pill");
 		Assert.Equal(pills + 1, p.Items.Values.Count(i => i.ItemID == pill));
 		Assert.Equal(money, p.Money);
@@ -299,7 +299,7 @@ public class PetTests
 		ProcessingInfo.instance.PetUID = other;
 		new GameObject("Button_ReplaceElement").AddComponent<Button_ReplaceElement>().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => p.Items.Values.Count(i => i.ItemID == pill) == pills
-			&& Enumerable.Range(0, 4).All(i => (int)PetDict()[other].petElementInfo[i] == p.Pets[other].Skill[i]), 10f), "pill not used for new elements");
+			&& Enumerable.Range(0, 4).All(i => (int)GameWorld.PetDict()[other].petElementInfo[i] == p.Pets[other].Skill[i]), 10f), "pill not used for new elements");
 		UnityEngine.Object.Destroy(page);
 		UnityEngine.Object.Destroy(marker);
 		UnityEngine.Object.Destroy(choice.gameObject);
@@ -329,7 +329,7 @@ public class PetTests
 		int money = Singleton<PlayerInfo>.instance().PlayerGameMoney;
 		int serverMoney = p.Money;
 		start.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => p.Pets[uid].PetID == 511 && PetDict()[uid].ID == 511
+		Assert.True(GameWorld.Run(() => p.Pets[uid].PetID == 511 && GameWorld.PetDict()[uid].ID == 511
 			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money - 2700, 10f), "pet not evolved");
 		Assert.Equal(serverMoney - 2700, p.Money);
 		Assert.DoesNotContain(p.Items.Values, i => i.ItemID == 100011 || i.ItemID == 100012);
@@ -370,10 +370,10 @@ public class PetTests
 		int serverMoney = p.Money;
 		start.SendMessage("OnClick");
 		// 2 x 100 exp x 1.5 (any job) = 300 from LV1: 50+75+100 to LV4, 75 into LV4; price 2 x Lvup_Gold(1) = 200.
-		Assert.True(GameWorld.Run(() => p.Pets[uid].LV == 4 && PetDict()[uid].LV == 4
+		Assert.True(GameWorld.Run(() => p.Pets[uid].LV == 4 && GameWorld.PetDict()[uid].LV == 4
 			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money - 200, 10f), "pet not fed");
 		Assert.Equal(75, p.Pets[uid].Exp);
-		Assert.Equal(75, PetDict()[uid].Exp);
+		Assert.Equal(75, GameWorld.PetDict()[uid].Exp);
 		Assert.Equal(serverMoney - 200, p.Money);
 		Assert.DoesNotContain(p.Items.Values, i => i.ItemID == 100002);
 		page.SetActive(false);
@@ -384,22 +384,6 @@ public class PetTests
 	static UILabel Label(GameObject parent, string name)
 	{
 		return parent.transform.FindChild(name).GetComponent<UILabel>();
-	}
-
-	// PetTeamManager is internal to the game's assembly: its pet dictionary and teams read by name.
-	static Dictionary<int, PetData> PetDict()
-	{
-		return (Dictionary<int, PetData>)GameWorld.Field(GameWorld.PetTeam, "PetDict");
-	}
-
-	static object TeamOf(int team)
-	{
-		return ((IList)GameWorld.Field(GameWorld.PetTeam, "TeamList"))[team];
-	}
-
-	static List<int> TeamPets(int team)
-	{
-		return (List<int>)GameWorld.Field(TeamOf(team), "PetIndexList");
 	}
 
 	// Setup: exactly these materials of their kinds on the server, loaded by the game's backpack request and counted.
@@ -472,18 +456,6 @@ public class PetTests
 		ProcessingInfo.instance.Arena_ListType = "Challenger";
 		enemy.ID = 0;
 		return enemy;
-	}
-
-	static SystemMsgChoice PlaceChoice()
-	{
-		GameObject go = new GameObject("SystemMsgChoice");
-		go.SetActive(false);
-		SystemMsgChoice choice = go.AddComponent<SystemMsgChoice>();
-		choice.UITextData = GameWorld.Ui<UILabel>("Label_Msg", go);
-		choice.UIBackground = GameWorld.Ui<UISprite>("Background", null);
-		go.SetActive(true);
-		go.SetActive(false);
-		return choice;
 	}
 
 	// A pet list (UIGrid) under a draggable panel with a scroll bar, filled from a pet card prefab.
