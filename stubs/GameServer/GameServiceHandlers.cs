@@ -461,9 +461,9 @@ namespace GameServer
 				m.MailID = p.NextMailID++;
 				p.Mails.Add(m);
 			}
-			if (p.GameTowerGifts.Count > 0 && !p.DirtyActions.Contains("UpdateGift"))
+			if (p.GameTowerGifts.Count > 0)
 			{
-				p.DirtyActions.Add("UpdateGift");
+				p.MarkDirty("UpdateGift");
 			}
 			p.GameTowerGifts.Clear();
 			return Ok();

@@ -83,10 +83,7 @@ namespace GameServer
 				return Fail(-1, "No such item");
 			}
 			p.Money += price;
-			if (!p.DirtyActions.Contains("PlayerAttr"))
-			{
-				p.DirtyActions.Add("PlayerAttr");
-			}
+			p.MarkDirty("PlayerAttr");
 			return Ok();
 		}
 

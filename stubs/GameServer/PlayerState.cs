@@ -191,6 +191,15 @@ namespace GameServer
 			}
 		}
 
+		// Adds an action word for the client's next GM_SynDirtyData, once.
+		public void MarkDirty(string word)
+		{
+			if (!DirtyActions.Contains(word))
+			{
+				DirtyActions.Add(word);
+			}
+		}
+
 		public ItemRec FindItem(ulong uid)
 		{
 			ItemRec item;

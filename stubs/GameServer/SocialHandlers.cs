@@ -137,10 +137,7 @@ namespace GameServer
 		private void AddFriendValue(int n)
 		{
 			p.FriendValue = Math.Min(Cfg("MaxFriendValue", 100000), p.FriendValue + n);
-			if (!p.DirtyActions.Contains("FriendValue"))
-			{
-				p.DirtyActions.Add("FriendValue");
-			}
+			p.MarkDirty("FriendValue");
 		}
 
 		// A Facebook post of a new pet: POFriendEnergy energy, up to MaxEnergy (the client then syncs its energy).
