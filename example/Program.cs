@@ -1,4 +1,5 @@
-// The start: runs the server stand-in, points the game at it, places the first scene and runs frames up to the title screen.
+// The start: runs the server stand-in, points the game at it, places the first scene and runs frames up to the title screen
+// (with --quit, then presses Back and answers yes to leave, as a player does).
 using System;
 using System.IO;
 using System.Reflection;
@@ -17,6 +18,7 @@ public static class Program
 			EngineHost.Init(data, Path.Combine(Path.GetTempPath(), "game-persistent-" + Environment.ProcessId));
 			MuseStandIn.MusePlatform.Install();
 			EngineHost.OnSceneLoad = Scenes.Place;
+			EngineHost.OnAssetLoad = Scenes.Asset;
 			Application.LoadLevel("PlatformLogin");
 
 			bool ready = EngineHost.RunUntil(TitleScreenReady, 120f);
@@ -31,6 +33,16 @@ public static class Program
 			object destination = title == null ? null : typeof(FristPage).GetField("ScName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(title);
 			Console.WriteLine("destination:    " + destination);
 			Console.WriteLine("title ready:    " + ready);
+			if (ready && Array.IndexOf(args, "--quit") >= 0)
+			{
+				// The player's Back key, then "yes" on the game's "leave?" choice: the game ends the process itself.
+				EngineHost.KeyDown(KeyCode.Escape);
+				EngineHost.RunUntil(() => Singleton<MessageUIMgr>.instance().ChoiceSystemKeyWord == "EscapeLeveMessage", 10f);
+				GameObject.Find("__LoadingMgr__").SendMessage("ChoiceYes");
+				EngineHost.RunUntil(() => false, 10f);
+				Console.WriteLine("game still running after its quit");
+				return 1;
+			}
 			return ready ? 0 : 1;
 		}
 	}

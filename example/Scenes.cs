@@ -60,12 +60,27 @@ public static class Scenes
 
 	static void StartPage()
 	{
+		new GameObject("Camera2D");
 		GameObject holder = new GameObject("FristPage");
 		holder.SetActive(false);
 		FristPage page = holder.AddComponent<FristPage>();
 		page.TapToStart = Child(holder, "TapToStart");
 		page.TapToStart.AddComponent<UILabel>();
 		holder.SetActive(true);
+	}
+
+	// What a prefab the game loads holds (EngineHost.OnAssetLoad): the message box's labels and buttons (MessageUIMgr).
+	public static void Asset(string name, GameObject prefab)
+	{
+		if (name == "LoadingGameObject")
+		{
+			Label(prefab, "MessageUITitle");
+			Label(prefab, "MessageUIText");
+			foreach (string button in new[] { "ButtonYes", "ButtonNo", "ButtonYesOnly" })
+			{
+				Child(prefab, button);
+			}
+		}
 	}
 
 	// Scene objects get their fields before Awake, as a scene file gives them: build inactive, then switch on.

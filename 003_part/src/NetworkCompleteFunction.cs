@@ -44,7 +44,7 @@ public class NetworkCompleteFunction : MonoBehaviour
 
 	/// <summary>
 	/// true when the reply carries an error, which is then shown. A reply without "Result" counts
-	/// as success. customMsg, when not empty, is shown instead of the server's "Msg".
+	/// as success. customMsg, when not empty, is shown instead of the server's "Msg" (or its ErrorMap text).
 	/// </summary>
 	public bool CheckServerError(Dictionary<string, object> result, string customMsg = null)
 	{
@@ -68,6 +68,9 @@ public class NetworkCompleteFunction : MonoBehaviour
 		if (string.IsNullOrEmpty(strMsg))
 		{
 			strMsg = result.ContainsKey("Msg") && result["Msg"] != null ? result["Msg"].ToString() : string.Format("錯誤代碼 {0}", iResult);
+			// The server names some errors by their ErrorMap key, as the purchase replies do (BuyMgr).
+			string mapped = ErrorMap.instance().Get(strMsg);
+			strMsg = mapped != string.Empty ? mapped : strMsg;
 		}
 		ShowServerError(iResult, strMsg, "發生問題");
 		return true;

@@ -82,6 +82,7 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Debug.Log("Application.OpenURL " + url);
+			EngineHost.OpenedUrl = url;
 		}
 
 		public static void RegisterLogCallback(LogCallback handler)

@@ -35,6 +35,9 @@ namespace UnityEngine
 		// Set by Application.Quit.
 		public static bool QuitRequested;
 
+		// The page the game last asked the device's browser to open (Application.OpenURL).
+		public static string OpenedUrl;
+
 		public static string DataFolder { get; private set; } = "data";
 
 		public static void Init(string dataFolder, string persistentDataPath)

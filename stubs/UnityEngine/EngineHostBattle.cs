@@ -1,4 +1,4 @@
-// The stand-in engine's host-facing hooks for what Unity gives a running battle (not a Unity type): prefab and model contents, touches, collider contacts, animator curves and states, root motion.
+// The stand-in engine's host-facing hooks for what Unity gives a running battle (not a Unity type): prefab and model contents, touches, keys, collider contacts, animator curves and states, root motion.
 using System;
 using System.Collections.Generic;
 
@@ -150,6 +150,12 @@ namespace UnityEngine
 		public static void MoveModel(GameObject model, Vector3 delta)
 		{
 			model.transform.position = model.transform.position + delta;
+		}
+
+		// A device key (e.g. Escape, the Back key) pressed once; the game sees it down in the next frame.
+		public static void KeyDown(KeyCode key)
+		{
+			Input.PressKey(key);
 		}
 	}
 }

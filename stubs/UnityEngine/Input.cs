@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input, Touch, TouchPhase, KeyCode and Screen: touches are the ones a host puts down, moves and lifts (EngineHost.TouchDown/Move/Up); no keys are pressed.
+// Stand-in for Unity's Input, Touch, TouchPhase, KeyCode and Screen: touches are the ones a host puts down, moves and lifts (EngineHost.TouchDown/Move/Up); a key is down for the frame after the host presses it (EngineHost.KeyDown).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -123,9 +123,24 @@ namespace UnityEngine
 			return Current()[index];
 		}
 
+		// The frame each key was last pressed in by the host.
+		static readonly Dictionary<KeyCode, int> keys = new Dictionary<KeyCode, int>();
+
+		internal static void PressKey(KeyCode key)
+		{
+			lock (keys)
+			{
+				keys[key] = Time.frameCount;
+			}
+		}
+
 		public static bool GetKeyDown(KeyCode key)
 		{
-			return false;
+			lock (keys)
+			{
+				int frame;
+				return keys.TryGetValue(key, out frame) && Time.frameCount == frame + 1;
+			}
 		}
 	}
 

@@ -88,6 +88,26 @@ public class MiscTests
 		Assert.DoesNotContain(mark + "-debug", log);
 	}
 
+	// J25: at the title the player's Back key asks to leave and "yes" ends the game, whose log file ends with its end
+	// line. The start plays this in a process of its own (--quit), as the game ends its process itself.
+	[Fact]
+	public void BackKeyAndYesEndGameAndCloseLogFile()
+	{
+		System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "example.dll") + "\" --quit");
+		info.RedirectStandardOutput = true;
+		using (System.Diagnostics.Process start = System.Diagnostics.Process.Start(info))
+		{
+			string output = start.StandardOutput.ReadToEnd();
+			Assert.True(start.WaitForExit(60000), "the game did not end");
+			Assert.Contains("title ready:    True", output);
+			Assert.Contains("Application.Quit", output);
+			Assert.DoesNotContain("game still running", output);
+			string log = File.ReadAllText(Path.Combine(Path.GetTempPath(), "game-persistent-" + start.Id, AppLogReport.LogFilename));
+			Assert.StartsWith("Start Log @", log);
+			Assert.StartsWith("End Log @", log.TrimEnd().Split('\n').Last());
+		}
+	}
+
 	// J25: the debug button registers the console's DeletePlayer command and toggles the console; the command deletes the
 	// server's player (the role is made again after).
 	[Fact]
@@ -273,10 +293,10 @@ public class MiscTests
 		return plays;
 	}
 
-	// J28: the start starts Partytrack, a critical report goes to GameAnalytics too, and the ad button removes itself
-	// while the config's Apple_Show is 0.
+	// J28: the start starts Partytrack, a critical report goes to GameAnalytics too, a button's click log reaches the
+	// server, and a tap on the ad banner opens the config's ad page.
 	[Fact]
-	public void TrackingCallsReachStandInsAndAdButtonHidesWhileAdsAreOff()
+	public void TrackingCallsReachStandInsAndAdBannerOpensAdPage()
 	{
 		GameWorld.EnsureRole();
 		Assert.Equal("YOUR_PARTYTRACK_APP_KEY", Partytrack.StartedAppKey);
@@ -286,11 +306,18 @@ public class MiscTests
 		Assert.True(GameWorld.Run(() => GA.API.Error.LastMessage != null && GA.API.Error.LastMessage.StartsWith("AOS " + MusePlatform.AppVersion + " [LogType.Error] " + mark), 10f),
 			"report not sent to GameAnalytics");
 
-		Assert.Equal("0", Config.instance().Get("Apple_Show"));
+		GameObject click = new GameObject("Button_Logged");
+		click.AddComponent<ClickLog>().Log = mark + "-click";
+		click.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => GameWorld.Server.Player.AnalyzeLogs.Contains("AOS " + MusePlatform.AppVersion + " " + mark + "-click"), 10f), "click log not sent");
+		UnityEngine.Object.Destroy(click);
+
 		GameObject ad = new GameObject("Button_AD");
 		ad.AddComponent<UISprite>();
 		ad.AddComponent<Button_AD>();
-		Assert.True(ad == null);
+		ad.SendMessage("OnClick");
+		Assert.Equal(StringMap.instance().Get("AD_URL"), EngineHost.OpenedUrl);
+		UnityEngine.Object.Destroy(ad);
 	}
 
 	// The reports the server got (its handler adds them on another thread).
