@@ -46,15 +46,10 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// A finger put down, moved or lifted at a screen point (pixels, origin bottom left); the game sees it next frame.
+		// A finger put down or lifted at a screen point (pixels, origin bottom left); the game sees it next frame.
 		public static void TouchDown(int fingerId, Vector2 position)
 		{
 			Input.SetTouch(fingerId, position, TouchPhase.Began);
-		}
-
-		public static void TouchMove(int fingerId, Vector2 position)
-		{
-			Input.SetTouch(fingerId, position, TouchPhase.Moved);
 		}
 
 		public static void TouchUp(int fingerId)

@@ -5,63 +5,56 @@ using Xunit;
 public class BattleTests
 {
 	// J7: the stage buttons build the normal and activity lists from the tables and the server's cleared stages, and a
-	// stage tap fills ProcessingInfo; without enough energy the tap offers to buy energy and goes no further.
+	// stage tap fills ProcessingInfo; without enough energy (the server's, as the game reads it) the tap offers to buy energy
+	// and goes no further.
 	[Fact]
 	public void StageButtonsBuildListsAndFillProcessingInfo()
 	{
 		GameWorld.EnterHub();
-		List<GameObject> ui = PlaceStageUI();
-		try
-		{
-			GameObject.Find("NormalBtn").SendMessage("OnClick");
-			Assert.True(GameWorld.Run(() => Entry("1") != null && Entry("2") != null, 10f), "normal stage list not built");
-			// Open: the first stage, and any whose previous stage the server lists as cleared.
-			SortedSet<int> cleared = GameWorld.Server.Player.ClearedNormal;
-			Assert.True(Entry("1").GetComponent<StageBtn>().enableTxt);
-			Assert.Equal(cleared.Contains(102) || cleared.Contains(201), Entry("2").GetComponent<StageBtn>().enableTxt);
+		GameObject.Find("NormalBtn").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Entry("1") != null && Entry("2") != null, 10f), "normal stage list not built");
+		// Open: the first stage, and any whose previous stage the server lists as cleared.
+		SortedSet<int> cleared = GameWorld.Server.Player.ClearedNormal;
+		Assert.True(Entry("1").GetComponent<StageBtn>().enableTxt);
+		Assert.Equal(cleared.Contains(102) || cleared.Contains(201), Entry("2").GetComponent<StageBtn>().enableTxt);
 
-			Entry("1").SendMessage("OnClick");
-			Assert.True(GameWorld.Run(() => Entry("101") != null, 10f), "sub-stage list not built");
-			Assert.True(Entry("101").GetComponent<SonStageBtn>().enableTxt);
-			Assert.Equal(cleared.Contains(101) || cleared.Contains(102), Entry("102").GetComponent<SonStageBtn>().enableTxt);
+		Entry("1").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Entry("101") != null, 10f), "sub-stage list not built");
+		Assert.True(Entry("101").GetComponent<SonStageBtn>().enableTxt);
+		Assert.Equal(cleared.Contains(101) || cleared.Contains(102), Entry("102").GetComponent<SonStageBtn>().enableTxt);
 
-			List<string> offers = new List<string>();
-			int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg_Choice, (n, a) => offers.Add((string)a[1]));
-			PlayerInfo player = Singleton<PlayerInfo>.instance();
-			int energy = player.PlayerEnerge;
-			player.PlayerEnerge = 4;
-			Entry("101").SendMessage("OnClick");
-			player.PlayerEnerge = energy;
-			GameWorld.Run(() => offers.Count > 0, 2f);
-			Assert.Equal(new[] { "BuyEnerge" }, offers);
-			Assert.True(GameObject.Find("UI_SelectStage") != null, "stage page left without energy");
+		List<string> offers = new List<string>();
+		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_SystemMsg_Choice, (n, a) => offers.Add((string)a[1]));
+		SetEnergy(4);
+		Entry("101").SendMessage("OnClick");
+		GameWorld.Run(() => offers.Count > 0, 2f);
+		Assert.Equal(new[] { "BuyEnerge" }, offers);
+		Assert.True(GameObject.Find("UI_SelectStage") != null, "stage page left without energy");
 
-			player.PlayerEnerge = Mathf.Max(energy, 5);
-			Entry("101").SendMessage("OnClick");
-			player.PlayerEnerge = energy;
-			GameWorld.Wait(0.2f);
-			Singleton<EventSystemMgr>.instance().CancelEvent(listen);
-			Assert.Single(offers);
-			Assert.Equal("NS01_01", ProcessingInfo.instance.SceneName);
-			Assert.Equal(101, ProcessingInfo.instance.SceneID);
-			Assert.Equal(0, ProcessingInfo.instance.Type);
-			Assert.Equal(5, ProcessingInfo.instance.EnergyCost);
-			Assert.True(GameObject.Find("UI_SelectStage") == null && GameObject.Find("UI_TeamAttack") != null, "team page not opened");
+		SetEnergy(5);
+		Entry("101").SendMessage("OnClick");
+		GameWorld.Wait(0.2f);
+		Singleton<EventSystemMgr>.instance().CancelEvent(listen);
+		Assert.Single(offers);
+		Assert.Equal("NS01_01", ProcessingInfo.instance.SceneName);
+		Assert.Equal(101, ProcessingInfo.instance.SceneID);
+		Assert.Equal(0, ProcessingInfo.instance.Type);
+		Assert.Equal(5, ProcessingInfo.instance.EnergyCost);
+		Assert.True(GameObject.Find("UI_SelectStage") == null && GameObject.Find("UI_TeamAttack") != null, "team page not opened");
 
-			GameObject.Find("ActivityBtn").SendMessage("OnClick");
-			Assert.True(GameWorld.Run(() => Entry("1") != null && Entry("1").GetComponent<StageBtn>().GetStageType() == 1, 10f), "activity list not built");
-			Entry("1").SendMessage("OnClick");
-			Assert.True(GameWorld.Run(() => Entry("1001") != null, 10f), "activity sub-stage list not built");
-			Entry("1001").SendMessage("OnClick");
-			Assert.Equal("AS01_01", ProcessingInfo.instance.SceneName);
-			Assert.Equal(1, ProcessingInfo.instance.Type);
-			Assert.Equal(10, ProcessingInfo.instance.EnergyCost);
-		}
-		finally
-		{
-			ui.ForEach(Object.Destroy);
-			GameWorld.Wait(0.1f);
-		}
+		// The level button brings the stage page back.
+		GameObject.Find("ImageButton_Main_Rightmenu01").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => GameObject.Find("ActivityBtn") != null, 5f), "stage page not back");
+		GameObject.Find("ActivityBtn").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Entry("1") != null && Entry("1").GetComponent<StageBtn>().GetStageType() == 1, 10f), "activity list not built");
+		Entry("1").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Entry("1001") != null, 10f), "activity sub-stage list not built");
+		SetEnergy(10);
+		Entry("1001").SendMessage("OnClick");
+		Assert.Equal("AS01_01", ProcessingInfo.instance.SceneName);
+		Assert.Equal(1, ProcessingInfo.instance.Type);
+		Assert.Equal(10, ProcessingInfo.instance.EnergyCost);
+		Assert.True(GameWorld.Run(() => GameObject.Find("UI_TeamAttack") != null, 2f), "team page not opened for the activity stage");
 	}
 
 	// J8: "start" on the team page sends StartBattle: refused while the server has no energy; else stage 101 loads, its pets
@@ -75,14 +68,14 @@ public class BattleTests
 		// A team that beats the stage's boss in its time whatever the rolls: one pet of level 10.
 		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 10));
 		BattleHost.Install();
-		ProcessingInfo.instance.Type = 0;
-		ProcessingInfo.instance.SceneID = 101;
-		ProcessingInfo.instance.SceneName = "NS01_01";
-		GameObject start = new GameObject("Button_GameStart");
-		start.AddComponent<Button_GameStart>();
+		GameObject start = ChooseStage101();
 		GameServer.PlayerState p = GameWorld.Server.Player;
-		p.Energy = 0;
-		p.EnergyTime = System.DateTime.Now;
+		// The energy spent meanwhile on another device.
+		lock (GameWorld.Server.Gate)
+		{
+			p.Energy = 0;
+			p.EnergyTime = System.DateTime.Now;
+		}
 		bool reset = false;
 		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Game_Start_Reset, (n, a) => reset = true);
 		start.SendMessage("OnClick");
@@ -127,141 +120,39 @@ public class BattleTests
 		return a != null ? a : GameObject.Find("stageMgr2/Grid/" + name);
 	}
 
-	// The hub's stage selection: what BattleStageMgr, the stage buttons and the page switch look up (names, fields).
-	static List<GameObject> PlaceStageUI()
+	// The hub's stage buttons choose stage 101 (the first stage of the first chapter), with the server's energy enough and
+	// read in; returns the team page's start button.
+	internal static GameObject ChooseStage101()
 	{
-		List<GameObject> roots = new List<GameObject>();
-		if (GameObject.Find("Camera2D") == null)
+		GameWorld.EnterHub();
+		SetEnergy(50);
+		GameObject.Find("ImageButton_Main_Rightmenu01").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => GameObject.Find("NormalBtn") != null, 5f), "stage page not opened");
+		GameObject.Find("NormalBtn").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Entry("1") != null, 10f), "normal stage list not built");
+		Entry("1").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Entry("101") != null, 10f), "sub-stage list not built");
+		Entry("101").SendMessage("OnClick");
+		GameObject start = GameObject.Find("UI_TeamAttack/Button_GameStart");
+		Assert.True(start != null && ProcessingInfo.instance.SceneID == 101, "stage 101 not chosen");
+		return start;
+	}
+
+	// The server's energy, read in by the game as on a resume (OnApplicationPause false).
+	static void SetEnergy(int energy)
+	{
+		lock (GameWorld.Server.Gate)
 		{
-			Root(roots, "Camera2D");
+			GameWorld.Server.Player.Energy = energy;
+			GameWorld.Server.Player.EnergyTime = System.DateTime.Now;
 		}
-		foreach (string name in new[] { "stageMgr1", "stageMgr2" })
-		{
-			GameObject panel = Root(roots, name);
-			panel.AddComponent<UIPanel>();
-			panel.AddComponent<UIDraggablePanel>();
-			Scenes.Child(panel, "Grid").AddComponent<UIGrid>();
-		}
-		Root(roots, "ImageButton_Main_Rightmenu01").AddComponent<LevelBtn>();
-		Root(roots, "Scroll Bar").AddComponent<UIScrollBar>();
-		GameObject team = Root(roots, "UI_TeamAttack");
-		team.SetActive(false);
-		GameObject page = Root(roots, "UI_SelectStage");
-		page.SetActive(false);
-		StageSelectPage select = page.AddComponent<StageSelectPage>();
-		select.StartPage = team;
-		select.EnableObj0 = Scenes.Child(page, "Stage_Detail0");
-		select.EnableObj1 = Scenes.Child(page, "Stage_Detail1");
-		page.SetActive(true);
-
-		GameObject mgr = Root(roots, "BattleStageMgr");
-		mgr.SetActive(false);
-		BattleStageMgr stages = mgr.AddComponent<BattleStageMgr>();
-		stages.normalStageObj = StageTemplate(roots);
-		stages.activityStageObj = StageTemplate(roots);
-		stages.normalSonStageObj = SonStageTemplate(roots);
-		stages.activitySonStageObj = SonStageTemplate(roots);
-		mgr.SetActive(true);
-
-		GameObject normal = Root(roots, "NormalBtn");
-		GameObject activity = Root(roots, "ActivityBtn");
-		normal.SetActive(false);
-		activity.SetActive(false);
-		normal.AddComponent<UIImageButton>();
-		activity.AddComponent<UIImageButton>();
-		NormalBtn n = normal.AddComponent<NormalBtn>();
-		n.reBlackNormal = n.reBlackActivity = Scenes.Child(normal, "reBlack");
-		n.ActiveLabel = Scenes.Child(normal, "ActiveLabel");
-		n.disActiveLabel = Scenes.Child(normal, "disActiveLabel");
-		n.ActiveBtn = activity;
-		ActivityBtn a = activity.AddComponent<ActivityBtn>();
-		a.reBlackNormal = a.reBlackActivity = Scenes.Child(activity, "reBlack");
-		a.ActiveLabel = Scenes.Child(activity, "ActiveLabel");
-		a.disActiveLabel = Scenes.Child(activity, "disActiveLabel");
-		a.NormalBtn = normal;
-		normal.SetActive(true);
-		activity.SetActive(true);
-		GameWorld.Wait(0.1f);
-		return roots;
-	}
-
-	static GameObject Root(List<GameObject> roots, string name)
-	{
-		GameObject go = new GameObject(name);
-		roots.Add(go);
-		return go;
-	}
-
-	// A chapter entry as the stage prefab holds it (inactive, as a prefab is not in play).
-	static GameObject StageTemplate(List<GameObject> roots)
-	{
-		GameObject t = Root(roots, "StageEntry");
-		t.SetActive(false);
-		StageBtn b = t.AddComponent<StageBtn>();
-		GameObject[] parts = EntryParts(t);
-		b.stateLab = parts[0];
-		b.MainImg = parts[1];
-		b.nameLab = parts[2];
-		b.nameLab1 = parts[3];
-		b.bonusLab = Scenes.Label(t, "Bonus").gameObject;
-		b.remainingLab = Scenes.Label(t, "Remaining").gameObject;
-		b.GiftNum = Scenes.Label(t, "GiftNum").gameObject;
-		b.reBlackNormal = b.reBlackActivity = Scenes.Child(t, "reBlack");
-		b.ActiveLabel = Scenes.Child(t, "ActiveLabel");
-		b.disActiveLabel = Scenes.Child(t, "disActiveLabel");
-		GameObject gift = Scenes.Child(Scenes.Child(t, "Gift"), "GiftIcon");
-		gift.AddComponent<UISprite>();
-		b.GiftIcon = gift.AddComponent<Stage_Award_Icon>();
-		b.GiftIcon.Quality_UI = Scenes.Child(gift, "Quality").AddComponent<UISprite>();
-		b.GiftIcon.Star = Scenes.Child(gift, "Star").AddComponent<UISprite>();
-		b.GiftIcon.Star_Num = Scenes.Label(gift, "StarNum");
-		return t;
-	}
-
-	// A stage entry as the sub-stage prefab holds it.
-	static GameObject SonStageTemplate(List<GameObject> roots)
-	{
-		GameObject t = Root(roots, "SonStageEntry");
-		t.SetActive(false);
-		for (int i = 0; i < Const.Stage_Friend_Number; i++)
-		{
-			GameObject friend = Scenes.Child(t, "Friend" + i);
-			friend.AddComponent<UITexture>();
-			friend.AddComponent<FrindBtn>();
-		}
-		Scenes.Child(t, "Sprite_Money");
-		SonStageBtn b = t.AddComponent<SonStageBtn>();
-		GameObject[] parts = EntryParts(t);
-		b.stateLab = parts[0];
-		b.MainImg = parts[1];
-		b.nameLab = parts[2];
-		b.nameLab1 = parts[3];
-		b.EnergyLab = Scenes.Label(t, "Energy").gameObject;
-		b.money = Scenes.Label(t, "Money").gameObject;
-		b.EnemyNumbLab = Scenes.Label(t, "EnemyNumb").gameObject;
-		b.disActiveLabel = Scenes.Child(t, "disActiveLabel");
-		b.Stage_Award = Scenes.Child(t, "Stage_Award");
-		b.Stage_Award.AddComponent<UISprite>();
-		b.Stage_Award.AddComponent<Stage_TreasureBox>();
-		return t;
-	}
-
-	// The parts both entry kinds hold; returns the state and main image sprites, the name and note labels.
-	static GameObject[] EntryParts(GameObject t)
-	{
-		t.AddComponent<UIPanel>();
-		t.AddComponent<UIDragPanelContents>();
-		Scenes.Child(t, "SlicedSprite_Common_Main_Menubg01");
-		GameObject state = Scenes.Child(t, "State");
-		state.AddComponent<UISprite>();
-		GameObject main = Scenes.Child(t, "MainImg");
-		main.AddComponent<UISprite>();
-		return new[] { state, main, Scenes.Label(t, "Name").gameObject, Scenes.Label(t, "Note").gameObject };
+		EngineHost.SendApplicationPause(false);
+		Assert.True(GameWorld.Run(() => Singleton<PlayerInfo>.instance().PlayerEnerge == energy && GameWorld.LoginQueueEmpty(), 10f), "energy not read in");
 	}
 
 	// J22: in a stage battle both behaviour trees run their actions: the enemy's (BTNPC_BehaveC0T0 ticked by NPC_AI) fights,
 	// its attacks taking the pet's HP down, and when the pet falls the pet's (BTAvatar_BehaveC0T0 ticked by Avatar_AI)
-	// runs Dead; the battle is lost.
+	// runs Dead; the battle is lost and the game offers to continue.
 	[Fact]
 	public void BattleTreesFightAndRunDead()
 	{
@@ -271,18 +162,14 @@ public class BattleTests
 		// A team the stage's enemy beats well inside the stage's time: one pet of level 1.
 		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 1));
 		BattleHost.Install();
-		ProcessingInfo.instance.Type = 0;
-		ProcessingInfo.instance.SceneID = 101;
-		ProcessingInfo.instance.SceneName = "NS01_01";
-		GameWorld.Server.Player.Energy = 50;
-		new GameObject("Button_GameStart").AddComponent<Button_GameStart>().SendMessage("OnClick");
+		ChooseStage101().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
 		NPC_AI enemy = GameObject.Find("Mob1").GetComponent<NPC_AI>();
 
 		BattleHost.Play(false);
 		Assert.Equal(0, BattleInfoMgr.instance().IsWin);
 		Assert.True(PlayerAvatarObj.instance.IsDead && PlayerAvatarObj.instance.mBloodValue == 0, "team not beaten");
-		GameWorld.Wait(1f);
+		Assert.True(GameWorld.Run(() => BattleContinueUI.instance.MainUI.activeSelf, 5f), "continue not offered");
 		GameObject pet = GameObject.Find("Pet0");
 		Assert.True(pet.GetComponent<ActionMatcher>().isDead, "Dead did not run");
 		Assert.Equal(RigidbodyConstraints.FreezeAll, pet.rigidbody.constraints);
@@ -365,6 +252,10 @@ public static class BattleHost
 		{
 			prefab.AddComponent<SuperManModule>();
 		}
+		else if (name == "BattleGetItemUI")
+		{
+			prefab.AddComponent<UISprite>();
+		}
 		else if (name == "PetPosition")
 		{
 			for (int i = 1; i <= 4; i++)
@@ -375,6 +266,10 @@ public static class BattleHost
 		else if (name.StartsWith("Blood") && name.EndsWith("Label") || name.StartsWith("BloodSubLabel") || name == "BuffTxt" || name == "BubbleTalk" || name == "BombLabel")
 		{
 			Scenes.Label(prefab, "Label");
+			if (name == "BubbleTalk")
+			{
+				Scenes.Child(prefab, "BubbleImg").AddComponent<UISprite>();
+			}
 		}
 		else if (name == "BloodUI")
 		{
@@ -398,7 +293,8 @@ public static class BattleHost
 		Fill(prefab);
 	}
 
-	// A character model: animator, body and rigidbody; the attack range sphere under Bip01; the skill points.
+	// A character model: animator, body and rigidbody; the attack range sphere under Bip01, reaching past the body; the
+	// skill points.
 	public static void Model(GameObject model)
 	{
 		model.AddComponent<Animator>();
@@ -406,6 +302,7 @@ public static class BattleHost
 		model.AddComponent<SphereCollider>();
 		SphereCollider range = Scenes.Child(Scenes.Child(model, "Bip01"), "Range").AddComponent<SphereCollider>();
 		range.isTrigger = true;
+		range.radius = 1f;
 		foreach (string point in new[] { "HP_head", "HP_chest", "HP_skill01", "HP_skill02" })
 		{
 			Scenes.Child(model, point);
@@ -417,7 +314,7 @@ public static class BattleHost
 	{
 		foreach (System.Type t in new[] { typeof(BattleUIObj), typeof(TempoControl), typeof(PlayerAvatarObj), typeof(SuperSkillUIModule),
 			typeof(StartUIControl), typeof(ControlMgr), typeof(TouchMoveNewUI), typeof(DialogueManager), typeof(BattleSettingAudioOpenUI),
-			typeof(BattleSettingMusicOpenUI), typeof(BattleFinishUIControl) })
+			typeof(BattleSettingMusicOpenUI), typeof(BattleFinishUIControl), typeof(BattleContinueUI) })
 		{
 			ui.AddComponent(t);
 		}
@@ -489,10 +386,15 @@ public static class BattleHost
 		GameWorld.ScenePlacers["pkScene"] = () => Stage(false);
 		GameWorld.ScenePlacers["BattleFinish"] = () =>
 		{
+			new GameObject("Camera2D");
 			GameObject finish = new GameObject("BattleFinishControl");
 			finish.SetActive(false);
-			finish.AddComponent<BattleFinishControl>();
+			BattleFinishControl control = finish.AddComponent<BattleFinishControl>();
 			Fill(finish);
+			foreach (GameObject g in new[] { control.ExpTxt.gameObject, control.ScoreTxt.gameObject, control.CoinTxt.gameObject, control.AddMoneyObj })
+			{
+				g.AddComponent<TweenScale>();
+			}
 			finish.SetActive(true);
 		};
 	}
@@ -583,11 +485,15 @@ public static class BattleHost
 	static readonly Dictionary<string, Collider[]> contacts = new Dictionary<string, Collider[]>();
 	// A pet's attack range has reached an enemy.
 	static bool inReach;
-	static readonly Dictionary<Animator, float> clips = new Dictionary<Animator, float>();
-	static readonly string[] actions = { "Attack", "Defence", "Super", "God" };
+	// The state each animator's clip plays and when it began.
+	static readonly Dictionary<Animator, KeyValuePair<string, float>> clips = new Dictionary<Animator, KeyValuePair<string, float>>();
+	// The action parameters (the skills' Skill_Action, the jump) and the states they play, by the names ActionMatcher knows.
+	static readonly string[] actions = { "Attack", "Defence", "Super", "God", "IsJump" };
+	static readonly string[] states = { "attack", "defense", "cast", "cast", "jump" };
 
-	// One frame of what the engine and the art give the fighters: walking moves the model (root motion), an action's
-	// clip reaches its hit frame and ends, and an attack range that reaches a body touches it.
+	// One frame of what the engine and the art give the fighters: walking moves the model (root motion) up to a body of
+	// the other side, an action's clip reaches its hit frame and ends, skill objects fly with their rigidbody's velocity,
+	// and any two colliders of different rigidbodies (the UI's apart) touch while they overlap.
 	static void Engine()
 	{
 		List<GameObject> fighters = new List<GameObject>(EntityManager.GetAllAvatarObjects());
@@ -596,26 +502,24 @@ public static class BattleHost
 		foreach (GameObject f in fighters)
 		{
 			Animator a = f.GetComponent<Animator>();
-			float speed = a.GetFloat("Speed");
-			float dx = (f.tag == "Player" ? 2f : -2f) * speed * a.speed * Time.deltaTime;
-			// Bodies do not pass through one another.
-			if (dx != 0f && !fighters.Exists(g => g.tag != f.tag && Mathf.Abs(g.transform.position.x - f.transform.position.x - dx)
-				< g.GetComponent<SphereCollider>().bounds.extents.x + f.GetComponent<SphereCollider>().bounds.extents.x))
+			float dx = (f.tag == "Player" ? 2f : -2f) * a.GetFloat("Speed") * a.speed * Time.deltaTime;
+			foreach (GameObject g in fighters)
+			{
+				float gap = Mathf.Abs(g.transform.position.x - f.transform.position.x) - Extent(g) - Extent(f);
+				if (g.tag != f.tag && (g.transform.position.x - f.transform.position.x) * dx > 0f)
+				{
+					dx = (dx > 0f ? 1f : -1f) * Mathf.Min(Mathf.Abs(dx), Mathf.Max(gap, 0f));
+				}
+			}
+			if (dx != 0f)
 			{
 				EngineHost.MoveModel(f, new Vector3(dx, 0f, 0f));
 			}
 			Clip(a);
 		}
-		foreach (GameObject f in fighters)
+		foreach (Battle b in EngineHost.Objects<Battle>())
 		{
-			foreach (GameObject g in fighters)
-			{
-				if (f != g && f.tag != g.tag && Touching(f.transform.FindChild("Bip01").GetComponentInChildren<SphereCollider>(), g.GetComponent<SphereCollider>())
-					&& f.tag == "Player")
-				{
-					inReach = true;
-				}
-			}
+			b.transform.position = b.transform.position + b.rigidbody.velocity * Time.deltaTime;
 		}
 		// A collider switched off or gone (a skill object back in its pool) leaves its contacts.
 		foreach (KeyValuePair<string, Collider[]> c in new List<KeyValuePair<string, Collider[]>>(contacts))
@@ -625,33 +529,59 @@ public static class BattleHost
 				contacts.Remove(c.Key);
 			}
 		}
-		// Skill objects fly with their rigidbody's velocity and touch the fighters they reach.
-		foreach (Battle b in EngineHost.Objects<Battle>())
+		List<Collider> all = new List<Collider>(EngineHost.Objects<Collider>());
+		all.RemoveAll(c => c.gameObject.layer == UILayer);
+		for (int i = 0; i < all.Count; i++)
 		{
-			b.transform.position = b.transform.position + b.rigidbody.velocity * Time.deltaTime;
-			foreach (GameObject g in fighters)
+			for (int j = i + 1; j < all.Count; j++)
 			{
-				Touching(b.GetComponent<SphereCollider>(), g.GetComponent<SphereCollider>());
+				if (Body(all[i]) != Body(all[j]) && Touching(all[i], all[j]) && (Reach(all[i], all[j]) || Reach(all[j], all[i])))
+				{
+					inReach = true;
+				}
 			}
 		}
 	}
 
+	static float Extent(GameObject fighter)
+	{
+		return fighter.GetComponent<SphereCollider>().bounds.extents.x;
+	}
+
+	// The rigidbody a collider moves with (its own object's or its nearest parent's); null for a still collider.
+	static GameObject Body(Collider c)
+	{
+		Rigidbody r = c.GetComponent<Rigidbody>();
+		for (Transform t = c.transform; r == null && t.parent != null; t = t.parent)
+		{
+			r = t.parent.GetComponent<Rigidbody>();
+		}
+		return r != null ? r.gameObject : null;
+	}
+
+	// A pet's attack range on an enemy's body.
+	static bool Reach(Collider range, Collider body)
+	{
+		return range.isTrigger && Body(range).tag == "Player" && body.gameObject.tag == "NPC";
+	}
+
 	static void Clip(Animator a)
 	{
-		string action = System.Array.Find(actions, a.GetBool);
-		float start;
-		if (!clips.TryGetValue(a, out start))
+		KeyValuePair<string, float> clip;
+		if (!clips.TryGetValue(a, out clip))
 		{
-			if (action != null)
+			int action = System.Array.FindIndex(actions, a.GetBool);
+			if (action >= 0)
 			{
-				clips[a] = Time.time;
-				EngineHost.SetAnimatorState(a, "Base Layer.idle", "Base Layer.attack");
+				clips[a] = new KeyValuePair<string, float>("Base Layer." + states[action], Time.time);
+				EngineHost.SetAnimatorState(a, "Base Layer.idle", "Base Layer." + states[action]);
 			}
 			return;
 		}
-		float t = Time.time - start;
-		EngineHost.SetAnimatorState(a, "Base Layer.attack", string.Empty);
-		if (t >= 0.2f && t < 0.3f)
+		float t = Time.time - clip.Value;
+		EngineHost.SetAnimatorState(a, clip.Key, string.Empty);
+		// A skill's clip has a hit frame; the jump's has none.
+		if (t >= 0.2f && t < 0.3f && clip.Key != "Base Layer.jump")
 		{
 			EngineHost.SetCurve(a, "HitFrame", 1f);
 		}
@@ -666,19 +596,20 @@ public static class BattleHost
 		}
 	}
 
-	// Enter when the range sphere first reaches the body, exit when it no longer does; true while they touch.
-	static bool Touching(SphereCollider range, SphereCollider body)
+	// Enter when the two first overlap along the line of the fight (within the contact offset), exit when they no longer
+	// do; true while they overlap.
+	static bool Touching(Collider a, Collider b)
 	{
-		string key = range.GetHashCode() + ":" + body.GetHashCode();
-		bool now = range.enabled && body.enabled && Mathf.Abs(range.bounds.center.x - body.bounds.center.x) <= range.bounds.extents.x + body.bounds.extents.x;
+		string key = Mathf.Min(a.GetHashCode(), b.GetHashCode()) + ":" + Mathf.Max(a.GetHashCode(), b.GetHashCode());
+		bool now = a.enabled && b.enabled && Mathf.Abs(a.bounds.center.x - b.bounds.center.x) <= a.bounds.extents.x + b.bounds.extents.x + 0.01f;
 		if (now && !contacts.ContainsKey(key))
 		{
-			contacts[key] = new Collider[] { range, body };
-			EngineHost.Contact(range, body);
+			contacts[key] = new Collider[] { a, b };
+			EngineHost.Contact(a, b);
 		}
-		else if (!now && contacts.Remove(key) && range.gameObject.activeInHierarchy && body.gameObject.activeInHierarchy)
+		else if (!now && contacts.Remove(key) && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy)
 		{
-			EngineHost.Separate(range, body);
+			EngineHost.Separate(a, b);
 		}
 		return now;
 	}

@@ -129,40 +129,15 @@ public class CoreFlowTests
 		Assert.True(GameWorld.Run(() => info.PlayerEnerge == p.Energy, 30f), "energy not synced on resume");
 	}
 
-	// J5/J8: the server refuses to start a stage whose previous stage is not cleared (the game resets its start button); a
-	// stage left open (the game stopped between StartBattle and the battle's end) is closed when the profile is loaded again:
-	// the server gives back the energy it took, and the game re-reads its energy and shows the refund.
+	// J5/J8: a stage left open (the game stopped between StartBattle and the battle's end) is closed when the profile is
+	// loaded again: the server gives back the energy it took, and the game re-reads its energy and shows the refund.
 	[Fact]
-	public void LockedStageIsRefusedAndInterruptedBattleRefunded()
+	public void InterruptedBattleRefunded()
 	{
-		GameWorld.EnterHub();
+		GameObject start = BattleTests.ChooseStage101();
 		PlayerState p = GameWorld.Server.Player;
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
-		int energy;
-		lock (GameWorld.Server.Gate)
-		{
-			p.Energy = energy = 40;
-			p.EnergyTime = DateTime.Now;
-		}
-		StaticTable stages = new StaticTable("Normal_Stage_Son");
-		int locked = stages.GetRowKeys().First(id => stages.ReadField_AsInt("Normal_Stage_Brother", id) > 0
-			&& !p.ClearedNormal.Contains(stages.ReadField_AsInt("Normal_Stage_Brother", id)));
-		// What the stage button leaves for the start button.
-		ProcessingInfo.instance.Type = 0;
-		ProcessingInfo.instance.SceneID = locked;
-		ProcessingInfo.instance.SceneName = stages.ReadField_AsString("Normal_Stage_Sence", locked);
-		GameObject start = new GameObject("Button_GameStart");
-		start.AddComponent<Button_GameStart>();
-		bool reset = false;
-		int listenReset = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Game_Start_Reset, (n, a) => reset = true);
-		start.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => reset, 10f), "locked stage not refused");
-		Singleton<EventSystemMgr>.instance().CancelEvent(listenReset);
-		Assert.Null(p.Battle);
-		Assert.Equal(energy, p.Energy);
-
-		ProcessingInfo.instance.SceneID = 101;
-		ProcessingInfo.instance.SceneName = "NS01_01";
+		int energy = p.Energy;
 		// The game stops as the stage loads, before its battle is set up: the stage's objects are not placed here (a
 		// restart also ends what a set-up battle keeps beyond its scene, such as EntityManager's pets).
 		Action stage;

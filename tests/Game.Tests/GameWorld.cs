@@ -151,8 +151,123 @@ public static class GameWorld
 		else if (name == "sc001")
 		{
 			new GameObject("Camera2D");
+			PlaceStageUI();
 			new GameObject("Main_Control").AddComponent<Main_Control>();
 		}
+	}
+
+	// The hub's stage selection (its level panel open): the stage page with the normal and activity buttons and both list
+	// panels, the team page with the start button, the level button, and BattleStageMgr with the entry prefabs; the
+	// references they look up by name or field.
+	static void PlaceStageUI()
+	{
+		GameObject level = new GameObject("UI_Level");
+		level.SetActive(false);
+		GameObject page = Scenes.Child(level, "UI_SelectStage");
+		foreach (string name in new[] { "stageMgr1", "stageMgr2" })
+		{
+			GameObject panel = Scenes.Child(page, name);
+			panel.AddComponent<UIPanel>();
+			panel.AddComponent<UIDraggablePanel>();
+			Scenes.Child(panel, "Grid").AddComponent<UIGrid>();
+		}
+		Scenes.Child(page, "Scroll Bar").AddComponent<UIScrollBar>();
+		GameObject team = Scenes.Child(level, "UI_TeamAttack");
+		team.SetActive(false);
+		Scenes.Child(team, "Button_GameStart").AddComponent<Button_GameStart>();
+		page.AddComponent<StageSelectPage>().StartPage = team;
+		GameObject normal = Scenes.Child(page, "NormalBtn");
+		GameObject activity = Scenes.Child(page, "ActivityBtn");
+		normal.AddComponent<UIImageButton>();
+		activity.AddComponent<UIImageButton>();
+		normal.AddComponent<NormalBtn>().ActiveBtn = activity;
+		activity.AddComponent<ActivityBtn>().NormalBtn = normal;
+		GameObject menu = new GameObject("ImageButton_Main_Rightmenu01");
+		LevelBtn open = menu.AddComponent<LevelBtn>();
+		open.LevelPanel = level;
+		open.Stage = page;
+		open.TeamAttack = team;
+		open.NormalBtn = normal;
+		open.ActiveBtn = activity;
+		BattleStageMgr stages = new GameObject("BattleStageMgr").AddComponent<BattleStageMgr>();
+		stages.normalStageObj = StageTemplate();
+		stages.activityStageObj = StageTemplate();
+		stages.normalSonStageObj = SonStageTemplate();
+		stages.activitySonStageObj = SonStageTemplate();
+		// The arena's menu button (the arena page is the arena tests' to place).
+		stages.PKRebackBtn = Ui<ButtonActive>("PKRebackBtn").gameObject;
+		foreach (GameObject go in new[] { page, normal, activity, menu, stages.gameObject })
+		{
+			BattleHost.Fill(go);
+		}
+		level.SetActive(true);
+	}
+
+	// A chapter entry as the stage prefab holds it (inactive, as a prefab is not in play).
+	static GameObject StageTemplate()
+	{
+		GameObject t = new GameObject("StageEntry");
+		t.SetActive(false);
+		StageBtn b = t.AddComponent<StageBtn>();
+		GameObject[] parts = EntryParts(t);
+		b.stateLab = parts[0];
+		b.MainImg = parts[1];
+		b.nameLab = parts[2];
+		b.nameLab1 = parts[3];
+		b.bonusLab = Scenes.Label(t, "Bonus").gameObject;
+		b.remainingLab = Scenes.Label(t, "Remaining").gameObject;
+		b.GiftNum = Scenes.Label(t, "GiftNum").gameObject;
+		b.reBlackNormal = b.reBlackActivity = Scenes.Child(t, "reBlack");
+		b.ActiveLabel = Scenes.Child(t, "ActiveLabel");
+		b.disActiveLabel = Scenes.Child(t, "disActiveLabel");
+		GameObject gift = Scenes.Child(Scenes.Child(t, "Gift"), "GiftIcon");
+		gift.AddComponent<UISprite>();
+		b.GiftIcon = gift.AddComponent<Stage_Award_Icon>();
+		b.GiftIcon.Quality_UI = Scenes.Child(gift, "Quality").AddComponent<UISprite>();
+		b.GiftIcon.Star = Scenes.Child(gift, "Star").AddComponent<UISprite>();
+		b.GiftIcon.Star_Num = Scenes.Label(gift, "StarNum");
+		return t;
+	}
+
+	// A stage entry as the sub-stage prefab holds it.
+	static GameObject SonStageTemplate()
+	{
+		GameObject t = new GameObject("SonStageEntry");
+		t.SetActive(false);
+		for (int i = 0; i < Const.Stage_Friend_Number; i++)
+		{
+			GameObject friend = Scenes.Child(t, "Friend" + i);
+			friend.AddComponent<UITexture>();
+			friend.AddComponent<FrindBtn>();
+		}
+		Scenes.Child(t, "Sprite_Money");
+		SonStageBtn b = t.AddComponent<SonStageBtn>();
+		GameObject[] parts = EntryParts(t);
+		b.stateLab = parts[0];
+		b.MainImg = parts[1];
+		b.nameLab = parts[2];
+		b.nameLab1 = parts[3];
+		b.EnergyLab = Scenes.Label(t, "Energy").gameObject;
+		b.money = Scenes.Label(t, "Money").gameObject;
+		b.EnemyNumbLab = Scenes.Label(t, "EnemyNumb").gameObject;
+		b.disActiveLabel = Scenes.Child(t, "disActiveLabel");
+		b.Stage_Award = Scenes.Child(t, "Stage_Award");
+		b.Stage_Award.AddComponent<UISprite>();
+		b.Stage_Award.AddComponent<Stage_TreasureBox>();
+		return t;
+	}
+
+	// The parts both entry kinds hold; returns the state and main image sprites, the name and note labels.
+	static GameObject[] EntryParts(GameObject t)
+	{
+		t.AddComponent<UIPanel>();
+		t.AddComponent<UIDragPanelContents>();
+		Scenes.Child(t, "SlicedSprite_Common_Main_Menubg01");
+		GameObject state = Scenes.Child(t, "State");
+		state.AddComponent<UISprite>();
+		GameObject main = Scenes.Child(t, "MainImg");
+		main.AddComponent<UISprite>();
+		return new[] { state, main, Scenes.Label(t, "Name").gameObject, Scenes.Label(t, "Note").gameObject };
 	}
 
 	static void PlaceCreateRole()
