@@ -389,6 +389,7 @@ namespace GameServer
 				o.PetID = pets.Count > i ? pets[i] : firstPetId;
 				o.PetLV = o.Level;
 				o.PKScore = 900 + i * 100;
+				o.StageScore = SeedScores(o.Level);
 				p.Others.Add(o);
 			}
 			p.FriendReqs.Add(p.Others[2].ID);

@@ -60,7 +60,7 @@ namespace GameServer
 		public int PetLV;
 		public int[] Skill = new int[] { 1, 2, 3, 4 };
 		public int PKScore;
-		// Best score per stage played.
+		// Best score per stage played (seeded by SeedScores; a host may set more).
 		public Dictionary<int, int> StageScore = new Dictionary<int, int>();
 	}
 

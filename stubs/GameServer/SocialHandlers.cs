@@ -170,26 +170,48 @@ namespace GameServer
 			return Ok("strResultContent_", Js(D("TotalFriendValue", p.FriendValue)));
 		}
 
-		// [{ID,Name,Score,URL,Rank,GTInfo}] for the stage: the player, if they have played it.
-		private object SpaceList(Req r)
+		// The stage's board [{ID,Name,Score,URL,Rank,GTInfo}]: the player and the friends with a score there, best first (a friend
+		// ahead of the player on a tie), ranked from 1.
+		private List<Dictionary<string, object>> Board(int stage)
 		{
-			List<object> list = new List<object>();
+			List<Dictionary<string, object>> rows = p.Others.Where(o => p.Friends.Contains(o.ID) && o.StageScore.ContainsKey(stage))
+				.Select(o => D("ID", o.ID, "Name", o.Name, "Score", o.StageScore[stage], "URL", string.Empty, "GTInfo", string.Empty)).ToList();
 			int score;
-			if (p.StageScore.TryGetValue(r.I("SpaceID"), out score))
+			if (p.StageScore.TryGetValue(stage, out score))
 			{
-				list.Add(D("ID", p.AccountID, "Name", p.Name, "Score", score, "URL", string.Empty, "Rank", 1, "GTInfo", string.Empty));
+				rows.Add(D("ID", p.AccountID, "Name", p.Name, "Score", score, "URL", string.Empty, "GTInfo", string.Empty));
 			}
-			return Js(list);
+			rows = rows.OrderByDescending(x => (int)x["Score"]).ThenBy(x => (int)x["ID"] == p.AccountID ? 1 : 0).ToList();
+			for (int i = 0; i < rows.Count; i++)
+			{
+				rows[i]["Rank"] = i + 1;
+			}
+			return rows;
 		}
 
+		// The player's rank on the stage's board; one below the last when they have no score there.
+		private int BoardRank(int stage)
+		{
+			List<Dictionary<string, object>> board = Board(stage);
+			int i = board.FindIndex(x => (int)x["ID"] == p.AccountID);
+			return i < 0 ? board.Count + 1 : i + 1;
+		}
+
+		// A seeded player's best scores: the normal stages after the story, one for every five levels, at 10 points a level.
+		private Dictionary<int, int> SeedScores(int level)
+		{
+			return data.Keys("Normal_Stage_Son").Where(id => id > 1).Take(level / 5).ToDictionary(id => id, id => level * 10);
+		}
+
+		// The player's own row.
 		public object Friend_GetSpaceSelf(Req r)
 		{
-			return SpaceList(r);
+			return Js(Board(r.I("SpaceID")).Where(x => (int)x["ID"] == p.AccountID).ToList());
 		}
 
 		public object Friend_GetSpaceTop4(Req r)
 		{
-			return SpaceList(r);
+			return Js(Board(r.I("SpaceID")).Take(4).ToList());
 		}
 
 		// Info is JSON text {"<stage>":[friend IDs]}: per stage the player has a score on, the friends whose best score there is lower.
@@ -554,7 +576,7 @@ namespace GameServer
 				return string.Empty;
 			}
 			p.Battle = null;
-			Dictionary<string, object> reply = D("SceneClear", string.Empty, "BattleSceneIdx", b.SceneID, "BattleType", b.Type, "Rank", 1);
+			Dictionary<string, object> reply = D("SceneClear", string.Empty, "BattleSceneIdx", b.SceneID, "BattleType", b.Type);
 			List<string> drops = new List<string>();
 			List<string> uids = new List<string>();
 			foreach (int id in b.DropIDs)
@@ -593,9 +615,13 @@ namespace GameServer
 			{
 				p.NewPlayerState = 0;
 			}
+			// The player's rank among the friends on the stage with the new best score, and how many places it rose.
+			int before = BoardRank(b.SceneID);
 			int best;
 			p.StageScore.TryGetValue(b.SceneID, out best);
 			p.StageScore[b.SceneID] = Math.Max(best, r.I("Score"));
+			reply["Rank"] = BoardRank(b.SceneID);
+			reply["DiffRank"] = before - (int)reply["Rank"];
 			return Js(reply);
 		}
 

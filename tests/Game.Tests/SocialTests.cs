@@ -9,6 +9,7 @@ public class SocialTests
 {
 	// Players the server stand-in seeds with a new role; the last one has asked to be a friend.
 	const int Stranger = 10002;
+	const int Friend = 10003;
 	const int Asker = 10004;
 	const string AskerName = "Chen";
 
@@ -196,8 +197,7 @@ public class SocialTests
 	}
 
 	// J19: with no Facebook session the friend query asks the plugin to log in and waits; a pet post goes to the plugin and its
-	// POFriendEnergy energy reward is paid by the server and read back; a rank post's friend-value reward likewise; invitations
-	// are kept and paid.
+	// POFriendEnergy energy reward is paid by the server and read back; invitations are kept and paid.
 	[Fact]
 	public void FacebookCallsReachPluginAndRewardIsRequested()
 	{
@@ -237,13 +237,6 @@ public class SocialTests
 			info.PlayerEnerge = Server.Energy;
 		}
 
-		int value = Server.FriendValue;
-		fb.FBPostMessageAndLink("Rank up!", string.Empty);
-		Singleton<FriendDataMgr>.instance().FB_POFriendValueToServer();
-		Assert.True(Run(() => Server.FriendValue == Math.Min(value + reward, int.Parse(Config.instance().Get("MaxFriendValue")))), "friend value reward not paid");
-		SyncAfterAMinute();
-		Assert.True(Run(() => info.FriendValue == Server.FriendValue), "friend value not read back");
-
 		// Inviting two Facebook friends (the recommend page's push): kept by the server, each paying PushFriendsEnergy while
 		// fewer than two invitations were made, as the page shows; the invitation count is read back.
 		int pushes = Server.InstallPushes.Count;
@@ -256,6 +249,69 @@ public class SocialTests
 		info.IsInstallPush = -1;
 		Singleton<FriendDataMgr>.instance().Net_QueryIntallPush();
 		Assert.True(Run(() => info.IsInstallPush == Server.InstallPushes.Count), "invitation count not read back");
+	}
+
+	// J19: a won stage whose score passes a friend's: EndBattle ranks the player above them, BattleFinish offers the rank post,
+	// and the player's "yes" hands it to the plugin (no session: it asks to log in) and the server pays POFriendEnergy friend
+	// value, read back by the game.
+	[Fact]
+	public void StageWinPassingFriendOffersRankPostThatPays()
+	{
+		const int stage = 101;
+		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 10));
+		lock (GameWorld.Server.Gate)
+		{
+			// A friend who scored 1 there, and a player who has not played it yet.
+			Server.Friends.Add(Friend);
+			Server.FindOther(Friend).StageScore[stage] = 1;
+			Server.StageScore.Remove(stage);
+			Server.Energy = 50;
+		}
+		BattleHost.Install();
+		Action finish = GameWorld.ScenePlacers["BattleFinish"];
+		GameWorld.ScenePlacers["BattleFinish"] = () =>
+		{
+			finish();
+			// The results page's tweens and reward icon, and its UI camera holding the message box (MessageUI's prefab).
+			BattleFinishControl page = GameObject.Find("BattleFinishControl").GetComponent<BattleFinishControl>();
+			foreach (UILabel count in new[] { page.ExpTxt, page.ScoreTxt, page.CoinTxt })
+			{
+				count.gameObject.AddComponent<TweenScale>();
+			}
+			page.AddMoneyObj.AddComponent<TweenScale>();
+			GameObject icon = new GameObject("BattleFinishItem2");
+			icon.AddComponent<IconClick>();
+			Scenes.Child(icon, "Reveal").AddComponent<UISprite>().gameObject.AddComponent<UISpriteAnimation>();
+			Scenes.Child(icon, "Icon").AddComponent<UISprite>();
+			Scenes.Child(icon, "Quality").AddComponent<UISprite>();
+			GameObject box = Scenes.Child(new GameObject("Camera2D"), "LoadingGameObject");
+			Scenes.Label(box, "MessageUITitle");
+			Scenes.Label(box, "MessageUIText");
+			foreach (string button in new[] { "ButtonYes", "ButtonNo", "ButtonYesOnly" })
+			{
+				Scenes.Child(box, button);
+			}
+		};
+		ProcessingInfo.instance.Type = 0;
+		ProcessingInfo.instance.SceneID = stage;
+		ProcessingInfo.instance.SceneName = "NS01_01";
+		new GameObject("Button_GameStart").AddComponent<Button_GameStart>().SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
+		MessageUIMgr messages = Singleton<MessageUIMgr>.instance();
+		messages.ChoiceSystemKeyWord = string.Empty;
+		BattleHost.Play(true);
+		Assert.True(GameWorld.Run(() => messages.ChoiceSystemKeyWord == "BattleFB_RankPo", 60f), "rank post not offered");
+		Dictionary<string, object> end = BattleInfoMgr.instance().BattleDropInfo;
+		Assert.True(Server.StageScore[stage] > 1);
+		Assert.True(Convert.ToInt32(end["DiffRank"]) > 0);
+		Assert.Equal("關卡排行上升", GameObject.Find("MessageUIText").GetComponent<UILabel>().text);
+
+		int value = Server.FriendValue;
+		int reward = int.Parse(Config.instance().Get("POFriendEnergy"));
+		GameObject.Find("__LoadingMgr__").SendMessage("ChoiceYes");
+		Assert.True(Run(() => Server.FriendValue == Math.Min(value + reward, int.Parse(Config.instance().Get("MaxFriendValue")))), "friend value reward not paid");
+		GameWorld.EnterHub();
+		Assert.True(Run(() => Singleton<PlayerInfo>.instance().FriendValue == Server.FriendValue), "friend value not read back");
 	}
 
 	// The mail of this type and value, the server's seeded one or (if a test took it) a new one.
@@ -343,8 +399,8 @@ public class SocialTests
 		Assert.Equal(clientMoney + 1000, info.PlayerGameMoney);
 	}
 
-	// J20: a gift the GameTower platform holds for the player reaches the mailbox when the hub asks for it (FriendDataMgr, first
-	// visit), once the background sync reloads the mail.
+	// J20: a gift the GameTower platform holds for the player reaches the mailbox: the hub asks for it on the session's first
+	// visit (FriendDataMgr), and its mail reload or the background sync brings it in.
 	[Fact]
 	public void GameTowerGiftReachesMailbox()
 	{
@@ -354,8 +410,11 @@ public class SocialTests
 		{
 			Server.GameTowerGifts.Add(new MailRec { Title = title, Type = 6, Value = "100101;1" });
 		}
-		Singleton<FriendDataMgr>.instance().Player_GetGameTowerGiftFromServer();
-		Assert.True(Run(() => Server.GameTowerGifts.Count == 0), "gift not asked for");
+		// A new session's first hub visit.
+		Singleton<BackpackMgr>.instance().Main_Control_Time = 0;
+		Singleton<SceneMgrEX>.instance().LoadLevel("sc001");
+		Assert.True(Run(() => Application.loadedLevelName == "sc001" && Singleton<BackpackMgr>.instance().Main_Control_Time == 1
+			&& GameWorld.LoginQueueEmpty() && Server.GameTowerGifts.Count == 0), "gift not asked for");
 		SyncAfterAMinute();
 		Assert.True(Run(() => Singleton<GiftMgr>.instance().GetGiftList().Exists(g => g.GiftTitle == title)), "gift not in the mailbox");
 	}
