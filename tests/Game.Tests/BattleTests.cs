@@ -244,6 +244,7 @@ public static class BattleHost
 	// What a prefab or model the game loads holds (EngineHost.OnAssetLoad).
 	public static void Asset(string name, GameObject prefab)
 	{
+		Scenes.Asset(name, prefab);
 		if (name == "BattleUI")
 		{
 			BattleUI(prefab);
@@ -395,6 +396,12 @@ public static class BattleHost
 			{
 				g.AddComponent<TweenScale>();
 			}
+			// The reward icon the page reveals.
+			GameObject icon = new GameObject("BattleFinishItem2");
+			icon.AddComponent<IconClick>();
+			Scenes.Child(icon, "Reveal").AddComponent<UISprite>().gameObject.AddComponent<UISpriteAnimation>();
+			Scenes.Child(icon, "Icon").AddComponent<UISprite>();
+			Scenes.Child(icon, "Quality").AddComponent<UISprite>();
 			finish.SetActive(true);
 		};
 	}

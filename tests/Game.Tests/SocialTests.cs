@@ -265,37 +265,9 @@ public class SocialTests
 			Server.Friends.Add(Friend);
 			Server.FindOther(Friend).StageScore[stage] = 1;
 			Server.StageScore.Remove(stage);
-			Server.Energy = 50;
 		}
 		BattleHost.Install();
-		Action finish = GameWorld.ScenePlacers["BattleFinish"];
-		GameWorld.ScenePlacers["BattleFinish"] = () =>
-		{
-			finish();
-			// The results page's tweens and reward icon, and its UI camera holding the message box (MessageUI's prefab).
-			BattleFinishControl page = GameObject.Find("BattleFinishControl").GetComponent<BattleFinishControl>();
-			foreach (UILabel count in new[] { page.ExpTxt, page.ScoreTxt, page.CoinTxt })
-			{
-				count.gameObject.AddComponent<TweenScale>();
-			}
-			page.AddMoneyObj.AddComponent<TweenScale>();
-			GameObject icon = new GameObject("BattleFinishItem2");
-			icon.AddComponent<IconClick>();
-			Scenes.Child(icon, "Reveal").AddComponent<UISprite>().gameObject.AddComponent<UISpriteAnimation>();
-			Scenes.Child(icon, "Icon").AddComponent<UISprite>();
-			Scenes.Child(icon, "Quality").AddComponent<UISprite>();
-			GameObject box = Scenes.Child(new GameObject("Camera2D"), "LoadingGameObject");
-			Scenes.Label(box, "MessageUITitle");
-			Scenes.Label(box, "MessageUIText");
-			foreach (string button in new[] { "ButtonYes", "ButtonNo", "ButtonYesOnly" })
-			{
-				Scenes.Child(box, button);
-			}
-		};
-		ProcessingInfo.instance.Type = 0;
-		ProcessingInfo.instance.SceneID = stage;
-		ProcessingInfo.instance.SceneName = "NS01_01";
-		new GameObject("Button_GameStart").AddComponent<Button_GameStart>().SendMessage("OnClick");
+		BattleTests.ChooseStage101().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "NS01_01", 60f), "stage scene not loaded");
 		MessageUIMgr messages = Singleton<MessageUIMgr>.instance();
 		messages.ChoiceSystemKeyWord = string.Empty;
