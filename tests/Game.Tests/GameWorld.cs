@@ -142,6 +142,7 @@ public static class GameWorld
 		else if (name == "NewPlayer_Story")
 		{
 			// The story screen's collider turns on after Waiting seconds.
+			new GameObject("Camera2D");
 			GameObject story = new GameObject("NewComerStory");
 			story.SetActive(false);
 			story.AddComponent<BoxCollider>().enabled = false;
