@@ -372,7 +372,8 @@ namespace GameServer
 				"PetSkill0", pet.Skill[0], "PetSkill1", pet.Skill[1], "PetSkill2", pet.Skill[2], "PetSkill3", pet.Skill[3]);
 		}
 
-		// What a new account finds: two mails, three other players (one asking to be a friend).
+		// What a new account finds: two mails, three other players (one asking to be a friend, one who
+		// beat the player in the arena), their pets within Max_Lv.
 		private void SeedWorld(int firstPetId)
 		{
 			// MailType numbers follow eClientGiftType { Unknown, FriendValue, Item, GameMoney, Gem, Energy, GameTowerGift }.
@@ -387,11 +388,12 @@ namespace GameServer
 				o.Name = names[i];
 				o.Level = 5 + i * 5;
 				o.PetID = pets.Count > i ? pets[i] : firstPetId;
-				o.PetLV = o.Level;
+				o.PetLV = Math.Min(o.Level, data.FieldInt("Pet", o.PetID, "Max_Lv", o.Level));
 				o.PKScore = 900 + i * 100;
 				p.Others.Add(o);
 			}
 			p.FriendReqs.Add(p.Others[2].ID);
+			p.Challenged.Add(new PKResult { Time = DateTime.Now.AddHours(-1), Other = p.Others[0].ID });
 		}
 
 		public object Player_GetPlayerAttr(Req r)

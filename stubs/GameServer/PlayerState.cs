@@ -121,12 +121,14 @@ namespace GameServer
 		public List<StageBonusRec> StageBonuses = new List<StageBonusRec>();
 	}
 
-	// One PK result as PK_End records it.
+	// One PK result as PK_End records it: against Other, a revenge when started from a revenge mail.
 	public class PKResult
 	{
 		public DateTime Time;
 		public bool Win;
 		public int Score;
+		public int Other;
+		public bool Revenge;
 	}
 
 	public class PlayerState
@@ -176,6 +178,9 @@ namespace GameServer
 		public int PKPoint;
 		public DateTime PKRecoverTime = DateTime.Now;
 		public List<PKResult> PKResults = new List<PKResult>();
+		// The PK started and not ended yet; the other players' challenges of the player (its revenge mails), Win as the player fared.
+		public PKResult PKFight;
+		public List<PKResult> Challenged = new List<PKResult>();
 		public int NextDBID = 1;
 		public int NextMailID = 1;
 		// Action words for the client's next GM_SynDirtyData (DirtyDataMgr.DoDrityAction), set when the account changes outside its requests.

@@ -276,7 +276,7 @@ namespace GameServer
 			return (p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1);
 		}
 
-		// The counts, under prefix, of the PK results since from: wins, losses and the current run of either.
+		// The counts, under prefix, of the PK results since from: wins, losses, revenges fought and won, and the current run of either.
 		private void PKCounts(Dictionary<string, object> d, string prefix, DateTime from)
 		{
 			List<PKResult> results = p.PKResults.Where(x => x.Time >= from).ToList();
@@ -288,8 +288,8 @@ namespace GameServer
 			bool won = results.Count > 0 && results[results.Count - 1].Win;
 			d[prefix + "WinnerCount"] = results.Count(x => x.Win);
 			d[prefix + "LoseCount"] = results.Count(x => !x.Win);
-			d[prefix + "RevengeCount"] = 0;
-			d[prefix + "RevengeSuccessCount"] = 0;
+			d[prefix + "RevengeCount"] = results.Count(x => x.Revenge);
+			d[prefix + "RevengeSuccessCount"] = results.Count(x => x.Revenge && x.Win);
 			d[prefix + "ContinueWin"] = won ? run : 0;
 			d[prefix + "ContinueLose"] = won ? 0 : run;
 		}
@@ -327,18 +327,32 @@ namespace GameServer
 			RefreshPKPoint();
 			PKResult last = p.PKResults.LastOrDefault(x => x.Time < DateTime.Today);
 			Dictionary<string, object> d = Ok("PKScore", p.PKScore, "LastRoundRank", last == null ? 99 : PKRank(last.Score), "PKPoint", p.PKPoint,
-				"LastRecoverTime", Time(p.PKRecoverTime), "PKInfo", new List<object>());
+				"LastRecoverTime", Time(p.PKRecoverTime), "PKInfo", RevengeMails());
 			PKCounts(d, string.Empty, DateTime.MinValue);
 			PKCounts(d, "D_", DateTime.Today);
 			PKCounts(d, "TW_", DateTime.Today.AddDays(-13));
 			return d;
 		}
 
-		// Costs one PK point.
+		// A revenge mail as the client reads it (IsWin "0" when the player won); a lost one is revenged by a revenge won
+		// against that player after it.
+		private List<object> RevengeMails()
+		{
+			return p.Challenged.Select((c, i) =>
+			{
+				OtherPlayer o = p.FindOther(c.Other);
+				PKResult revenge = p.PKResults.FirstOrDefault(x => x.Revenge && x.Win && x.Other == c.Other && x.Time > c.Time);
+				return (object)D("PK_PlayerName", o.Name, "IsWin", c.Win ? "0" : "1", "PKTime", Time(c.Time), "ActionTime", revenge == null ? string.Empty : Time(revenge.Time),
+					"PlayerLevel", o.Level, "PlayerRank", PKRank(o.PKScore), "PlayerIcon", string.Empty, "PlayerScore", o.PKScore, "PlayerAccountID", o.ID, "SerialID", i + 1);
+			}).ToList();
+		}
+
+		// Costs one PK point. A fight started from the revenge mail of a lost challenge by that player is a revenge.
 		public object PK_Start(Req r)
 		{
 			RefreshPKPoint();
-			if (p.FindOther(Req.ToI(r.J("JsonInfo")?["ChallengeAccountID"])) == null)
+			OtherPlayer o = p.FindOther(Req.ToI(r.J("JsonInfo")?["ChallengeAccountID"]));
+			if (o == null)
 			{
 				return Fail(-1, "No such player");
 			}
@@ -347,6 +361,8 @@ namespace GameServer
 				return Fail(-1, "No PK point left");
 			}
 			p.PKPoint--;
+			int mail = Req.ToI(r.J("JsonInfo")?["RevengeSerialID"]) - 1;
+			p.PKFight = new PKResult { Other = o.ID, Revenge = mail >= 0 && mail < p.Challenged.Count && p.Challenged[mail].Other == o.ID && !p.Challenged[mail].Win };
 			return Ok();
 		}
 
@@ -354,7 +370,12 @@ namespace GameServer
 		{
 			bool win = Req.ToI(r.J("JsonInfo")?["IsWin"]) == 1;
 			p.PKScore = win ? p.PKScore + 20 : Math.Max(0, p.PKScore - 10);
-			p.PKResults.Add(new PKResult { Time = DateTime.Now, Win = win, Score = p.PKScore });
+			PKResult result = p.PKFight ?? new PKResult();
+			result.Time = DateTime.Now;
+			result.Win = win;
+			result.Score = p.PKScore;
+			p.PKResults.Add(result);
+			p.PKFight = null;
 			return Ok();
 		}
 

@@ -8,9 +8,11 @@ using Xunit;
 
 public class PetTests
 {
-	// J9: the arena page shows the challengers (with their leaders), score, rank and PK points; a challenge spends a
-	// point on the server and starts the pkScene battle; leaving that battle records a lost PK. A second challenge in a
-	// row loads pkScene again (its bundle is held from the first), and winning that fight records a won PK.
+	// J9: the arena page shows the challengers (with their leaders), score, place, PK points and the revenge mail of the
+	// player who beat the player; a challenge spends a point on the server and starts the pkScene battle, where the
+	// opponent keeps attacking. A weak team challenging the strongest player is beaten and leaves; a strong team then
+	// takes its revenge: it wins. After each fight the arena shows the server's score, lower after the loss and higher
+	// after the win, the place no better or no worse, one more loss or win, and the revenge counted as fought and won.
 	[Fact]
 	public void ArenaShowsChallengersAndChallengeSpendsPKPoint()
 	{
@@ -19,76 +21,113 @@ public class PetTests
 		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		p.PKPoint = Math.Max(p.PKPoint, 2);
 		BattleHost.Install();
-		// The first challenger's team is a level-1 pet; the player's is one pet of level 10, which wins whatever the rolls.
-		GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, 10));
-		int level = p.Others[0].PetLV;
-		p.Others[0].PetLV = 1;
-		int lostToday = 0;
-		try
+		GameObject arena = ShownArena();
+		Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
+		Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
+		OtherPlayer weakest = p.Others.OrderBy(o => o.PetLV).First();
+		PKData mail = pk.GetRevengeList().Single();
+		Assert.True(mail.AccountID == weakest.ID && !mail.IsWin && !mail.RevengeSuccess, "revenge mail not shown");
+		int fought = pk.GetBattleCountData(eCoutCycle.Life, eBattleCountType.RevengeCount);
+		int revenged = pk.GetBattleCountData(eCoutCycle.Life, eBattleCountType.RevengeSuccessCount);
+		int lostToday = pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount);
+		for (int round = 0; round < 2; round++)
 		{
-			for (int round = 0; round < 2; round++)
+			int score = int.Parse(Label(arena, "Label_PlayerScore").text);
+			int place = int.Parse(Label(arena, "PlayerRankingText").text.TrimEnd('%'));
+			string count = round == 0 ? "Label_LoseNum" : "Label_WinNum";
+			int results = int.Parse(Label(arena, count).text);
+			UnityEngine.Object.Destroy(arena);
+			GameWorld.UseTeam(GameWorld.GivePet(GameWorld.FirstPetID, round == 0 ? 1 : 10));
+			if (round == 0)
 			{
-				GameObject arena = PlaceArena();
-				// The arena read again after the first challenge counts its loss today.
-				Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && pk.PKPoint == p.PKPoint
-					&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0)
-					&& (round == 0 || pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount) == lostToday + 1), 30f), "arena data not shown");
-				Assert.Equal(p.Others.Select(o => o.Name), pk.GetChallengeList().Select(c => c.PlayerName));
-				Assert.Equal(p.Others.Select(o => o.PetID), pk.GetChallengeList().Select(c => c.LeaderPetID));
-				// The player's place among all players by score, as a percentage.
-				Assert.Equal((p.Others.Count(o => o.PKScore > p.PKScore) + 1) * 100 / (p.Others.Count + 1) + "%", Label(arena, "PlayerRankingText").text);
-				Assert.Equal(p.PKResults.Count(r => !r.Win).ToString(), Label(arena, "Label_LoseNum").text);
-				Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
-				if (round == 0)
-				{
-					lostToday = pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount);
-				}
-				else
-				{
-					// Over two weeks too; no earlier day was played, so no last round rank.
-					Assert.Equal(lostToday + 1, pk.GetBattleCountData(eCoutCycle.TwoWeek, eBattleCountType.LoseCount));
-					Assert.Equal(ePKRank.NoJoin, pk.LastRoundRank);
-				}
-
-				GameObject team = new GameObject("UI_ArenaTeam");
-				team.SetActive(false);
-				team.AddComponent<Button_PKStart>();
-				EnemyUnit enemy = PlaceEnemyRow(team, arena);
-				PKData target = pk.GetChallengeList()[0];
-				Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
-				enemy.gameObject.SendMessage("OnClick");
-				Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
-				Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
-
-				int points = p.PKPoint;
-				int lost = p.PKResults.Count(r => !r.Win);
-				int score = p.PKScore;
-				team.SendMessage("OnClick");
-				Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene", 60f), "PK battle " + round + " not started");
-				Assert.Equal(points - 1, p.PKPoint);
-
-				if (round == 0)
-				{
-					Assert.True(GameWorld.Run(GameWorld.TeamSpawned, 30f), "pets not spawned");
-					new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
-					Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == lost + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
-					Assert.Equal(score - 10, p.PKScore);
-				}
-				else
-				{
-					// The second one is fought and won: the opponents' shared HP runs out.
-					int won = p.PKResults.Count(r => r.Win);
-					BattleHost.Play(true);
-					Assert.Equal(1, BattleInfoMgr.instance().IsWin);
-					Assert.True(GameWorld.Run(() => p.PKResults.Count(r => r.Win) == won + 1 && Application.loadedLevelName == "BattleFinish", 60f), "PK win not recorded");
-					Assert.Equal(score + 20, p.PKScore);
-				}
-				GameWorld.EnterHub();
+				Challenge("Challenger", p.Others.IndexOf(p.Others.OrderBy(o => o.PetLV).Last()));
 			}
+			else
+			{
+				Challenge("Revenge", 0);
+			}
+			Hits hits = new GameObject("Hits").AddComponent<Hits>();
+			BattleHost.Play(true);
+			Assert.True(hits.Count > 1, "the opponent hit " + hits.Count + " times in round " + round);
+			if (round == 0)
+			{
+				// The team is beaten: the player leaves from the defeat page.
+				Assert.Equal(0, BattleInfoMgr.instance().IsWin);
+				new GameObject("Button_Leave").AddComponent<BattleDeadClickBtn>().SendMessage("OnClick");
+				Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == results + 1 && Application.loadedLevelName == "sc001", 60f), "PK loss not recorded");
+			}
+			else
+			{
+				Assert.Equal(1, BattleInfoMgr.instance().IsWin);
+				Assert.True(GameWorld.Run(() => p.PKResults.Count(r => r.Win) == results + 1 && Application.loadedLevelName == "BattleFinish", 60f), "PK win not recorded");
+			}
+			GameWorld.EnterHub();
+			arena = ShownArena();
+			int shown = int.Parse(Label(arena, "Label_PlayerScore").text);
+			int now = int.Parse(Label(arena, "PlayerRankingText").text.TrimEnd('%'));
+			Assert.True(round == 0 ? shown < score && now >= place : shown > score && now <= place, "score or place moved the wrong way");
+			Assert.Equal((results + 1).ToString(), Label(arena, count).text);
 		}
-		finally
+		// The loss counts today and over two weeks too; no earlier day was played, so no last round rank.
+		Assert.Equal(lostToday + 1, pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount));
+		Assert.Equal(pk.GetBattleCountData(eCoutCycle.Today, eBattleCountType.LoseCount), pk.GetBattleCountData(eCoutCycle.TwoWeek, eBattleCountType.LoseCount));
+		Assert.Equal(ePKRank.NoJoin, pk.LastRoundRank);
+		Assert.Equal(fought + 1, pk.GetBattleCountData(eCoutCycle.Life, eBattleCountType.RevengeCount));
+		Assert.Equal(revenged + 1, pk.GetBattleCountData(eCoutCycle.Life, eBattleCountType.RevengeSuccessCount));
+		Assert.True(pk.GetRevengeList().Single().RevengeSuccess, "revenge not shown as done");
+		UnityEngine.Object.Destroy(arena);
+	}
+
+	// The arena page once it shows the server's score and PK points, the challengers with their leaders, and the PK points
+	// as stars.
+	static GameObject ShownArena()
+	{
+		PlayerState p = GameWorld.Server.Player;
+		PKDataMgr pk = Singleton<PKDataMgr>.instance();
+		GameObject arena = PlaceArena();
+		Assert.True(GameWorld.Run(() => Label(arena, "Label_PlayerScore").text == p.PKScore.ToString() && pk.PKPoint == p.PKPoint
+			&& pk.GetChallengeList().Count == p.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0), 30f), "arena data not shown");
+		Assert.Equal(p.PKPoint, Enumerable.Range(0, pk.MAX_PKPOINT).Count(i => arena.transform.FindChild("Star" + i).GetComponent<UISprite>().enabled));
+		return arena;
+	}
+
+	// The player's challenge from the arena (the row of the list's entry, its revenge button on a revenge mail), then the
+	// team page's start: the PK point is spent and the pkScene battle starts, with the player's team in it.
+	internal static void Challenge(string list, int index)
+	{
+		PlayerState p = GameWorld.Server.Player;
+		GameObject arena = ShownArena();
+		GameObject team = new GameObject("UI_ArenaTeam");
+		team.SetActive(false);
+		team.AddComponent<Button_PKStart>();
+		EnemyUnit enemy = PlaceEnemyRow(team, arena, list, index);
+		PKData target = list == "Revenge" ? Singleton<PKDataMgr>.instance().GetRevengeList()[index] : Singleton<PKDataMgr>.instance().GetChallengeList()[index];
+		Assert.Equal(target.PlayerName, Label(enemy.transform.parent.gameObject, "Name").text);
+		enemy.gameObject.SendMessage(list == "Revenge" ? "ButtonClick" : "OnClick");
+		Assert.Equal(target.AccountID, ProcessingInfo.instance.PK_AccountID);
+		Assert.True(team.activeSelf && !arena.activeSelf, "team page not opened");
+		int points = p.PKPoint;
+		team.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene" && GameWorld.TeamSpawned(), 60f), "PK battle not started");
+		Assert.Equal(points - 1, p.PKPoint);
+		UnityEngine.Object.Destroy(arena);
+	}
+
+	// What the battle shows of the opponent's attacks: each one that hits lowers the team's HP bar.
+	class Hits : MonoBehaviour
+	{
+		public int Count;
+		float last;
+
+		void Update()
 		{
-			p.Others[0].PetLV = level;
+			if (BattleUIObj.mInstance == null)
+			{
+				return;
+			}
+			float now = BattleUIObj.mInstance.BloodSprite.fillAmount;
+			Count += now < last ? 1 : 0;
+			last = now;
 		}
 	}
 
@@ -436,8 +475,9 @@ public class PetTests
 		return arena;
 	}
 
-	// One challenger row (first of the list); tapping it opens the team page and closes the arena.
-	internal static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena)
+	// One row of the list ("Challenger" or "Revenge") showing its entry index; tapping it (or its revenge button) opens
+	// the team page and closes the arena.
+	internal static EnemyUnit PlaceEnemyRow(GameObject teamPage, GameObject arena, string list = "Challenger", int index = 0)
 	{
 		GameObject row = new GameObject("Row");
 		foreach (string name in new[] { "Name", "LVNum", "RankingText", "StarNum", "ScoreNum" })
@@ -448,13 +488,15 @@ public class PetTests
 		{
 			GameWorld.Ui<UISprite>(name, row);
 		}
+		new GameObject("Button_Revenge").transform.parent = row.transform;
 		EnemyUnit enemy = GameWorld.Ui<EnemyUnit>("Enemy", row);
 		enemy.PlayerIcon_UI = GameWorld.Ui<UITexture>("PlayerIcon", row);
+		enemy.Revenged = GameWorld.Ui<UILabel>("Revenged", row);
 		Button_Return back = enemy.gameObject.AddComponent<Button_Return>();
 		back.OpenObj = teamPage;
 		back.CloseObj = arena;
-		ProcessingInfo.instance.Arena_ListType = "Challenger";
-		enemy.ID = 0;
+		ProcessingInfo.instance.Arena_ListType = list;
+		enemy.ID = index;
 		return enemy;
 	}
 

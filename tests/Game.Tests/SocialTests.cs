@@ -422,18 +422,10 @@ public class SocialTests
 	// Plays one arena challenge and leaves it (a lost PK), as J9's player does, and returns to the hub.
 	static void PlayLostPK()
 	{
-		PKDataMgr pk = Singleton<PKDataMgr>.instance();
 		int played = Server.PKResults.Count;
 		// The battle scene as the engine gives it; it is left once the team is in it.
 		BattleHost.Install();
-		GameObject arena = PetTests.PlaceArena();
-		Assert.True(Run(() => pk.GetChallengeList().Count == Server.Others.Count && pk.GetChallengeList().All(c => c.LeaderPetID != 0)), "arena data not shown");
-		GameObject team = new GameObject("UI_ArenaTeam");
-		team.SetActive(false);
-		team.AddComponent<Button_PKStart>();
-		PetTests.PlaceEnemyRow(team, arena).gameObject.SendMessage("OnClick");
-		team.SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Application.loadedLevelName == "pkScene" && GameWorld.TeamSpawned(), 60f), "PK battle not started");
+		PetTests.Challenge("Challenger", 0);
 		new GameObject("Button_LeaveOK").AddComponent<BattleSettingLeaveOKBtn>().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Server.PKResults.Count == played + 1 && Application.loadedLevelName == "sc001", 60f), "PK end not recorded");
 		GameWorld.EnterHub();
