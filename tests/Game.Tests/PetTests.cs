@@ -51,8 +51,9 @@ public class PetTests
 			Assert.True(hits.Count > 1, "the opponent hit " + hits.Count + " times in round " + round);
 			if (round == 0)
 			{
-				// The team is beaten: the player leaves from the defeat page.
+				// The team is beaten: once the game offers to continue, the player leaves from the defeat page.
 				Assert.Equal(0, BattleInfoMgr.instance().IsWin);
+				Assert.True(GameWorld.Run(() => BattleContinueUI.instance.MainUI.activeSelf, 5f), "continue not offered");
 				new GameObject("Button_Leave").AddComponent<BattleDeadClickBtn>().SendMessage("OnClick");
 				Assert.True(GameWorld.Run(() => p.PKResults.Count(r => !r.Win) == results + 1 && Application.loadedLevelName == "sc001", 60f), "PK loss not recorded");
 			}
@@ -207,6 +208,8 @@ public class PetTests
 		Assert.Equal(0, ((PetData)GameWorld.Field(mgr, "FriendPet")).ID);
 		ProcessingInfo.instance.Type = 0;
 		ProcessingInfo.instance.SceneID = 101;
+		// The partner page, which the equipment slots look up.
+		GameObject partner = GameWorld.Ui<PartnerPage>("UI_Partner").gameObject;
 		GameObject page = new GameObject("UI_TeamAttack");
 		page.SetActive(false);
 		GameWorld.Ui<UILabel>("Label_Stage_Title", page);
@@ -256,6 +259,7 @@ public class PetTests
 		finally
 		{
 			UnityEngine.Object.Destroy(page);
+			UnityEngine.Object.Destroy(partner);
 		}
 	}
 
@@ -336,9 +340,19 @@ public class PetTests
 		Assert.Equal(money, p.Money);
 
 		ProcessingInfo.instance.PetUID = other;
-		new GameObject("Button_ReplaceElement").AddComponent<Button_ReplaceElement>().SendMessage("OnClick");
+		GameObject reset = new GameObject("Button_ReplaceElement");
+		reset.AddComponent<Button_ReplaceElement>().SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => p.Items.Values.Count(i => i.ItemID == pill) == pills
 			&& Enumerable.Range(0, 4).All(i => (int)GameWorld.PetDict()[other].petElementInfo[i] == p.Pets[other].Skill[i]), 10f), "pill not used for new elements");
+
+		// With no pill left the reset is offered for gems; without gems the server refuses it and the player reads its ErrorMap text.
+		GameWorld.SetGems(0);
+		reset.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf, 5f), "gem reset not offered");
+		choice.SendMessage("OnPressOK");
+		Assert.True(GameWorld.Run(() => GameObject.Find("MessageUITitle") != null
+			&& GameObject.Find("MessageUITitle").GetComponent<UILabel>().text == ErrorMap.instance().Get("Gem_Not_Enough"), 10f), "refusal not shown");
+		UnityEngine.Object.Destroy(reset);
 		UnityEngine.Object.Destroy(page);
 		UnityEngine.Object.Destroy(marker);
 		UnityEngine.Object.Destroy(choice.gameObject);

@@ -504,7 +504,6 @@ public class SocialTests
 		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
 		Assert.True(unit.Received.enabled);
 		Assert.False(button.enabled);
-		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
 
 		bool refused = false;
 		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.AchievementGift_Fail, (n, a) => refused = (int)a[0] == fights);
@@ -512,5 +511,6 @@ public class SocialTests
 		Assert.True(Run(() => refused), "second claim not refused");
 		Singleton<EventSystemMgr>.instance().CancelEvent(listen);
 		Assert.Equal(count + (int)row["Number"], Server.Items.Values.Count(i => i.ItemID == award));
+		UnityEngine.Object.Destroy(unit.transform.parent.gameObject);
 	}
 }
