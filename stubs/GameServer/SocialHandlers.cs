@@ -643,6 +643,14 @@ namespace GameServer
 			p.StageScore[b.SceneID] = Math.Max(best, r.I("Score"));
 			reply["Rank"] = BoardRank(b.SceneID);
 			reply["DiffRank"] = before - (int)reply["Rank"];
+			// Up to three friends of the board nearest the player's place, in place order, as the results page reads them: name,
+			// picture URL, score as text, place.
+			List<Dictionary<string, object>> near = Board(b.SceneID).Where(x => (int)x["ID"] != p.AccountID)
+				.OrderBy(x => Math.Abs((int)x["Rank"] - (int)reply["Rank"])).Take(3).OrderBy(x => (int)x["Rank"]).ToList();
+			for (int i = 0; i < near.Count; i++)
+			{
+				reply["Info" + i] = new List<object> { near[i]["Name"], near[i]["URL"], near[i]["Score"].ToString(), near[i]["Rank"] };
+			}
 			return Js(reply);
 		}
 

@@ -277,6 +277,11 @@ public class SocialTests
 		Assert.True(Server.StageScore[stage] > 1);
 		Assert.True(Convert.ToInt32(end["DiffRank"]) > 0);
 		Assert.Equal("關卡排行上升", GameObject.Find("MessageUIText").GetComponent<UILabel>().text);
+		// The results page shows the friend in the place just below the player's: a cup for places 1 to 3, else the number.
+		int place = Convert.ToInt32(end["Rank"]) + 1;
+		int slot = Enumerable.Range(0, 3).First(i => GameObject.Find("FriendNameList" + i).GetComponent<UILabel>().text == Server.FindOther(Friend).Name);
+		Assert.Equal(place <= 3 ? "Common_Friend_Lv00" + place : place.ToString("000"), place <= 3
+			? GameObject.Find("CupImgList" + slot).GetComponent<UISprite>().spriteName : GameObject.Find("FriendRankList" + slot).GetComponent<UILabel>().text);
 
 		int value = Server.FriendValue;
 		int reward = int.Parse(Config.instance().Get("POFriendEnergy"));
@@ -316,12 +321,14 @@ public class SocialTests
 	}
 
 	// J20: the mailbox lists the server's two mails; taking them adds 1000 money and 10 gems on the server and in the game.
+	// A pet draw ticket taken asks whether to go to the pet draw, and the player's yes walks the hub's path there.
 	[Fact]
 	public void MailGiftsTakenAndApplied()
 	{
 		EnterHub();
 		MailRec moneyMail = EnsureMail(3, "1000", "Welcome");
 		MailRec gemMail = EnsureMail(6, "199993;10", "Gift");
+		MailRec ticketMail = EnsureMail(2, "100101", "Ticket");
 		PlayerInfo info = Singleton<PlayerInfo>.instance();
 		GiftMgr gifts = Singleton<GiftMgr>.instance();
 		GameObject box = new GameObject("UI_Mail");
@@ -351,7 +358,26 @@ public class SocialTests
 		Assert.Equal(gem + 10, Server.Gem);
 		Assert.Equal(clientGem + 10, info.PlayerGem);
 		Assert.DoesNotContain(Server.Mails, m => m.MailID == moneyMail.MailID || m.MailID == gemMail.MailID);
-		UnityEngine.Object.Destroy(box);
+
+		// The hub's shop button opens the shop panel, whose pet draw button opens the pet draw.
+		SystemMsgChoice choice = GameWorld.PlaceChoice();
+		GameObject draw = new GameObject("PetRotateUI");
+		draw.SetActive(false);
+		GameObject shop = new GameObject("UI_Shop");
+		shop.SetActive(false);
+		shop.AddComponent<OnEnableAck>();
+		Scenes.Child(shop, "Shop_Main_Petegg").AddComponent<ButtonActive>().ControlObject = draw;
+		GameObject menu = new GameObject("ImageButton_Main_Rightmenu07");
+		menu.AddComponent<ButtonActive>().ControlObject = shop;
+		Cell(ticketMail.Title).SendMessage("TakeContent");
+		string ask = string.Format(StringMap.instance().Get("Gift_Get_Pet_Ticket"), Singleton<ItemMgr>.instance().GetItemName(100101));
+		Assert.True(Run(() => choice.UITextData.text == ask), "ticket choice not offered");
+		choice.SendMessage("OnPressOK");
+		Assert.True(Run(() => draw.activeSelf), "pet draw not opened");
+		foreach (GameObject go in new[] { box, choice.gameObject, draw, shop, menu })
+		{
+			UnityEngine.Object.Destroy(go);
+		}
 	}
 
 	// J20: a mail taken twice (a second tap before the reply) pays once; the server refuses the second claim.
