@@ -12,7 +12,7 @@ public class BattleTests
 	{
 		GameWorld.EnterHub();
 		GameObject.Find("NormalBtn").SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Entry("1") != null && Entry("2") != null, 10f), "normal stage list not built");
+		Assert.True(GameWorld.Run(() => OverlayDown() && Entry("1") != null && Entry("2") != null, 10f), "normal stage list not built");
 		// Open: the first stage, and any whose previous stage the server lists as cleared.
 		SortedSet<int> cleared = GameWorld.Server.Player.ClearedNormal;
 		Assert.True(Entry("1").GetComponent<StageBtn>().enableTxt);
@@ -46,7 +46,8 @@ public class BattleTests
 		GameObject.Find("ImageButton_Main_Rightmenu01").SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => GameObject.Find("ActivityBtn") != null, 5f), "stage page not back");
 		GameObject.Find("ActivityBtn").SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Entry("1") != null && Entry("1").GetComponent<StageBtn>().GetStageType() == 1, 10f), "activity list not built");
+		Assert.True(GameWorld.Run(() => OverlayDown() && Entry("1") != null && Entry("1").GetComponent<StageBtn>().GetStageType() == 1, 10f),
+			"activity list not built");
 		Entry("1").SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Entry("1001") != null, 10f), "activity sub-stage list not built");
 		SetEnergy(10);
@@ -120,6 +121,14 @@ public class BattleTests
 		return a != null ? a : GameObject.Find("stageMgr2/Grid/" + name);
 	}
 
+	// The game's loading overlay is down (no open or close pending, Loading_UI off screen), so a player can tap under it.
+	static bool OverlayDown()
+	{
+		LoadingMgr loading = Singleton<LoadingMgr>.instance();
+		GameObject ui = GameObject.Find("Loading_UI");
+		return !loading.bIsOpen && !loading.IsCloseLoadingUI && (ui == null || ui.transform.localPosition.x == 3000);
+	}
+
 	// The hub's stage buttons choose stage 101 (the first stage of the first chapter), with the server's energy enough and
 	// read in; returns the team page's start button.
 	internal static GameObject ChooseStage101()
@@ -129,7 +138,7 @@ public class BattleTests
 		GameObject.Find("ImageButton_Main_Rightmenu01").SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => GameObject.Find("NormalBtn") != null, 5f), "stage page not opened");
 		GameObject.Find("NormalBtn").SendMessage("OnClick");
-		Assert.True(GameWorld.Run(() => Entry("1") != null, 10f), "normal stage list not built");
+		Assert.True(GameWorld.Run(() => OverlayDown() && Entry("1") != null, 10f), "normal stage list not built");
 		Entry("1").SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Entry("101") != null, 10f), "sub-stage list not built");
 		Entry("101").SendMessage("OnClick");

@@ -374,6 +374,17 @@ public class SocialTests
 		Assert.True(Run(() => choice.UITextData.text == ask), "ticket choice not offered");
 		choice.SendMessage("OnPressOK");
 		Assert.True(Run(() => draw.activeSelf), "pet draw not opened");
+		// The ticket leaves the backpack again (server and game), so a later draw is paid with gems.
+		lock (GameWorld.Server.Gate)
+		{
+			foreach (ItemRec ticket in Server.Items.Values.Where(i => i.ItemID == 100101).ToList())
+			{
+				Server.RemoveItem(ticket.UID);
+			}
+		}
+		Singleton<BackpackMgr>.instance().UpdateItemBackpack();
+		Assert.True(Run(() => GameWorld.LoginQueueEmpty() && Singleton<BackpackMgr>.instance().GetItemBackpackListByItemID(100101).Count == 0),
+			"ticket not taken out");
 		foreach (GameObject go in new[] { box, choice.gameObject, draw, shop, menu })
 		{
 			UnityEngine.Object.Destroy(go);
