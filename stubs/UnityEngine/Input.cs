@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input, Touch, TouchPhase, KeyCode and Screen: touches are the ones a host puts down, moves and lifts (EngineHost.TouchDown/Move/Up); a key is down for the frame after the host presses it (EngineHost.KeyDown).
+// Stand-in for Unity's Input, Touch, TouchPhase, KeyCode and Screen: touches are the ones a host puts down and lifts (EngineHost.TouchDown/Up); a key is down for the frame after the host presses it (EngineHost.KeyDown).
 using System.Collections.Generic;
 
 namespace UnityEngine

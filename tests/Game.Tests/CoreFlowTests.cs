@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -114,7 +113,7 @@ public class CoreFlowTests
 		p.Mails.Add(mail);
 		p.DirtyActions.AddRange(new[] { "Energy", "PlayerAttr", "UpdateGift" });
 		// The sync goes out once 60 s have passed since the last one.
-		typeof(DirtyDataMgr).GetField("PreActionTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
+		GameWorld.SyncAfterAMinute();
 		Assert.True(GameWorld.Run(() => info.PlayerEnerge == p.Energy && info.PlayerGem == p.Gem
 			&& Singleton<GiftMgr>.instance().GetGiftList().Any(g => g.GiftID == mail.MailID), 30f), "dirty actions not applied");
 		Assert.Empty(p.DirtyActions);

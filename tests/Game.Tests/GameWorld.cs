@@ -482,6 +482,24 @@ public static class GameWorld
 		return choice;
 	}
 
+	// Setup: the account's items of this ID taken away on the server (the game sees it when it reads its backpack again).
+	public static void TakeItems(int itemId)
+	{
+		lock (Server.Gate)
+		{
+			foreach (ItemRec item in Server.Player.Items.Values.Where(i => i.ItemID == itemId).ToList())
+			{
+				Server.Player.RemoveItem(item.UID);
+			}
+		}
+	}
+
+	// A minute on, the hub's background sync (DirtyDataMgr) applies the action words the server has for the game.
+	public static void SyncAfterAMinute()
+	{
+		typeof(DirtyDataMgr).GetField("PreActionTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
+	}
+
 	// The LoginProtocolMgr queue holds no protocol (private list, read for waiting only).
 	public static bool LoginQueueEmpty()
 	{

@@ -219,10 +219,7 @@ public class ItemTests
 		Assert.True(GameWorld.Run(() => P.Pets.Count == pets + 1 && Count(100101) == tickets - 1, 10f), "ticket draw failed");
 		Refresh();
 
-		while (Count(100101) > 0)
-		{
-			P.RemoveItem(P.Items.Values.First(i => i.ItemID == 100101).UID);
-		}
+		GameWorld.TakeItems(100101);
 		Refresh();
 		button.SendMessage("OnClick");
 		Confirm(StringMap.instance().Get("Shop_NoGem_GoTo_IAP"));
@@ -297,10 +294,7 @@ public class ItemTests
 	public void ExchangeTradesItemsAndCountsRest()
 	{
 		InHub();
-		foreach (ItemRec item in P.Items.Values.Where(i => i.ItemID == 100001).ToList())
-		{
-			P.Items.Remove(item.DBID);
-		}
+		GameWorld.TakeItems(100001);
 		Give(100001, 100001);
 		ItemChangeTargetList list = ExchangeScreen();
 		Assert.True(GameWorld.Run(() => Singleton<PlayerExchangeData>.instance().ChkTimeStamp(), 10f), "rest counts not read");
@@ -452,8 +446,7 @@ public class ItemTests
 		Assert.NotNull(P.FindItem(items[1]));
 		Assert.Equal(money + price, P.Money);
 		// A minute on, the hub's background sync reads the money back.
-		typeof(DirtyDataMgr).GetField("PreActionTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
+		GameWorld.SyncAfterAMinute();
 		Assert.True(GameWorld.Run(() => Info.PlayerGameMoney == P.Money, 10f), "money not read back");
 		props.transform.parent.gameObject.SetActive(false);
 

@@ -147,16 +147,9 @@ public class SocialTests
 		Assert.True(Run(() => friends.GetFriendDataByFriendID(Asker).IsSendEnergy), "energy gift not answered");
 		Assert.Contains(Asker, Server.EnergyGiven);
 		Assert.Equal(value + 10, Server.FriendValue);
-		SyncAfterAMinute();
+		GameWorld.SyncAfterAMinute();
 		Assert.True(Run(() => Singleton<PlayerInfo>.instance().FriendValue == Server.FriendValue), "friend value not read back");
 		UnityEngine.Object.Destroy(row);
-	}
-
-	// A minute on, the hub's background sync (DirtyDataMgr) applies the action words the server has for the game.
-	static void SyncAfterAMinute()
-	{
-		typeof(DirtyDataMgr).GetField("PreActionTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.SetValue(Singleton<DirtyDataMgr>.instance(), DateTime.Now.AddSeconds(-61));
 	}
 
 	// J18: a friend request to oneself (or with an ID that is no number) is refused before anything is sent; one to another player is sent.
@@ -375,13 +368,7 @@ public class SocialTests
 		choice.SendMessage("OnPressOK");
 		Assert.True(Run(() => draw.activeSelf), "pet draw not opened");
 		// The ticket leaves the backpack again (server and game), so a later draw is paid with gems.
-		lock (GameWorld.Server.Gate)
-		{
-			foreach (ItemRec ticket in Server.Items.Values.Where(i => i.ItemID == 100101).ToList())
-			{
-				Server.RemoveItem(ticket.UID);
-			}
-		}
+		GameWorld.TakeItems(100101);
 		Singleton<BackpackMgr>.instance().UpdateItemBackpack();
 		Assert.True(Run(() => GameWorld.LoginQueueEmpty() && Singleton<BackpackMgr>.instance().GetItemBackpackListByItemID(100101).Count == 0),
 			"ticket not taken out");
@@ -424,7 +411,7 @@ public class SocialTests
 		Singleton<SceneMgrEX>.instance().LoadLevel("sc001");
 		Assert.True(Run(() => Application.loadedLevelName == "sc001" && Singleton<BackpackMgr>.instance().Main_Control_Time == 1
 			&& GameWorld.LoginQueueEmpty() && Server.GameTowerGifts.Count == 0), "gift not asked for");
-		SyncAfterAMinute();
+		GameWorld.SyncAfterAMinute();
 		Assert.True(Run(() => Singleton<GiftMgr>.instance().GetGiftList().Exists(g => g.GiftTitle == title)), "gift not in the mailbox");
 	}
 
