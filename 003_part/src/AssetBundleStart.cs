@@ -92,7 +92,8 @@ public class AssetBundleStart : MonoBehaviour
 		}
 		
 		// Each table lives in its bundle as "<key>.txt". A bundle shared by two tables is unloaded
-		// after the first table is read, so the next Load on it goes to an unloaded bundle.
+		// only once, after every table has been read.
+		List<AssetBundleWrapper> tmpUsedBundle = new List<AssetBundleWrapper>();
 		foreach(KeyValuePair<string, object> row in AllFileMap)
 		{
 			//沒版本號
@@ -101,8 +102,11 @@ public class AssetBundleStart : MonoBehaviour
 			// Both table managers receive the same TextAsset.
 			StaticTableMgr.setAssetBundleMapData(row.Key, tmpText);
 			StaticTableExMgr.setAssetBundleMapData(row.Key, tmpText);
-			tmpAssetBundle.Unload(false);
+			if(!tmpUsedBundle.Contains(tmpAssetBundle))
+				tmpUsedBundle.Add(tmpAssetBundle);
 		}
+		foreach(AssetBundleWrapper tmpUsed in tmpUsedBundle)
+			tmpUsed.Unload(false);
 
 
 		ResourceMgrEX.instance().LoadResEX(new List<string>(){"ScenesData\\ResourcesCharacters.txt"}, GetPetData,null,true,true);

@@ -53,6 +53,7 @@ public class PetModelMgr:Singleton<PetModelMgr>
         }
         RecordAPData record = userState as RecordAPData;
         Dictionary<string,Object> PetPrefabMap = new Dictionary<string,Object>();
+        List<AssetBundleWrapper> tmpUsedBundle = new List<AssetBundleWrapper>();
         //pathが戻ってくるのでロードする
         foreach (string petId in record.PetPrefabNameList)
         {
@@ -60,13 +61,16 @@ public class PetModelMgr:Singleton<PetModelMgr>
             if (successPath.ContainsKey(petPath))
             {
 				AssetBundleWrapper ab = successPath[petPath] as AssetBundleWrapper;
-                // The asset is loaded by pet id from its bundle, then the bundle is unloaded with
-                // true.
+                // The asset is loaded by pet id from its bundle; each bundle is unloaded with
+                // true once, after every pet has been loaded.
                 Object o = ab.Load(petId);
                 PetPrefabMap[petId] = o;
-                ab.Unload(true);
+                if (!tmpUsedBundle.Contains(ab))
+                    tmpUsedBundle.Add(ab);
             }
         }
+        foreach (AssetBundleWrapper tmpUsed in tmpUsedBundle)
+            tmpUsed.Unload(true);
         record.callBack(PetPrefabMap,record.userData);
         // The map is cleared right after the callback, so callers must copy what they need rather
         // than keep the reference.
