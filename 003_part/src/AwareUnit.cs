@@ -25,6 +25,8 @@ public class AwareUnit : MonoBehaviour
 	}
 	void AchievementGift_Fail(string eventName, params object[] args)
 	{
+		if (this == null)
+			return;
 		// The fail event is shared by all rows, so only the row whose id matches reacts.
 		if ((int)args[0] == id)
 			InEnable(true);
