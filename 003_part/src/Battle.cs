@@ -941,7 +941,7 @@ public class Battle : MonoBehaviour
 		}
 		// With ATK 100 and ATKBonus 100, damage is 100, giving (100 - 10) * 1 * factor + addATK,
 		// divided by weaken. Without a crit this is 90 for factor 1, addATK 0 and weaken 1.
-		damage = (int)((((float)damage * atkBonus - (float)defense) * critMultiplier * randomFactor + (float)addATK) / weaken);
+		damage = (int)((((float)damage - (float)defense) * critMultiplier * randomFactor + (float)addATK) / weaken);
 		if (damage <= 0)
 		{
 			damage = 1;
