@@ -271,7 +271,7 @@ public class BattleStageMgr : MonoBehaviour {
                 // open for Normal_Stage_Life hours.
                 string[] datas = Open_Time.Split(':');
                 System.DateTime Open = System.Convert.ToDateTime(datas[0]);
-                System.TimeSpan ts = nowTime.Subtract(Open);
+                System.TimeSpan ts = nowTime.Date.Subtract(Open.Date);
                 int Days = ts.Days;//Days stands for the day gap between now and open date
                 // Any whole day past the open date counts as open. On the open date itself, it
                 // only counts once the current hour reaches the open hour.
@@ -438,7 +438,7 @@ public class BattleStageMgr : MonoBehaviour {
                 {
                     string[] datas = dates[iTime].Split(':');
                     System.DateTime Open = System.Convert.ToDateTime(datas[0]);
-                    System.TimeSpan ts = nowTime.Subtract(Open);
+                    System.TimeSpan ts = nowTime.Date.Subtract(Open.Date);
                     int Days = ts.Days;//Days stands for the day gap between now and open date
                     if (Days > 0)
                     {
