@@ -112,14 +112,14 @@ public class BroadcastMgr : MonoBehaviour {
 					{
 						int hour = Convert.ToInt16(dayhour[1]);
 						// Example with hour 20: true from 20:00 to 20:10, and also from 19:50 to
-						// 19:59, since at 19:50 nowhour-1 is 18, not 20... only the first branch
+						// 19:59, since at 19:50 nowhour+1 is 20; only the first branch
 						// catches times after the hour.
 						if(nowhour == hour && nowminute <= 10)
 						{
 							isbr = true;
 							break;
 						}
-						else if(nowhour-1 == hour && nowminute >= 50)
+						else if(nowhour+1 == hour && nowminute >= 50)
 						{
 							isbr = true;
 							break;
@@ -130,7 +130,7 @@ public class BroadcastMgr : MonoBehaviour {
 						isbr = true;
 						break;
 					}
-				}else if(dayhour[0] == Yesterday(nowDay) && dayhour.Length == 1 && nowhour == 23 && nowminute >= 50)
+				}else if(Yesterday(dayhour[0]) == nowDay && dayhour.Length == 1 && nowhour == 23 && nowminute >= 50)
 				{
 					isbr = true;
 					break;
@@ -154,7 +154,7 @@ public class BroadcastMgr : MonoBehaviour {
 				DateTime ot = Convert.ToDateTime(hourminute[0]);
 				System.TimeSpan t3=  now.Subtract(ot);// 当前时间与设置时间的差
 				
-    			double day1=t3.Days;
+    			double day1=Math.Floor(t3.TotalDays);
 				
 				if(day1 == 0)
 				{
@@ -163,7 +163,7 @@ public class BroadcastMgr : MonoBehaviour {
 						isbr = true;
 						break;
 					}
-					else if(nowhour-1 == Convert.ToInt16(hourminute[1]) && nowminute >= 50)
+					else if(nowhour+1 == Convert.ToInt16(hourminute[1]) && nowminute >= 50)
 					{
 						isbr = true;
 						break;
