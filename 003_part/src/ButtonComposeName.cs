@@ -30,6 +30,9 @@ public class ButtonComposeName : MonoBehaviour {
     }
 
     private void UpdateInfo(string eventName, params object[] args) {
+        if (this == null) {
+            return;
+        }
         UpdateInfo();
     }
 

@@ -25,6 +25,8 @@ public class TeamIcon : MonoBehaviour
 
 	void UpdateUI(string eventName, params object[] args)
 	{
+		if (this == null)
+			return;
 		int TeamID = (int)args [0];
 		// args[0] must be an int team ID. Any other type makes the cast throw.
 		if (TeamID == Index)
