@@ -18,25 +18,27 @@ public class Button_PlayMode : MonoBehaviour
     void OnEnable()
     {
         string EnergyString;
-        // The energy field is chosen by Auto and by ProcessingInfo.Type; type 0 uses the non
-        // "_Auto" names.
-        if(!Auto) {
-            if(ProcessingInfo.instance.Type == 0) {
+        // The energy field is chosen by Auto and by ProcessingInfo.Type; type 0 reads the
+        // "Normal_" names, other types the activity table's "Activity_" names, and manual mode
+        // uses the non "_Auto" names.
+        if(ProcessingInfo.instance.Type == 0) {
+            if(!Auto) {
                 EnergyString = "Normal_Stage_Energy";
             } else {
                 EnergyString = "Normal_Stage_Auto_Energy";
             }
                 
         } else {
-            if(ProcessingInfo.instance.Type == 0) {
-                EnergyString = "Active_Stage_Energy";
+            if(!Auto) {
+                EnergyString = "Activity_Stage_Energy";
             } else {
-                EnergyString = "Active_Stage_Auto_Energy";
+                EnergyString = "Activity_Stage_Auto_Energy";
             }
                     
         }
  
-        Energy = BattleStageMgr.m_instance.StageTableSon.ReadField_AsInt(EnergyString, ProcessingInfo.instance.SceneID);
+        StaticTable EnergyTable = ProcessingInfo.instance.Type == 0 ? BattleStageMgr.m_instance.StageTableSon : BattleStageMgr.m_instance.ActivityTableSon;
+        Energy = EnergyTable.ReadField_AsInt(EnergyString, ProcessingInfo.instance.SceneID);
         Energy_UI.GetComponent<UILabel>().text = "需求能量:" + Energy.ToString();
 
         // Only the non-Auto button announces itself when enabled, so it is the default selection.
