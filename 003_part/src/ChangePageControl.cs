@@ -27,7 +27,7 @@ public class ChangePageControl : MonoBehaviour {
 
     private void SetFriendBtnVisible()
     {
-        if (!gameObject.activeInHierarchy)
+        if (transform.parent != null && !transform.parent.gameObject.activeInHierarchy)
             return;
 
         if (BtnFriendType == FriendType.Verify)
@@ -45,7 +45,7 @@ public class ChangePageControl : MonoBehaviour {
 
     private void SetVerifyFriendBtnVisible()
     {
-        if (!gameObject.activeInHierarchy)
+        if (transform.parent != null && !transform.parent.gameObject.activeInHierarchy)
             return;
 
         if (BtnFriendType == FriendType.Friend)
