@@ -24,6 +24,9 @@ public class ComposeInfo : MonoBehaviour {
   }
 
   private void ChangeID(string eventName, params object[] args) {
+    if (this == null) {
+      return;
+    }
     ID = (int)args[0];
   }
 
