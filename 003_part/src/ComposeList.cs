@@ -32,6 +32,10 @@ public class ComposeList : MonoBehaviour
   }
 
   private void UpdateList(string eventName, params object[] args) {
+    // The event manager can still call this after the list has been destroyed.
+    if (this == null) {
+      return;
+    }
     if (ScrollBar == null) {
 	  ScrollBar = transform.parent.GetComponent<UIDraggablePanel>().verticalScrollBar;
 	}
