@@ -66,6 +66,9 @@ public class ComposeUnit : MonoBehaviour {
   }
 
   private void ChangeType(string eventName, params object[] args){
+    if (this == null) {
+      return;
+    }
     SetUnitShow();
   }
 
@@ -97,6 +100,9 @@ public class ComposeUnit : MonoBehaviour {
   }
 
   private void SetUsefulCompose(string eventName, params object[] args){
+    if (this == null) {
+      return;
+    }
     SetUnitShow();
   }
 
@@ -153,15 +159,19 @@ public class ComposeUnit : MonoBehaviour {
         }
 
         if (TempStr != string.Empty) {
-          IconList[i].spriteName = TempStr;
+          if (i < IconList.Count) {
+            IconList[i].spriteName = TempStr;
+          }
 
           PetType = EntityManager.Instance.ComposeTable.ReadField_AsInt("Pet_Type" + (i + 1).ToString(), id);
 
           //是否達到合體需求的圖示
-          if (PetTeamManager.instance.PetTypeNum.ContainsKey(PetType) == true && PetTeamManager.instance.PetTypeNum[PetType] != 0) {
-            IconList[i].alpha = 1;
-          } else {
-            IconList[i].alpha = 0.5f;
+          if (i < IconList.Count) {
+            if (PetTeamManager.instance.PetTypeNum.ContainsKey(PetType) == true && PetTeamManager.instance.PetTypeNum[PetType] != 0) {
+              IconList[i].alpha = 1;
+            } else {
+              IconList[i].alpha = 0.5f;
+            }
           }
 
           if (RequireNum.ContainsKey(PetType)) {
