@@ -491,6 +491,7 @@ public class CompositePage : MonoBehaviour
 		
 		// Tiers 2 to 6 add a frame sprite and an NGUI colour tag in front of the name; tier 1
 		// hides the frame.
+		Quality_UI.enabled = true;
 		switch(iPetTensei)
 		{
 		case 1:
