@@ -121,8 +121,8 @@ public class CurveForce : MonoBehaviour
     /// </summary>
     public void Init()
     {
-            // Restarts timers and rerolls the multiplier from the current, already randomized
-            // value.
+            // Restarts timers and rerolls the multiplier from the saved initial value.
+            bonusMultifier = mInitBonusMultifier;
             Start();
     }
 
