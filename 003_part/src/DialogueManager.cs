@@ -152,6 +152,8 @@ public class DialogueManager : MonoBehaviour {
             BG.SetActive(false);
             Player.SetActive(false);
             NPC.SetActive(false);
+            PlayerPanel_Flag = false;
+            NPCPanel_Flag = false;
 
             UILabel NPCTxtUI = NPC_Label.GetComponent<UILabel>();
             NPCTxtUI.text = string.Empty;
