@@ -439,6 +439,11 @@ public class DownloadMgr : MonoBehaviour
 			}
 			
 			yield return download;
+			if (!curDownloadData.Contains(dlData))
+			{
+				download.Dispose();
+				yield break;
+			}
 			
 			if (download.error != null)
 			{
