@@ -252,7 +252,7 @@ public class EntityNPC : MonoBehaviour {
         {
             if (AdditionList[i] == 0) continue;
             string Key = Singleton<ItemDataMgr>.instance().Sepower.ReadField_AsString("Se1_Property", AdditionList[i]);
-            if (!Itemaddition.ContainsKey(Key)) continue;
+            if (!Itemaddition.ContainsKey(Key) && !(Key.IndexOf('%') != -1 && Itemaddition_pre.ContainsKey(Key.Split('%')[0]))) continue;
             int Value = Singleton<ItemDataMgr>.instance().Sepower.ReadField_AsInt("Se1_value", AdditionList[i]);
 
             if (Key.IndexOf('%') != -1)

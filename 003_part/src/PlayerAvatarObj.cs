@@ -1006,9 +1006,9 @@ public class PlayerAvatarObj : MonoBehaviour
             if (itemaddition[i] == 0) continue;
    
             string ItemAdditionKey = Sepower.ReadField_AsString("Se1_Property", itemaddition[i]);
-            // Only property keys that the EquipAttr already knows are applied. Unknown keys are
-            // skipped instead of added.
-            if (!EA.Itemaddition.ContainsKey(ItemAdditionKey)) continue;
+            // Only property keys that the EquipAttr already knows are applied, percentage keys by
+            // their base name. Unknown keys are skipped instead of added.
+            if (!EA.Itemaddition.ContainsKey(ItemAdditionKey) && !(ItemAdditionKey.IndexOf('%') != -1 && EA.Itemaddition_pre.ContainsKey(ItemAdditionKey.Split('%')[0]))) continue;
 
             int ItemAdditionValue = Sepower.ReadField_AsInt("Se1_value", itemaddition[i]);
             // A key containing '%' is a percentage bonus. It is stored under the name before the
