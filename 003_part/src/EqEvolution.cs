@@ -90,7 +90,7 @@ public class EqEvolution : MonoBehaviour
 	#region - Event Processor -	
 	private void RecieveClearOblation( string streventName_, params object[] Args_ )
 	{
-		if(!this.gameObject.activeInHierarchy)
+		if(this == null || !this.gameObject.activeInHierarchy)
 		{
 			return;
 		}
@@ -100,7 +100,7 @@ public class EqEvolution : MonoBehaviour
 	
 	private void RecieveClearEquiping( string streventName_, params object[] Args_ )
 	{
-		if(!this.gameObject.activeInHierarchy)
+		if(this == null || !this.gameObject.activeInHierarchy)
 		{
 			return;
 		}
@@ -109,7 +109,7 @@ public class EqEvolution : MonoBehaviour
 	
 	private void RecieveEvoFinish( string streventName_, params object[] Args_ )
 	{
-		if(!this.gameObject.activeInHierarchy)
+		if(this == null || !this.gameObject.activeInHierarchy)
 		{
 			return;
 		}
