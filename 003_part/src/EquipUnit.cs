@@ -190,7 +190,7 @@ public class EquipUnit : MonoBehaviour {
 				EquipCompare.Click("Skill");
 			}
 			
-			if( uid == 0 && PetUID > 0 )
+			if( uid == 0 && PetUID > 0 && Selected.enabled )
 			{
 				// The first child of the list is taken as the marker for whether any equipment
 				// exists to choose from.
