@@ -89,9 +89,9 @@ public class Evolution_Info : MonoBehaviour {
 		for(int i =0; i < Const.Max_Star_Num; i++)
 		{
 			
-			// Star sprites are found by global name, so the two instances share the same star
+			// Star sprites are found by name under this panel, so each instance keeps its own star
 			// objects.
-			StarPic.Add(GameObject.Find("Sprite_Evolution_Star" + i.ToString()));
+			StarPic.Add(FindChildByName("Sprite_Evolution_Star" + i.ToString()));
 			
 			StarPic[i].SetActive(false);
 		}
@@ -259,6 +259,16 @@ public class Evolution_Info : MonoBehaviour {
 		
 	}
 	
+	
+	private GameObject FindChildByName(string childName)
+	{
+		foreach (Transform t in GetComponentsInChildren<Transform>(true))
+		{
+			if (t.name == childName)
+				return t.gameObject;
+		}
+		return null;
+	}
 	
 	private void SetInfoVisible(bool Visible)
 	{

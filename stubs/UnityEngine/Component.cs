@@ -99,6 +99,11 @@ namespace UnityEngine
 			return owner.GetComponentsInChildren<T>(false);
 		}
 
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return owner.GetComponentsInChildren<T>(includeInactive);
+		}
+
 		public Component[] GetComponentsInChildren(Type type)
 		{
 			return owner.GetComponentsInChildren(type, false);
