@@ -193,10 +193,10 @@ public class ExchangeData
         {
             foreach( CycleWeekData CycleTime in CycleTimeList )
             {
-                // Hour bounds are exclusive: for open 18 and end 22 only hours 19 to 21 match, so
-                // 18:30 is rejected.
+                // The open hour is included and the end hour excluded: for open 18 and end 22 hours 18 to 21 match, so
+                // 18:30 is accepted.
                 if( TimePoint.DayOfWeek == CycleTime.WeekDay &&
-                    TimePoint.Hour > CycleTime.OpenHour &&
+                    TimePoint.Hour >= CycleTime.OpenHour &&
                     TimePoint.Hour < CycleTime.EndHour)
                 {
                     System.DateTime Today = System.DateTime.Today;
