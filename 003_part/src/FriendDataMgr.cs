@@ -198,9 +198,9 @@ public class FriendDataMgr : Singleton<FriendDataMgr>
 		}
 		else
 		{
-			for( int i = 0; i < MinCount; i ++)
+			while( AleadyChooseIndex.Count < MinCount )
 			{
-				int Select = UnityEngine.Random.Range(0,tFriendDataList_.Count-1);
+				int Select = UnityEngine.Random.Range(0,tFriendDataList_.Count);
 				if(AleadyChooseIndex.Contains(Select))
 				{
 					continue;
@@ -240,7 +240,7 @@ public class FriendDataMgr : Singleton<FriendDataMgr>
 				{
 					break;
 				}	
-				int Select = UnityEngine.Random.Range(0,NotFriendDataList_.Count-1);
+				int Select = UnityEngine.Random.Range(0,NotFriendDataList_.Count);
 				if(SelectList.Contains(Select))
 				{
 					continue;
@@ -386,8 +386,11 @@ public class FriendDataMgr : Singleton<FriendDataMgr>
 				break;
 			}
 
-			int RandIndex = UnityEngine.Random.Range(0,FriendDataList_.Count-1);
-			Friends.Add(FriendDataList_[RandIndex]);
+			int RandIndex = UnityEngine.Random.Range(0,FriendDataList_.Count);
+			if(!Friends.Contains(FriendDataList_[RandIndex]))
+			{
+				Friends.Add(FriendDataList_[RandIndex]);
+			}
 		}
 
 		return Friends;
