@@ -13,10 +13,11 @@ public class Functor {
 
     //呼叫：執行包裝的函數
     public object call(params object[] args) {
-		// Call arguments are appended to the stored list and kept, so each call also passes the
-		// arguments of earlier calls.
-		m_Args.AddRange(args);
+		// Call arguments are appended to a copy of the stored list, so each call passes only the
+		// bound arguments and its own.
+		List<object> callArgs = new List<object>(m_Args);
+		callArgs.AddRange(args);
 		                
-        return m_Func(m_Args.ToArray());
+        return m_Func(callArgs.ToArray());
     }
 }
