@@ -175,10 +175,10 @@ public class GMBulletinAnyTime : MonoBehaviour {
 		Singleton<PlayerInfo>.instance().dictTittleMap[BulletinType].TimeStamp = System.DateTime.Now;
 		GM_MessageLabel.text = "\n" + strGMMessage;
 		
-		// This is a rough line count: it splits on backslash and 'n' characters, and separately on
+		// This is a rough line count: it splits on literal "\n" sequences, and separately on
 		// real newlines, then adds both counts. The collider grows 50 units per counted line and
 		// its center moves down 10 per line.
-		int iLine = strGMMessage.Split("\\n".ToCharArray()).GetLength(0) + strGMMessage.Split('\n').GetLength(0);
+		int iLine = strGMMessage.Split(new string[]{"\\n"}, System.StringSplitOptions.None).GetLength(0) + strGMMessage.Split('\n').GetLength(0);
 		LabelCollider.center = new Vector3(LabelCollider.center.x, -iLine * 10, LabelCollider.center.z);
 		LabelCollider.size = new Vector3(LabelCollider.size.x, iLine * 50, LabelCollider.size.z);
 	}
