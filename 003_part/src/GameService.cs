@@ -2140,20 +2140,22 @@ public class GameService {
 	{
 		if( RetryQueue.Count == 0 ) return;
 
-		for( int i = 0 ; i < RetryQueue.Count;i++ )
+		List<RetryData> pending = RetryQueue;
+		RetryQueue = new List<RetryData>();
+		for( int i = 0 ; i < pending.Count;i++ )
 		{
-			Debug.Log("RetryQueue Content = "+ getLogContent(RetryQueue[i].Content));
-			var tmpDic = Json.Deserialize(RetryQueue[i].Content) as Dictionary<string , object>;
+			Debug.Log("RetryQueue Content = "+ getLogContent(pending[i].Content));
+			var tmpDic = Json.Deserialize(pending[i].Content) as Dictionary<string , object>;
 			// The stored body carries the sessionKey and OTP that were current when it failed.
 			// They are replaced with the current ones from WebServices before resending. This
 			// indexer also adds both keys to bodies whose methods never took them.
 			tmpDic["sessionKey"] = WebServices.Instance.sessionKey;
 			tmpDic["OTP"] = WebServices.Instance.OTP;
 			var retryContent = Json.Serialize(tmpDic);
-			asmxPost( RetryQueue[i].MethodName , retryContent , RetryQueue[i].state );
+			asmxPost( pending[i].MethodName , retryContent , pending[i].state );
 		}	
-		// The queue is cleared even if a resend fails again at once. Only failures reported later
-		// add new entries.
-		RetryQueue.Clear();
+		// The queue is swapped out before resending, so a resend that fails again at once is
+		// queued anew for the next call.
+		pending.Clear();
 	}
 }

@@ -216,7 +216,8 @@ public class CoreFlowTests
 
 	// Transport errors: a request to a server that is down (a closed local port) is resent four times, then reported (-1003,
 	// Event_Network_Retry_Three_Time, the "check the network" message); a request that cannot be sent at all (no service
-	// URL yet) is reported as no network (-1005) and queued, and checkRetryData sends it once the URL is there.
+	// URL yet) is reported as no network (-1005) and queued, and checkRetryData sends it once the URL is there, also after
+// a resend that failed the same way.
 	[Fact]
 	public void TransportErrorsReportNetworkErrorAndQueuedRequestIsResent()
 	{
@@ -243,6 +244,8 @@ public class CoreFlowTests
 		unset.Player_CheckCreateRoleAsyncEX(WebServices.Instance.sessionKey, WebServices.Instance.OTP, null);
 		Assert.True(GameWorld.Run(() => errors.Count > 0, 30f), "no network error");
 		Assert.Equal((int)NetErrorCode.APBE_Exception_No_Network, errors.Single(e => (string)e[1] == "Player_CheckCreateRole")[0]);
+		// A resend while the URL is still missing fails again at once and stays queued.
+		unset.checkRetryData();
 		unset.Url = GameWorld.Server.GameServiceUrl;
 		unset.checkRetryData();
 		Assert.True(GameWorld.Run(() => reply != null, 30f), "queued request not resent");
