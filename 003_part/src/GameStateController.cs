@@ -52,6 +52,7 @@ public class GameStateController : MonoBehaviour
 	private void OnGameStatePaused()
 	{
 		// A zero time scale freezes deltaTime-driven motion and WaitForSeconds.
+		gameState = GameState.PAUSED;
 		Time.timeScale = 0;
 	}
 	
@@ -59,6 +60,7 @@ public class GameStateController : MonoBehaviour
 	{
 		// Resume speed depends on mode: 4x for isRobot, normal speed for the NS01_00 and NewPlayer
 		// scenes, 1.3x everywhere else.
+		gameState = GameState.NORMAL;
 		if(isRobot)
 		{
 			Time.timeScale = 4;
