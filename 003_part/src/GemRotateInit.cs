@@ -97,6 +97,7 @@ public class GemRotateInit : MonoBehaviour {
 
     void RotateEnd(string streventName_, params object[] args_)
     {
+        if (this == null)   return;
         SetStartBtnOn(true);
         StopCoroutine("TimeOutBtnRecover");
     }
