@@ -81,12 +81,11 @@ public class InputBtn : MonoBehaviour
             tIsTouch = true;
         }
 
-        // OnPress is sent only when the hit state changes, so sliding on or off the button starts
-        // and stops movement.
+        // OnPress is sent while the hit state differs from the accepted press, so sliding on or
+        // off the button starts and stops movement, and a refused press is tried again.
         if (tIsTouch != isTouch)
         {
-            isTouch = tIsTouch;
-            this.gameObject.SendMessage("OnPress", isTouch);
+            this.gameObject.SendMessage("OnPress", tIsTouch);
         }
     }
 
