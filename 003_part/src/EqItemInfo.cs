@@ -63,6 +63,10 @@ public class EqItemInfo : MonoBehaviour
 	
 	void ReceiveChoice(string eventName,params object[] args)
 	{
+		if(this == null)
+		{
+			return;
+		}
 		Debug.Log("[DEBUG_LOG_Tester] ReceiveChoic");
 		// args[0] must be the keyword string and args[1] a boxed bool.
 		string keyWord = (string)args[0];

@@ -48,6 +48,10 @@ public class ItemInfo : MonoBehaviour {
 	}
 	
 	void ReceiveChoice(string eventName, object[] args) {
+		// The listener outlives this panel, so ignore results once it is destroyed.
+		if(this == null) {
+			return;
+		}
 		string strFunctionName = (string)args[0];
 		//沒按下的話
 		bool bCheck = (bool)args[1];
