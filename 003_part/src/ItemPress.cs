@@ -86,7 +86,7 @@ public class ItemPress : MonoBehaviour
 				}
 				else
 				{
-					ID = GetComponent<EquipUnit>().ItemID;
+					ID = GetComponent<EquipUnit>() != null ? GetComponent<EquipUnit>().ItemID : 0;
 				}
 				if (ID !=0)
 				{
