@@ -59,6 +59,7 @@ public class LoadingMgr : Singleton<LoadingMgr> {
         if ( args != null && args.Length > 0 ) {
             Text = (string)args[0] ;
         }
+        IsOpenLoadingUIText = Text;
     }
 
     //在主執行續上執行
@@ -78,9 +79,13 @@ public class LoadingMgr : Singleton<LoadingMgr> {
         if (UI == null)
         {
             PushUIToCamera();
-            // If AddLoadingUI could not build the overlay, UI stays null and the
-            // GetComponentInChildren call below throws.
+            // If AddLoadingUI could not build the overlay, UI stays null and nothing is
+            // shown.
             UI = GameObject.Find("Loading_UI");
+        }
+        if (UI == null)
+        {
+            return;
         }
 
         UILabel TextLabel = UI.GetComponentInChildren<UILabel>();
@@ -89,7 +94,7 @@ public class LoadingMgr : Singleton<LoadingMgr> {
             TextLabel.text = IsOpenLoadingUIText;
         }
 
-        // The text is used once; later opens show an empty label unless the field is set again.
+        // The text is used once; each OpenLoadingUI sets it again.
         IsOpenLoadingUIText = string.Empty;
         SetUIVisible(UI, true);
     }
