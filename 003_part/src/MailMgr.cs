@@ -52,6 +52,10 @@ public class MailMgr : MonoBehaviour {
 	/// </summary>
 	public void RefreshMailList(string strEventName_, params object[] args_)
 	{
+		if(this == null)
+		{
+			return;
+		}
 		if(gameObject.activeInHierarchy == true)
 		{
 			InitMailList();
@@ -64,6 +68,10 @@ public class MailMgr : MonoBehaviour {
 	/// </summary>
 	public void ReceiveChoice(string strEventName_, params object[] Args_)
 	{
+		if(this == null)
+		{
+			return;
+		}
 		string strReceiveFlag = (string)Args_[0];
 		bool bReceive_ = (bool)Args_[1];
 		
