@@ -958,7 +958,7 @@ public class Battle : MonoBehaviour
 			mBloodValue = 0;
 		}
 
-		if (killer.tag == "Player")
+		if (killer != null && killer.tag == "Player")
 		{
 			AnimationMgr.playBloodAni(gameObject, damage, 1, HitPos, killer.GetComponent<Avatar_AI>().orderIndex);
 		}

@@ -120,7 +120,7 @@ UnityEngine.SkinnedMeshRenderer MeshRenderObj = null;
         float CareerBonus = 0;
         int TEnergyNumb = 0;
         int KilledScene = 1;
-        if (killer.tag == "Player")
+        if (killer != null && killer.tag == "Player")
         {
             EntityAvatar PlayerObj = killer.GetComponent<EntityAvatar>();
             CareerBonus = PetTable.ReadField_AsFloat(CareerStrMap[CommAttrObj.Career], PlayerObj.PetID);
@@ -165,8 +165,7 @@ UnityEngine.SkinnedMeshRenderer MeshRenderObj = null;
         int killerID = 0;
         int killorder = -1;
         float enhanceValue = 1;
-        // The Player tag check above reads killer before this null test, so a null killer fails
-        // earlier.
+        // The Player tag check above also tests killer for null before reading its tag.
         if (killer != null)
         {
             EntityCommAttr killAttr = killer.GetComponent<EntityCommAttr>();
@@ -209,7 +208,7 @@ UnityEngine.SkinnedMeshRenderer MeshRenderObj = null;
         }
         
         TempoControl.m_instance.NPCHitEven(killerID, HitEvenPos, KilledScene, TEnergyNumb);
-        if (Vampire != 0)
+        if (Vampire != 0 && killer != null)
         {
             if (killer.tag == "Player")
             {
