@@ -1048,8 +1048,8 @@ public class PKTeamInfo : Singleton<PKTeamInfo> {
 			}
 		}
 
-		// Add throws if the account is already cached.
-		this.ChallengeTeamInfo.Add( AccountID, PetTeamList ) ;
+		// A later reply for an account already cached replaces its team.
+		this.ChallengeTeamInfo[AccountID] = PetTeamList ;
 
 		//Send Event
 		if( this.NeedAccountQ.Count==0 ) {
