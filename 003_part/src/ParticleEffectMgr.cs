@@ -62,6 +62,7 @@ public class ParticleEffectMgr : MonoBehaviour {
 		particleCache.Clear();
         dParticlesMap.Clear();
         dParticlesCount.Clear();
+        dParticlesAlive.Clear();
         dParticleData.Clear();
         dAttachedData.Clear();
         dMoveData.Clear();
@@ -131,12 +132,13 @@ public class ParticleEffectMgr : MonoBehaviour {
             prefab = obj as ParticleSystem;
         }
 
-        // On failure the pending lists for this path stay in place, so later requests for it queue
-        // and never start a new load.
+        // On failure the pending requests for this path are answered with null and their list is
+        // removed.
         if (prefab == null)
         {
             Singleton<DebugLogger>.instance().WriteLog("ParticleEffectManager", LogPriority.CRITICAL,
                 string.Format("Particle Load Failure: {0} , please check the resouce exist and make sure it is ParticleSystem", data.Path));
+            DownloadCallBack_1(data.Type, data.Path);
             return;
         }
 
@@ -526,7 +528,10 @@ public class ParticleEffectMgr : MonoBehaviour {
 
             // SendMessage calls the named method on the notify object; a missing receiver method
             // is reported by Unity.
-            record.gameObject.SendMessage(record.notisfyName);
+            if (record.gameObject != null)
+            {
+                record.gameObject.SendMessage(record.notisfyName);
+            }
             Destroy(os.attachGameObject);
             if (record.destroyWhenArrived)
             {
@@ -601,6 +606,7 @@ public class ParticleEffectMgr : MonoBehaviour {
 
     private static Dictionary<string, Queue<ParticleSystem>> dParticlesMap = new Dictionary<string, Queue<ParticleSystem>>();
     private static Dictionary<string, int> dParticlesCount = new Dictionary<string, int>();
+    private static Dictionary<string, List<ParticleSystem>> dParticlesAlive = new Dictionary<string, List<ParticleSystem>>();
     
     //è°ç¨è¯ªæ¯åï¼å³ç²å­æ¾åº
     public static void SetParticle(string path, ParticleSystem p)
@@ -642,6 +648,11 @@ public class ParticleEffectMgr : MonoBehaviour {
                 // The count includes instances in use, so the limit holds across pool and scene.
                 if (dParticlesCount[path] >= 10)
                 {
+                    dParticlesAlive[path].RemoveAll(p => p == null);
+                    dParticlesCount[path] = dParticlesAlive[path].Count;
+                }
+                if (dParticlesCount[path] >= 10)
+                {
                     return effect;
                 }
                 dParticlesCount[path]++;
@@ -651,11 +662,13 @@ public class ParticleEffectMgr : MonoBehaviour {
                 dParticlesCount.Add(path, 1);
                 Queue<ParticleSystem> temp = new Queue<ParticleSystem>();
                 dParticlesMap.Add(path, temp);
+                dParticlesAlive.Add(path, new List<ParticleSystem>());
             }
             ParticleSystem pre = particleCache[path];
             effect = (ParticleSystem)(GameObject.Instantiate(pre));
             SelfDestroy selfDestroy = effect.gameObject.AddComponent<SelfDestroy>();
             selfDestroy.SetPathName(path);
+            dParticlesAlive[path].Add(effect);
         }
         return effect;
     }
