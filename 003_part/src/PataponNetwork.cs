@@ -1290,7 +1290,7 @@ public class PataponNetwork : Singleton<PataponNetwork>
         // AddedEXP is a double in userState and is truncated to int here. 30.9 becomes 30.
         int iToEXP = Convert.ToInt32(data["AddedEXP"]);
         short iToLV = Convert.ToInt16(data["ToLV"]);
-        int iMoney = Convert.ToInt16(data["Money"]);
+        int iMoney = Convert.ToInt32(data["Money"]);
 
 
         // The backpack refresh happens first, then the level, exp and info events, then the money
@@ -1386,7 +1386,7 @@ public class PataponNetwork : Singleton<PataponNetwork>
         //Server增加回傳參數金錢的部分(進化扣除的錢)
         if (Json_Object.ContainsKey("Money"))
         {
-            int iMoney = Convert.ToInt16(Json_Object["Money"]);
+            int iMoney = Convert.ToInt32(Json_Object["Money"]);
             Singleton<PlayerInfo>.instance().PlayerGameMoney += iMoney;
             Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Set_GameMoney, Singleton<PlayerInfo>.instance().PlayerGameMoney);
         }
@@ -1473,9 +1473,9 @@ public class PataponNetwork : Singleton<PataponNetwork>
         ResultTemp["PetCollection"] = Json_Content["PetCollection"].ToString();                                                  //PetCollection
 
 
-        if(ResultTemp.ContainsKey("IsSendRecommander"))
+        if(Json_Content.ContainsKey("IsSendRecommander"))
         {
-            int tempSend = Convert.ToInt32(ResultTemp["IsSendRecommander"].ToString());
+            int tempSend = Convert.ToInt32(Json_Content["IsSendRecommander"].ToString());
             if (tempSend == 1)
             {
                 Singleton<SocialSystem>.instance().setRecommanderFlag(true);
@@ -1494,7 +1494,7 @@ public class PataponNetwork : Singleton<PataponNetwork>
         Singleton<PlayerInfo>.instance().EqBackpackSize = Convert.ToInt32(Json_Content["EqBackpackSize"]);                                      //裝備背包大小
 
         // GT_Info is optional. When present, it must hold all three fields.
-        var GTInfo = Json_Object["GT_Info"] as Dictionary<string, object>;
+        var GTInfo = Json_Object.ContainsKey("GT_Info") ? Json_Object["GT_Info"] as Dictionary<string, object> : null;
         if (GTInfo != null)
         {
             Singleton<PlayerInfo>.instance().strSnsID = GTInfo["szSnsID"].ToString();
@@ -2593,10 +2593,10 @@ public class PataponNetwork : Singleton<PataponNetwork>
         {
             return;
         }
-        // The updated event fires before the data is stored, so listeners that read
-        // PlayerExchangeData right away see the previous values.
-        Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Exchange_Info_Updated);
+        // The data is stored before the updated event fires, so listeners that read
+        // PlayerExchangeData right away see the new values.
         Singleton<PlayerExchangeData>.instance().UpdateRestExchangeData(Json_Object);
+        Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Exchange_Info_Updated);
     }
 
     #endregion
