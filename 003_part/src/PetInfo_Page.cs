@@ -46,6 +46,8 @@ public class PetInfo_Page : MonoBehaviour {
     
     StaticTable SkillTable;
 
+    bool EventsRegistered;
+
     void OnDestroy() {
         Name_UI = null;
         LV_UI = null;
@@ -114,9 +116,12 @@ public class PetInfo_Page : MonoBehaviour {
 
         // Handlers are registered once here; OpenEvent activates this object, which triggers
         // OnEnable and fills the page.
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SkillPage, OpenEvent);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, UpdateInfo);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, GetOnEquip_Done);
+        if (!EventsRegistered) {
+            EventsRegistered = true;
+            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SkillPage, OpenEvent);
+            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, UpdateInfo);
+            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, GetOnEquip_Done);
+        }
     }
     
     void GetOnEquip_Done(string eventName, params object[] args) {
@@ -415,7 +420,7 @@ public class PetInfo_Page : MonoBehaviour {
     /// With no arguments it shows the current PetUID's own pet, read from PetDict.
     /// </summary>
     void UpdateValueInfo(int Index = -1, int ID = -1, int LV = -1) {
-        if (Index == -1) {
+        if (ID == -1) {
             Index = ProcessingInfo.instance.PetUID;
             var CurPetData = PetTeamManager.instance.PetDict[ProcessingInfo.instance.PetUID];
             ID = CurPetData.ID;
@@ -489,14 +494,14 @@ public class PetInfo_Page : MonoBehaviour {
     }
     
     public void GetSkillText(int Type, Skill_Info Skill_Info) {
-        // If this runs before Awake, it builds the list and then runs Awake and OnEnable by hand;
+        // If this runs before Awake, it builds the list and then runs Awake and SetInfo by hand;
         // Awake's own null check then stops the list from being filled twice.
         if (SkillTextList == null) {//如果次方法先呼叫，必須先初始化，否則程式會報錯。
             SkillTextList = new List<SkillText>(2);
             SkillTextList.Add(new SkillText());
             SkillTextList.Add(new SkillText());
             Awake();
-            OnEnable();
+            SetInfo(ProcessingInfo.instance.PetUID);
         }
         // Type selects entry 0 (normal) or 1 (special).
         Skill_Info.GetSkillText(SkillTextList[Type].ASkill, SkillTextList[Type].DSkill);
