@@ -59,6 +59,11 @@ public class PetModelControl : MonoBehaviour
         {
             return;
         }
+        // The panel may have been destroyed while the load was pending; nothing is built then.
+        if (this == null)
+        {
+            return;
+        }
 
         // userState is the list built in OnEnable: [0] is the pet ID and [1] is the serial.
         int PetID = Convert.ToInt32(States[0]);
