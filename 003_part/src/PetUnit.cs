@@ -304,6 +304,10 @@ public class PetUnit : MonoBehaviour
         }
     }
     private void SetComposeInfoEvent(string eventName, params object[] args) {
+        // Unity's overloaded null check skips a card already destroyed, for example by RemoveUnit.
+        if( this == null ) {
+            return;
+        }
         SetComposeInfo();
     }
 
