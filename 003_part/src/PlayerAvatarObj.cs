@@ -399,12 +399,20 @@ public class PlayerAvatarObj : MonoBehaviour
             if (BuffSP.ContainsKey(EntityID)) BuffSP.Remove(EntityID);
 
             // SP is cleared and the end event is raised only when the last entry is gone. While
-            // other entries remain, SP keeps its previous total and is not recomputed.
+            // other entries remain, SP is recomputed as the sum of the remaining entries.
             if (BuffSP.Count == 0)
             {
                 // Event To Buff UIManagement
                 Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_SP_End);
                 SP = 0;
+            }
+            else
+            {
+                SP = 0;
+                foreach (KeyValuePair<int, int> kvp in BuffSP)
+                {
+                    mSP += kvp.Value;
+                }
             }
         }
     }
@@ -453,6 +461,14 @@ public class PlayerAvatarObj : MonoBehaviour
                 Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_KB_End);
                 KB = 0;
             }
+            else
+            {
+                KB = 0;
+                foreach (KeyValuePair<int, int> kvp in BuffKB)
+                {
+                    mKB += kvp.Value;
+                }
+            }
         }
     }
 #endregion
@@ -499,6 +515,14 @@ public class PlayerAvatarObj : MonoBehaviour
                 // Event To Buff UIManagement
                 Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_DA_End);
                 DA = 0;
+            }
+            else
+            {
+                DA = 0;
+                foreach (KeyValuePair<int, int> kvp in BuffDA)
+                {
+                    mDA += kvp.Value;
+                }
             }
         }
     }
