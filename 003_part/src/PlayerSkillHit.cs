@@ -213,7 +213,7 @@ public class PlayerSkillHit : MonoBehaviour {
             killerGuid = killer.GetComponent<Avatar_AI>().orderIndex;
         }
         // Damage is passed negative and applied AttackNumb times.
-        base.StartCoroutine(this.ChangeHP(-rawSkillAtkDamage, BattleAttr["AttackNumb"], isBeatBack, killerGuid));
+        base.StartCoroutine(this.ChangeHP(-rawSkillAtkDamage, BattleAttr["AttackNumb"], isBeatBack, BattleAttr["isSuper"], killerGuid));
         if (ProcessingInfo.instance.SceneName == "pkScene")
         {
             NPCPKMgr.instance.AddSuperGas(killerID);
