@@ -218,7 +218,8 @@ public class PrefabMgr : MonoBehaviour {
 
 	/// <summary>
 	/// Every successful call adds one to the path count and to currentPrefabSize, whether from
-	/// cache or a fresh load; the matching decrement comes from PrefabSelfDestroy.OnDestroy.
+	/// cache or a fresh load; the matching decrement comes from PrefabSelfDestroy.OnDestroy, or
+	/// from a moving prefab's arrival with no destroy offset.
 	/// </summary>
 	private void LoadCachedPrefab(string path, Functor nextStep){
 		GameObject result = null;
@@ -424,6 +425,7 @@ public class PrefabMgr : MonoBehaviour {
 				// A positive offset delays destruction through PrefabSelfDestroy; zero or less
 				// destroys at once.
 				if(notrecord.destroyTimeOffset<=0){
+					_NotisfyPrefabDestroy(notrecord.prefabPath);
 					GameObject.Destroy(tweenTrans.gameObject);
 				}else{
 					PrefabSelfDestroy prefabDestroy = tweenTrans.gameObject.AddComponent<PrefabSelfDestroy> ();
