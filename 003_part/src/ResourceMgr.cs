@@ -65,8 +65,10 @@ public class ResourceMgr : Singleton<ResourceMgr> {
 		// loaded for earlier requests in the same pass.
 		Dictionary< string, object > ResourceNameList = new Dictionary<string, object>();
 		IsUpdated = true;
-		foreach ( KeyValuePair< Dictionary<string, object >, OnResourceLoadFinishCallback > Resource in ResourceQueue )
+		int Count = ResourceQueue.Count;
+		for ( int i = 0; i < Count; i++ )
 		{
+			KeyValuePair< Dictionary<string, object >, OnResourceLoadFinishCallback > Resource = ResourceQueue[i];
 			foreach ( KeyValuePair< string, object > ResInfo in Resource.Key )
 			{
 				ResourceNameList[ResInfo.Key] = Resources.Load( ResInfo.Key );	
@@ -74,8 +76,8 @@ public class ResourceMgr : Singleton<ResourceMgr> {
 			Resource.Value ( ResourceNameList );
 		}
 		
-		// Requests added by a callback during the loop would change the list being enumerated.
-		ResourceQueue.Clear ();
+		// Requests added by a callback during the loop stay queued for the next Update.
+		ResourceQueue.RemoveRange ( 0, Count );
 		IsUpdated = false;
 	}
 }
