@@ -28,6 +28,9 @@ public class SellPage : MonoBehaviour
     }
 
     private void ReceiveChoice( string eventName , object[] args ) {
+        if( MsgBox == null ) {
+            return;
+        }
         List<int> TempList = new List<int>();
         // Sells go out in batches of 10. Example: 23 selected makes requests of 10, 10 and 3.
         if( (string)args[0] == "SellPet" && (bool)args[1] ) {

@@ -271,13 +271,24 @@ public class PetTests
 	}
 
 	// J11: the sell page sells a picked pet: the server drops it and pays its Pet_Value, the game removes it and adds the
-	// money; a pet in a team cannot be picked.
+	// money; a pet in a team cannot be picked, and a pick left on a closed page is not sold.
 	[Fact]
 	public void SellPageSellsPickedPetButNotTeamMember()
 	{
 		int uid = GameWorld.GivePet(503, 1);
+		int kept = GameWorld.GivePet(503, 1);
 		PlayerState p = GameWorld.Server.Player;
 		int member = GameWorld.TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
+		// A page closed with a pick on it sells nothing when a later page's sale is confirmed.
+		GameObject closed = new GameObject("UI_PartnerSell");
+		closed.SetActive(false);
+		GameWorld.Ui<UISprite>("UI_List_Box", closed);
+		closed.AddComponent<SellPage>();
+		PetList closedList = PlacePetList("SellGrid", PetUnitType.Sell, closed);
+		closed.SetActive(true);
+		Unit(closedList, kept).SendMessage("OnClick");
+		UnityEngine.Object.Destroy(closed);
+		GameWorld.Wait(0.1f);
 		GameObject page = new GameObject("UI_PartnerSell");
 		page.SetActive(false);
 		GameWorld.Ui<UISprite>("UI_List_Box", page);
@@ -301,6 +312,7 @@ public class PetTests
 			&& Singleton<PlayerInfo>.instance().PlayerGameMoney == money + value, 10f), "pet not sold");
 		Assert.Equal(serverMoney + value, p.Money);
 		Assert.True(p.Pets.ContainsKey(member) && GameWorld.PetDict().ContainsKey(member));
+		Assert.True(p.Pets.ContainsKey(kept) && GameWorld.PetDict().ContainsKey(kept), "closed page's pick sold");
 		UnityEngine.Object.Destroy(page);
 		UnityEngine.Object.Destroy(choice.gameObject);
 	}
