@@ -36,6 +36,13 @@ public class SetTittleToolTip : MonoBehaviour
     /// </summary>
     private void SetToolTip(string eventName, object[] args)
     {
+		// Unity reports a destroyed component as null here. The event registration outlives the
+		// object, so this guard keeps a later set event from touching it.
+		if(this == null)
+		{
+			return;	
+		}
+		
 		bool bCheckFlag;
 		
 		if(args.Length == 1)
