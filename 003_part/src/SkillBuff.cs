@@ -758,6 +758,8 @@ public class SkillBuff : MonoBehaviour
 			
 			isSPing = true;
 			spBuffID = BuffID;
+			BuffData spData = BuffList.Find( data => data.BuffID == BuffID );
+			if( spData != null ) spBuffUID = spData.BuffUID;
 			
 			if( Buff_Effect != string.Empty )
 			{						
@@ -776,7 +778,7 @@ public class SkillBuff : MonoBehaviour
 					SPParticleObj = null;
 				}
 					
-				ParticleEffectMgr.ShowAttachedParticle( Singleton< StringUtility >.instance().Split( Buff_Effect, ";" )[ 0 ], mapHp, 0, ParticleCallBack, new BuffCallBackData( BuffID, 0 ) );	
+				ParticleEffectMgr.ShowAttachedParticle( Singleton< StringUtility >.instance().Split( Buff_Effect, ";" )[ 0 ], mapHp, 0, SPParticleCallBack, new BuffCallBackData( BuffID, 0 ) );	
 			}
 		}
 	}
@@ -790,6 +792,8 @@ public class SkillBuff : MonoBehaviour
 			
 			isKBing = true;
 			kbBuffID = BuffID;
+			BuffData kbData = BuffList.Find( data => data.BuffID == BuffID );
+			if( kbData != null ) kbBuffUID = kbData.BuffUID;
 			
 			if( Buff_Effect != string.Empty )
 			{						
@@ -806,7 +810,7 @@ public class SkillBuff : MonoBehaviour
 					KBParticleObj = null;
 				}
 					
-				ParticleEffectMgr.ShowAttachedParticle( Singleton< StringUtility >.instance().Split( Buff_Effect, ";" )[ 0 ], mapHp, 0, ParticleCallBack, new BuffCallBackData( BuffID, 0 ) );	
+				ParticleEffectMgr.ShowAttachedParticle( Singleton< StringUtility >.instance().Split( Buff_Effect, ";" )[ 0 ], mapHp, 0, KBParticleCallBack, new BuffCallBackData( BuffID, 0 ) );	
 			}
 		}
 	}
@@ -821,6 +825,8 @@ public class SkillBuff : MonoBehaviour
 			
 			isDAing = true;
 			daBuffID = BuffID;
+			BuffData daData = BuffList.Find( data => data.BuffID == BuffID );
+			if( daData != null ) daBuffUID = daData.BuffUID;
 			
 			if( Buff_Effect != string.Empty )
 			{						
@@ -837,7 +843,7 @@ public class SkillBuff : MonoBehaviour
 					DAParticleObj = null;
 				}
 					
-				ParticleEffectMgr.ShowAttachedParticle( Singleton< StringUtility >.instance().Split( Buff_Effect, ";" )[ 0 ], mapHp, 0, ParticleCallBack, new BuffCallBackData( BuffID, 0 ) );	
+				ParticleEffectMgr.ShowAttachedParticle( Singleton< StringUtility >.instance().Split( Buff_Effect, ";" )[ 0 ], mapHp, 0, DAParticleCallBack, new BuffCallBackData( BuffID, 0 ) );	
 			}
 		}
 	}
@@ -852,6 +858,27 @@ public class SkillBuff : MonoBehaviour
 		// Particles load asynchronously. If the buff is gone by the time its particle arrives, the
 		// particle is released at once so it never stays orphaned.
 		if( CurrentBuffData != null ) CurrentBuffData.ParticleObj = objRef;
+		else objRef.gameObject.GetComponent< SelfDestroy >().SetParticel();
+	}
+	
+	private void SPParticleCallBack( object ParticleObj, object UserType )
+	{
+		ParticleSystem objRef = (ParticleSystem)ParticleObj;
+		if( isSPing && SPParticleObj == null ) SPParticleObj = objRef;
+		else objRef.gameObject.GetComponent< SelfDestroy >().SetParticel();
+	}
+	
+	private void KBParticleCallBack( object ParticleObj, object UserType )
+	{
+		ParticleSystem objRef = (ParticleSystem)ParticleObj;
+		if( isKBing && KBParticleObj == null ) KBParticleObj = objRef;
+		else objRef.gameObject.GetComponent< SelfDestroy >().SetParticel();
+	}
+	
+	private void DAParticleCallBack( object ParticleObj, object UserType )
+	{
+		ParticleSystem objRef = (ParticleSystem)ParticleObj;
+		if( isDAing && DAParticleObj == null ) DAParticleObj = objRef;
 		else objRef.gameObject.GetComponent< SelfDestroy >().SetParticel();
 	}
 	
