@@ -704,7 +704,7 @@ public class SkillCommend : MonoBehaviour {
 	/// </summary>
 	void StartLightning( int time )
 	{
-		StartCoroutine( "Stop_lightning", time ) ;
+		StartCoroutine( "LightningOver", time ) ;
 	}
 	
 	
