@@ -91,19 +91,6 @@ public class SonStageBtn : MonoBehaviour {
 				this.transform.FindChild("Friend" + i).GetComponent<FrindBtn>().SetCallBack(FriendBtnCallBack);
 			}
 		}
-		
-		FriendDataList = Singleton<FriendDataMgr>.instance().GetMaxOutPoseList(numblerID);
-		for(int i = 0; i < FriendDataList.Count; ++i){
-			List<string> urlList = new List<string>();
-			if(FriendDataList[i].IconURL == string.Empty){
-				continue;
-			}
-			urlList.Add(FriendDataList[i].IconURL);
-			// Only the first entry with an icon is requested here; the completion callback chains
-			// on to the next one, and the method returns at once.
-			DownloadMgr.instance().DownloadRes(urlList,DownloadPlayerIconCompleted,i);
-			return;
-		}
 		// Stage_Award
 		if(!enableTxt)
 		{
@@ -118,6 +105,19 @@ public class SonStageBtn : MonoBehaviour {
 		// Event stages stop here and show no friend avatars.
 		if(type == 1)
 			return;
+		
+		FriendDataList = Singleton<FriendDataMgr>.instance().GetMaxOutPoseList(numblerID);
+		for(int i = 0; i < FriendDataList.Count; ++i){
+			List<string> urlList = new List<string>();
+			if(FriendDataList[i].IconURL == string.Empty){
+				continue;
+			}
+			urlList.Add(FriendDataList[i].IconURL);
+			// Only the first entry with an icon is requested here; the completion callback chains
+			// on to the next one, and the method returns at once.
+			DownloadMgr.instance().DownloadRes(urlList,DownloadPlayerIconCompleted,i);
+			return;
+		}
 		
 		FriendList = new List<UITexture>(Const.Stage_Friend_Number);
 		for(int i = 0;i < Const.Stage_Friend_Number;++i){
