@@ -92,18 +92,23 @@ public class Stage_Award_Icon : MonoBehaviour
                             break;
                         case 2:
                             Quality_UI.spriteName = "Icon_Tensei_B02";
+                            Quality_UI.enabled = true;
                             break;
                         case 3:
                             Quality_UI.spriteName = "Icon_Tensei_B03";
+                            Quality_UI.enabled = true;
                             break;
                         case 4:
                             Quality_UI.spriteName = "Icon_Tensei_B04";
+                            Quality_UI.enabled = true;
                             break;
                         case 5:
                             Quality_UI.spriteName = "Icon_Tensei_B05";
+                            Quality_UI.enabled = true;
                             break;
                         case 6:
                             Quality_UI.spriteName = "Icon_Tensei_B06";
+                            Quality_UI.enabled = true;
                             break;
                     }
                 }
