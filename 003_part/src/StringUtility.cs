@@ -35,7 +35,7 @@ class StringUtility : Singleton<StringUtility>
 			string strSource = staticTable.ReadField_AsString( strTokenCollection[1],System.Convert.ToInt32(strTokenCollection[2].ToString()) );
 
 			// 轉碼
-			strInput = strInput.Replace( tempString.strSource,strSource );		
+			strInput = strInput.Replace( "[" + tempString.strSource + "]",strSource );		
 		}
 		
 		return strInput;
@@ -95,9 +95,8 @@ class StringUtility : Singleton<StringUtility>
 		List<T> listResult = new List<T>();
 		foreach (T t in listInput)
 		{
-			// Inserts each item at a random index among those already placed; Next(n) is below n,
-			// so no item is ever inserted last.
-			listResult.Insert(g_Random.Next(listResult.Count), t);
+			// Inserts each item at a random index among those already placed, including the end.
+			listResult.Insert(g_Random.Next(listResult.Count + 1), t);
 		}
 		return listResult;
 	}
