@@ -32,7 +32,7 @@ public class SystemBulletinMgr : MonoBehaviour {
 
 		// Counts both the literal backslash-n escape and real newlines, so the collider grows 50
 		// units per counted line.
-		int iStringLine = strMsg_.Split("\\n".ToCharArray()).GetLength(0) + strMsg_.Split("\n".ToCharArray()).GetLength(0);
+		int iStringLine = strMsg_.Split(new string[] { "\\n" }, System.StringSplitOptions.None).GetLength(0) + strMsg_.Split('\n').GetLength(0);
 		m_LabelCollider.center = new Vector3(m_LabelCollider.center.x, - iStringLine * 10, m_LabelCollider.center.z);
 		m_LabelCollider.size = new Vector3(m_LabelCollider.size.x, iStringLine * 50, m_LabelCollider.size.z);
 	}
