@@ -497,6 +497,8 @@ public class TeachProcess : MonoBehaviour {
             UI.transform.parent = null;
             Object.Destroy(UI);
         }
+        ShowObjectList.Clear();
+        OrgObjectList.Clear();
 
         //準備UI提示
         if (Item.TipText == null || Item.TipText == string.Empty || Item.UINameList == null)
