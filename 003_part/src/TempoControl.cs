@@ -1383,7 +1383,7 @@ public class TempoControl : MonoBehaviour {
         // these load first.
         this.AudioMgrPlay(tempoName, true);
         this.AudioMgrPlay(stageMusicName, true);
-        this.AudioMgrPlay("PW_Tempo_Combo", true);
+        this.AudioMgrPlay("PW_Tempo_Combo", true, "1");
 
         DialogueManager.Instance.getDialogueFor(tempotalk);
         BattleSettingAudioOpenUI.instance.UIStart();
