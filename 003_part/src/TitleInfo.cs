@@ -76,9 +76,11 @@ public class TitleInfo : MonoBehaviour {
 			// passed.
 			SetRecoverTime(System.Convert.ToInt32((Singleton<PlayerInfo>.instance().RecoverTimePoint - System.DateTime.Now).TotalSeconds));
 		}
-		else
+		else if(LastCountDown != 0)
 		{
-			SetRecoverTime(0);
+			Singleton<PlayerInfo>.instance().SetRecoverTimePoint(0);
+			LastCountDown = 0;
+			EnergyBall.SendMessage("SetProgressBar", LastCountDown);
 		}
 
 		UpdateGameMoney();
