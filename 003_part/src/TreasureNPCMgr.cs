@@ -573,7 +573,7 @@ public class TreasureNPCMgr : MonoBehaviour{
 			strText = strText.Trim() ;
 			Singleton<DebugLogger>.instance().WriteLog("BattleNetWork",LogPriority.DEBUG,"_StartGame_CallBack getData = "+ strText);
 			print(strText);
-			// For these two replies the loading UI is left open; only the reset event is raised.
+			// For these two replies the loading UI is closed and the reset event is raised.
 			if(strText == string.Empty || strText == "Get Team Error")
 			{
 				Singleton<DebugLogger>.instance().WriteLog("BattleNetWork",LogPriority.CRITICAL,
@@ -583,6 +583,7 @@ public class TreasureNPCMgr : MonoBehaviour{
 				                                                          Singleton<PlayerInfo>.instance().TeamID+1 , 
 				                                                          PetTeamManager.instance.GetTeammateID()
 			                                                             ));
+				Singleton<LoadingMgr>.instance().CloseLoadingUI(string.Empty, null);
 				Singleton<EventSystemMgr>.instance().OnEvent(Const.Event_Game_Start_Reset);
 				return;
 			}

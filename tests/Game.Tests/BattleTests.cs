@@ -58,10 +58,10 @@ public class BattleTests
 		Assert.True(GameWorld.Run(() => GameObject.Find("UI_TeamAttack") != null, 2f), "team page not opened for the activity stage");
 	}
 
-	// J8: "start" on the team page sends StartBattle: refused while the server has no energy; else stage 101 loads, its pets
-	// spawn from their bundles and the player fights (touches on forward and the drum; the engine's moves, contacts and hit
-	// frames) until the boss falls to the game's own damage: the win sends EndBattle, the server pays out drops, money and
-	// exp and the game goes on to BattleFinish with the drop list.
+	// J8: "start" on the team page sends StartBattle: refused while the server has no energy or no team (the loading overlay
+	// closes); else stage 101 loads, its pets spawn from their bundles and the player fights (touches on forward and the
+	// drum; the engine's moves, contacts and hit frames) until the boss falls to the game's own damage: the win sends
+	// EndBattle, the server pays out drops, money and exp and the game goes on to BattleFinish with the drop list.
 	[Fact]
 	public void GameStartPlaysStageAndWinPaysOut()
 	{
@@ -81,12 +81,28 @@ public class BattleTests
 		int listen = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Game_Start_Reset, (n, a) => reset = true);
 		start.SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => reset, 10f), "StartBattle refusal not handled");
+		Assert.True(GameWorld.Run(OverlayDown, 5f), "loading overlay left up after the refusal");
+		// The team's pets gone on another device: the server answers "Get Team Error", and the overlay closes too.
+		GameServer.TeamRec team = p.Teams[Singleton<PlayerInfo>.instance().TeamID];
+		int[] pets = team.Pets;
+		lock (GameWorld.Server.Gate)
+		{
+			p.Energy = 50;
+			team.Pets = new int[pets.Length];
+		}
+		reset = false;
+		start.SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => reset, 10f), "team error not handled");
+		lock (GameWorld.Server.Gate)
+		{
+			team.Pets = pets;
+		}
+		Assert.True(GameWorld.Run(OverlayDown, 5f), "loading overlay left up after the team error");
 		Singleton<EventSystemMgr>.instance().CancelEvent(listen);
 		Assert.Null(p.Battle);
 		GameWorld.Wait(0.2f);
 		Assert.Equal("sc001", Application.loadedLevelName);
 
-		p.Energy = 50;
 		int money = p.Money;
 		int items = p.Items.Count + p.Pets.Count;
 		start.SendMessage("OnClick");
