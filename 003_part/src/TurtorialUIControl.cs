@@ -24,6 +24,7 @@ public class TurtorialUIControl : MonoBehaviour {
             // Deactivating here does not cancel the Invoke, which later turns the object on again.
             gameObject.SetActive(false);
             Invoke("enableSelf",EnableTime / Time.timeScale);
+            return;
         }
         if(ShowWordTimeList.Count != 0){
             setWord();
@@ -35,6 +36,12 @@ public class TurtorialUIControl : MonoBehaviour {
 
     void enableSelf(){
         gameObject.SetActive(true);
+        if(ShowWordTimeList.Count != 0){
+            setWord();
+        }
+        if(FieldSpriteScaleList.Count != 0){
+            setUIFieldSprite();
+        }
     }
 
     /// <summary>
