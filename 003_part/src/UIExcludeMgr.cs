@@ -166,7 +166,7 @@ public class UIExcludeMgr : Singleton<UIExcludeMgr>
 			//已註冊過，順便判斷它是否還在 KeepUIMap[groupID] == false
 			if ( KeepUIMap[groupID] == null )
 			{
-				KeepUIMap.Remove(groupID);
+				KeepUIMap[groupID] = UIObject;
 				return;
 			}
 			// 將原來的UI不顯示，並取代原來的UI
