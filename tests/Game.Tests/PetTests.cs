@@ -280,21 +280,12 @@ public class PetTests
 		PlayerState p = GameWorld.Server.Player;
 		int member = GameWorld.TeamPets(Singleton<PlayerInfo>.instance().TeamID).First(id => id != 0);
 		// A page closed with a pick on it sells nothing when a later page's sale is confirmed.
-		GameObject closed = new GameObject("UI_PartnerSell");
-		closed.SetActive(false);
-		GameWorld.Ui<UISprite>("UI_List_Box", closed);
-		closed.AddComponent<SellPage>();
-		PetList closedList = PlacePetList("SellGrid", PetUnitType.Sell, closed);
-		closed.SetActive(true);
+		GameObject closed = PlaceSellPage(out PetList closedList);
 		Unit(closedList, kept).SendMessage("OnClick");
 		UnityEngine.Object.Destroy(closed);
 		GameWorld.Wait(0.1f);
-		GameObject page = new GameObject("UI_PartnerSell");
-		page.SetActive(false);
-		GameWorld.Ui<UISprite>("UI_List_Box", page);
-		SellPage sell = page.AddComponent<SellPage>();
-		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
-		page.SetActive(true);
+		GameObject page = PlaceSellPage(out PetList list);
+		SellPage sell = page.GetComponent<SellPage>();
 		SystemMsgChoice choice = GameWorld.PlaceChoice();
 
 		Unit(list, member).SendMessage("OnClick");
@@ -329,12 +320,7 @@ public class PetTests
 			== 10 + EntityManager.Instance.PetTable.ReadField_AsInt("Pet_star", 503));
 		int pills = p.Items.Values.Count(i => i.ItemID == pill);
 		int money = p.Money;
-		GameObject page = new GameObject("UI_PartnerSell");
-		page.SetActive(false);
-		GameWorld.Ui<UISprite>("UI_List_Box", page);
-		page.AddComponent<SellPage>();
-		PetList list = PlacePetList("SellGrid", PetUnitType.Sell, page);
-		page.SetActive(true);
+		GameObject page = PlaceSellPage(out PetList list);
 		SystemMsgChoice choice = GameWorld.PlaceChoice();
 		// The hub's backpack marker drives the backpack refreshes the game asks for.
 		GameObject marker = new GameObject("BackpackNew");
@@ -527,6 +513,18 @@ public class PetTests
 	}
 
 	// A pet list (UIGrid) under a draggable panel with a scroll bar, filled from a pet card prefab.
+	// The sell page (UI_PartnerSell) with its message box and its sell list, shown.
+	static GameObject PlaceSellPage(out PetList list)
+	{
+		GameObject page = new GameObject("UI_PartnerSell");
+		page.SetActive(false);
+		GameWorld.Ui<UISprite>("UI_List_Box", page);
+		page.AddComponent<SellPage>();
+		list = PlacePetList("SellGrid", PetUnitType.Sell, page);
+		page.SetActive(true);
+		return page;
+	}
+
 	static PetList PlacePetList(string name, PetUnitType type, GameObject parent)
 	{
 		UIDraggablePanel panel = GameWorld.Ui<UIDraggablePanel>(name + "Panel", parent);
