@@ -2140,6 +2140,8 @@ public class GameService {
 	{
 		if( RetryQueue.Count == 0 ) return;
 
+		// The queue is swapped out before resending, so a resend that fails again at once is
+		// queued anew for the next call.
 		List<RetryData> pending = RetryQueue;
 		RetryQueue = new List<RetryData>();
 		for( int i = 0 ; i < pending.Count;i++ )
@@ -2154,8 +2156,5 @@ public class GameService {
 			var retryContent = Json.Serialize(tmpDic);
 			asmxPost( pending[i].MethodName , retryContent , pending[i].state );
 		}	
-		// The queue is swapped out before resending, so a resend that fails again at once is
-		// queued anew for the next call.
-		pending.Clear();
 	}
 }
