@@ -159,14 +159,11 @@ public class ComposeUnit : MonoBehaviour {
         }
 
         if (TempStr != string.Empty) {
-          if (i < IconList.Count) {
-            IconList[i].spriteName = TempStr;
-          }
-
           PetType = EntityManager.Instance.ComposeTable.ReadField_AsInt("Pet_Type" + (i + 1).ToString(), id);
 
           //是否達到合體需求的圖示
           if (i < IconList.Count) {
+            IconList[i].spriteName = TempStr;
             if (PetTeamManager.instance.PetTypeNum.ContainsKey(PetType) == true && PetTeamManager.instance.PetTypeNum[PetType] != 0) {
               IconList[i].alpha = 1;
             } else {
