@@ -217,7 +217,7 @@ public class CoreFlowTests
 	// Transport errors: a request to a server that is down (a closed local port) is resent four times, then reported (-1003,
 	// Event_Network_Retry_Three_Time, the "check the network" message); a request that cannot be sent at all (no service
 	// URL yet) is reported as no network (-1005) and queued, and checkRetryData sends it once the URL is there, also after
-// a resend that failed the same way.
+	// a resend that failed the same way.
 	[Fact]
 	public void TransportErrorsReportNetworkErrorAndQueuedRequestIsResent()
 	{

@@ -512,7 +512,6 @@ public class PetTests
 		return enemy;
 	}
 
-	// A pet list (UIGrid) under a draggable panel with a scroll bar, filled from a pet card prefab.
 	// The sell page (UI_PartnerSell) with its message box and its sell list, shown.
 	static GameObject PlaceSellPage(out PetList list)
 	{
@@ -525,6 +524,7 @@ public class PetTests
 		return page;
 	}
 
+	// A pet list (UIGrid) under a draggable panel with a scroll bar, filled from a pet card prefab.
 	static PetList PlacePetList(string name, PetUnitType type, GameObject parent)
 	{
 		UIDraggablePanel panel = GameWorld.Ui<UIDraggablePanel>(name + "Panel", parent);
