@@ -54,6 +54,9 @@ public class CompositePage : MonoBehaviour
 	int UsedItemNum;
 
 	public static CompositePage instance;
+	private int EventNetWorkID = 0;
+	private int EventItemBackpackID = 0;
+	private int EventChoiceResID = 0;
 	
 	GameObject AvatarPet;
 	
@@ -94,6 +97,9 @@ public class CompositePage : MonoBehaviour
 	
 	private void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventNetWorkID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventItemBackpackID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
 		Name_UI=null;
 		Exp_UI=null;
 		LV_UI=null;
@@ -192,9 +198,9 @@ public class CompositePage : MonoBehaviour
 		
 		ItemList_UI = GameObject.Find("CompositeGrid").GetComponent<ItemList>();
 		
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork,CompositPageNetWorkProcess);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Server_Updated_ItemBackpack,UpdateItemList);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, ReceiveChoice);
+		EventNetWorkID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork,CompositPageNetWorkProcess);
+		EventItemBackpackID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Server_Updated_ItemBackpack,UpdateItemList);
+		EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, ReceiveChoice);
 	}
 	
 	void ReceiveChoice(string eventName, params object[] args)

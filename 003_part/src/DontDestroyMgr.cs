@@ -7,9 +7,11 @@ using UnityEngine;
 public class DontDestroyMgr : MonoBehaviour {
 	
 	public Object TeachProcessOBJ;
+	private int EventNewPlayerID = 0;
 	
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventNewPlayerID);
 		TeachProcessOBJ = null;
 	}
 	
@@ -30,7 +32,7 @@ public class DontDestroyMgr : MonoBehaviour {
             go.name = "PetTeamMgr";
         }
 		
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_NewPlayer,NewPlayer);
+		EventNewPlayerID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_NewPlayer,NewPlayer);
 		
 		// Tutorial steps 0 to 31 are valid; it starts only after team setup and the pet book
 		// finish loading.

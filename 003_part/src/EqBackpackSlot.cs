@@ -9,6 +9,9 @@ public class EqBackpackSlot : MonoBehaviour
     public GameObject EquipmentGrid = null;
     UILabel m_TemplateLabel;
     public GameObject BackpackLabel = null;
+    private int EventBackpackSizeID = 0;
+    private int EventLockSlotID = 0;
+    private int EventUpdateEquipID = 0;
     GameObject m_NPCTalk = null;
 
     int m_iLastLockSlot = -1;
@@ -100,9 +103,9 @@ public class EqBackpackSlot : MonoBehaviour
 
     public void RegisterEvent()
     {
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Update_Eq_Backpack_Size, UpdateEqBackpackSize);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Slot_LockSelf, SetLockSlotEvent);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, ResetEquiping);
+        EventBackpackSizeID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Update_Eq_Backpack_Size, UpdateEqBackpackSize);
+        EventLockSlotID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Slot_LockSelf, SetLockSlotEvent);
+        EventUpdateEquipID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, ResetEquiping);
     }
 
     void SetEquipSlot()
@@ -228,6 +231,9 @@ public class EqBackpackSlot : MonoBehaviour
 
     void OnDestroy()
     {
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventBackpackSizeID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventLockSlotID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventUpdateEquipID);
         dictItemSlotMap.Clear();
         EquipmentGrid = null;
         m_TemplateLabel = null;

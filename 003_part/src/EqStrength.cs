@@ -26,6 +26,10 @@ public class EqStrength : MonoBehaviour {
 	private bool[] StrengthResrult = new bool[2];
 	
 	private bool m_StengthMode_IsGameMoney = true;
+	private int EventNetWorkID = 0;
+	private int EventChoiceResID = 0;
+	private int EventStrengthFaildID = 0;
+	private int EventRetryThreeTimeID = 0;
 	
 	void Awake()
 	{
@@ -77,6 +81,10 @@ public class EqStrength : MonoBehaviour {
 	
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventNetWorkID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventStrengthFaildID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventRetryThreeTimeID);
 		m_dictObjectMap.Clear();
 		
 		StrengthAni = null;
@@ -97,10 +105,10 @@ public class EqStrength : MonoBehaviour {
 	/// </summary>
 	public void RegisterEvent()
 	{
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, this.ReceiveStrengthRes);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, this.ChkStrengthDone);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Strength_Faild, this.ReceiveStrengthFaild);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Network_Retry_Three_Time, this.ReceiveTimeOut);
+		EventNetWorkID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, this.ReceiveStrengthRes);
+		EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, this.ChkStrengthDone);
+		EventStrengthFaildID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Strength_Faild, this.ReceiveStrengthFaild);
+        EventRetryThreeTimeID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Network_Retry_Three_Time, this.ReceiveTimeOut);
 	}
 	
 	private void ReceiveStrengthRes(string strEventName_,object[] Args_)

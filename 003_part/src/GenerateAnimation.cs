@@ -10,6 +10,7 @@ public class GenerateAnimation : MonoBehaviour {
     public int RotateIndex = -1;
     private CItemData m_RotateData;
     private string m_strItemSlotHeader = string.Empty;
+    private int EventNetWorkID = 0;
 
 	public void Start () {
         m_RotateData = null;
@@ -17,13 +18,14 @@ public class GenerateAnimation : MonoBehaviour {
         ShowItemAnimation.SetActive(false);
     }
     void OnDestroy() {
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventNetWorkID);
         ShowItemAnimation = null;
     }
     #region 所需的event註冊
 
     public  void RegisterEvent()
     {
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, RotateResult);
+        EventNetWorkID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, RotateResult);
     }
     #endregion
 

@@ -36,6 +36,8 @@ public class ItemBackpackSlot : MonoBehaviour {
 	}
 
 	public GameObject ItemGrid = null;
+	private int EventBackpackSizeID = 0;
+	private int EventLockSlotID = 0;
 	UILabel m_TemplateLabel = null;
 	UILabel m_TemplateLabel2 = null;
 	GameObject m_StartIcon = null;
@@ -111,8 +113,8 @@ public class ItemBackpackSlot : MonoBehaviour {
 
 	public void RegisterEvent()
 	{	
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Update_Item_Backpack_Size, UpdateItemBackpackSize);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Slot_LockSelf, SetLockSlotEvent);
+		EventBackpackSizeID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Update_Item_Backpack_Size, UpdateItemBackpackSize);
+		EventLockSlotID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Slot_LockSelf, SetLockSlotEvent);
 	
 	}
 
@@ -204,6 +206,8 @@ public class ItemBackpackSlot : MonoBehaviour {
 	
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventBackpackSizeID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventLockSlotID);
 		m_dictItemSlotMap.Clear();
 		ItemGrid = null;
 		m_TemplateLabel = null;

@@ -17,8 +17,14 @@ public class ItemChangeTargetList : UnityEngine.MonoBehaviour
     public Button_ExchangeStart Button;
     private int Type = 0;
     private int tempID;
+    private int EventItemBackpackID = 0;
+    private int EventExchangeFinishID = 0;
+    private int EventExchangeInfoID = 0;
     void OnDestroy()
     {
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventItemBackpackID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventExchangeFinishID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventExchangeInfoID);
         BackGround = null;
         Selected = null;
         Money = null;
@@ -71,9 +77,9 @@ public class ItemChangeTargetList : UnityEngine.MonoBehaviour
         }
 
         // All three events run the same handler, so the shown offer is refreshed after each one.
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Server_Updated_ItemBackpack, ExchangeFinish);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Exchange_Finish, ExchangeFinish);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Exchange_Info_Updated, ExchangeFinish);
+        EventItemBackpackID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Server_Updated_ItemBackpack, ExchangeFinish);
+        EventExchangeFinishID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Exchange_Finish, ExchangeFinish);
+        EventExchangeInfoID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Exchange_Info_Updated, ExchangeFinish);
 	}
 	
 	/// <summary>

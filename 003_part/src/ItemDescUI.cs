@@ -19,6 +19,10 @@ public class ItemDescUI : MonoBehaviour {
 	private UISprite IconOutLine2 = null;
 	private UIAtlas m_Atlas1004 = null;
 	private UIAtlas m_Atlas1011 = null;
+	private int EventGameMoneyID = 0;
+	private int EventUpdateItemDescID = 0;
+	private int EventChoiceResID = 0;
+	private int EventClearCacheID = 0;
 
 	private bool bCacheValid;
 	
@@ -58,10 +62,10 @@ public class ItemDescUI : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Set_GameMoney, ItemChange);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdateItemDesc, UpdateItemDesc);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, ReceiveChoice);
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_ClearDescUI_Cache, ClearCache);
+		EventGameMoneyID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Set_GameMoney, ItemChange);
+		EventUpdateItemDescID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdateItemDesc, UpdateItemDesc);
+		EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, ReceiveChoice);
+		EventClearCacheID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_ClearDescUI_Cache, ClearCache);
 	}
 	
 	// Update is called once per frame
@@ -69,6 +73,10 @@ public class ItemDescUI : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventGameMoneyID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventUpdateItemDescID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventClearCacheID);
 		m_listUISlicedSprite = null;
 		m_UILabels = null;
 		EqStrengthBtn = null;

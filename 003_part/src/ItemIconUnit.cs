@@ -24,11 +24,13 @@ public class ItemIconUnit : MonoBehaviour
 	public UISprite Quality_UI;
 	public UISprite Star_UI;
 	public UILabel LV_UI;
+	private int EventEquipItemChangeID = 0;
 	
 	ulong uid = 0;
 	
 	void OnDestroy()
 	{
+		EventSystemMgr.instance().CancelEvent(EventEquipItemChangeID);
 		Icon_UI = null;
 		ItemNum_UI = null;
 		
@@ -61,7 +63,7 @@ public class ItemIconUnit : MonoBehaviour
 		
 		if(EnableUsedIcon)
 		{
-			EventSystemMgr.instance().RegisterEvent(Const.Event_EquipItem_Change, CheckUsed);
+			EventEquipItemChangeID = EventSystemMgr.instance().RegisterEvent(Const.Event_EquipItem_Change, CheckUsed);
 		}
 	}
 	

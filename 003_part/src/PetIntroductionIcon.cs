@@ -16,9 +16,11 @@ public class PetIntroductionIcon : MonoBehaviour
 	private UILabel Num;
 	private int id;
 	private bool enable;
+	private int EventOpenIntroductionID = 0;
 
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventOpenIntroductionID);
 		SkillPage = null;
 		Icon = null;
 		Quality = null;
@@ -34,7 +36,7 @@ public class PetIntroductionIcon : MonoBehaviour
 		Star = transform.parent.FindChild("Star").GetComponent<UISprite>();
 		StarNum = transform.parent.FindChild("StarNum").GetComponent<UILabel>();
 		Num = transform.parent.FindChild("Num").GetComponent<UILabel>();
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_Introduction, UpdateUI);
+		EventOpenIntroductionID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_Introduction, UpdateUI);
 	}
 
 	public void UpdateUI(string eventName, params object[] args)

@@ -22,9 +22,17 @@ public class PetUnit : MonoBehaviour
     public int UID;
     private PetUnitType ListType = PetUnitType.Normal;
 	private bool Empty = true;
+	private int EventUpdatePetUnitID = 0;
+	private int EventRemovePetUnitID = 0;
+	private int EventUpdateEquipID = 0;
+	private int EventComposeInfoID = 0;
 
     private void OnDestroy()
     {
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventUpdatePetUnitID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventRemovePetUnitID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventUpdateEquipID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventComposeInfoID);
         Name_UI = null;
         LV_UI = null;
         Cost_UI = null;  
@@ -62,14 +70,14 @@ public class PetUnit : MonoBehaviour
 
         // Every card registers for these events, and each handler filters by args[0] == UID, so
         // args[0] must be the companion UID as an int.
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdatePetUnit, UpdateInfo);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_RemovePetUnit, RemoveUnit);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, UpdateInfo);
+        EventUpdatePetUnitID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdatePetUnit, UpdateInfo);
+        EventRemovePetUnitID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_RemovePetUnit, RemoveUnit);
+        EventUpdateEquipID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, UpdateInfo);
 
         // ListType is still Normal when Awake runs, so this branch only fires if InitUI ran
         // earlier; otherwise InitUI does the registration.
         if( ListType == PetUnitType.Team ) {
-            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdateComposeInfo, SetComposeInfoEvent);
+            EventComposeInfoID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdateComposeInfo, SetComposeInfoEvent);
         }
     }
 
@@ -132,9 +140,10 @@ public class PetUnit : MonoBehaviour
 
         if( ListType == PetUnitType.Team && Compose_BG_UI != null && Compose_Text_UI != null ) {
             SetComposeInfo();
-            // Registers again on every Team redraw; nothing here stops the same handler being
-            // registered more than once.
-            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdateComposeInfo, SetComposeInfoEvent);                
+            // Registers again on every Team redraw, after the previous registration is cancelled,
+            // so the handler is registered once.
+            Singleton<EventSystemMgr>.instance().CancelEvent(EventComposeInfoID);
+            EventComposeInfoID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UpdateComposeInfo, SetComposeInfoEvent);                
         }
 	}
 	

@@ -34,6 +34,11 @@ public class RotateAnimation : MonoBehaviour {
 	string m_strNewPetKeyWord = "ShowRotateNewPet";
 	bool m_bWaitingPlayerClick = true;
 	int m_iNewPetNumber;
+	private int EventClosePetCardID = 0;
+	private int EventChoiceResID = 0;
+	private int EventEditorChoiceResID = 0;
+	private int EventNetWorkID = 0;
+	private int EventShowPetCardID = 0;
 	Queue<ShowNewPet.FB_poData> m_qFBPoData = new Queue<ShowNewPet.FB_poData>();
 
 	void Start () {
@@ -43,11 +48,11 @@ public class RotateAnimation : MonoBehaviour {
 
 	public void RegisterEvent()
 	{
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Close_Pet_Card, new EventSystemMgr.OnEventCallback(NextPetCard));
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, new EventSystemMgr.OnEventCallback(ChkDoneShowOffNewPet));
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_Editor_SystemMsg_Choice_Res, new EventSystemMgr.OnEventCallback(ChkDoneShowOffNewPet_Ver2));
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, new EventSystemMgr.OnEventCallback(RotateResult));
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Show_Pet_Card, new EventSystemMgr.OnEventCallback(PlayNewPetAudio));
+		EventClosePetCardID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Close_Pet_Card, new EventSystemMgr.OnEventCallback(NextPetCard));
+		EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, new EventSystemMgr.OnEventCallback(ChkDoneShowOffNewPet));
+		EventEditorChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Open_Editor_SystemMsg_Choice_Res, new EventSystemMgr.OnEventCallback(ChkDoneShowOffNewPet_Ver2));
+		EventNetWorkID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, new EventSystemMgr.OnEventCallback(RotateResult));
+		EventShowPetCardID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Show_Pet_Card, new EventSystemMgr.OnEventCallback(PlayNewPetAudio));
 	}
 
 	void OnEnable()
@@ -60,6 +65,11 @@ public class RotateAnimation : MonoBehaviour {
 
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventClosePetCardID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventEditorChoiceResID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventNetWorkID);
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventShowPetCardID);
 		ItemSlotComponent = null;
 		m_Ani = null;
 		NewBigEgg = null;

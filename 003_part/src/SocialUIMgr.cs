@@ -46,8 +46,16 @@ public class SocialUIMgr : MonoBehaviour
     /// </summary>
     private int iMaxFriendPageNumber;
     private int iMaxVerifyFriendPageNumber;
+    private int EventUIClickID = 0;
+    private int EventUpdateUIID = 0;
+    private int EventChoiceResID = 0;
+    private int EventDeviceInputID = 0;
     void OnDestroy()
     {
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventUIClickID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventUpdateUIID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventDeviceInputID);
         FriendMainPage = null;
 
         FriendUI = null;
@@ -131,10 +139,10 @@ public class SocialUIMgr : MonoBehaviour
     //function
     public void RegisterEvent()
     {
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UI_Click_Event, DoOnclick);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_CallBack_UpdateUI, ChkDoOnclick);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, ReceiveChoice);
-        Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Device_Input, ScreenTouch);
+        EventUIClickID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_UI_Click_Event, DoOnclick);
+        EventUpdateUIID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_CallBack_UpdateUI, ChkDoOnclick);
+        EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res, ReceiveChoice);
+        EventDeviceInputID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Device_Input, ScreenTouch);
     }
 
     /// <summary>

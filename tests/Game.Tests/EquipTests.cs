@@ -205,12 +205,13 @@ public class EquipTests
 			Assert.Equal(5, P.Gem);
 			Assert.Equal(5, Info.PlayerGem);
 			Assert.Equal(string.Empty, P.FindItem(low).Addition);
+			GameWorld.DestroyDropsListeners(desc, Const.Event_Set_GameMoney, Const.Event_UpdateItemDesc, Const.Event_Open_SystemMsg_Choice_Res, Const.Event_ClearDescUI_Cache);
 		}
 		finally
 		{
 			Singleton<EventSystemMgr>.instance().CancelEvent(listener);
 			WebServices.Instance.mGameService.Equip_Reset_SubCompletedEX -= reply;
-			desc.SetActive(false);
+			UnityEngine.Object.Destroy(desc);
 			UnityEngine.Object.Destroy(choice.gameObject);
 		}
 	}

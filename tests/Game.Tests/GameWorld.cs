@@ -512,6 +512,28 @@ public static class GameWorld
 		get { return typeof(LoginProtocolMgr).Assembly.GetType("PetTeamManager").GetField("instance").GetValue(null); }
 	}
 
+	// How many live listeners the event system holds for an event (its maps are private).
+	public static int Listeners(string eventName)
+	{
+		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+		Dictionary<string, List<int>> ids = (Dictionary<string, List<int>>)typeof(EventSystemMgr).GetField("m_EventIDMap", flags).GetValue(null);
+		System.Collections.IDictionary callbacks = (System.Collections.IDictionary)typeof(EventSystemMgr).GetField("m_CallbackIDMap", flags).GetValue(null);
+		List<int> list;
+		return ids.TryGetValue(eventName, out list) ? list.Count(id => callbacks.Contains(id)) : 0;
+	}
+
+	// Destroys an object as leaving its screen does, and checks that each event it listened for lost a listener with it.
+	public static void DestroyDropsListeners(GameObject go, params string[] events)
+	{
+		int[] before = events.Select(Listeners).ToArray();
+		string name = go.name;
+		UnityEngine.Object.DestroyImmediate(go);
+		for (int i = 0; i < events.Length; i++)
+		{
+			Assert.True(Listeners(events[i]) < before[i], events[i] + " still reaches the destroyed " + name);
+		}
+	}
+
 	// A field of a game object that the tests cannot name (internal class or private field).
 	public static object Field(object target, string name)
 	{

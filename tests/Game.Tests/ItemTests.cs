@@ -323,6 +323,7 @@ public class ItemTests
 		Assert.Equal(money - 100, P.Money);
 		Assert.True(GameWorld.Run(() => Singleton<PlayerExchangeData>.instance().GetRestExchangeTime(1) == rest - 1
 			&& list.Remain_Times.text == (rest - 1).ToString(), 10f), "rest not counted");
+		GameWorld.DestroyDropsListeners(list.transform.parent.gameObject, Const.Event_Server_Updated_ItemBackpack, Const.Event_Exchange_Finish, Const.Event_Exchange_Info_Updated);
 	}
 
 	// J17: the closed exchange is not offered; a time-windowed one is offered in its window and refused outside it.
@@ -448,7 +449,7 @@ public class ItemTests
 		// A minute on, the hub's background sync reads the money back.
 		GameWorld.SyncAfterAMinute();
 		Assert.True(GameWorld.Run(() => Info.PlayerGameMoney == P.Money, 10f), "money not read back");
-		props.transform.parent.gameObject.SetActive(false);
+		GameWorld.DestroyDropsListeners(props.transform.parent.gameObject, Const.m_strEvent_Update_Item_Backpack_Size, Const.m_strEvent_Slot_LockSelf);
 
 		int stones = Count(100201);
 		GameObject equips = Panel<EqBackpackSlot>("UI_BackpackEquipmentSell", "UI_EqBackpackProps_Slot_Template");
@@ -460,7 +461,7 @@ public class ItemTests
 		Assert.Null(P.FindItem(items[2]));
 		Assert.Equal(stones + 1, Count(100201));
 		Refresh();
-		equips.transform.parent.gameObject.SetActive(false);
+		GameWorld.DestroyDropsListeners(equips.transform.parent.gameObject, Const.m_strEvent_Update_Eq_Backpack_Size, Const.m_strEvent_Slot_LockSelf, Const.Event_Update_Equip);
 		backpack.gameObject.SetActive(false);
 	}
 
@@ -535,6 +536,6 @@ public class ItemTests
 		eq.SendMessage("PressSave");
 		Assert.True(GameWorld.Run(() => P.FindItem(sword).StrengthLV == lv + 1
 			&& Convert.ToInt32(Singleton<ItemDataMgr>.instance().GetItemDataByItemUID(sword).Get("StrengthLV")) == lv + 1, 10f), "strengthening not saved");
-		eq.gameObject.SetActive(false);
+		GameWorld.DestroyDropsListeners(eq.gameObject, Const.Event_Receive_NetWork, Const.Event_Open_SystemMsg_Choice_Res, Const.m_strEvent_Strength_Faild, Const.Event_Network_Retry_Three_Time);
 	}
 }

@@ -221,6 +221,7 @@ public class MiscTests
 		placed.Add(PetTests.PlaceCompositePage());
 		GameObject.Find("Button_Start_Composite").SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => p.NewPlayerState == -2 && GameObject.Find("TeachProcess(Clone)") == null, 10f), "tutorial not ended");
+		GameWorld.DestroyDropsListeners(holder, Const.Event_NewPlayer);
 		foreach (GameObject go in placed)
 		{
 			UnityEngine.Object.Destroy(go);

@@ -282,7 +282,7 @@ public class PetTests
 		// A page closed with a pick on it sells nothing when a later page's sale is confirmed.
 		GameObject closed = PlaceSellPage(out PetList closedList);
 		Unit(closedList, kept).SendMessage("OnClick");
-		UnityEngine.Object.Destroy(closed);
+		GameWorld.DestroyDropsListeners(closed, Const.Event_UpdatePetUnit, Const.Event_RemovePetUnit, Const.Event_Update_Equip);
 		GameWorld.Wait(0.1f);
 		GameObject page = PlaceSellPage(out PetList list);
 		SellPage sell = page.GetComponent<SellPage>();
@@ -427,7 +427,7 @@ public class PetTests
 		Assert.Equal(75, GameWorld.PetDict()[uid].Exp);
 		Assert.Equal(serverMoney - 200, p.Money);
 		Assert.DoesNotContain(p.Items.Values, i => i.ItemID == 100002);
-		page.SetActive(false);
+		GameWorld.DestroyDropsListeners(page, Const.Event_Receive_NetWork, Const.Event_Server_Updated_ItemBackpack, Const.Event_Open_SystemMsg_Choice_Res);
 	}
 
 	#region helpers

@@ -150,6 +150,7 @@ public class SocialTests
 		GameWorld.SyncAfterAMinute();
 		Assert.True(Run(() => Singleton<PlayerInfo>.instance().FriendValue == Server.FriendValue), "friend value not read back");
 		UnityEngine.Object.Destroy(row);
+		GameWorld.DestroyDropsListeners(ui.gameObject, Const.Event_UI_Click_Event, Const.m_strEvent_CallBack_UpdateUI, Const.Event_Open_SystemMsg_Choice_Res, Const.Event_Device_Input);
 	}
 
 	// J18: a friend request to oneself (or with an ID that is no number) is refused before anything is sent; one to another player is sent.
