@@ -90,14 +90,14 @@ public class FaceBookMgr : MonoBehaviour {
         {
             if (FacebookAndroid.isSessionValid())
             {
-                // At most one queued invite is sent per frame. __FBInvite sets RequestLoginFalg
-                // again while entries remain, so the rest go out one per frame.
+                // At most one queued invite is sent per frame. The flag is cleared first and
+                // __FBInvite sets it again while entries remain, so the rest go out one per frame.
+                RequestLoginFalg = false;
                 if (FB_InviteDataList.Count > 0)
                 {
                     __FBInvite(FB_InviteDataList[0].FBID, FB_InviteDataList[0].message, FB_InviteDataList[0].FBTitle, FB_InviteDataList[0].IsOnlyInvite);
                     FB_InviteDataList.RemoveAt(0);
                 }
-                    RequestLoginFalg = false;
             }
         }
 
@@ -105,12 +105,12 @@ public class FaceBookMgr : MonoBehaviour {
         {
             if (FacebookAndroid.isSessionValid())
             {
+                RequestWordAndLinkFlag = false;
                 if (FB_PoWordAnkLinkList.Count > 0)
                 {
                     __FBPostMessageAndLink(FB_PoWordAnkLinkList[0].message, FB_PoWordAnkLinkList[0].link);
                     FB_PoWordAnkLinkList.RemoveAt(0);
                 }                
-                RequestWordAndLinkFlag = false;
             }
         }
 
@@ -234,18 +234,16 @@ public class FaceBookMgr : MonoBehaviour {
 		Debug.Log(string.Format("completionImgHandler : {0}/{1:H:m:s}", error, System.DateTime.Now));
 		Debug.Log(string.Format("result : {0}", result));
 
-		// On error the entry is not removed and mState is left as it is, so nothing retries the
-		// post from here.
+		// The posted entry was already removed in DoSomething. On error mState is left as it is,
+		// so nothing retries the post from here.
 		if(error != null)
 		{
 			Debug.LogError(error);
 			return;
 		}
-		// On success the head entry is removed. If it was the last one, the machine goes idle.
-		// Otherwise it restarts from Logout, and the next post runs through login and permission
-		// again.
+		// On success, if no entry is left, the machine goes idle. Otherwise it restarts from
+		// Logout, and the next post runs through login and permission again.
 		if(FB_poDataList.Count != 0){
-			FB_poDataList.RemoveAt(0);
 			mState = FBState.Logout;
 		}else{
 			mState = FBState.NoCmd;
