@@ -19,10 +19,8 @@ public class SceneMgr : MonoBehaviour
 	public void loadScene (string SceneName, SceneLoadFinishCallBack callBack)
 	{
 		SceneNameMap [SceneName] = callBack;
-		// The callback is run right after LoadLevel and again from OnLevelWasLoaded, so a
-		// synchronous load calls it twice.
+		// The callback runs from OnLevelWasLoaded, once the scene has loaded.
 		Application.LoadLevel (SceneName);
-		((SceneLoadFinishCallBack)SceneNameMap [SceneName]) ();
 	}
 
 	IEnumerator loadAsyncScene (string SceneName, SceneLoadFinishCallBack callBack)
