@@ -933,6 +933,7 @@ namespace muse
 			// gives an empty string.
 			if ( to != null ) args["to"] = string.Join(",", to);
 			if ( filters != string.Empty ) args["filters"] = filters;
+			if ( excludeIds != null ) args["exclude_ids"] = string.Join(",", excludeIds);
 			// max_recipients is added only when a value is given, so leaving it unset is different
 			// from passing 0.
 			if ( maxRecipients != null ) args["max_recipients"] = (int) maxRecipients;
