@@ -15,9 +15,11 @@ public class Arena_Page : MonoBehaviour
 	/// Starts at 5 so the first Update with any other point count redraws the stars.
 	/// </summary>
 	private int StarNum = 5;
+	private int EventPKDataReadyID = 0;
 
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventPKDataReadyID);
 		Ranking = null;
 		Score = null;
 		WinNum = null;
@@ -36,7 +38,7 @@ public class Arena_Page : MonoBehaviour
 	void Awake()
 	{
 		Debug.Log("~~~~~~~~~~~~~~~~~~");
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_PKData_Ready, this.UpdateDataEvent);
+		EventPKDataReadyID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_PKData_Ready, this.UpdateDataEvent);
 		// Registration comes before the server request so the ready event cannot be missed.
 		Singleton<PKDataMgr>.instance().GetDataFromServer();
 	}

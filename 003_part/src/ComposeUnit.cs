@@ -15,6 +15,9 @@ public class ComposeUnit : MonoBehaviour {
   private UISprite Friend;
   private UISlicedSprite Frame_UI;
   private int id = -1;
+  private int EventTypeChangeID = 0;
+  private int EventUsefulComposeID = 0;
+  private int EventComposeChangeID = 0;
 
   void Awake() {
     Transform Friend_Transform = transform.parent.FindChild("Friend");
@@ -36,6 +39,9 @@ public class ComposeUnit : MonoBehaviour {
   }
 
   void OnDestroy() {
+    Singleton<EventSystemMgr>.instance().CancelEvent(EventTypeChangeID);
+    Singleton<EventSystemMgr>.instance().CancelEvent(EventUsefulComposeID);
+    Singleton<EventSystemMgr>.instance().CancelEvent(EventComposeChangeID);
     if (IconList != null) {
       for (int i = 0; i < IconList.Count; i++) {
         IconList[i] = null;
@@ -47,9 +53,9 @@ public class ComposeUnit : MonoBehaviour {
 
 
   private void RegisterEvent() {
-    Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_ComposeType_Change, ChangeType);
-    Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Show_Useful_Compose, SetUsefulCompose);
-    Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Compose_Change, Compose_Change);
+    EventTypeChangeID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_ComposeType_Change, ChangeType);
+    EventUsefulComposeID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.m_strEvent_Show_Useful_Compose, SetUsefulCompose);
+    EventComposeChangeID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Compose_Change, Compose_Change);
   }
 
   private void Compose_Change(string eventName, params object[] args) {

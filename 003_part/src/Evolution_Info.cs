@@ -32,10 +32,13 @@ public class Evolution_Info : MonoBehaviour {
 
 	public int ID;
 
+	private int EventUpdateEvolutionID = 0;
+
 	#region Memory
 	
 	void OnDestroy()
 	{
+		EventSystemMgr.instance().CancelEvent(EventUpdateEvolutionID);
 		Name_UI = null;
 		Cost_UI = null;
 		LV_UI = null;
@@ -96,7 +99,7 @@ public class Evolution_Info : MonoBehaviour {
 			StarPic[i].SetActive(false);
 		}
 		
-		EventSystemMgr.instance().RegisterEvent( Const.Event_UpdateEvolutionInfo, EvolutionNetWorkProcess );
+		EventUpdateEvolutionID = EventSystemMgr.instance().RegisterEvent( Const.Event_UpdateEvolutionInfo, EvolutionNetWorkProcess );
 	}
 	
 	private void EvolutionNetWorkProcess(string eventName, params object[] args)

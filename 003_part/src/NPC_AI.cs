@@ -267,19 +267,19 @@ public class NPC_AI : MonoBehaviour, IAgent
         EventEnemyPassID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_NPC_Enemy_Pass, this.EventNPCEnemyPassCallBack);
         EventAddBuffID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_NPC_Add_Buff, this.EventNPCAddBuffCallBack);
         EventNPCChangeAttrID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_NPC_ChangeAttr, this.EventChangeAttrCallBack);
-        // Ticks at the tree's Frequency in hertz. Example: a frequency of 10 waits 0.1 s between
-        // ticks. A frequency of zero would divide to infinity.
-        while (Application.isPlaying && mTree != null) {
-            AITick();
-            yield return new WaitForSeconds(1.0f / mTree.Frequency);
-        }
-        // Reached only after the tick loop ends, so the dead effect is attached after AI stops
-        // rather than at spawn.
+        // The dead effect is attached at spawn, before the tick loop, which ends only with this
+        // object; delNPCObj hands it back to its pool when the NPC is removed.
         string MobEffectStr = NPCTable.ReadField_AsString("Mob_Dead_Effect", EntiyNPCScrip.NPCid);
         if (MobEffectStr != string.Empty) {
             Quaternion TmpQ = new Quaternion();
             TmpQ.eulerAngles = new Vector3(270, 0, 0);
             ParticleEffectMgr.ShowAttachedParticle(MobEffectStr, this.gameObject, Vector3.zero, TmpQ, 0f, this.ParticleCallBack, null);
+        }
+        // Ticks at the tree's Frequency in hertz. Example: a frequency of 10 waits 0.1 s between
+        // ticks. A frequency of zero would divide to infinity.
+        while (Application.isPlaying && mTree != null) {
+            AITick();
+            yield return new WaitForSeconds(1.0f / mTree.Frequency);
         }
     }
 

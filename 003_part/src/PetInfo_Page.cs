@@ -47,8 +47,14 @@ public class PetInfo_Page : MonoBehaviour {
     StaticTable SkillTable;
 
     bool EventsRegistered;
+    int EventOpenSkillPageID = 0;
+    int EventNetWorkID = 0;
+    int EventUpdateEquipID = 0;
 
     void OnDestroy() {
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventOpenSkillPageID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventNetWorkID);
+        Singleton<EventSystemMgr>.instance().CancelEvent(EventUpdateEquipID);
         Name_UI = null;
         LV_UI = null;
         Cost_UI = null;
@@ -118,9 +124,9 @@ public class PetInfo_Page : MonoBehaviour {
         // OnEnable and fills the page.
         if (!EventsRegistered) {
             EventsRegistered = true;
-            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SkillPage, OpenEvent);
-            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, UpdateInfo);
-            Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, GetOnEquip_Done);
+            EventOpenSkillPageID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SkillPage, OpenEvent);
+            EventNetWorkID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Receive_NetWork, UpdateInfo);
+            EventUpdateEquipID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Update_Equip, GetOnEquip_Done);
         }
     }
     

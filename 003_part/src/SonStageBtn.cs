@@ -22,9 +22,11 @@ public class SonStageBtn : MonoBehaviour {
 	public bool enableTxt = true;
 	int numblerID;
 	int type;
+	int EventChoiceResID = 0;
 	
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
 		stateLab = null;
 		nameLab = null;
 		nameLab1 = null;
@@ -50,7 +52,7 @@ public class SonStageBtn : MonoBehaviour {
 	{
 		// Registered for every instance, so each stage button reacts to every purchase-choice
 		// reply.
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res,ReceiveChoice);
+		EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res,ReceiveChoice);
 	}
 	void ReceiveChoice(string eventName,params object[] args)
 	{

@@ -27,9 +27,11 @@ public class StageBtn : MonoBehaviour {
 	public bool enableTxt = true;
 	int numblerID;
 	int type;
+	int EventFriendStageID = 0;
 	
 	void OnDestroy()
 	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventFriendStageID);
 		
 		stateLab = null;
 		nameLab = null;
@@ -135,9 +137,11 @@ public class StageBtn : MonoBehaviour {
 	public void SetType(int numb)
 	{
 		type = numb;
-		// Normal stages reload avatars whenever friend stage data arrives.
+		// Normal stages reload avatars whenever friend stage data arrives. A pooled entry is set up
+		// again for each list, so its previous registration is cancelled first.
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventFriendStageID);
 		if(type == 0)
-			Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Get_Friend_Stage_Data,GetFriendData);
+			EventFriendStageID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Get_Friend_Stage_Data,GetFriendData);
 			
 	}
 	

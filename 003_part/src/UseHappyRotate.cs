@@ -12,10 +12,16 @@ public class UseHappyRotate : MonoBehaviour {
 
 	Queue<int> TicketQueue = new Queue<int>();
 	Dictionary<int, List<ulong>> TicketCountMap = new Dictionary<int, List<ulong>>();
+	int EventChoiceResID = 0;
 	// Use this for initialization
 	void Start () {
 		SetExchangeItemID();
 		RegisterEvent();
+	}
+
+	void OnDestroy()
+	{
+		Singleton<EventSystemMgr>.instance().CancelEvent(EventChoiceResID);
 	}
 
 	void OnDisable()
@@ -26,7 +32,7 @@ public class UseHappyRotate : MonoBehaviour {
 
 	public void RegisterEvent()
 	{
-		Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res,ChkUseItemDone);
+		EventChoiceResID = Singleton<EventSystemMgr>.instance().RegisterEvent(Const.Event_Open_SystemMsg_Choice_Res,ChkUseItemDone);
 	}
 
 	void SetExchangeItemID()

@@ -17,6 +17,11 @@ public class BattleTests
 		SortedSet<int> cleared = GameWorld.Server.Player.ClearedNormal;
 		Assert.True(Entry("1").GetComponent<StageBtn>().enableTxt);
 		Assert.Equal(cleared.Contains(102) || cleared.Contains(201), Entry("2").GetComponent<StageBtn>().enableTxt);
+		// A second tap builds the list again from the pooled entries, each listening for friend data once.
+		int friendListeners = GameWorld.Listeners(Const.Event_Get_Friend_Stage_Data);
+		GameObject.Find("NormalBtn").SendMessage("OnClick");
+		Assert.True(GameWorld.Run(() => OverlayDown() && Entry("1") != null, 10f), "normal stage list not built again");
+		Assert.Equal(friendListeners, GameWorld.Listeners(Const.Event_Get_Friend_Stage_Data));
 
 		Entry("1").SendMessage("OnClick");
 		Assert.True(GameWorld.Run(() => Entry("101") != null, 10f), "sub-stage list not built");
@@ -56,6 +61,11 @@ public class BattleTests
 		Assert.Equal(1, ProcessingInfo.instance.Type);
 		Assert.Equal(10, ProcessingInfo.instance.EnergyCost);
 		Assert.True(GameWorld.Run(() => GameObject.Find("UI_TeamAttack") != null, 2f), "team page not opened for the activity stage");
+
+		// A sub-stage entry leaves with its scene and stops answering the energy offer.
+		GameObject son = (GameObject)UnityEngine.Object.Instantiate(BattleStageMgr.m_instance.normalSonStageObj);
+		son.SetActive(true);
+		GameWorld.DestroyDropsListeners(son, Const.Event_Open_SystemMsg_Choice_Res);
 	}
 
 	// J8: "start" on the team page sends StartBattle: refused while the server has no energy or no team (the loading overlay

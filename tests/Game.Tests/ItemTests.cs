@@ -226,7 +226,7 @@ public class ItemTests
 		GameWorld.Wait(1f);
 		Assert.Equal(pets + 1, P.Pets.Count);
 		Assert.Equal(0, P.Gem);
-		button.transform.parent.parent.gameObject.SetActive(false);
+		GameWorld.DestroyDropsListeners(button.transform.parent.parent.gameObject, Const.Event_Open_SystemMsg_Choice_Res);
 		GameWorld.SetGems(100);
 	}
 

@@ -155,7 +155,7 @@ public class PetTests
 			Assert.True(GameWorld.Run(() => choice.gameObject.activeSelf && choice.UITextData.text == ask, 5f), "buy prompt not shown");
 			Assert.True(arena.activeSelf && !team.activeSelf);
 			Assert.Equal(0, ProcessingInfo.instance.PK_AccountID);
-			UnityEngine.Object.Destroy(arena);
+			GameWorld.DestroyDropsListeners(arena, Const.Event_PKData_Ready);
 			UnityEngine.Object.Destroy(choice.gameObject);
 		}
 		finally
